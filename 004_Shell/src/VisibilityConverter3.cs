@@ -1,0 +1,24 @@
+using System;
+using System.Windows;
+
+[System.Windows.Data.ValueConversionAttribute(typeof(object), typeof(System.Windows.Visibility))]
+internal sealed class VisibilityConverter3 : System.Windows.Data.IValueConverter
+{
+    /// <summary>
+    /// A non-null value makes the element visible. For null, the converter parameter decides
+    /// between Hidden, which keeps the layout space, and Collapsed.
+    /// </summary>
+    public object Convert(object e, System.Type t, object x, System.Globalization.CultureInfo @as)
+    {
+        if (e != null)
+            return System.Windows.Visibility.Visible;
+        if (x == null || (string)x != StringDecoder.GetString(1375937040))
+            return System.Windows.Visibility.Collapsed;
+        return System.Windows.Visibility.Hidden;
+    }
+
+    public object ConvertBack(object e, System.Type t, object x, System.Globalization.CultureInfo @as)
+    {
+        throw new System.NotSupportedException();
+    }
+}

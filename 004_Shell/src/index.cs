@@ -1,0 +1,455 @@
+public sealed class NameMessage : Google.Protobuf.IMessage<NameMessage>
+	, Google.Protobuf.IMessage
+	, System.IEquatable<NameMessage>
+	, Google.Protobuf.IDeepCloneable<NameMessage>
+	, Google.Protobuf.IBufferMessage
+{
+	private Google.Protobuf.UnknownFieldSet _unknownFields;
+	private string name_ = "";
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public NameMessage() {
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public NameMessage(NameMessage other) : this() {
+		name_ = other.name_;
+		_unknownFields = Google.Protobuf.UnknownFieldSet.Clone(other._unknownFields);
+	}
+	private static readonly Google.Protobuf.MessageParser<NameMessage> _parser = new Google.Protobuf.MessageParser<NameMessage>(NameMessageFactory.Instance.Create);
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public static Google.Protobuf.MessageParser<NameMessage> Parser { get { return _parser; } }
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public static Google.Protobuf.Reflection.MessageDescriptor TypeDescriptor {
+		get { return ProtoReflection.GetFileDescriptor().MessageTypes [5]; }
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	Google.Protobuf.Reflection.MessageDescriptor Google.Protobuf.IMessage.Descriptor {
+		get { return TypeDescriptor; }
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public NameMessage Clone() {
+		return new NameMessage(this);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public string Name {
+		get {
+			return name_;
+		}
+		set {
+			name_ = Google.Protobuf.ProtoPreconditions.CheckNotNull(value, StringDecoder.GetString(1375937116));
+		}
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public override bool Equals(object other) {
+		return Equals(other as NameMessage);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public bool Equals(NameMessage other) {
+		if (ReferenceEquals(other, null)) {
+			return false;
+		}
+		if (ReferenceEquals(other, this)) {
+			return true;
+		}
+		if (Name != other.Name) return false;
+		return Equals(_unknownFields, other._unknownFields);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public override int GetHashCode() {
+		int hash = 1;
+		if (Name.Length != 0) hash ^= Name.GetHashCode();
+		if (_unknownFields != null) {
+			hash ^= _unknownFields.GetHashCode();
+		}
+		return hash;
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public override string ToString() {
+		return Google.Protobuf.JsonFormatter.ToDiagnosticString(this);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public void WriteTo(Google.Protobuf.CodedOutputStream output) {
+		output.WriteRawMessage(this);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	void Google.Protobuf.IBufferMessage.InternalWriteTo(ref Google.Protobuf.WriteContext output) {
+		if (Name.Length != 0) {
+			output.WriteRawTag(10);
+			output.WriteString(Name);
+		}
+		if (_unknownFields != null) {
+			_unknownFields.WriteTo(ref output);
+		}
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public int CalculateSize() {
+		int size = 0;
+		if (Name.Length != 0) {
+			size += 1 + Google.Protobuf.CodedOutputStream.ComputeStringSize(Name);
+		}
+		if (_unknownFields != null) {
+			size += _unknownFields.CalculateSize();
+		}
+		return size;
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public void MergeFrom(NameMessage other) {
+		if (other == null) {
+			return;
+		}
+		if (other.Name.Length != 0) {
+			Name = other.Name;
+		}
+		_unknownFields = Google.Protobuf.UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public void MergeFrom(Google.Protobuf.CodedInputStream input) {
+		input.ReadRawMessage(this);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	void Google.Protobuf.IBufferMessage.InternalMergeFrom(ref Google.Protobuf.ParseContext input) {
+		uint tag;
+		while ((tag = input.ReadTag()) != 0) {
+			if ((tag & 7) == 4) {
+				return;
+			}
+			switch (tag) {
+				default:
+					_unknownFields = Google.Protobuf.UnknownFieldSet.MergeFieldFrom(_unknownFields, ref input);
+					break;
+				case 10: {
+					Name = input.ReadString();
+					break;
+				}
+			}
+		}
+	}
+	[System.Serializable]
+	private sealed class NameMessageFactory {
+		public static readonly NameMessageFactory Instance = new NameMessageFactory();
+		internal NameMessage Create() {
+			return new NameMessage();
+		}
+	}
+}
+internal sealed class StateTransition : HandlerBase {
+	public override void __n72e31ca57cacbd68b28d0c0d() {
+		Owner.SendPortConfigRequest();
+		Owner.CurrentState = new ActiveChannelState(Owner);
+	}
+}
+public sealed class StatusMessage : Google.Protobuf.IMessage<StatusMessage>
+	, Google.Protobuf.IMessage
+	, System.IEquatable<StatusMessage>
+	, Google.Protobuf.IDeepCloneable<StatusMessage>
+	, Google.Protobuf.IBufferMessage
+{
+	private Google.Protobuf.UnknownFieldSet _unknownFields;
+	private StatusMessage.StatusValues.StatusCode status_ = StatusMessage.StatusValues.StatusCode.Success;
+	private string detail_ = "";
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public StatusMessage() {
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public StatusMessage(StatusMessage other) : this() {
+		status_ = other.status_;
+		detail_ = other.detail_;
+		_unknownFields = Google.Protobuf.UnknownFieldSet.Clone(other._unknownFields);
+	}
+	private static readonly Google.Protobuf.MessageParser<StatusMessage> _parser = new Google.Protobuf.MessageParser<StatusMessage>(() => new StatusMessage());
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public static Google.Protobuf.MessageParser<StatusMessage> Parser { get { return _parser; } }
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public static Google.Protobuf.Reflection.MessageDescriptor TypeDescriptor {
+		get { return ProtoReflection.GetFileDescriptor().MessageTypes [19]; }
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	Google.Protobuf.Reflection.MessageDescriptor Google.Protobuf.IMessage.Descriptor {
+		get { return TypeDescriptor; }
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public StatusMessage Clone() {
+		return new StatusMessage(this);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public StatusMessage.StatusValues.StatusCode Status {
+		get { return status_; }
+		set {
+			status_ = value;
+		}
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public string Detail {
+		get { return detail_; }
+		set {
+			detail_ = Google.Protobuf.ProtoPreconditions.CheckNotNull(value, StringDecoder.GetString(1375937116));
+		}
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public override bool Equals(object other) {
+		return Equals(other as StatusMessage);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public bool Equals(StatusMessage other) {
+		if (ReferenceEquals(other, null)) {
+			return false;
+		}
+		if (ReferenceEquals(other, this)) {
+			return true;
+		}
+		if (Status != other.Status) return false;
+		if (Detail != other.Detail) return false;
+		return Equals(_unknownFields, other._unknownFields);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public override int GetHashCode() {
+		int hash = 1;
+		if (Status != StatusMessage.StatusValues.StatusCode.Success) hash ^= Status.GetHashCode();
+		if (Detail.Length != 0) hash ^= Detail.GetHashCode();
+		if (_unknownFields != null) {
+			hash ^= _unknownFields.GetHashCode();
+		}
+		return hash;
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public override string ToString() {
+		return Google.Protobuf.JsonFormatter.ToDiagnosticString(this);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public void WriteTo(Google.Protobuf.CodedOutputStream output) {
+		output.WriteRawMessage(this);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	void Google.Protobuf.IBufferMessage.InternalWriteTo(ref Google.Protobuf.WriteContext output) {
+		if (Status != StatusMessage.StatusValues.StatusCode.Success) {
+			output.WriteRawTag(8);
+			output.WriteEnum((int) Status);
+		}
+		if (Detail.Length != 0) {
+			output.WriteRawTag(18);
+			output.WriteString(Detail);
+		}
+		if (_unknownFields != null) {
+			_unknownFields.WriteTo(ref output);
+		}
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public int CalculateSize() {
+		int size = 0;
+		if (Status != StatusMessage.StatusValues.StatusCode.Success) {
+			size += 1 + Google.Protobuf.CodedOutputStream.ComputeEnumSize((int) Status);
+		}
+		if (Detail.Length != 0) {
+			size += 1 + Google.Protobuf.CodedOutputStream.ComputeStringSize(Detail);
+		}
+		if (_unknownFields != null) {
+			size += _unknownFields.CalculateSize();
+		}
+		return size;
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public void MergeFrom(StatusMessage other) {
+		if (other == null) {
+			return;
+		}
+		if (other.Status != StatusMessage.StatusValues.StatusCode.Success) {
+			Status = other.Status;
+		}
+		if (other.Detail.Length != 0) {
+			Detail = other.Detail;
+		}
+		_unknownFields = Google.Protobuf.UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public void MergeFrom(Google.Protobuf.CodedInputStream input) {
+		input.ReadRawMessage(this);
+	}
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	void Google.Protobuf.IBufferMessage.InternalMergeFrom(ref Google.Protobuf.ParseContext input) {
+		uint tag;
+		while ((tag = input.ReadTag()) != 0) {
+			if ((tag & 7) == 4) {
+				return;
+			}
+			switch (tag) {
+				default:
+					_unknownFields = Google.Protobuf.UnknownFieldSet.MergeFieldFrom(_unknownFields, ref input);
+					break;
+				case 8: {
+					Status = (StatusMessage.StatusValues.StatusCode) input.ReadEnum();
+					break;
+				}
+				case 18: {
+					Detail = input.ReadString();
+					break;
+				}
+			}
+		}
+	}
+	[System.Serializable]
+	private sealed class StatusMessageFactory {
+		public static readonly StatusMessageFactory Instance = new StatusMessageFactory();
+	}
+	#region Nested types
+	[System.Diagnostics.DebuggerNonUserCode()]
+	[System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+	public static class StatusValues {
+		public enum StatusCode {
+			[Google.Protobuf.Reflection.OriginalName("SUCCESS")] Success = 0, 
+			[Google.Protobuf.Reflection.OriginalName("GENERIC_ERROR")] GenericError = 1, 
+			[Google.Protobuf.Reflection.OriginalName("FEATURE_DISABLED")] FeatureDisabled = 2, 
+		}
+	}
+	#endregion Nested types
+}
+internal sealed class DeviceVersions {
+	public int ProtocolVersion { get; set; }
+	public string ClientVersion { get; set; }
+	public string FirmwareVersion { get; set; }
+}
+internal interface ILanguageCodeMap {
+	Language GetLanguage();
+	void SetLanguage(Language language);
+	void SetLanguage(string languageCode);
+	public static string LanguageToLanguageCode(Language language) {
+		switch (language) {
+			case Language.English:
+				return StringDecoder.GetString(1375961869);
+			case Language.French:
+				return StringDecoder.GetString(1375961874);
+			case Language.German:
+				return StringDecoder.GetString(1375961883);
+			case Language.Italian:
+				return StringDecoder.GetString(1375961888);
+			case Language.Spanish:
+				return StringDecoder.GetString(1375961897);
+			case Language.Chinese:
+				return StringDecoder.GetString(1375961918);
+			case Language.Japanese:
+				return StringDecoder.GetString(1375962055);
+			case Language.Korean:
+				return StringDecoder.GetString(1375962060);
+			case Language.Portuguese:
+				return StringDecoder.GetString(1375962069);
+			default:
+				return StringDecoder.GetString(1375961869);
+		}
+	}
+	public static Language LanguageCodeToLanguage(string languageCode) {
+		string code = languageCode.ToLower();
+		if (code == StringDecoder.GetString(1375961869)) {
+			return Language.English;
+		}
+		if (code == StringDecoder.GetString(1375961874)) {
+			return Language.French;
+		}
+		if (code == StringDecoder.GetString(1375961883)) {
+			return Language.German;
+		}
+		if (code == StringDecoder.GetString(1375961888)) {
+			return Language.Italian;
+		}
+		if (code == StringDecoder.GetString(1375961897)) {
+			return Language.Spanish;
+		}
+		if (code == StringDecoder.GetString(1375961918)) {
+			return Language.Chinese;
+		}
+		if (code == StringDecoder.GetString(1375962055)) {
+			return Language.Japanese;
+		}
+		if (code == StringDecoder.GetString(1375962060)) {
+			return Language.Korean;
+		}
+		if (code == StringDecoder.GetString(1375962069)) {
+			return Language.Portuguese;
+		}
+		return Language.English;
+	}
+}
+internal sealed class MessageBus : EventHubBase {
+	private readonly System.Collections.Generic.Dictionary<ChannelEvent, System.Collections.Generic.List<System.Action<byte[]>>> hee = new System.Collections.Generic.Dictionary<ChannelEvent, System.Collections.Generic.List<System.Action<byte[]>>>();
+	private readonly object hef = new object();
+	/// <summary>
+	/// Subscribe to responses for an operation
+	/// </summary>
+	public void Subscribe(ChannelEvent operationType, System.Action<byte[]> callback) {
+		System.ArgumentNullException.ThrowIfNull(callback, StringDecoder.GetString(1375961546));
+		lock (hef) {
+			if (!hee.TryGetValue(operationType, out System.Collections.Generic.List<System.Action<byte[]>> callbacks)) {
+				callbacks = new System.Collections.Generic.List<System.Action<byte[]>>();
+				hee[operationType] = callbacks;
+			}
+			callbacks.Add(callback);
+		}
+	}
+	/// <summary>
+	/// Unsubscribe from responses for an operation
+	/// </summary>
+	public void Unsubscribe(ChannelEvent operationType, System.Action<byte[]> callback) {
+		System.ArgumentNullException.ThrowIfNull(callback, StringDecoder.GetString(1375961546));
+		lock (hef) {
+			if (hee.TryGetValue(operationType, out System.Collections.Generic.List<System.Action<byte[]>> callbacks)) {
+				_ = callbacks.Remove(callback);
+				if (callbacks.Count == 0) {
+					_ = hee.Remove(operationType);
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// Dispatch a response to subscribed callbacks
+	/// </summary>
+	public bool Publish(ChannelEvent operationType, byte[] data) {
+		System.Action<byte[]>[] callbacksCopy;
+		lock (hef) {
+			if (!hee.TryGetValue(operationType, out System.Collections.Generic.List<System.Action<byte[]>> callbacks) || callbacks.Count == 0) {
+				return false;
+			}
+			callbacksCopy = callbacks.ToArray();
+		}
+		// Invoke callbacks outside the lock to prevent deadlocks
+		foreach (System.Action<byte[]> callback in callbacksCopy) {
+			try {
+				callback(data);
+			} catch (System.Exception ex) {
+				Serilog.Log.Logger.Error(ex, StringDecoder.GetString(1375961564), operationType);
+			}
+		}
+		return true;
+	}
+}
