@@ -7,6 +7,7 @@ public sealed class LogSinkRegistry : LogSinkBase
 {
     readonly List<Serilog.Core.ILogEventSink> logEventSinks = [];
     readonly object logEventSinks_lock = new();
+    Serilog.ILogger baseLogger; // the logger before any sink was added, so a removed sink leaves it
 
     public LogSinkRegistry()
     {
@@ -49,7 +50,7 @@ public sealed class LogSinkRegistry : LogSinkBase
     {
         var loggerConfiguration = new Serilog.LoggerConfiguration()
             .MinimumLevel.ControlledBy(LogEventRenderer.LogMinimumLevel);
-        loggerConfiguration = loggerConfiguration.WriteTo.Logger(Log.Logger);
+        loggerConfiguration = loggerConfiguration.WriteTo.Logger(baseLogger ??= Log.Logger);
         foreach(var les in logEventSinks)
             loggerConfiguration = loggerConfiguration.WriteTo.Sink(les);
         Log.Logger = loggerConfiguration.CreateLogger();

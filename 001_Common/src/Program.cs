@@ -23,7 +23,7 @@ public sealed class Program
             // then.
             var loggingServices = services.GetRequiredService<IDataPathProvider>();
             string outputTemplate = loggingServices.GetLogDestFile();
-            LogEventRenderer.SetServiceLoggerInitialization(outputTemplate);
+            LogEventRenderer.SetServiceLoggerInitialization(outputTemplate, loggerConfiguration);
         });
         StartupExtensions.AddGrpcServices(builder);
         StartupExtensions.AddApplicationServices(builder);

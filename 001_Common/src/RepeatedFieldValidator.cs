@@ -22,7 +22,7 @@ public sealed class RepeatedFieldValidator : HandlerBase<ProductKey>
             {
                 if (!windowsService.SetXmlSettings(settingValues[i], args.SettingsTypes[i], settingsFilename))
                 {
-                    logger.LogError("XmlSettingsSetup failed for: {a}={b} ({c}) in {d}", settingValues[i], args.SettingsTypes[i], settingsFilename);
+                    logger.LogError("XmlSettingsSetup failed for: {a} ({b}) in {c}", settingValues[i], args.SettingsTypes[i], settingsFilename);
                     return new ErrorResult();
                 }
             }
@@ -31,7 +31,7 @@ public sealed class RepeatedFieldValidator : HandlerBase<ProductKey>
         }
         catch (Exception e)
         {
-            logger.LogError(e, "XmlSettingsSetup: {a}, {b}");
+            logger.LogError(e, "XmlSettingsSetup: {a}, {b}", settingValues, args.SettingsFilename);
             return new ErrorResult();
         }
     }

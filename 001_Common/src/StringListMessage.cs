@@ -8,7 +8,7 @@ using Google.Protobuf.Reflection;
 /// Protobuf message with repeated string fields 1 (names) and 2 (labels) and a singular string
 /// field 3 (value).
 /// </summary>
-public sealed class StringListMessage : IMessage<StringListMessage>, IMessage, IEquatable<StringListMessage>, IDeepCloneable<StringListMessage>, IBufferMessage
+public sealed partial class StringListMessage : IMessage<StringListMessage>, IMessage, IEquatable<StringListMessage>, IDeepCloneable<StringListMessage>, IBufferMessage
 {
     private static readonly MessageParser<StringListMessage> _parser = new MessageParser<StringListMessage>(MessageFactory.Instance.Create);
     /// <summary>

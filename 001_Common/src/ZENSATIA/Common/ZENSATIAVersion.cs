@@ -7,7 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 /// Four-part version packed four decimal digits per part into one long, so comparison operators
 /// work on ToNumber and each part must stay within 0..9999.
 /// </summary>
-internal class ZENSATIAVersion : IEquatable<ZENSATIAVersion>
+public class ZENSATIAVersion : IEquatable<ZENSATIAVersion>
 {
     private const long MULTIPLIER = 10000;
 
