@@ -1,7 +1,7 @@
 using System.Net;
 using System.Net.NetworkInformation;
 
-public abstract class AddressMaskBase {
+public abstract partial class AddressMaskBase {
 
         /// <summary>
         /// Holds both values as the strings they were given; nothing here parses or checks them as

@@ -6,7 +6,7 @@ using System.Net;
 /// </summary>
 internal interface IPacketCodec {
     System.Collections.Generic.IReadOnlyList<byte[]>
-        EncodeFrames(BinaryRecord p0, CacheKey.TaggedKey p1);
+        Encode(BinaryRecord p0, CacheKey.TaggedKey p1);
 
     BinaryRecord Decode(byte[] p0);
 

@@ -19,14 +19,14 @@ public sealed partial class DiscoveryCommandParser
     }
 
     /// <summary>
-    /// Usage grammar for Docopt. The parsed dictionary is keyed by the name SessionId, which Parse
-    /// reads back below.
+    /// Usage grammar for Docopt. The parsed dictionary is keyed by the positional name <SessionId>,
+    /// which Parse reads back below.
     /// </summary>
     private static readonly string UsageText = $"""
 DeviceDiscovery
 
 Usage:
-  DeviceDiscovery SessionId [options]
+  DeviceDiscovery <SessionId> [options]
 
 Options:
 """;
@@ -70,7 +70,7 @@ Options:
             string sessionId = string.Empty;
             // A missing or null SessionId leaves the string empty, so a CommandResult can carry
             // "".
-            if (arguments.TryGetValue("SessionId", out ValueObject? value) && value is not null)
+            if (arguments.TryGetValue("<SessionId>", out ValueObject? value) && value is not null)
             {
                 sessionId = (string)value.Value;
             }

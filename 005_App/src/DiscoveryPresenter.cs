@@ -44,7 +44,7 @@ internal sealed class DiscoveryPresenter : IDeviceOperations, IWindowHost
         // address or mask.
         var ip = IPAddress.Parse(editDevice.IPAddress);
         var mask = IPAddress.Parse(editDevice.Mask);
-        var result1 = await discovery.SetIPAddress(deviceInfo, ip, mask, CancellationToken.None);
+        var result1 = await discovery.SetIpAddressAsync(deviceInfo, ip, mask, CancellationToken.None);
         // Any record other than FlagRecord counts as a failed set and is reported in an error
         // dialog; a set flag means the device needs a restart, which the user is asked to confirm.
         if (result1 is not RecordBase.FlagRecord flagRecord)

@@ -303,7 +303,7 @@ public sealed class DelegateLogSink(System.Action<string> logMsg) : ILogEventSin
     {
         // Only the rendered message is passed on. Level, timestamp and exception are not included
         // in the string.
-        LogMessage.Invoke(logEvent.SinkHelper_RenderMsgTemplate());
+        LogMessage.Invoke(logEvent.RenderMessage());
     }
 }
 internal sealed partial class LanguageService : ILanguageService
@@ -371,7 +371,7 @@ internal sealed partial class LanguageService : ILanguageService
             // The culture's Name is saved, not the code that was passed in, so the stored value is
             // the normalised culture name.
             Settings.SetSetting(ResourceStrings.GetString(-1659879829), language.Name);
-            Settings.CheckOsLanguagePreferences();
+            Settings.Stop();
 
             return true;
         }

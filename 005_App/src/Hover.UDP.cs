@@ -1,5 +1,8 @@
+using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 
 public sealed class UdpChannel(UdpClient client) : IUdpChannel, IDisposable
 {

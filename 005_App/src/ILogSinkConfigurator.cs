@@ -4,7 +4,7 @@
 public interface ILogSinkConfigurator {
     void AddSink(Serilog.Core.ILogEventSink p0);
     void RemoveSink(Serilog.Core.ILogEventSink p0);
-    void Configure(Serilog.LoggerConfiguration p0);
+    void ApplyConfiguration(Serilog.LoggerConfiguration p0);
 
     Microsoft.Extensions.Logging.ILoggerFactory
         GetLoggerFactory();

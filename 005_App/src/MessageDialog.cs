@@ -58,7 +58,7 @@ public static partial class MessageDialog
 
     public static MessageBoxResult ShowWithOkLabel(string caption, string message, bool wrapText, string localizedLabelOK = null)
     {
-        App.Dialogs.MessageDialog dialog = new App.Dialogs.MessageDialog(caption, message, ButtonLayout.Ok, wrapText);
+        App.Dialogs.MessageDialog dialog = new App.Dialogs.MessageDialog(caption, message, ButtonLayout.OK, wrapText);
         // Whitespace or null labels fall back to the shared localized OK text, so the button is
         // never blank.
         dialog.primaryButton.Content = string.IsNullOrWhiteSpace(localizedLabelOK) ? LocalizationResources_Global.OK_Upper : localizedLabelOK;
@@ -189,7 +189,7 @@ public static partial class MessageDialog
     /// </summary>
     private static DialogChoice ShowOkDialog(string caption, string message, string localizedLabelOK, bool wrapText, DialogIcon messageType)
     {
-        App.Dialogs.MessageDialog dialog = new App.Dialogs.MessageDialog(caption, message, ButtonLayout.Ok, messageType, wrapText);
+        App.Dialogs.MessageDialog dialog = new App.Dialogs.MessageDialog(caption, message, ButtonLayout.OK, messageType, wrapText);
         dialog.primaryButton.Content = localizedLabelOK;
         dialog.ShowDialog();
         // Returns the raw button outcome rather than a MessageBoxResult, so each public wrapper
@@ -203,7 +203,7 @@ public static partial class MessageDialog
     /// </summary>
     private static DialogChoice ShowTwoButtonDialog(string caption, string message, string localizedLabelOK, string localizedLabelCancel, bool wrapText, DialogIcon messageType)
     {
-        App.Dialogs.MessageDialog dialog = new App.Dialogs.MessageDialog(caption, message, ButtonLayout.OkCancel, messageType, wrapText);
+        App.Dialogs.MessageDialog dialog = new App.Dialogs.MessageDialog(caption, message, ButtonLayout.OKCancel, messageType, wrapText);
         dialog.primaryButton.Content = localizedLabelOK;
         dialog.secondaryButton.Content = localizedLabelCancel;
         dialog.ShowDialog();

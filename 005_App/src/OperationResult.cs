@@ -7,7 +7,7 @@ public abstract record OperationResult
     public sealed record EmptyResult : OperationResult;
 
     /// <summary>The operation finished with a restart status.</summary>
-    public sealed record StatusResult(RestartState Item) : OperationResult;
+    public sealed record StatusResult(RestartState RestartStatus) : OperationResult;
 
     /// <summary>The operation failed.</summary>
     public sealed record ErrorResult : OperationResult;

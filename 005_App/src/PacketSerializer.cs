@@ -45,10 +45,10 @@ internal sealed class PacketSerializer : IPacketCodec
     private IReadOnlyList<byte[]> SplitPacket(BinaryRecord record, byte[] buffer, int totalBytes)
     {
         var packets = new List<byte[]>();
-        // Fragment count is the total size divided by the body room per fragment, rounded up. With
-        // a total of 1000, a max payload of 300 and a header of 60, the room is 240 and the count
-        // is ceil(1000 / 240) = 5.
-        record.Multiplier = (uint)Math.Ceiling((double)totalBytes / (record.GetMaxPayloadSize() - record.GetHeaderSize()));
+        // Fragment count is the body size divided by the body room per fragment, rounded up. With
+        // a total of 1000, a max payload of 300 and a header of 60, the body is 940, the room is
+        // 240 and the count is ceil(940 / 240) = 4.
+        record.Multiplier = (uint)Math.Ceiling((double)(totalBytes - record.GetHeaderSize()) / (record.GetMaxPayloadSize() - record.GetHeaderSize()));
         var fragmentIndex = 0u;
         var fragmentOffset = record.GetHeaderSize();
         // The first four payload bytes are taken as the starting fragment ID, and each fragment

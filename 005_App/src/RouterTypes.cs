@@ -21,6 +21,10 @@ internal enum RouterMessageType : ushort {
     REBOOT = 2005,
     REBOOT_REPLY = 2006,
     ACK = 2099,
+    // Names the request keys use: the set-IP request carries an adapter configuration (token),
+    // and the pair key travels with an empty body under the acknowledgement code.
+    ConfigToken = SET_IP_ADDRESS,
+    UintPair = ACK,
 }
 
 internal interface ICursor<T0> : IValueSource, IStartable {

@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 /// The client count equals the number of sockets opened at construction; with no usable interface
 /// it is zero.
 /// </summary>
-public sealed class UdpBroadcaster(int port) : IFrameStream, IDisposable
+public sealed partial class UdpBroadcaster(int port) : IFrameStream, IDisposable
 {
 	private readonly IReadOnlyCollection<IUdpChannel> channels = CreateChannels();
 

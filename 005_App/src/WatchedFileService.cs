@@ -9,11 +9,11 @@ using Microsoft.Win32;
 using Serilog;
 using Serilog.Core;
 
-public sealed partial class WatchedFileService : XmlSettingsStore
+public sealed partial class WatchedFileService(ILogger<WatchedFileService> logger, string directory) : XmlSettingsStore(directory)
 {
 	private LoggingLevelSwitch _loggingLevelSwitch;
-	private readonly FileSystemWatcher _resourcesWatcher;
-	private readonly ILogger<WatchedFileService> _logger;
+	private readonly FileSystemWatcher _resourcesWatcher = new FileSystemWatcher(directory, "config.xml") { EnableRaisingEvents = true };
+	private readonly ILogger<WatchedFileService> _logger = logger;
 
     #region OnInitialized
 
@@ -27,7 +27,7 @@ public sealed partial class WatchedFileService : XmlSettingsStore
 
     #region OnEngineCompleted
 
-    protected override void OnEngineCompleted()
+    protected override void OnLoaded()
     {
         RefreshResources();
     }
@@ -57,7 +57,7 @@ public sealed partial class WatchedFileService : XmlSettingsStore
 
     #region HandleDiscoveryError
 
-    protected override void HandleDiscoveryError(Exception ex)
+    protected override void OnError(Exception ex)
     {
         // The message text is looked up by number in ResourceStrings, so it follows the localized
         // resources.

@@ -2,7 +2,7 @@
 /// Holds settings in memory and persists them to one XML file; readers and writers of the
 /// dictionary share a lock that is static, so every instance serializes against every other.
 /// </summary>
-public class XmlSettingsStore : ISettingsStore
+public partial class XmlSettingsStore : ISettingsStore
 {
     private string filePath = string.Empty;
     private readonly System.Collections.Generic.Dictionary<string, string> settings = new System.Collections.Generic.Dictionary<string, string>();

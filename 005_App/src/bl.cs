@@ -129,7 +129,7 @@ public sealed class DeviceViewModel : ObservableObject
         Process.Start(new ProcessStartInfo(ReachableSMAddress!) { UseShellExecute = true });
     }
 
-    private async Task ConfigureIPAddressOnPhysicalDevice()
+    private async Task RestartPhysicalDevice()
     {
         // A status other than Ok shows the mandatory restart text, including NeedsToBeRestarted,
         // Restarting and unknown values.
@@ -150,7 +150,7 @@ public sealed class DeviceViewModel : ObservableObject
             : RestartStatus;
     }
 
-    private async Task RestartPhysicalDevice()
+    private async Task ConfigureIPAddressOnPhysicalDevice()
     {
         var result = await _deviceService.GetDeviceInfoAsync(_device);
 

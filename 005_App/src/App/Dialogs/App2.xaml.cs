@@ -30,8 +30,8 @@ public sealed partial class App2 : Application {
             var e = docopt.Parse([.. args.Skip(1)]);
             // Only one parse result carries a language option; any other result gives a null
             // option.
-            if (e is DiscoveryCommandParser.ParseResult.bm p)
-                option = p.ns();
+            if (e is DiscoveryCommandParser.ParseResult.CommandResult p)
+                option = p.GetSessionId();
             else
                 option = null;
         }
@@ -50,7 +50,7 @@ public sealed partial class App2 : Application {
 
     private RelayClient CreateRelayClient() {
         // Broadcasts discovery on UDP port 9033.
-        var broadcaster = new UdpBroadcaster(9033);
+        var broadcaster = new UdpBroadcaster(9033, settings);
         var serializer = new PacketSerializer();
         return new RelayClient(broadcaster, serializer, loggerFactory.CreateLogger<RelayClient>());
     }

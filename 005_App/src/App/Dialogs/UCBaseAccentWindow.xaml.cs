@@ -184,7 +184,7 @@ namespace App.Dialogs
             // Decided lazily because the host window is only reachable once the control is in a
             // visual tree, which a click guarantees.
             if (m_outSetsWindowStateToMaximized.HasValue == false)
-                m_outSetsWindowStateToMaximized = WindowHelper.IsWindowMaximizable(thiswindow);
+                m_outSetsWindowStateToMaximized = WindowHelper.HasDialogFrameStyle(thiswindow);
 
             if (e.ClickCount == 2)
             {
