@@ -134,6 +134,8 @@ internal sealed class DiscoveryPresenter : IDeviceOperations, IWindowHost
     {
         DialogWindow dialog = new DialogWindow();
         dialog.DataContext = holder;
+        // The dialog's view model closes the window that carries this title.
+        dialog.Title = ResourceStrings.GetString(-1659881462);
 
         return dialog;
     }
