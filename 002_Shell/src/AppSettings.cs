@@ -928,7 +928,7 @@ internal sealed class AppSettings
         string level = GetString(ResourceLookup.ans(-657394829), ResourceLookup.ans(-657394844));
         // The log level is reapplied after every reload so an edit to the file changes Serilog
         // output without a restart.
-        af.ala().MinimumLevel = af.alb(level);
+        LoggingFactory.ala().MinimumLevel = LoggingFactory.alb(level);
         
         // Handlers run on the watcher thread. The field is read twice, so a handler removed
         // between the check and the call can still be null here.

@@ -12,7 +12,7 @@ public sealed partial class ArgumentParser
 	public ArgumentParser(ILogger<ArgumentParser> logger) => _logger = logger;
 
 	static readonly string USAGE =
-	$"Save or restore settings.{Environment.NewLine}" +
+	$"Save or restore settings.{Environment.NewLine}{Environment.NewLine}Usage:{Environment.NewLine}" +
 	$"  {MsgBoxConstants.REGULAR_APP_NAME} <save|restore> <file>{Environment.NewLine}" +
 	$"  {MsgBoxConstants.REGULAR_APP_NAME} -h | --help{Environment.NewLine}" +
 	$"  {MsgBoxConstants.REGULAR_APP_NAME} --version{Environment.NewLine}{Environment.NewLine}" +

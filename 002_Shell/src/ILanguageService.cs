@@ -4,7 +4,7 @@ using App.Shell;
 
 #endregion
 
-internal interface ILanguageService
+internal partial interface ILanguageService
 {
     public AppLanguage GetCurrentLanguage();
 

@@ -1,12 +1,15 @@
 #region
 
+using System;
 using System.Globalization;
+using System.Linq;
 using System.Runtime.Versioning;
 using App.Shell;
 using BrandingResources;
 using LocalizationResources;
 using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
+using AppResources = BrandingResources.AppResources;
 
 #endregion
 

@@ -14,7 +14,7 @@ internal sealed partial class MainApp : Application, IAppHost
     /// Static so other code can reach the window; it stays null until startup passes the
     /// single-instance check.
     /// </summary>
-    public static dje_zWMHT4DULR3Q68UGBQLLP3UT9US6Q_ejd ShellWindow;
+    public static ProxySettingsWindow ShellWindow;
     private StartupChecker OnlyOnceCheck;
     private readonly ILanguageService _languageService;
     private readonly ILoggerFactory _loggerFactory;
@@ -25,7 +25,7 @@ internal sealed partial class MainApp : Application, IAppHost
     private readonly string? appProtocol = $"{BrandingResources.AppResources.SettingsAppletProtocol}://";
 
     // ReSharper disable once StringLiteralTypo
-    private static readonly string LogPath = Path.Combine(AppPaths.cbm(), "SettingsApplet.log");
+    private static readonly string LogPath = Path.Combine(AppDataLocator.GetAppDataPath(), "SettingsApplet.log");
 
     /// <summary>
     /// Logging is set up first so every later step, including argument parsing, can write to the
@@ -61,7 +61,7 @@ internal sealed partial class MainApp : Application, IAppHost
         }
         var sessionManager = new SessionManager(_loggerFactory.CreateLogger<SessionManager>(), LoggingFactory.ala());
         _languageService = new LanguageService(sessionManager, _loggerFactory.CreateLogger<LanguageService>());
-        _languageService.__nd600e4b559ceab419c38f260(protocolUriString);
+        _languageService.SetCurrentLanguage(protocolUriString);
     }
 
     public void ExitApp()
@@ -85,7 +85,7 @@ internal sealed partial class MainApp : Application, IAppHost
             return;
         }
         
-        dje_zWMHT4DULR3Q68UGBQLLP3UT9US6Q_ejd app = new dje_zWMHT4DULR3Q68UGBQLLP3UT9US6Q_ejd(new ProxySettingsViewModel(_languageService));
+        ProxySettingsWindow app = new ProxySettingsWindow(new ProxySettingsViewModel(_languageService));
         ShellWindow = app;
         // Showing the window is queued on the dispatcher, so it happens after this handler
         // returns.

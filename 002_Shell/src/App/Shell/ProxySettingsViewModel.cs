@@ -285,14 +285,14 @@ internal sealed partial class ProxySettingsViewModel : ObservableObject
 	[ObservableProperty]
 	private string proxyPassword;
 
-	public ProxySettingsViewModel(HostContext hostContext)
+	public ProxySettingsViewModel(ILanguageService hostContext)
 	{
-		IReadOnlyCollection<AppLanguage> languages = HostContext.SupportedLanguages;
+		IReadOnlyCollection<AppLanguage> languages = ILanguageService.SupportedLanguages;
 		IEnumerable<KeyValuePair<AppLanguage, string>> source = languages.Select(language => new KeyValuePair<AppLanguage, string>(language, LocalizationResources_Global.ResourceManager.GetString(language.ToString())));
 		// Entries are built in display-name order, so a language whose resource string is missing
 		// sorts with a null name; two equal languages would make the dictionary constructor throw.
 		supportedLanguages = new Dictionary<AppLanguage, string>(source.OrderBy(pair => pair.Value));
-		selectedLanguage = hostContext.__n892989c2b61563435b91deae();
+		selectedLanguage = hostContext.GetCurrentLanguage();
 		// An out-of-range stored value (anything not in ConnectionPort) falls back to PortAuto;
 		// both calls read the same key with the same default, so the cast after the check yields
 		// the value that was checked.
@@ -397,7 +397,7 @@ internal sealed partial class ProxySettingsViewModel : ObservableObject
 
 	private void SaveSettings()
 	{
-		AppSettings.GetInstance().SetString("dec5.language", HostContext.LanguageToLanguageCode(SelectedLanguage));
+		AppSettings.GetInstance().SetString("dec5.language", ILanguageService.LanguageToLanguageCode(SelectedLanguage));
 		// Enum values are written as their numeric text, which is read back with GetInt in the
 		// constructor; e.g. Port443 is stored as "443".
 		AppSettings.GetInstance().SetString("dec5.connectionPort", ((int)SelectedConnectionPortOption).ToString());

@@ -7,9 +7,7 @@ using System.Windows.Markup;
 
 namespace App.Shell {
 
-   public sealed class ProxySettingsWindow : Window, IComponentConnector {
-      private bool contentLoaded;
-
+   public sealed partial class ProxySettingsWindow : Window {
       /// <summary>
       /// The view model is changed before it becomes DataContext, so bindings see the added port
       /// option from their first evaluation.
@@ -30,36 +28,6 @@ namespace App.Shell {
       /// </summary>
       public void ActivateAsync() {
          Dispatcher.BeginInvoke(new Action(BringToFront));
-      }
-
-      [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "10.0.0.0")]
-      public void InitializeComponent() {
-         if (contentLoaded)
-            return;
-         contentLoaded = true;
-         var resourceLocator = new Uri(StringTable.ans(-657407796), UriKind.Relative);
-         Application.LoadComponent(this, resourceLocator);
-      }
-
-      [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "10.0.0.0")]
-      internal Delegate CreateHandler(Type delegateType, string handler) {
-         Type type = delegateType;
-         ProxySettingsWindow target = this;
-         string methodName = handler;
-         return Delegate.CreateDelegate(type, target, methodName);
-      }
-
-      [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "10.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-      void IComponentConnector.Connect(int connectionId, object target) {
-         switch (connectionId) {
-            case 1:
-            ((ProxySettingsWindow)target).SourceInitialized += HandleSourceInitialized;
-            break;
-
-            default:
-            this.contentLoaded = true;
-            break;
-         }
       }
 
       /// <summary>

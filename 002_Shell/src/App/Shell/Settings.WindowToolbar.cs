@@ -14,7 +14,7 @@ namespace App.Shell {
    /// Title bar control for a borderless window: double-click toggles maximise, drag moves the
    /// window and close is raised as CloseRequested.
    /// </summary>
-   internal sealed class WindowToolbar : UserControl, IComponentConnector {
+   internal sealed partial class WindowToolbar : UserControl {
       private EventHandler minimizeHandlers;
       private EventHandler maximizeHandlers;
       private EventHandler closeRequested;
@@ -28,11 +28,6 @@ namespace App.Shell {
       /// the cursor before moving.
       /// </summary>
       private bool restoreOnDrag;
-
-      internal WindowToolbar rootControl;
-      internal Image maximizeIcon;
-
-      private bool contentLoaded;
 
       public WindowToolbar() {
          InitializeComponent();
@@ -169,51 +164,6 @@ namespace App.Shell {
 
       private void OnCloseClick(object sender, RoutedEventArgs e) {
          if (closeRequested != null) closeRequested(this, EventArgs.Empty);
-      }
-
-      [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "10.0.0.0")]
-      public void InitializeComponent() {
-         if (contentLoaded)
-            return;
-         contentLoaded = true;
-         var resourceLocator = new Uri(StringTable.ans(-657406769), UriKind.Relative);
-         Application.LoadComponent(this, resourceLocator);
-      }
-
-      [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "10.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-      void IComponentConnector.Connect(int connectionId, object target) {
-         switch (connectionId) {
-            case 1:
-            this.rootControl = (WindowToolbar)target;
-            break;
-
-            case 2:
-            ((Grid)target).MouseLeftButtonDown += OnTitleBarMouseLeftButtonDown;
-            ((Grid)target).MouseLeftButtonUp += OnTitleBarMouseLeftButtonUp;
-            ((Grid)target).MouseMove += OnTitleBarMouseMove;
-            break;
-
-            case 3:
-            ((Button)target).Click += OnMinimizeClick;
-            break;
-
-            case 4:
-            ((Button)target).Click += OnMaximizeClick;
-            break;
-
-            case 5:
-            this.maximizeIcon = (Image)target;
-            break;
-
-            case 6:
-            ((Button)target).Click += OnCloseClick;
-            break;
-
-            default:
-            // Any unknown connection id just marks content as loaded.
-            this.contentLoaded = true;
-            break;
-         }
       }
    }
 }

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using BrandingResources;
+using Serilog;
+
+/// <summary>
+/// The machine-wide folder of CA certificates trusted for SSL decryption, and the certificates
+/// loaded from it.
+/// </summary>
+internal sealed class CertificateStore
+{
+    private static readonly CertificateStore Instance = new CertificateStore();
+
+    private X509Certificate2Collection certificates = new X509Certificate2Collection();
+
+    public static CertificateStore bpn() => Instance;
+
+    public string bpq()
+    {
+        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AppResources.RelativeApplicationDataPath);
+    }
+
+    /// <summary>
+    /// Reloads every .pem of the folder; a file that holds no certificate throws.
+    /// </summary>
+    public void bpv()
+    {
+        var loaded = new X509Certificate2Collection();
+        foreach (string file in Directory.EnumerateFiles(bpq(), "*.pem"))
+        {
+            loaded.ImportFromPemFile(file);
+        }
+
+        certificates = loaded;
+        Log.Logger.Information("Loaded {Count} CA certificates from {Folder}", certificates.Count, bpq());
+    }
+}
+
+/// <summary>
+/// Copies a chosen CA certificate into the certificate folder.
+/// </summary>
+internal sealed class CertificateImporter
+{
+    private static readonly CertificateImporter Instance = new CertificateImporter();
+
+    public static CertificateImporter dpo() => Instance;
+
+    /// <summary>
+    /// False when the folder may not be written (administrator rights are needed); a missing
+    /// source throws FileNotFoundException.
+    /// </summary>
+    public bool dpr(string source, string destination)
+    {
+        try
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(destination));
+            File.Copy(source, destination, true);
+            return true;
+        }
+        catch (UnauthorizedAccessException ex)
+        {
+            Log.Logger.Error(ex, "Copying {Source} to {Destination} was refused", source, destination);
+            return false;
+        }
+    }
+}
