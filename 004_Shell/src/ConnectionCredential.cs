@@ -1,3 +1,5 @@
+using System;
+
 /// <summary>
 /// Immutable credential whose equality deliberately leaves out Password, so two entries differing
 /// only in password count as the same saved connection.

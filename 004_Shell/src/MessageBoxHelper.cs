@@ -22,7 +22,7 @@ public static partial class MessageBoxHelper
     }
     public static MessageBoxResult ShowMessage(string messageBoxText, string caption, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(messageBoxText, caption, bTopmost);
+        var oMessageBox = new MessageDialog(caption, messageBoxText, bTopmost);
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
@@ -41,7 +41,7 @@ public static partial class MessageBoxHelper
 
     public static MessageBoxResult ShowMessage(Window _oWindow, string messageBoxText, string caption, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(messageBoxText, caption, bTopmost) { Owner = _oWindow };
+        var oMessageBox = new MessageDialog(caption, messageBoxText, bTopmost) { Owner = _oWindow };
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
@@ -49,7 +49,7 @@ public static partial class MessageBoxHelper
 
     public static MessageBoxResult ShowMessage(string messageBoxText, string caption, DialogButtons button, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(messageBoxText, caption, button, bTopmost);
+        var oMessageBox = new MessageDialog(caption, messageBoxText, button, bTopmost);
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
@@ -57,7 +57,7 @@ public static partial class MessageBoxHelper
 
     public static MessageBoxResult ShowMessage(string messageBoxText, string caption, DialogButtons button, MessageBoxImage icon, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(messageBoxText, caption, button, icon, bTopmost);
+        var oMessageBox = new MessageDialog(caption, messageBoxText, button, icon, bTopmost);
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
@@ -69,7 +69,7 @@ public static partial class MessageBoxHelper
     /// </summary>
     public static MessageBoxResult ShowMessageWithCustomOk(string messageBoxText, string caption, bool remember, string okBttnText)
     {
-        var oMessageBox = new MessageDialog(messageBoxText, caption, DialogButtons.Ok, remember);
+        var oMessageBox = new MessageDialog(caption, messageBoxText, DialogButtons.Ok, remember);
         // A null, empty or whitespace label falls back to OK_Upper, so the button is never left
         // blank.
         oMessageBox.PrimaryButton.Content = string.IsNullOrWhiteSpace(okBttnText) ? OK_Upper : okBttnText;
@@ -200,7 +200,7 @@ public static partial class MessageBoxHelper
     static DialogChoice MessageDialogShow(string messageBoxText, string caption, string primaryBttnContent,
         bool bTopmost, MessageKind kind)
     {
-        var _oMessageBox = new MessageDialog(messageBoxText, caption, DialogButtons.Ok, kind, bTopmost);
+        var _oMessageBox = new MessageDialog(caption, messageBoxText, DialogButtons.Ok, kind, bTopmost);
         _oMessageBox.PrimaryButton.Content = primaryBttnContent;
         _oMessageBox.ShowDialog();
         return _oMessageBox.GetChoice();
@@ -208,7 +208,7 @@ public static partial class MessageBoxHelper
     static DialogChoice MessageDialogShow(string messageBoxText, string caption, string primaryBttnContent, string secondaryBttnContent,
         bool bTopmost, MessageKind kind)
     {
-        var _oMessageBox = new MessageDialog(messageBoxText, caption, DialogButtons.OkCancel, kind, bTopmost);
+        var _oMessageBox = new MessageDialog(caption, messageBoxText, DialogButtons.OkCancel, kind, bTopmost);
         _oMessageBox.PrimaryButton.Content = primaryBttnContent;
         _oMessageBox.SecondaryButton.Content = secondaryBttnContent;
         _oMessageBox.ShowDialog();
@@ -221,7 +221,7 @@ public static partial class MessageBoxHelper
     static DialogChoice MessageDialogShow(string messageBoxText,string caption, string primaryBttnContent,
         string secondaryBttnContent, string thirdBttnContent, bool bTopmost, MessageKind kind)
     {
-        var apiTypesSelectWindow = new MessageDialog(messageBoxText, caption, DialogButtons.YesNoCancel, kind, bTopmost);
+        var apiTypesSelectWindow = new MessageDialog(caption, messageBoxText, DialogButtons.YesNoCancel, kind, bTopmost);
         apiTypesSelectWindow.PrimaryButton.Content = primaryBttnContent;
         apiTypesSelectWindow.SecondaryButton.Content = secondaryBttnContent;
         apiTypesSelectWindow.TertiaryButton.Content = thirdBttnContent;

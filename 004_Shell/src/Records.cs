@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Shell;
 
 /// <summary>
 /// Each [Length(n)] number fixes the field's slot in the wire layout, so renumbering, reusing or

@@ -1,0 +1,9 @@
+public static partial class MessageBoxHelper
+{
+    internal enum UpdateChoice
+    {
+        Cancel,
+        Update,
+        Continue,
+    }
+}

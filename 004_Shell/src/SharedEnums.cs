@@ -1,0 +1,125 @@
+using System;
+
+// Enums the 004 files name but that are not in the repo: one type each, with the union of the
+// members their callers use.
+
+/// <summary>The message type of a frame sent to or received from the device.</summary>
+internal enum ChannelEvent
+{
+    KeepAlive,
+    Disconnect,
+    SessionReset,
+    PingFromDevice,
+    RequestCapabilities,
+    ConnectionCommand,
+    ChatMessage,
+    MultiSessionUpdate,
+    ListDirectory,
+    RequestRemoteFolderRefresh,
+    RequestFiles,
+    FileAccess,
+    FileChunk,
+    FileChunkLegacy,
+    FileTransferAnswer,
+    SetFileTimes,
+    CopyFiles,
+    RenameFile,
+    RequestRename,
+    OpenFile,
+    ExecuteFile,
+    ExportDeviceLogs,
+    TransferDeviceLogs,
+    CloseDeviceLogs,
+    RequestMemoryInfo,
+    RemoteProgramMode,
+    ScreenSharingRequest,
+    RequestScreenQualityMetric,
+    RelaySpeedQualityScreenResolution,
+    UsbEnumerateRequest,
+    UsbEnumerateResponse,
+    UsbMountRequest,
+    UsbMountResponse,
+    UsbUnmountRequest,
+    UsbUnmountResponse,
+    SerialPortConfig,
+    ConfigureAdapter,
+    FirewallRules,
+}
+
+/// <summary>How a frame is sent: at once, or queued behind the frames before it.</summary>
+[Flags]
+internal enum SendOptions
+{
+    None = 0,
+    Queued = 1,
+}
+
+[Flags]
+internal enum PacketFlags
+{
+    None = 0,
+}
+
+internal enum VpnStatus
+{
+    Stopped,
+    Disconnected = Stopped,
+    VPN_DISCONNECTED = Stopped,
+    Pending,
+    Started,
+    InProgress,
+    VpnConnecting,
+    VPN_CONNECTING = VpnConnecting,
+    VpnNetworkReady,
+    Connected,
+    VPN_CONNECTED = Connected,
+    Error,
+}
+
+internal enum TrafficDirection
+{
+    Inbound,
+    Incoming = Inbound,
+    Outbound,
+    Send = Outbound,
+}
+
+internal enum IpAssignmentMode
+{
+    Runtime,
+    User,
+}
+
+public enum LicenseType
+{
+    Undefined,
+    Free,
+    Basic,
+    BasicDemo,
+    Pro,
+    ProDemo,
+    ProR,
+    Pro20,
+    UniQloudRuntime,
+    UniQloudRuntimeDemo,
+    Expired,
+    WrongOEM,
+}
+
+/// <summary>Where a folder event came from.</summary>
+internal enum Sender
+{
+    FolderRefreshed,
+}
+
+public enum ModeKind
+{
+    Stopped,
+    Paused,
+    Running,
+}
+
+/// <summary>The packet type in a connection header (an int on the wire).</summary>
+internal enum PacketType
+{
+}
