@@ -8,7 +8,7 @@ internal sealed class DeviceInfoMapper : IMessageSink {
     /// A null info leaves details untouched; otherwise fields are overwritten, though MAC,
     /// firmware, OEMID and update status are only set when present or parseable.
     /// </summary>
-    public void Receive(DeviceDetails details, DeviceInfo2 info) {
+    public void Receive(Tools.DeviceInfo details, DeviceInfo2 info) {
         if (info == null) {
             return;
         }

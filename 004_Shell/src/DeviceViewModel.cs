@@ -12,7 +12,7 @@ using Tools.DeviceInfo;
 /// </summary>
 internal sealed class DeviceViewModel : INotifyPropertyChanged, IDisposable
 {
-    private readonly DeviceDetails deviceInfo;
+    private readonly Tools.DeviceInfo deviceInfo;
     /// <summary>
     /// May be null; then Status reads Unknown and StatusColor is grey, and no connection change is
     /// ever observed.
@@ -26,7 +26,7 @@ internal sealed class DeviceViewModel : INotifyPropertyChanged, IDisposable
     private readonly ObservableCollection<SessionInfo> desktopSessions;
     private readonly ObservableCollection<string> displays = new ObservableCollection<string>();
 
-    public DeviceViewModel(DeviceDetails devInfo, ConnectionManager connectionManager)
+    public DeviceViewModel(Tools.DeviceInfo devInfo, ConnectionManager connectionManager)
     {
         // Parameters check
         if (devInfo == null)
@@ -59,7 +59,7 @@ internal sealed class DeviceViewModel : INotifyPropertyChanged, IDisposable
     public ObservableCollection<DeviceEntry2> Licenses => licenses;
     public ObservableCollection<SessionInfo> DesktopSessions => desktopSessions;
     public ObservableCollection<string> Displays => displays;
-    public DeviceDetails DeviceInfo => deviceInfo;
+    public Tools.DeviceInfo DeviceInfo => deviceInfo;
 
     #region *** Status ***
     public string Status
@@ -313,17 +313,17 @@ internal sealed class DeviceViewModel : INotifyPropertyChanged, IDisposable
                 InvokePropertyChanged(nameof(NonReachableIPDisplay));
                 break;
 
-            case nameof(DeviceDetails.PrivateBridgeIP):
+            case nameof(Tools.DeviceInfo.PrivateBridgeIP):
                 InvokePropertyChanged(nameof(PrivateBridgeIPDisplay));
                 InvokePropertyChanged(nameof(NonReachableIPDisplay));
                 break;
 
-            case nameof(DeviceDetails.PrivateWANIP):
+            case nameof(Tools.DeviceInfo.PrivateWANIP):
                 InvokePropertyChanged(nameof(PrivateWANIPDisplay));
                 InvokePropertyChanged(nameof(NonReachableIPDisplay));
                 break;
 
-            case nameof(DeviceDetails.NonReachableIP):
+            case nameof(Tools.DeviceInfo.NonReachableIP):
                 InvokePropertyChanged(nameof(NonReachableIPDisplay));
                 break;
 
@@ -353,18 +353,18 @@ internal sealed class DeviceViewModel : INotifyPropertyChanged, IDisposable
                 break;
 
             // Either display value changing rebuilds the whole Displays list.
-            case nameof(DeviceDetails.DisplayCount):
-            case nameof(DeviceDetails.PrimaryDisplayIndex):
+            case nameof(Tools.DeviceInfo.DisplayCount):
+            case nameof(Tools.DeviceInfo.PrimaryDisplayIndex):
                 // Refresh displays
                 RefreshDisplays();
                 break;
 
-            case nameof(DeviceDetails.LicensesList):
+            case nameof(Tools.DeviceInfo.LicensesList):
                 // Refresh licenses
                 UpdateCollection<DeviceEntry2>(Licenses, DeviceInfo.LicensesList);
                 break;
 
-            case nameof(DeviceDetails.DesktopSessionsList):
+            case nameof(Tools.DeviceInfo.DesktopSessionsList):
                 // Refresh desktop sessions
                 UpdateCollection<SessionInfo>(DesktopSessions, DeviceInfo.DesktopSessionsList);
                 break;

@@ -3,5 +3,5 @@
 /// </summary>
 internal interface IMessageSink
 {
-    void Receive(DeviceDetails details, DeviceInfo2 info);
+    void Receive(Tools.DeviceInfo details, DeviceInfo2 info);
 }

@@ -89,7 +89,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
     private long roundTripTime;
     public int lastResponseTick;
     private int lastSentKeepAliveMessageTime;
-    private DeviceDetails fde;
+    private Tools.DeviceInfo fde;
     private ObservableCollection<string> recentPaths;
     private string fileExchangeLog;
     private string fullPath;
@@ -1100,7 +1100,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 		}
 	}
 
-	public DeviceDetails DeviceInfo => this.fde;
+	public Tools.DeviceInfo DeviceInfo => this.fde;
 
 	public void CreateRemoteFolder(string folder)
 	{

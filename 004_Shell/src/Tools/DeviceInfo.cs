@@ -8,7 +8,7 @@ using ZENSATIA.Common;
 
 namespace Tools;
 
-internal sealed class DeviceInfo : DeviceDetails, INotifyPropertyChanged
+internal sealed class DeviceInfo : INotifyPropertyChanged
 {
     private readonly ConnectionManager? peerToPeerNode;
     private readonly ILicenseService? licenseService;
