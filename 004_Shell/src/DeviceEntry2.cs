@@ -10,7 +10,7 @@ internal sealed class DeviceEntry2 {
     /// <summary>
     /// Name and slot stay settable after construction; order, flags and enabled are fixed.
     /// </summary>
-    public DeviceEntry2(Shell.DeviceKind kind, string name, int slot, int order, uint flags, bool enabled) {
+    public DeviceEntry2(Devices.LicenseType kind, string name, int slot, int order, uint flags, bool enabled) {
         Type = kind;
         SetName(name);
         SetSlot(slot);
@@ -31,7 +31,7 @@ internal sealed class DeviceEntry2 {
         this.enabled = enabled;
     }
 
-    public Shell.DeviceKind Type { get; set; }
+    public Devices.LicenseType Type { get; set; }
     public string GetName() => name;
     public void SetName(string value) => name = value;
     public int GetSlot() => slot;

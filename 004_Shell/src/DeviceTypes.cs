@@ -4,11 +4,6 @@ using System.Collections.Generic;
 // Types that Tools.DeviceInfo and its callers name but that are not in the repo; only the members
 // callers use.
 
-namespace Shell
-{
-    internal enum DeviceKind { }
-}
-
 /// <summary>The operating-system family a device reports (an int on the wire).</summary>
 internal enum FamilyKind
 {

@@ -1,4 +1,5 @@
 using System;
+using Devices;
 
 /// <summary>
 /// Multi-binding converter that turns a license edition into a display name; the bound values must

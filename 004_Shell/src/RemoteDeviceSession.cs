@@ -10,6 +10,7 @@ using System.Threading;
 using System.Windows.Input;
 using Serilog;
 using Shell;
+using Devices;
 
 internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable, INotifyPropertyChanged, IFileBrowserNode
 {

@@ -90,6 +90,9 @@ internal enum IpAssignmentMode
     User,
 }
 
+namespace Devices
+{
+/// <summary>The licence a device holds (DeviceEntry2.Type, RemoteDeviceSession.LicenseType).</summary>
 public enum LicenseType
 {
     Undefined,
@@ -104,6 +107,7 @@ public enum LicenseType
     UniQloudRuntimeDemo,
     Expired,
     WrongOEM,
+}
 }
 
 /// <summary>Where a folder event came from.</summary>

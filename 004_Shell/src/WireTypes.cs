@@ -94,7 +94,16 @@ internal enum TransferTarget { }
 [WireFormat] internal partial struct ContactInfo { }
 [WireFormat] internal partial struct ContentInfo { }
 [WireFormat] internal partial struct Credential { }
-[WireFormat] internal partial struct DeviceSeed { }
+[WireFormat]
+internal partial struct DeviceSeed
+{
+    [Length(0)]
+    public Devices.LicenseType Kind;
+    [Length(1)]
+    public string Name;
+    [Length(2)]
+    public int Slot;
+}
 [WireFormat] internal partial struct FileRecord { }
 [WireFormat] internal partial struct FrameData { }
 [WireFormat] internal partial struct Group { }
