@@ -1,3 +1,4 @@
+extern alias DiscoveryApp;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,6 +12,28 @@ using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace Program.Tests;
+
+using BinaryRecord = DiscoveryApp::BinaryRecord;
+using BytePair = DiscoveryApp::BytePair;
+using CacheKey = DiscoveryApp::CacheKey;
+using ChunkAssembler = DiscoveryApp::ChunkAssembler;
+using ConfigRecord = DiscoveryApp::ConfigRecord;
+using DeviceDiscoveryService = DiscoveryApp::DeviceDiscoveryService;
+using DeviceInfo = DiscoveryApp::DeviceInfo;
+using DeviceViewModel = DiscoveryApp::DeviceViewModel;
+using DiscoveryCommandParser = DiscoveryApp::DiscoveryCommandParser;
+using EmptyStateChecker = DiscoveryApp::EmptyStateChecker;
+using LanguageService = DiscoveryApp::LanguageService;
+using NetworkConfigViewModel = DiscoveryApp::NetworkConfigViewModel;
+using PacketSerializer = DiscoveryApp::PacketSerializer;
+using ProbeOutcome = DiscoveryApp::ProbeOutcome;
+using ProductModel = DiscoveryApp::ProductModel;
+using RecordBase = DiscoveryApp::RecordBase;
+using RelayClient = DiscoveryApp::RelayClient;
+using RestartState = DiscoveryApp::RestartState;
+using UdpBroadcaster = DiscoveryApp::UdpBroadcaster;
+using WatchedFileService = DiscoveryApp::WatchedFileService;
+using XmlSettingsStore = DiscoveryApp::XmlSettingsStore;
 
 // 005_App: the device discovery tool, pointed at the UDP device stand-in on 127.0.0.1 through the
 // DiscoveryAddress / DiscoveryPort settings.

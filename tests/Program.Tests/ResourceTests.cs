@@ -1,7 +1,11 @@
+extern alias DiscoveryApp;
 using System.IO;
 using Xunit;
 
 namespace Program.Tests;
+
+using AppDataLocator = DiscoveryApp::AppDataLocator;
+using NetworkAdapter = DiscoveryApp::NetworkAdapter;
 
 // The hidden-string stand-ins and the resources every part reads.
 public class ResourceTests
