@@ -131,6 +131,25 @@ public sealed class DiscoveryToolTests : IDisposable
     }
 
     [Fact]
+    public void WebPageOpensOnlyForADeviceSharingASubnetWithAWiredInterface()
+    {
+        var local = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+            .Where(n => n.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up
+                && n.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Loopback && !n.Description.Contains("Wi-Fi"))
+            .SelectMany(n => n.GetIPProperties().UnicastAddresses)
+            .First(a => a.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && a.IPv4Mask != null);
+        DeviceInfo Device(IPAddress address, IPAddress mask) => new(Guid.NewGuid(), "SN", ProductModel.HMI50, Vendor.ZENSATIA, "", "", true, RestartState.Ok,
+            new[] { new NetworkAdapter("LAN", "", true, address, null, null, true, new[] { new IpAddressPair(address, mask) }) });
+
+        var reachable = new DeviceViewModel(Device(local.Address, local.IPv4Mask), null!);
+        Assert.Equal("s-1659881268" + local.Address + "s-1659881249", reachable.ReachableSMAddress);
+        Assert.True(reachable.OpenSMInBrowser.CanExecute(null));
+        var elsewhere = new DeviceViewModel(Device(IPAddress.Parse("203.0.113.9"), IPAddress.Parse("255.255.255.255")), null!);
+        Assert.Null(elsewhere.ReachableSMAddress);
+        Assert.False(elsewhere.OpenSMInBrowser.CanExecute(null));
+    }
+
+    [Fact]
     public async Task SetIpChangesTheDeviceAddressAndAnInvalidMaskIsRefusedBeforeSending()
     {
         DeviceDiscoveryService service = Service();

@@ -35,5 +35,7 @@ public sealed partial class App2
         string message = string.Format(StringTable.px(103084762), version.Major, version.Minor, version.Build, version.Revision);
         loggerFactory.CreateLogger<App2>().LogInformation(StringTable.px(103084788), message);
         presenter.ShowWindow();
+        // The device list runs discovery when it receives this notice, so the window fills on start.
+        messenger.Send(new DeviceDiscoveredMessage());
     }
 }
