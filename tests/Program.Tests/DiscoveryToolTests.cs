@@ -1,3 +1,5 @@
+extern alias DiscoveryApp;
+
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,6 +13,31 @@ using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace Program.Tests;
+
+using BinaryRecord = DiscoveryApp::BinaryRecord;
+using BytePair = DiscoveryApp::BytePair;
+using CacheKey = DiscoveryApp::CacheKey;
+using ChunkAssembler = DiscoveryApp::ChunkAssembler;
+using ConfigRecord = DiscoveryApp::ConfigRecord;
+using DeviceDiscoveryService = DiscoveryApp::DeviceDiscoveryService;
+using DeviceInfo = DiscoveryApp::DeviceInfo;
+using DeviceViewModel = DiscoveryApp::DeviceViewModel;
+using DiscoveryCommandParser = DiscoveryApp::DiscoveryCommandParser;
+using EmptyStateChecker = DiscoveryApp::EmptyStateChecker;
+using IpAddressPair = DiscoveryApp::IpAddressPair;
+using LanguageService = DiscoveryApp::LanguageService;
+using NetworkAdapter = DiscoveryApp::NetworkAdapter;
+using NetworkConfigViewModel = DiscoveryApp::NetworkConfigViewModel;
+using PacketSerializer = DiscoveryApp::PacketSerializer;
+using ProbeOutcome = DiscoveryApp::ProbeOutcome;
+using ProductModel = DiscoveryApp::ProductModel;
+using RecordBase = DiscoveryApp::RecordBase;
+using RelayClient = DiscoveryApp::RelayClient;
+using RestartState = DiscoveryApp::RestartState;
+using UdpBroadcaster = DiscoveryApp::UdpBroadcaster;
+using Vendor = DiscoveryApp::Vendor;
+using WatchedFileService = DiscoveryApp::WatchedFileService;
+using XmlSettingsStore = DiscoveryApp::XmlSettingsStore;
 
 // 005_App: the device discovery tool, pointed at the UDP device stand-in on 127.0.0.1 through the
 // DiscoveryAddress / DiscoveryPort settings.
@@ -128,6 +155,25 @@ public sealed class DiscoveryToolTests : IDisposable
         var row = new DeviceViewModel(second, null!);
         Assert.Equal("192.168.1.2/24", row.LanInterface.ReadableNetworkIPAddress);
         Assert.Equal("10.0.0.2/8", row.WanInterface.ReadableNetworkIPAddress);
+    }
+
+    [Fact]
+    public void WebPageOpensOnlyForADeviceSharingASubnetWithAWiredInterface()
+    {
+        var local = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces()
+            .Where(n => n.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up
+                && n.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Loopback && !n.Description.Contains("Wi-Fi"))
+            .SelectMany(n => n.GetIPProperties().UnicastAddresses)
+            .First(a => a.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && a.IPv4Mask != null);
+        DeviceInfo Device(IPAddress address, IPAddress mask) => new(Guid.NewGuid(), "SN", ProductModel.HMI50, Vendor.ZENSATIA, "", "", true, RestartState.Ok,
+            new[] { new NetworkAdapter("LAN", "", true, address, null, null, true, new[] { new IpAddressPair(address, mask) }) });
+
+        var reachable = new DeviceViewModel(Device(local.Address, local.IPv4Mask), null!);
+        Assert.Equal("s-1659881268" + local.Address + "s-1659881249", reachable.ReachableSMAddress);
+        Assert.True(reachable.OpenSMInBrowser.CanExecute(null));
+        var elsewhere = new DeviceViewModel(Device(IPAddress.Parse("203.0.113.9"), IPAddress.Parse("255.255.255.255")), null!);
+        Assert.Null(elsewhere.ReachableSMAddress);
+        Assert.False(elsewhere.OpenSMInBrowser.CanExecute(null));
     }
 
     [Fact]
