@@ -38,7 +38,7 @@ internal static class HelpLauncher
     {
       // Any failure, such as a missing file or no handler, is only logged and never reaches the
       // caller.
-      Log.aty(AppResources.ErrorWhileShowingDocumentError + E.Message);
+      Log.LogError(AppResources.ErrorWhileShowingDocumentError + E.Message);
     }
   }
 }

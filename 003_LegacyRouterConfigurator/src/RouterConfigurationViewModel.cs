@@ -36,7 +36,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
     /// <summary>
     /// A persisted integer; 1 means encryption support is switched off.
     /// </summary>
-    private bool noEncryptionSupport = Notifier.Instance().GetInt(StringLookup.Get(452218941), 0) == 1;
+    private bool noEncryptionSupport = Notifier.GetInstance().GetSetting(StringLookup.Get(452218941), 0) == 1;
     private bool applyPassword;
     private bool applyLan;
     private bool applyVpn;
@@ -114,7 +114,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
         routerClient = new RouterClient(NoEncryptionSupport, default(System.Guid));
         routerClient.AddPacketHandler(new PacketReceivedHandler(OnPacketReceived));
         this.dispatcher = dispatcher;
-        apiClient = Configurator.AppContext.Session.CreateApiClient();
+        apiClient = Configurator.AppContext.Session.GetApiClient();
     }
     private void ResetSettings() {
         SystemSettings.Reset();
@@ -397,7 +397,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
             routerClient.SetNoEncryptionSupport(value);
             // The choice is both applied to the client and persisted, so it takes effect
             // immediately and survives restarts.
-            Notifier.Instance().SetValue(StringLookup.Get(452218941), noEncryptionSupport ? StringLookup.Get(452220758) : StringLookup.Get(452211089));
+            Notifier.GetInstance().SetSetting(StringLookup.Get(452218941), noEncryptionSupport ? StringLookup.Get(452220758) : StringLookup.Get(452211089));
         }
     }
     public bool IsConfigurationVisibleForAdmin {

@@ -69,7 +69,7 @@ internal sealed partial class ThemeSettings : NotifyPropertyChanged
   private void InitializeConfiguration()
   {
     // Restore the accent
-    string color = Notifier.yv().zd(UIDescriptions.AccentColorPathwayKey, string.Empty);
+    string color = Notifier.GetInstance().GetSetting(UIDescriptions.AccentColorPathwayKey, string.Empty);
     // An empty or whitespace value means nothing was saved, and the current accent is kept.
     if (!string.IsNullOrWhiteSpace(color))
     {
@@ -81,7 +81,7 @@ internal sealed partial class ThemeSettings : NotifyPropertyChanged
       catch
       {
         string ErrorMessage = UIDescriptions.AccentColorPathwayError + color;
-        Log.aty(ErrorMessage);
+        Log.LogError(ErrorMessage);
         return;
       }
     }
@@ -195,7 +195,7 @@ internal sealed partial class ThemeSettings : NotifyPropertyChanged
         byteValue = value.B;
         ColorString = ColorString + byteValue.ToString(UIDescriptions.AccentColorHexByteValueFormat); //Format the Hex String
         // The value is saved under the same key that InitializeConfiguration reads at startup.
-        Notifier.yv().ze(UIDescriptions.AccentColorPathwayKey, ColorString); //Save the value
+        Notifier.GetInstance().SetSetting(UIDescriptions.AccentColorPathwayKey, ColorString); //Save the value
       }
     }
   }

@@ -1,0 +1,80 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using LegacyRouterConfigurator.Login;
+using Newtonsoft.Json;
+
+/// <summary>Outcome of one call to the management web API.</summary>
+public enum ResponseStatus
+{
+    Ok,
+    NoContent,
+    Unauthorized,
+    Error,
+    ConnectionFailed,
+}
+
+/// <summary>A web API result: its status and, on success, the body read as T.</summary>
+public sealed class ApiResponse<T>
+{
+    public ResponseStatus Status { get; set; }
+    public T Data { get; set; }
+}
+
+/// <summary>Options of the management API client and of the sign-in session.</summary>
+internal sealed partial class ClientOptions
+{
+}
+
+/// <summary>
+/// JSON client of the management web API at the server URL. It carries the signed-in user's
+/// token as a bearer token, following the sign-in outcomes it observes.
+/// </summary>
+internal sealed partial class ApiClient : IApiClient, ILoginObserver
+{
+    private readonly HttpClient http;
+    private readonly string certificateDir;
+    private readonly ClientOptions options;
+
+    public ApiClient(string certificateDir, string webApiUrl, ClientOptions options)
+    {
+        this.certificateDir = certificateDir;
+        this.options = options;
+        http = new HttpClient { BaseAddress = new Uri(webApiUrl) };
+    }
+
+    public ApiResponse<T> Get<T>(string path) => Call<T>(HttpMethod.Get, path, null);
+
+    public ApiResponse<T> Post<T>(string path, object body) => Call<T>(HttpMethod.Post, path, body);
+
+    public ApiResponse<T> Put<T>(string path, object body) => Call<T>(HttpMethod.Put, path, body);
+
+    public ApiResponse<T> Delete<T>(string path) => Call<T>(HttpMethod.Delete, path, null);
+
+    public void OnLoginSucceeded(JwtToken token) => http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.Token);
+
+    public void OnLoginFailed(string reason) => http.DefaultRequestHeaders.Authorization = null;
+
+    public void OnLoggedOut() => http.DefaultRequestHeaders.Authorization = null;
+
+    private ApiResponse<T> Call<T>(HttpMethod method, string path, object body)
+    {
+        var request = new HttpRequestMessage(method, path);
+        if (body != null) request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+        try
+        {
+            using HttpResponseMessage response = http.Send(request);
+            if (response.StatusCode == HttpStatusCode.NoContent) return new ApiResponse<T> { Status = ResponseStatus.NoContent };
+            if (response.StatusCode == HttpStatusCode.Unauthorized) return new ApiResponse<T> { Status = ResponseStatus.Unauthorized };
+            if (!response.IsSuccessStatusCode) return new ApiResponse<T> { Status = ResponseStatus.Error };
+            string text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+            return new ApiResponse<T> { Status = ResponseStatus.Ok, Data = JsonConvert.DeserializeObject<T>(text) };
+        }
+        catch (HttpRequestException)
+        {
+            return new ApiResponse<T> { Status = ResponseStatus.ConnectionFailed };
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Configurator
+{
+    /// <summary>Server, proxy and CA settings of the session, the appearance, and help.</summary>
+    public partial class SettingsPage : Page
+    {
+        public SettingsPage()
+        {
+            InitializeComponent();
+            DataContext = AppContext.Session;
+            Appearance.DataContext = new ThemeSettings();
+        }
+
+        private void OnHelp(object sender, RoutedEventArgs e) => HelpLauncher.OpenHelp();
+    }
+}
