@@ -1,29 +1,20 @@
-using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
-using System.Linq;
-using System.Xml.Linq;
 
 /// <summary>
-/// The configurator's settings: name/value pairs kept in one XML file under AppPaths.GetAppDataDir()
-/// (Settings.xml), written on every change.
+/// The configurator's settings: name/value pairs in the XML settings store (Settings.xml under
+/// AppPaths.GetAppDataDir()), written on every change.
 /// </summary>
 internal sealed class Notifier
 {
     private static Notifier instance;
     private static readonly object SyncRoot = new object();
-    private readonly string filePath;
-    private readonly Dictionary<string, string> values = new Dictionary<string, string>();
+    private readonly string directory;
+    private readonly XmlSettingsStore store;
 
-    private Notifier(string filePath)
+    private Notifier(string directory)
     {
-        this.filePath = filePath;
-        if (File.Exists(filePath))
-        {
-            foreach (XElement entry in XDocument.Load(filePath).Root.Elements("Setting"))
-                values[(string)entry.Attribute("Name")] = (string)entry.Attribute("Value");
-        }
+        this.directory = directory;
+        store = new XmlSettingsStore(directory, "Settings.xml");
     }
 
     /// <summary>The store of the current data folder (a new one when the folder changed).</summary>
@@ -31,36 +22,19 @@ internal sealed class Notifier
     {
         lock (SyncRoot)
         {
-            string path = Path.Combine(AppPaths.GetAppDataDir(), "Settings.xml");
-            if (instance == null || instance.filePath != path) instance = new Notifier(path);
+            string current = AppPaths.GetAppDataDir();
+            if (instance == null || instance.directory != current) instance = new Notifier(current);
             return instance;
         }
     }
 
     /// <summary>The stored value converted to T; the default when absent or not convertible.</summary>
-    public T GetSetting<T>(string key, T defaultValue)
-    {
-        lock (SyncRoot)
-        {
-            if (!values.TryGetValue(key, out string text) || text == null) return defaultValue;
-            try
-            {
-                return (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
-            }
-            catch (Exception)
-            {
-                return defaultValue;
-            }
-        }
-    }
+    public T GetSetting<T>(string key, T defaultValue) => store.GetSetting(key, defaultValue);
 
     public void SetSetting(string key, string value)
     {
-        lock (SyncRoot)
-        {
-            values[key] = value;
-            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
-            new XDocument(new XElement("Settings", values.Select(v => new XElement("Setting", new XAttribute("Name", v.Key), new XAttribute("Value", v.Value ?? string.Empty))))).Save(filePath);
-        }
+        store.SetSetting(key, value);
+        Directory.CreateDirectory(directory);
+        store.Save();
     }
 }
