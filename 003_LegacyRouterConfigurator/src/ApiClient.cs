@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading.Tasks;
 using LegacyRouterConfigurator.Login;
 using Newtonsoft.Json;
 
@@ -42,7 +43,9 @@ internal sealed partial class ApiClient : IApiClient, ILoginObserver
     {
         this.certificateDir = certificateDir;
         this.options = options;
-        http = new HttpClient { BaseAddress = new Uri(webApiUrl) };
+        // A URL that is not absolute leaves the client without a server: its calls then fail.
+        http = new HttpClient();
+        if (Uri.TryCreate(webApiUrl, UriKind.Absolute, out Uri baseAddress)) http.BaseAddress = baseAddress;
     }
 
     public ApiResponse<T> Get<T>(string path) => Call<T>(HttpMethod.Get, path, null);
@@ -72,7 +75,7 @@ internal sealed partial class ApiClient : IApiClient, ILoginObserver
             string text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
             return new ApiResponse<T> { Status = ResponseStatus.Ok, Data = JsonConvert.DeserializeObject<T>(text) };
         }
-        catch (HttpRequestException)
+        catch (Exception e) when (e is HttpRequestException || e is InvalidOperationException || e is TaskCanceledException)
         {
             return new ApiResponse<T> { Status = ResponseStatus.ConnectionFailed };
         }
