@@ -15,14 +15,14 @@ public static partial class MessageBoxHelper
     /// </summary>
     public static MessageBoxResult ShowMessage(string messageBoxText, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(messageBoxText, bTopmost);
+        var oMessageBox = new Shell.MessageDialog(messageBoxText, bTopmost);
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
     }
     public static MessageBoxResult ShowMessage(string messageBoxText, string caption, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(caption, messageBoxText, bTopmost);
+        var oMessageBox = new Shell.MessageDialog(caption, messageBoxText, bTopmost);
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
@@ -33,7 +33,7 @@ public static partial class MessageBoxHelper
     /// </summary>
     public static MessageBoxResult ShowMessage(Window _oWindow, string caption, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(caption, bTopmost) { Owner = _oWindow };
+        var oMessageBox = new Shell.MessageDialog(caption, bTopmost) { Owner = _oWindow };
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
@@ -41,7 +41,7 @@ public static partial class MessageBoxHelper
 
     public static MessageBoxResult ShowMessage(Window _oWindow, string messageBoxText, string caption, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(caption, messageBoxText, bTopmost) { Owner = _oWindow };
+        var oMessageBox = new Shell.MessageDialog(caption, messageBoxText, bTopmost) { Owner = _oWindow };
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
@@ -49,7 +49,7 @@ public static partial class MessageBoxHelper
 
     public static MessageBoxResult ShowMessage(string messageBoxText, string caption, DialogButtons button, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(caption, messageBoxText, button, bTopmost);
+        var oMessageBox = new Shell.MessageDialog(caption, messageBoxText, button, bTopmost);
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
@@ -57,7 +57,7 @@ public static partial class MessageBoxHelper
 
     public static MessageBoxResult ShowMessage(string messageBoxText, string caption, DialogButtons button, MessageBoxImage icon, bool bTopmost)
     {
-        var oMessageBox = new MessageDialog(caption, messageBoxText, button, icon, bTopmost);
+        var oMessageBox = new Shell.MessageDialog(caption, messageBoxText, button, icon, bTopmost);
         oMessageBox.ShowDialog();
 
         return oMessageBox.GetResult();
@@ -69,7 +69,7 @@ public static partial class MessageBoxHelper
     /// </summary>
     public static MessageBoxResult ShowMessageWithCustomOk(string messageBoxText, string caption, bool remember, string okBttnText)
     {
-        var oMessageBox = new MessageDialog(caption, messageBoxText, DialogButtons.Ok, remember);
+        var oMessageBox = new Shell.MessageDialog(caption, messageBoxText, DialogButtons.Ok, remember);
         // A null, empty or whitespace label falls back to OK_Upper, so the button is never left
         // blank.
         oMessageBox.PrimaryButton.Content = string.IsNullOrWhiteSpace(okBttnText) ? OK_Upper : okBttnText;
@@ -86,7 +86,7 @@ public static partial class MessageBoxHelper
 
         switch (MessageDialogShow(messageBoxText, caption, okBttnText, bTopmost, kind))
         {
-            case DialogChoice.BtnPrimaryClicked:
+            case Shell.DialogChoice.BtnPrimaryClicked:
                 return MessageBoxResult.OK;
             default:
                 return MessageBoxResult.Cancel;
@@ -113,7 +113,7 @@ public static partial class MessageBoxHelper
         // window, maps to Cancel.
         switch (MessageDialogShow(messageBoxText, caption, primaryBttn, secondaryBttn, bTopmost, kind))
         {
-            case DialogChoice.BtnPrimaryClicked:
+            case Shell.DialogChoice.BtnPrimaryClicked:
                 return MessageBoxResult.OK;
             default:
                 return MessageBoxResult.Cancel;
@@ -129,9 +129,9 @@ public static partial class MessageBoxHelper
         var MessageBoxResult = MessageDialogShow(messageBoxText, caption, primaryBttn, secondaryBttn, bTopmost, kind);
         switch (MessageBoxResult)
         {
-            case DialogChoice.BtnPrimaryClicked:
+            case Shell.DialogChoice.BtnPrimaryClicked:
                 return System.Windows.MessageBoxResult.Yes;
-            case DialogChoice.BtnSecondaryClicked:
+            case Shell.DialogChoice.BtnSecondaryClicked:
                 return System.Windows.MessageBoxResult.No;
             // Anything besides the two buttons, such as closing the window, yields Cancel rather
             // than No.
@@ -145,9 +145,9 @@ public static partial class MessageBoxHelper
         // through to Cancel.
         switch (MessageDialogShow(messageBoxTxt, caption, Yes, No, Cancel, bTopmost, MessageKind.None))
         {
-            case DialogChoice.BtnPrimaryClicked:
+            case Shell.DialogChoice.BtnPrimaryClicked:
                 return MessageBoxResult.Yes;
-            case DialogChoice.BtnSecondaryClicked:
+            case Shell.DialogChoice.BtnSecondaryClicked:
                 return MessageBoxResult.No;
             default:
                 return MessageBoxResult.Cancel;
@@ -157,9 +157,9 @@ public static partial class MessageBoxHelper
     {    
         switch (MessageDialogShow(messageBoxTxt, caption, Yes, No, Cancel, bTopmost, kind))
         {
-            case DialogChoice.BtnPrimaryClicked:
+            case Shell.DialogChoice.BtnPrimaryClicked:
                 return MessageBoxResult.Yes;
-            case DialogChoice.BtnSecondaryClicked:
+            case Shell.DialogChoice.BtnSecondaryClicked:
                 return MessageBoxResult.No;
             default:
                 return MessageBoxResult.Cancel;
@@ -173,9 +173,9 @@ public static partial class MessageBoxHelper
     {
         switch (MessageDialogShow(messageBoxTxt, caption, Update, ContinueWOUpdating, Cancel, bTopmost, kind))
         {
-            case DialogChoice.BtnPrimaryClicked:
+            case Shell.DialogChoice.BtnPrimaryClicked:
                 return UpdateChoice.Update;
-            case DialogChoice.BtnSecondaryClicked:
+            case Shell.DialogChoice.BtnSecondaryClicked:
                 return UpdateChoice.Continue;
             default:
                 return UpdateChoice.Cancel;
@@ -186,7 +186,7 @@ public static partial class MessageBoxHelper
         // Two-button variant with no continue option, so only the primary button leads to Update.
         switch (MessageDialogShow(messageBoxTxt, caption , Update, Cancel, bTopmost, kind))
         {
-            case DialogChoice.BtnPrimaryClicked:
+            case Shell.DialogChoice.BtnPrimaryClicked:
                 return UpdateChoice.Update;
             default:
                 return UpdateChoice.Cancel;
@@ -197,18 +197,18 @@ public static partial class MessageBoxHelper
     /// labels are set after construction and before ShowDialog so they are visible when the dialog
     /// opens.
     /// </summary>
-    static DialogChoice MessageDialogShow(string messageBoxText, string caption, string primaryBttnContent,
+    static Shell.DialogChoice MessageDialogShow(string messageBoxText, string caption, string primaryBttnContent,
         bool bTopmost, MessageKind kind)
     {
-        var _oMessageBox = new MessageDialog(caption, messageBoxText, DialogButtons.Ok, kind, bTopmost);
+        var _oMessageBox = new Shell.MessageDialog(caption, messageBoxText, DialogButtons.Ok, kind, bTopmost);
         _oMessageBox.PrimaryButton.Content = primaryBttnContent;
         _oMessageBox.ShowDialog();
         return _oMessageBox.GetChoice();
     }
-    static DialogChoice MessageDialogShow(string messageBoxText, string caption, string primaryBttnContent, string secondaryBttnContent,
+    static Shell.DialogChoice MessageDialogShow(string messageBoxText, string caption, string primaryBttnContent, string secondaryBttnContent,
         bool bTopmost, MessageKind kind)
     {
-        var _oMessageBox = new MessageDialog(caption, messageBoxText, DialogButtons.OkCancel, kind, bTopmost);
+        var _oMessageBox = new Shell.MessageDialog(caption, messageBoxText, DialogButtons.OkCancel, kind, bTopmost);
         _oMessageBox.PrimaryButton.Content = primaryBttnContent;
         _oMessageBox.SecondaryButton.Content = secondaryBttnContent;
         _oMessageBox.ShowDialog();
@@ -218,10 +218,10 @@ public static partial class MessageBoxHelper
     /// The YesNoCancel layout is used only for its three buttons; their labels are replaced by the
     /// caller's text.
     /// </summary>
-    static DialogChoice MessageDialogShow(string messageBoxText,string caption, string primaryBttnContent,
+    static Shell.DialogChoice MessageDialogShow(string messageBoxText,string caption, string primaryBttnContent,
         string secondaryBttnContent, string thirdBttnContent, bool bTopmost, MessageKind kind)
     {
-        var apiTypesSelectWindow = new MessageDialog(caption, messageBoxText, DialogButtons.YesNoCancel, kind, bTopmost);
+        var apiTypesSelectWindow = new Shell.MessageDialog(caption, messageBoxText, DialogButtons.YesNoCancel, kind, bTopmost);
         apiTypesSelectWindow.PrimaryButton.Content = primaryBttnContent;
         apiTypesSelectWindow.SecondaryButton.Content = secondaryBttnContent;
         apiTypesSelectWindow.TertiaryButton.Content = thirdBttnContent;

@@ -92,22 +92,22 @@ internal enum IpAssignmentMode
 
 namespace Devices
 {
-/// <summary>The licence a device holds (DeviceEntry2.Type, RemoteDeviceSession.LicenseType).</summary>
-public enum LicenseType
-{
-    Undefined,
-    Free,
-    Basic,
-    BasicDemo,
-    Pro,
-    ProDemo,
-    ProR,
-    Pro20,
-    UniQloudRuntime,
-    UniQloudRuntimeDemo,
-    Expired,
-    WrongOEM,
-}
+    /// <summary>The licence a device holds (DeviceEntry2.Type, RemoteDeviceSession.LicenseType).</summary>
+    public enum LicenseType
+    {
+        Undefined,
+        Free,
+        Basic,
+        BasicDemo,
+        Pro,
+        ProDemo,
+        ProR,
+        Pro20,
+        UniQloudRuntime,
+        UniQloudRuntimeDemo,
+        Expired,
+        WrongOEM,
+    }
 }
 
 /// <summary>Where a folder event came from.</summary>
