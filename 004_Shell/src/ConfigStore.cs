@@ -175,7 +175,7 @@ internal sealed class ConfigStore
 
     public string GetInstallFolder()
     {
-        return PlatformInfo.GetBaseDirectory();
+        return PlatformHelper.GetBaseDirectory();
     }
 
     public bool HasKey(string key)
@@ -369,7 +369,7 @@ internal sealed class ConfigStore
         // Current values are loaded first so that imported keys overwrite them and keys absent
         // from the legacy file are kept.
         Load();
-        string legacyFile = Path.Combine(PlatformInfo.GetBaseDirectory(),
+        string legacyFile = Path.Combine(PlatformHelper.GetBaseDirectory(),
             StringDecoder.GetString(1375934204), StringDecoder.GetString(1375934090), StringDecoder.GetString(1375934108));
         if (!File.Exists(legacyFile))
             return;
