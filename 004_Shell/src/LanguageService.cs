@@ -4,18 +4,18 @@ using Microsoft.Win32;
 
 internal sealed partial class LanguageService : ILanguageCodeMap
 {
-    private readonly IStateStore localResourcesManager;
+    private readonly ISettingsStore localResourcesManager;
 
     private readonly Microsoft.Extensions.Logging.ILogger<LanguageService> logger;
 
     /// <summary>
     /// The state store is reset on construction, before any language is stored.
     /// </summary>
-    public LanguageService(IStateStore localResourcesManager, Microsoft.Extensions.Logging.ILogger<LanguageService> logger)
+    public LanguageService(ISettingsStore localResourcesManager, Microsoft.Extensions.Logging.ILogger<LanguageService> logger)
     {
         this.logger = logger;
         this.localResourcesManager = localResourcesManager;
-        this.localResourcesManager.Reset();
+        this.localResourcesManager.Start();
     }
 
     public Language GetLanguage()
@@ -52,8 +52,8 @@ internal sealed partial class LanguageService : ILanguageCodeMap
         try {
             if (IsValidLanguageCode(languageCode)) {
                 System.Globalization.CultureInfo newCulture = SetCurrentUiCulture(languageCode);
-                this.localResourcesManager.SetEntry(StringDecoder.GetString(1375961686), newCulture.Name);
-                this.localResourcesManager.Flush();
+                this.localResourcesManager.SetSetting(StringDecoder.GetString(1375961686), newCulture.Name);
+                this.localResourcesManager.Stop();
                 return true;
             }
         } catch (Exception ex) {

@@ -1,7 +1,7 @@
 /// <summary>
-/// The UI languages ILanguageService maps to and from language codes.
+/// The UI languages ILanguageService (and 004_Shell's ILanguageCodeMap) map to and from language codes.
 /// </summary>
-internal enum Language
+public enum Language
 {
     English,
     German,
@@ -12,4 +12,6 @@ internal enum Language
     Japanese,
     Korean,
     Polish,
+    Chinese,
+    Portuguese,
 }

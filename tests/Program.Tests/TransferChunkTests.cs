@@ -1,6 +1,9 @@
+extern alias RemoteShell;
+
 using System.IO.Compression;
 using System.Text;
 using Xunit;
+using ZLibCompression = RemoteShell::ZLibCompression;
 
 namespace Program.Tests;
 
