@@ -16,8 +16,9 @@ namespace FirstFloor.ModernUI.Windows.Controls
         public ModernWindow()
         {
             menu.ItemsSource = MenuLinks;
-            menu.ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(StackPanel)) { });
-            menu.ItemsPanel.VisualTree.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            var row = new FrameworkElementFactory(typeof(StackPanel));
+            row.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            menu.ItemsPanel = new ItemsPanelTemplate(row);
             var button = new FrameworkElementFactory(typeof(Button));
             button.SetBinding(ContentControl.ContentProperty, new System.Windows.Data.Binding(nameof(Link.DisplayName)));
             button.SetValue(FrameworkElement.MarginProperty, new Thickness(4));

@@ -19,6 +19,13 @@ namespace Configurator
             DataContext = viewModel;
         }
 
+        /// <summary>Back to routers on the LAN: looks for them.</summary>
+        private void OnDiscover(object sender, RoutedEventArgs e)
+        {
+            viewModel.IsUSB = false;
+            viewModel.LanLoginCommand.Execute(null);
+        }
+
         /// <summary>Starts an offline configuration from the defaults.</summary>
         private void OnOfflineConfiguration(object sender, RoutedEventArgs e)
         {
