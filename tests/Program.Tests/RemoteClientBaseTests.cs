@@ -1,3 +1,4 @@
+extern alias DiscoveryApp;
 extern alias RemoteShell;
 
 using System;
@@ -16,6 +17,7 @@ using ServerListMessage = RemoteShell::ServerListMessage;
 using StringDecoder = RemoteShell::StringDecoder;
 using TextTriplet = RemoteShell::TextTriplet;
 using static RemoteShell::ConfigMappingExtensions;
+using XmlSettingsStore = DiscoveryApp::XmlSettingsStore;
 
 namespace Program.Tests;
 
