@@ -107,13 +107,16 @@ sealed partial class ConnectionViewModel : ObservableObject
         // TrySetResult ignores a second completion, so repeated Close clicks do nothing.
         taskCompletionSource.TrySetResult(new RecordBase.SimpleRecord());
     }
-    bool CanConnect() 
+    bool CanConnect
     {
+        get
+        {
         // Connecting needs the command enabled, a non-empty address and a non-empty password; the
         // placeholder counts as a password.
         if (IsConnectCommandEnabled && !string.IsNullOrEmpty(Address))
             return !string.IsNullOrEmpty(Password);
         return false;
+        }
     }
     [RelayCommand(CanExecute = "CanConnect")]
     void Connect()

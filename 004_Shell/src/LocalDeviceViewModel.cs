@@ -75,7 +75,7 @@ internal sealed partial class LocalDeviceViewModel : ObservableObject
 
 	#region Commands
 
-	private bool CanSave(object? _) => HasAddress();
+	private bool CanSave => HasAddress();
 
 	/// <summary>
 	/// A command for adding or editing a device and closing the dialog.

@@ -1,8 +1,13 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using LocalizationResources;
+using Shell;
 
 internal sealed partial class LocalDevicesViewModel : ObservableObject
 {
@@ -34,18 +39,16 @@ internal sealed partial class LocalDevicesViewModel : ObservableObject
     private async Task AddLocalDeviceAsync()
     {
         LocalDeviceViewModel newLocalDevice = new(null);
-        Shell.LocalDeviceWindow localDeviceWindow = new(newLocalDevice);
 
         // The dialog is shown modally through the dispatcher; result stays null when the user
         // cancels, and then nothing changes.
-        await Application.Current.Dispatcher.InvokeAsync(localDeviceWindow.ShowDialog);
+        await ShowDeviceWindow(newLocalDevice);
 
         if (newLocalDevice.result is not null)
         {
             if (Uri.CheckHostName(newLocalDevice.result.Address) == UriHostNameType.Unknown)
             {
-                MessageBoxHelper.ShowMessageWithButtons(LocalizationResources_DeviceConnection.EnteredAddressIsNotValid, LocalizationResources_DeviceConnection.ErrorAddingLocalDevice,
-                        MessageKind.Error, false, string.Empty);
+                ShowError(LocalizationResources_DeviceConnection.EnteredAddressIsNotValid, LocalizationResources_DeviceConnection.ErrorAddingLocalDevice);
 
                 // An invalid address reopens a fresh empty dialog by recursion; each retry nests
                 // another awaited call, and the rejected entry is not carried over.
@@ -57,8 +60,8 @@ internal sealed partial class LocalDevicesViewModel : ObservableObject
                 // counts as equal depends on how that type defines it.
                 if (LocalDevices.Any(device => device == newLocalDevice.result))
                 {
-                    MessageBoxHelper.ShowMessageWithButtons(LocalizationResources_DeviceConnection.DeviceWithSameNameAndAddressAlreadyExists,
-                            LocalizationResources_DeviceConnection.ErrorAddingLocalDevice, MessageKind.Error, false, string.Empty);
+                    ShowError(LocalizationResources_DeviceConnection.DeviceWithSameNameAndAddressAlreadyExists,
+                            LocalizationResources_DeviceConnection.ErrorAddingLocalDevice);
 
                     await AddLocalDeviceAsync();
                 }
@@ -79,16 +82,14 @@ internal sealed partial class LocalDevicesViewModel : ObservableObject
     private async Task EditLocalDeviceAsync()
     {
         LocalDeviceViewModel localDeviceCopy = new(SelectedLocalDevice!);
-        Shell.LocalDeviceWindow localDeviceWindow = new(localDeviceCopy);
 
-        await Application.Current.Dispatcher.InvokeAsync(localDeviceWindow.ShowDialog);
+        await ShowDeviceWindow(localDeviceCopy);
 
         if (localDeviceCopy.result is not null)
         {
             if (Uri.CheckHostName(localDeviceCopy.result.Address) == UriHostNameType.Unknown)
             {
-                MessageBoxHelper.ShowMessageWithButtons(LocalizationResources_DeviceConnection.EnteredAddressIsNotValid, LocalizationResources_DeviceConnection.ErrorEditingLocalDevice,
-                        MessageKind.Error, false, string.Empty);
+                ShowError(LocalizationResources_DeviceConnection.EnteredAddressIsNotValid, LocalizationResources_DeviceConnection.ErrorEditingLocalDevice);
 
                 // Retrying reopens the dialog from the still-selected original, not from the
                 // rejected input.
@@ -100,8 +101,8 @@ internal sealed partial class LocalDevicesViewModel : ObservableObject
                 // duplicate of itself.
                 if (LocalDevices.Except(new[] { SelectedLocalDevice }).Any(device => device == localDeviceCopy.result))
                 {
-                    MessageBoxHelper.ShowMessageWithButtons(LocalizationResources_DeviceConnection.DeviceWithSameNameAndAddressAlreadyExists,
-                            LocalizationResources_DeviceConnection.ErrorEditingLocalDevice, MessageKind.Error, false, string.Empty);
+                    ShowError(LocalizationResources_DeviceConnection.DeviceWithSameNameAndAddressAlreadyExists,
+                            LocalizationResources_DeviceConnection.ErrorEditingLocalDevice);
 
                     await EditLocalDeviceAsync();
                 }
@@ -125,8 +126,7 @@ internal sealed partial class LocalDevicesViewModel : ObservableObject
     [RelayCommand(CanExecute = nameof(IsLocalDeviceSelected))]
     private void RemoveLocalDevice()
     {
-        if (MessageBoxHelper.ShowYesNo(LocalizationResources_DeviceConnection.DoYouWantToRemoveLocalDevice, LocalizationResources_DeviceConnection.RemoveLocalDevice,
-                MessageKind.Question, false, string.Empty, string.Empty) is MessageBoxResult.Yes)
+        if (ConfirmRemove(LocalizationResources_DeviceConnection.DoYouWantToRemoveLocalDevice, LocalizationResources_DeviceConnection.RemoveLocalDevice))
         {
             // Both the store and the list are updated only after the user answers Yes.
             ConfigStore.GetInstance().RemoveCredential(SelectedLocalDevice!);
@@ -152,7 +152,7 @@ internal sealed partial class LocalDevicesViewModel : ObservableObject
     /// Drives CanExecute for edit and remove, which is re-queried whenever SelectedLocalDevice
     /// changes.
     /// </summary>
-    private bool IsLocalDeviceSelected() => SelectedLocalDevice is not null;
+    private bool IsLocalDeviceSelected => SelectedLocalDevice is not null;
 
     #endregion
 }

@@ -1,0 +1,126 @@
+extern alias RemoteShell;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+using ConfigStore = RemoteShell::ConfigStore;
+using ConnectionCredential = RemoteShell::ConnectionCredential;
+using ConnectionViewModel = RemoteShell::ConnectionViewModel;
+using LocalDevicesViewModel = RemoteShell::LocalDevicesViewModel;
+using LocalDeviceViewModel = RemoteShell::LocalDeviceViewModel;
+using RecordBase = RemoteShell::RecordBase;
+
+namespace Program.Tests;
+
+// ConfigStore is one store per process; another test class rewrites its file (which reloads it),
+// so these run apart from the others.
+[CollectionDefinition(nameof(ClientStartTests), DisableParallelization = true)]
+public class ClientStartCollection { }
+
+// 004_Shell [8 of 15]: the client's start, main window and saved devices.
+[Collection(nameof(ClientStartTests))]
+public class ClientStartTests
+{
+    private static ConfigStore Store()
+    {
+        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
+        return ConfigStore.GetInstance();
+    }
+
+    // The device window is a WPF dialog: here each opening gives the next answer (null = cancel),
+    // and the message boxes are recorded.
+    private static LocalDevicesViewModel Devices(List<string> errors, params ConnectionCredential?[] answers)
+    {
+        var queue = new Queue<ConnectionCredential?>(answers);
+        var devices = new LocalDevicesViewModel(Store().GetCredentials());
+        devices.ShowDeviceWindow = device =>
+        {
+            device.result = queue.Count > 0 ? queue.Dequeue() : null;
+            return Task.CompletedTask;
+        };
+        devices.ShowError = (message, caption) => errors.Add(message);
+        devices.ConfirmRemove = (message, caption) => true;
+        return devices;
+    }
+
+    private static bool Saved(string address, string name) =>
+        Store().GetCredentials().Any(c => c.Address == address && c.Name == name);
+
+    [Fact]
+    public async Task SavedDeviceIsAddedAndADuplicateOrABadHostIsRefused()
+    {
+        ConfigStore store = Store();
+        var errors = new List<string>();
+        var lab = new ConnectionCredential("192.0.2.41", "lab", "");
+
+        await Devices(errors, lab).AddLocalDeviceCommand.ExecuteAsync(null);
+        Assert.True(Saved("192.0.2.41", "lab"));
+        Assert.Contains("192.0.2.41", File.ReadAllText(store.GetConfigFilePath()));
+
+        // The same address and name again, then a host that is no host name: each is refused and
+        // the dialog opens again (cancelled here).
+        LocalDevicesViewModel devices = Devices(errors, new ConnectionCredential("192.0.2.41", "lab", "other"), new ConnectionCredential("no such host!", "x", ""), null);
+        int before = devices.LocalDevices.Count;
+        await devices.AddLocalDeviceCommand.ExecuteAsync(null);
+        Assert.Equal(before, devices.LocalDevices.Count);
+        Assert.Equal(2, errors.Count);
+        Assert.Equal(1, store.GetCredentials().Count(c => c.Address == "192.0.2.41"));
+        Assert.False(Saved("no such host!", "x"));
+
+        // An empty host cannot even be saved from the device window.
+        var empty = new LocalDeviceViewModel(null) { Address = "  " };
+        Assert.False(empty.SaveCommand.CanExecute(null));
+        empty.Address = "device.lan";
+        Assert.True(empty.SaveCommand.CanExecute(null));
+    }
+
+    [Fact]
+    public async Task SavedDeviceIsEditedThenRemoved()
+    {
+        var errors = new List<string>();
+        Store().AddCredential(new ConnectionCredential("192.0.2.42", "old", ""));
+        LocalDevicesViewModel devices = Devices(errors, new ConnectionCredential("192.0.2.43", "new", ""));
+        devices.SelectedLocalDevice = devices.LocalDevices.Single(c => c.Address == "192.0.2.42");
+
+        await devices.EditLocalDeviceCommand.ExecuteAsync(null);
+        Assert.Empty(errors);
+        Assert.False(Saved("192.0.2.42", "old"));
+        Assert.True(Saved("192.0.2.43", "new"));
+        Assert.Equal("192.0.2.43", devices.LocalDevices.Last().Address);
+
+        devices.SelectedLocalDevice = devices.LocalDevices.Last();
+        devices.RemoveLocalDeviceCommand.Execute(null);
+        Assert.False(Saved("192.0.2.43", "new"));
+        Assert.DoesNotContain(devices.LocalDevices, c => c.Address == "192.0.2.43");
+    }
+
+    // The connection dialog: a saved device's password is sent though only a placeholder shows;
+    // typing another one replaces it.
+    [Fact]
+    public async Task ConnectionDialogSendsTheSavedPasswordUntilAnotherIsTyped()
+    {
+        var dialog = new ConnectionViewModel(Store()) { IsConnectCommandEnabled = true };
+        dialog.TargetDevice = new ConnectionCredential("192.0.2.44", "kept", "saved-secret");
+        dialog.Address = "192.0.2.44";
+        Assert.True(dialog.UsingStoredPassword);
+        Assert.NotEqual("saved-secret", dialog.Password);
+
+        Task<RecordBase> answer = dialog.AwaitConnectionResult();
+        dialog.ConnectCommand.Execute(null);
+        var endpoint = Assert.IsType<RecordBase.EndpointRecord>(await answer);
+        Assert.Equal(("192.0.2.44", "saved-secret", true, 5936), (endpoint.GetAddress().Address, endpoint.GetAddress().Password, endpoint.GetKeepAlive(), endpoint.Port));
+
+        dialog.Password = "typed";
+        answer = dialog.AwaitConnectionResult();
+        dialog.ConnectCommand.Execute(null);
+        Assert.Equal("typed", ((RecordBase.EndpointRecord)await answer).GetAddress().Password);
+
+        answer = dialog.AwaitConnectionResult();
+        dialog.CloseCommand.Execute(null);
+        Assert.IsType<RecordBase.SimpleRecord>(await answer);
+    }
+}
