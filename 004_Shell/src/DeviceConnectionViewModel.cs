@@ -14,7 +14,7 @@ using Tools;
 /// VPN and file transfer callbacks to loading dialog messages and log entries, and switches between
 /// the device and disconnected pages.
 /// </summary>
-internal sealed class DeviceConnectionViewModel : IFileTransferService, IDocumentHost, System.ComponentModel.INotifyPropertyChanged, IAsyncSource
+internal sealed partial class DeviceConnectionViewModel : IFileTransferService, IDocumentHost, System.ComponentModel.INotifyPropertyChanged, IAsyncSource
 {
     private EventHandler readyHandlers;
     private EventHandler closedHandlers;

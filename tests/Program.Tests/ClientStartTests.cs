@@ -12,6 +12,7 @@ using ConnectionViewModel = RemoteShell::ConnectionViewModel;
 using LocalDevicesViewModel = RemoteShell::LocalDevicesViewModel;
 using LocalDeviceViewModel = RemoteShell::LocalDeviceViewModel;
 using RecordBase = RemoteShell::RecordBase;
+using StartOptions = RemoteShell::StartOptions;
 
 namespace Program.Tests;
 
@@ -122,5 +123,27 @@ public class ClientStartTests
         answer = dialog.AwaitConnectionResult();
         dialog.CloseCommand.Execute(null);
         Assert.IsType<RecordBase.SimpleRecord>(await answer);
+    }
+
+    // The start's command line carries DeviceConnectionViewModel's constructor values (the view
+    // model itself needs its WPF window): a cloud target with its GUIDs, or a LAN start with none.
+    [Fact]
+    public void CommandLineGivesTheViewModelsCloudOrLanValues()
+    {
+        Guid account = Guid.NewGuid(), login = Guid.NewGuid(), pro = Guid.NewGuid();
+        StartOptions cloud = StartOptions.Parse(new[] { "--configName", "relay", "--apiAddress", "https://127.0.0.1:5001", "--accountGuid", account.ToString(),
+            "--targetId", "dev-7", "--loginGuid", login.ToString(), "--proSessionGuid", pro.ToString(), "--isInteractive", "--clientId", "c1", "--options", "o=1", "--language", "de" });
+        Assert.True(cloud.IsCloud);
+        Assert.Equal(("relay", "https://127.0.0.1:5001", account, "dev-7", login, (Guid?)pro, true, "c1", "o=1", "de"),
+            (cloud.ConfigName, cloud.ApiAddress, cloud.AccountGuid, cloud.TargetId, cloud.LoginGuid, cloud.ProSessionGuid, cloud.IsInteractive, cloud.ClientId, cloud.OptionsValue, cloud.Language));
+
+        StartOptions lan = StartOptions.Parse(new[] { "--clientId", "c2" });
+        Assert.False(lan.IsCloud);
+        Assert.Null(lan.ProSessionGuid);
+        Assert.Equal("c2", lan.ClientId);
+
+        Assert.Throws<FormatException>(() => StartOptions.Parse(new[] { "--loginGuid", "not-a-guid" }));
+        Assert.Throws<ArgumentException>(() => StartOptions.Parse(new[] { "--targetId" }));
+        Assert.Throws<ArgumentException>(() => StartOptions.Parse(new[] { "--unknown", "x" }));
     }
 }
