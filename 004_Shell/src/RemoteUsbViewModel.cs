@@ -82,9 +82,9 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
     public bool IsUECSupportedForOS => PlatformInfo.IsWindows8OrLater();
 
-    public bool ShowConnectionFlow => RemoteUSBDevices.Any(e => e.Status == UsbMountState.Mounted);
+    public bool ShowConnectionFlow => RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounted);
 
-    public string OverallStatusDisplay => RemoteUSBDevices.Any(e => e.Status == UsbMountState.Mounted) ?
+    public string OverallStatusDisplay => RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounted) ?
                                         LocalizationResources_DeviceConnection.USBStatus_Mounted :
                                         LocalizationResources_DeviceConnection.USBStatus_Unmounted;
 
@@ -93,8 +93,8 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
     /// flag.
     /// </summary>
     public bool MountUnmountEnumerateAvailable =>
-        !(RemoteUSBDevices.Any(e => e.Status == UsbMountState.Mounting) ||
-          RemoteUSBDevices.Any(e => e.Status == UsbMountState.Unmounting));
+        !(RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounting) ||
+          RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Unmounting));
 
     // ===============================
     // Basic session logic
@@ -121,7 +121,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
     bool GetUnmountingMaxDeviceRestrictions()
     {
-        var availableDevices = RemoteUSBDevices.Where(e => e.Status == UsbMountState.Mounted).Count();
+        var availableDevices = RemoteUSBDevices.Where(e => e.Status == App.AudioDevices.MountState.Mounted).Count();
         return availableDevices >= 4;
     }
 
@@ -143,7 +143,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
         if (_usbPortManager.OpenDevice(device))
         {
-            ChangeUSBMountStatus(device, UsbMountState.Mounted);
+            ChangeUSBMountStatus(device, App.AudioDevices.MountState.Mounted);
             Serilog.Log.Logger.Information($"Mounted device: {UsbDeviceExtensions.DescribeDevice(e)}");
         }
         else
@@ -152,7 +152,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
             // sent first so the remote side stops sharing it. Only then is the item reset to
             // Unmounted and the error shown.
             RequestUnmount(device);
-            ChangeUSBMountStatus(device, UsbMountState.Unmounted);
+            ChangeUSBMountStatus(device, App.AudioDevices.MountState.Unmounted);
             ShowMountInitiationErrorMessage(e);
             Serilog.Log.Logger.Error($"Error mounting device: {UsbDeviceExtensions.DescribeDevice(e)}");
         }
@@ -174,26 +174,26 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         foreach (var device in usbDevices.Where(e => e.Type != UsbDeviceType.MassStorage))
         {
             RemoteUSBDevices.Add(device);
-            if (oldDevices.Any(e => e.Status == UsbMountState.Unmounting && e.Equals(device)))
+            if (oldDevices.Any(e => e.Status == App.AudioDevices.MountState.Unmounting && e.Equals(device)))
             {
-                ChangeUSBMountStatus(device, UsbMountState.Unmounting);
+                ChangeUSBMountStatus(device, App.AudioDevices.MountState.Unmounting);
             }
 
             // The three checks are independent. If the snapshot holds equal items in several
             // states, the last matching check (Mounted) wins.
-            if (oldDevices.Any(e => e.Status == UsbMountState.Mounting && e.Equals(device)))
+            if (oldDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounting && e.Equals(device)))
             {
-                ChangeUSBMountStatus(device, UsbMountState.Mounting);
+                ChangeUSBMountStatus(device, App.AudioDevices.MountState.Mounting);
             }
 
-            if (oldDevices.Any(e => e.Status == UsbMountState.Mounted && e.Equals(device)))
+            if (oldDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounted && e.Equals(device)))
             {
-                ChangeUSBMountStatus(device, UsbMountState.Mounted);
+                ChangeUSBMountStatus(device, App.AudioDevices.MountState.Mounted);
             }
         }
     }
 
-    private void ChangeUSBMountStatus(UsbPortItem device, UsbMountState status)
+    private void ChangeUSBMountStatus(UsbPortItem device, App.AudioDevices.MountState status)
     {
         device.Status = status;
 
@@ -203,7 +203,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         RaisePropertyChanged(nameof(MountUnmountEnumerateAvailable));
     }
 
-    private void ChangeUSBMountStatus(ServiceRecord usbKey, UsbMountState status)
+    private void ChangeUSBMountStatus(ServiceRecord usbKey, App.AudioDevices.MountState status)
     {
         // Devices are matched on device id, bus number and device type together. A record that
         // matches no listed device is logged and ignored, so a response for a device already
@@ -270,11 +270,11 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         var status = SelectedDevice.Status;
         switch (status)
         {
-            case UsbMountState.NotAvailable:
+            case App.AudioDevices.MountState.NotAvailable:
                 Serilog.Log.Logger.Information($"Device is not currently available: {SelectedDevice}");
                 break;
 
-            case UsbMountState.Unmounted:
+            case App.AudioDevices.MountState.Unmounted:
                 // The limit is four mounted devices. With four already Mounted, a fifth request is
                 // refused. Items still in Mounting do not count toward the limit.
                 if (GetUnmountingMaxDeviceRestrictions())
@@ -286,7 +286,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
                 // For a Linux session, a second device with the same name as one already mounted
                 // is refused and the user is warned.
-                if (Device.DeviceInfo.IsLinux && RemoteUSBDevices.Any(e => e.Status == UsbMountState.Mounted && e.Name == SelectedDevice.Name))
+                if (Device.DeviceInfo.IsLinux && RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounted && e.Name == SelectedDevice.Name))
                 {
                     Serilog.Log.Logger.Information($"Device is unmounted & this is Linux VPN server: {SelectedDevice}");
                     ShowDuplicateName(SelectedDevice);
@@ -294,13 +294,13 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
                 }
 
                 // Update the device status immediately
-                ChangeUSBMountStatus(SelectedDevice, UsbMountState.Mounting);
+                ChangeUSBMountStatus(SelectedDevice, App.AudioDevices.MountState.Mounting);
                 MountDevice(SelectedDevice);
                 break;
 
-            case UsbMountState.Mounted:
+            case App.AudioDevices.MountState.Mounted:
                 // Update the device status immediately
-                ChangeUSBMountStatus(SelectedDevice, UsbMountState.Unmounting);
+                ChangeUSBMountStatus(SelectedDevice, App.AudioDevices.MountState.Unmounting);
                 // The release and the remote unmount request run off the UI thread. The status has
                 // already been set to Unmounting so the UI locks other actions meanwhile.
                 Task.Factory.StartNew(device => DisconnectAndUnmount(device as UsbPortItem), SelectedDevice);
@@ -386,7 +386,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
         // ToList fixes the set first, so a list rebuild during the loop does not change which
         // devices are detached.
-        mountedDevices.ForEach(c => ChangeUSBMountStatus(c, UsbMountState.Unmounting));
+        mountedDevices.ForEach(c => ChangeUSBMountStatus(c, App.AudioDevices.MountState.Unmounting));
         mountedDevices.ForEach(DisconnectAndUnmount);
     }
 

@@ -21,7 +21,7 @@ internal sealed class UsbPortItem : INotifyPropertyChanged, IEquatable<UsbPortIt
     
     private LabelPair? usBPortInfo;
     private string? name;
-    private UsbMountState status = UsbMountState.Unmounted;
+    private App.AudioDevices.MountState status = App.AudioDevices.MountState.Unmounted;
     private USBType type;
     private EventHandler? statusChanged;
 
@@ -63,7 +63,7 @@ internal sealed class UsbPortItem : INotifyPropertyChanged, IEquatable<UsbPortIt
     /// <param name="name">The name of the device which is using the port (if any).</param>
     /// <param name="status">The status of the port (unmounted, mounted, mounting or unmounting).</param>
     /// <param name="type">The type of the device on the port.</param>
-    public UsbPortItem(LabelPair usBPortInfo, string name, UsbMountState status, USBType type)
+    public UsbPortItem(LabelPair usBPortInfo, string name, App.AudioDevices.MountState status, USBType type)
     {
         
         // Setting through the properties raises PropertyChanged; no subscriber can be attached
@@ -119,7 +119,7 @@ internal sealed class UsbPortItem : INotifyPropertyChanged, IEquatable<UsbPortIt
     /// <summary>
     /// The status of the USB port (unmounted, mounted, mounting or unmounting).
     /// </summary>
-    public UsbMountState Status
+    public App.AudioDevices.MountState Status
     {
         get
         {
@@ -169,13 +169,13 @@ internal sealed class UsbPortItem : INotifyPropertyChanged, IEquatable<UsbPortIt
         {
             switch (this.Status)
             {
-                case UsbMountState.Mounted:
+                case App.AudioDevices.MountState.Mounted:
                     return true;
                 default:
                     break;
             }
             // True for Mounted and Unmounting; Unmounted and Mounting count as not shared.
-            return this.Status == UsbMountState.Unmounting;
+            return this.Status == App.AudioDevices.MountState.Unmounting;
         }
     }
 
@@ -188,9 +188,9 @@ internal sealed class UsbPortItem : INotifyPropertyChanged, IEquatable<UsbPortIt
         {
             switch (this.Status)
             {
-                case UsbMountState.Unmounted:
+                case App.AudioDevices.MountState.Unmounted:
                     return LocalizationResources_DeviceConnection.USBStatusLink_Mount;
-                case UsbMountState.Mounted:
+                case App.AudioDevices.MountState.Mounted:
                     return LocalizationResources_DeviceConnection.USBStatusLink_Unmount;
                 default:
                     break;
@@ -210,13 +210,13 @@ internal sealed class UsbPortItem : INotifyPropertyChanged, IEquatable<UsbPortIt
         {
             switch (this.Status)
             {
-                case UsbMountState.Unmounted:
+                case App.AudioDevices.MountState.Unmounted:
                     return true;
                 default:
                     break;
             }
             // The link is enabled only in the two stable states, Unmounted and Mounted.
-            return this.Status == UsbMountState.Mounted;
+            return this.Status == App.AudioDevices.MountState.Mounted;
         }
     }
 
@@ -229,13 +229,13 @@ internal sealed class UsbPortItem : INotifyPropertyChanged, IEquatable<UsbPortIt
         {
             switch (Status)
             {
-                case UsbMountState.Unmounted:
+                case App.AudioDevices.MountState.Unmounted:
                     return LocalizationResources_DeviceConnection.USBStatus_Unmounted;
-                case UsbMountState.Mounted:
+                case App.AudioDevices.MountState.Mounted:
                     return LocalizationResources_DeviceConnection.USBStatus_Mounted;
-                case UsbMountState.Mounting:
+                case App.AudioDevices.MountState.Mounting:
                     return LocalizationResources_DeviceConnection.USBStatus_Mounting_Ellipsis;
-                case UsbMountState.Unmounting:
+                case App.AudioDevices.MountState.Unmounting:
                     return LocalizationResources_DeviceConnection.USBStatus_Unmounting_Ellipsis;
                 default:
                     break;
