@@ -1,12 +1,15 @@
+using System;
+using System.Collections.Generic;
+
 /// <summary>
 /// Two records match when port number and both endpoint strings are equal; both arguments must be
 /// non-null.
 /// </summary>
 sealed class EndpointComparer : IEqualityComparer<ServiceRecord>
 {
-    public Boolean Equals(ServiceRecord? c1, ServiceRecord? c2)
+    public Boolean Equals(ServiceRecord c1, ServiceRecord c2)
     {
-        return c1!.PortNumber == c2!.PortNumber &&
+        return c1.PortNumber == c2.PortNumber &&
             c1.Endpoint.Remote1 == c2.Endpoint.Remote1 &&
             c1.Endpoint.Remote2 == c2.Endpoint.Remote2;
     }

@@ -1632,11 +1632,11 @@ internal struct ChannelRecord
 internal struct ServiceRecord
 {
     [Length(0)]
-    public KeyValueEntry Entry;
+    public KeyValueEntry Endpoint;
     [Length(1)]
     public string Name;
     [Length(2)]
-    public int Port;
+    public int PortNumber;
 }
 
 [WireFormat]

@@ -112,7 +112,14 @@ internal partial struct DeviceSeed
 [WireFormat] internal partial struct IndexedPayload { }
 [WireFormat] internal partial struct Job { }
 [WireFormat] internal partial struct KeyEntry { }
-[WireFormat] internal partial struct KeyValueEntry { }
+[WireFormat]
+internal partial struct KeyValueEntry
+{
+    [Length(0)]
+    public string Remote1;
+    [Length(1)]
+    public string Remote2;
+}
 [WireFormat] internal partial struct LayoutNode { }
 [WireFormat] internal partial struct Notice { }
 [WireFormat] internal partial struct PackageInner { }
