@@ -170,7 +170,7 @@ internal sealed class AppSettings
 
     public string GetSharedFolder()
     {
-        return zw.eik();
+        return PlatformHelper.GetBaseDirectory();
     }
     
     /// <summary>
@@ -375,7 +375,7 @@ internal sealed class AppSettings
         Load();
 
         // Load runs first so that, when no legacy file exists, the current file is still loaded.
-        string inputFile = Path.Combine(zw.eik(), ResourceLookup.ans(-657395356), ResourceLookup.ans(-657395438), ResourceLookup.ans(-657395452));
+        string inputFile = Path.Combine(PlatformHelper.GetBaseDirectory(), ResourceLookup.ans(-657395356), ResourceLookup.ans(-657395438), ResourceLookup.ans(-657395452));
         if (!File.Exists(inputFile))
             return;
 

@@ -1,25 +1,17 @@
-using System.Windows;
-
-internal enum MessageSeverity
-{
-    Information,
-    Error
-}
+global using MessageSeverity = Shell.MessageKind;
 
 /// <summary>
-/// The applet's message boxes. The plain message box has no topmost flag or button label, so
-/// those two arguments are not used.
+/// The applet's message boxes: 004_Shell's MessageBoxHelper under the names this part calls.
 /// </summary>
 internal static class MessageDialogs
 {
     public static void eev(string message, string caption, MessageSeverity severity, bool topmost, string buttonText)
     {
-        MessageBox.Show(message, caption, MessageBoxButton.OK,
-            severity == MessageSeverity.Error ? MessageBoxImage.Error : MessageBoxImage.Information);
+        MessageBoxHelper.ShowMessageWithButtons(message, caption, severity, topmost, buttonText);
     }
 
     public static void eev(string message, string caption, bool topmost, string buttonText)
     {
-        eev(message, caption, MessageSeverity.Information, topmost, buttonText);
+        MessageBoxHelper.ShowMessageWithCustomOk(message, caption, topmost, buttonText);
     }
 }

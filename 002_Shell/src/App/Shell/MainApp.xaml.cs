@@ -42,7 +42,7 @@ internal sealed partial class MainApp : Application, IAppHost
         AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
         
         // ------------------------------ 进程协议 ------------------------------
-        var assemblyVersion = VersionInfo.eil();
+        var assemblyVersion = PlatformHelper.GetAssemblyVersion();
         var currentVersion = $"{assemblyVersion.Major}.{assemblyVersion.Minor}.{assemblyVersion.Build}.{assemblyVersion.Revision}";
         _loggerFactory.CreateLogger<MainApp>().LogInformation( "Settings App.{App}.{Version}",
             "Version",currentVersion);

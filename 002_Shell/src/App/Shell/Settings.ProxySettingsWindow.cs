@@ -32,10 +32,10 @@ namespace App.Shell {
 
       /// <summary>
       /// SourceInitialized is the first point where the native window handle exists, which
-      /// WindowManager.aua is given the window for.
+      /// WindowHelper.ClearDialogFrameStyle is given the window for.
       /// </summary>
       private void HandleSourceInitialized(object sender, EventArgs e) {
-         WindowManager.aua((Window)sender);
+         WindowHelper.ClearDialogFrameStyle((Window)sender);
       }
 
       private void dje_zKABV8QEBZTEMCTBCSXWT552V8GCQ_ejd(object sender, EventArgs e) {

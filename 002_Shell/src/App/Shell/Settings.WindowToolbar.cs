@@ -19,7 +19,7 @@ namespace App.Shell {
       private EventHandler maximizeHandlers;
       private EventHandler closeRequested;
       /// <summary>
-      /// Null means not yet decided; the first left press on the title bar asks WindowManager.aub
+      /// Null means not yet decided; the first left press on the title bar asks WindowHelper.HasDialogFrameStyle
       /// and caches the answer for the control's lifetime.
       /// </summary>
       private bool? isMaximizable;
@@ -104,7 +104,7 @@ namespace App.Shell {
          // Window.GetWindow can return null when the control is not hosted in a window, so win is
          // used here without a check.
          if (isMaximizable == null) {
-            isMaximizable = WindowManager.aub(win);
+            isMaximizable = WindowHelper.HasDialogFrameStyle(win);
          }
 
          // ClickCount 2 is the second press of a double-click; the first press of that pair has
