@@ -1,3 +1,5 @@
+extern alias DiscoveryApp;
+
 using System.IO;
 using Xunit;
 
@@ -9,7 +11,7 @@ public class ResourceTests
     [Fact]
     public void HiddenStringsGiveTokensInTheCallersText()
     {
-        var adapter = new NetworkAdapter("eth0", null, true, null, null, null, false, null);
+        var adapter = new DiscoveryApp::NetworkAdapter("eth0", null, true, null, null, null, false, null);
         string text = adapter.ToString();
         Assert.StartsWith("s-1659881818s-1659882185s-1659881911eth0s-1659881893", text);
         Assert.EndsWith("s-1659880997 }", text);
@@ -19,7 +21,7 @@ public class ResourceTests
     public void AppDataPathAndLocalizedTextComeFromTheResources()
     {
         Assert.Equal("RelativeApplicationDataPath", BrandingResources.AppResources.RelativeApplicationDataPath);
-        Assert.Equal("RelativeApplicationDataPath", Path.GetFileName(AppDataLocator.GetAppDataPath()));
+        Assert.Equal("RelativeApplicationDataPath", Path.GetFileName(DiscoveryApp::AppDataLocator.GetAppDataPath()));
         Assert.Equal("Error", LocalizationResources.LocalizationResources_Global.Error);
         Assert.Equal("\r\n", ToolsResources.Globals.CommunicationSequenceTerminator);
     }
