@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using LocalizationResources;
 using Serilog;
+using Shell;
 
 internal sealed class DeviceConnector : ClientInfo
 {
@@ -732,7 +733,7 @@ internal sealed class DeviceConnector : ClientInfo
             _remotePort = remotePort;
         }
 
-        public Metadata2 GetUser()
+        public Metadata2 GetName()
         {
             return _user;
         }
@@ -742,7 +743,7 @@ internal sealed class DeviceConnector : ClientInfo
             _user = user;
         }
 
-        public FrameReceiver GetServer()
+        public FrameReceiver GetChannel()
         {
             return _server;
         }
@@ -752,7 +753,7 @@ internal sealed class DeviceConnector : ClientInfo
             _server = server;
         }
 
-        public int GetLocalPort()
+        public int GetId()
         {
             return _localPort;
         }
@@ -762,7 +763,7 @@ internal sealed class DeviceConnector : ClientInfo
             _localPort = localPort;
         }
 
-        public int GetRemotePort()
+        public int GetFeatures()
         {
             return _remotePort;
         }
@@ -774,10 +775,10 @@ internal sealed class DeviceConnector : ClientInfo
 
         public void DeconstructEndpoint(out Metadata2 user, out FrameReceiver server, out int localPort, out int remotePort)
         {
-            user = GetUser();
-            server = GetServer();
-            localPort = GetLocalPort();
-            remotePort = GetRemotePort();
+            user = GetName();
+            server = GetChannel();
+            localPort = GetId();
+            remotePort = GetFeatures();
         }
     }
 }

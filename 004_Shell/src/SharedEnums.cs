@@ -126,4 +126,6 @@ public enum ModeKind
 /// <summary>The packet type in a connection header (an int on the wire).</summary>
 internal enum PacketType
 {
+    Login = 1,
+    Reconnect = 2,
 }

@@ -1,0 +1,7 @@
+/// <summary>The user's answer to an untrusted device certificate.</summary>
+internal enum AuthenticationResult
+{
+    Rejected,
+    TrustedOnce,
+    TrustedPermanently,
+}
