@@ -60,19 +60,20 @@ internal enum PacketFlags
     None = 0,
 }
 
+/// <summary>The VPN's status: one value under each of the names its callers use.</summary>
 internal enum VpnStatus
 {
     Stopped,
     Disconnected = Stopped,
     VPN_DISCONNECTED = Stopped,
     Pending,
+    InProgress = Pending,
+    VpnConnecting = Pending,
+    VPN_CONNECTING = Pending,
     Started,
-    InProgress,
-    VpnConnecting,
-    VPN_CONNECTING = VpnConnecting,
-    VpnNetworkReady,
-    Connected,
-    VPN_CONNECTED = Connected,
+    VpnNetworkReady = Started,
+    Connected = Started,
+    VPN_CONNECTED = Started,
     Error,
 }
 
