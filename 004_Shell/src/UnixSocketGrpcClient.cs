@@ -14,12 +14,14 @@ using Microsoft.Extensions.Logging;
 internal class UnixSocketGrpcClient : ClientBase3
 {
     private static readonly TimeSpan CallTimeout = TimeSpan.FromSeconds(60);
+    private readonly string endpoint;
     private readonly GrpcChannel channel;
     private readonly CallInvoker invoker;
     protected readonly ILogger logger;
 
     public UnixSocketGrpcClient(string endpoint, ILogger<UnixSocketGrpcClient> logger)
     {
+        this.endpoint = endpoint;
         this.logger = logger;
         channel = GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions
         {
@@ -36,16 +38,18 @@ internal class UnixSocketGrpcClient : ClientBase3
         invoker = channel.CreateCallInvoker();
     }
 
+    /// <summary>True when the helper service accepts a connection on its socket.</summary>
     public override bool Initialize()
     {
         try
         {
-            channel.ConnectAsync().Wait(CallTimeout);
-            return channel.State == ConnectivityState.Ready;
+            using var socket = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
+            socket.Connect(new UnixDomainSocketEndPoint(endpoint));
+            return true;
         }
-        catch (Exception exception)
+        catch (SocketException exception)
         {
-            logger.LogError(exception, "The helper service does not answer");
+            logger.LogError(exception, "The helper service does not answer on {Endpoint}", endpoint);
             return false;
         }
     }
