@@ -89,7 +89,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
     private RelayCommand requestConfigurationCommand;
     private RelayCommand rebootCommand;
     private ApplyRequest applyRequest;
-    public RouterConfigurationViewModel(Dispatcher dispatcher) {
+    internal RouterConfigurationViewModel() {
         systemSettingsSource = new SystemSettingsSection(this);
         webServerSource = new WebServerSettingsSection(this);
         wanSource = new WanSettingsSection(this);
@@ -113,7 +113,6 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
         dateTimeSettings = new DateTimeSettings(this);
         routerClient = new RouterClient(NoEncryptionSupport, default(System.Guid));
         routerClient.AddPacketHandler(new PacketReceivedHandler(OnPacketReceived));
-        this.dispatcher = dispatcher;
         apiClient = Configurator.AppContext.Session.GetApiClient();
     }
     private void ResetSettings() {
@@ -1113,7 +1112,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
     private void OnPacketReceived(object sender, RouterPacket packet) {
         // Router packets arrive off the UI thread. Handling is queued on the dispatcher so bound
         // properties and collections are only touched on the thread that owns them.
-        dispatcher.BeginInvoke(new Action(() => HandlePacket(sender, packet)));
+        OnUiThread(() => HandlePacket(sender, packet));
     }
     private void HandlePacket(object sender, RouterPacket packet) {
         string proxyType;
@@ -1777,7 +1776,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
             }
             break;
         case RequestCode.RebootResponse:
-            Configurator.AppContext.MainWindow.ShowNotification(string.Concat(LocalizationResources.AppResources.RouterDisplayName, StringLookup.Get(452216880)));
+            ShowNotification(string.Concat(LocalizationResources.AppResources.RouterDisplayName, StringLookup.Get(452216880)));
             Rebooted = true;
             break;
         default:
@@ -1815,9 +1814,9 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
     private void StopApplyThread() {
         try {
             if (applyThread != null && applyThread.IsAlive) {
-                // Abort is followed by a Join of at most 3000 ms. A thread that does not end in
-                // that time is left running.
-                applyThread.Abort();
+                // Interrupt ends the wait at its next sleep (Thread.Abort throws on .NET); a Join of at
+                // most 3000 ms follows. A thread that does not end in that time is left running.
+                applyThread.Interrupt();
                 applyThread.Join(3000);
             }
         }
@@ -1861,8 +1860,8 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
             // Firmware above 1012 is not handled by this view model. The user is sent back to the
             // start page with a message.
             if (SelectedRouter.RouterFirmwareVersion > 1012) {
-                Configurator.AppContext.MainWindow.Navigation.NavigateTo(Configurator.AppContext.MainWindow.Navigation.StartPage);
-                Configurator.AppContext.MainWindow.ShowMessage(StringLookup.Get(452217802), MessageBoxImage.Asterisk);
+                NavigateToStartPage();
+                ShowMessage(StringLookup.Get(452217802), false);
                 return;
             }
             routerClient.Reset();
@@ -1945,12 +1944,12 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
             // An invalid password stops the whole apply: nothing after it is sent and no wait
             // thread is started.
             if (!string.IsNullOrEmpty(NewPasswordErrorMessage)) {
-                Configurator.AppContext.MainWindow.ShowMessage(NewPasswordErrorMessage, MessageBoxImage.Asterisk);
+                ShowMessage(NewPasswordErrorMessage, false);
                 ApplyPassword = false;
                 return;
             }
             if (NewPassword != ConfirmPassword) {
-                Configurator.AppContext.MainWindow.ShowMessage(StringLookup.Get(452203286), MessageBoxImage.Asterisk);
+                ShowMessage(StringLookup.Get(452203286), false);
                 ApplyPassword = false;
                 return;
             }
@@ -2136,23 +2135,23 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
             // A failed registration precondition also returns early. Sections already sent above
             // stay sent, but no wait thread starts and no result is shown.
             if (!Configurator.AppContext.Session.SignedIn) {
-                Configurator.AppContext.MainWindow.ShowMessage(StringLookup.Get(452217618), MessageBoxImage.Asterisk);
+                ShowMessage(StringLookup.Get(452217618), false);
                 ApplyDomain = false;
                 return;
             }
             if (string.IsNullOrWhiteSpace(RegistrationInitialName)) {
-                Configurator.AppContext.MainWindow.ShowMessage(StringLookup.Get(452217723), MessageBoxImage.Asterisk);
+                ShowMessage(StringLookup.Get(452217723), false);
                 ApplyDomain = false;
                 return;
             }
             if (RegistrationInitialFolder == null) {
-                Configurator.AppContext.MainWindow.ShowMessage(StringLookup.Get(452203477), MessageBoxImage.Asterisk);
+                ShowMessage(StringLookup.Get(452203477), false);
                 ApplyDomain = false;
                 return;
             }
             string error;
             if (!RegisterLanDevice(out error)) {
-                Configurator.AppContext.MainWindow.ShowMessage(error, MessageBoxImage.Hand);
+                ShowMessage(error, true);
                 ApplyDomain = false;
                 return;
             }
@@ -2203,7 +2202,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
         }
         // The wait runs on a background thread so the UI stays responsive while responses are
         // dispatched. IsBackground stops it from keeping the process alive on exit.
-        // StopApplyThread aborts it when another router state is loaded.
+        // StopApplyThread interrupts it when another router state is loaded.
         applyThread = new Thread(new ThreadStart(() => WaitForPendingThenInvoke(hasChanges)));
         applyThread.IsBackground = true;
         applyThread.Start();
@@ -2218,7 +2217,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
             while (HasApplyPending && AppPaths.GetTickCount() - start <= 40000) {
                 Thread.Sleep(100);
             }
-            ((DispatcherObject)Configurator.AppContext.MainWindow).Dispatcher.BeginInvoke(new Action(() => ShowApplyOutcome(hasChanges)));
+            OnUiThread(() => ShowApplyOutcome(hasChanges));
         }
         catch {
         }
@@ -2228,12 +2227,12 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
         // time.
         if (HasApplyPending) {
             Log.Error(string.Concat(StringLookup.Get(452219146), LocalizationResources.AppResources.RouterDisplayName, StringLookup.Get(452219159)));
-            Configurator.AppContext.MainWindow.ShowMessage(string.Concat(StringLookup.Get(452219146), LocalizationResources.AppResources.RouterDisplayName, StringLookup.Get(452204713)), MessageBoxImage.Asterisk);
+            ShowMessage(string.Concat(StringLookup.Get(452219146), LocalizationResources.AppResources.RouterDisplayName, StringLookup.Get(452204713)), false);
             return;
         }
         // Only a change that the router acknowledged leads to the reboot prompt.
         if (hasChanges) {
-            if (Configurator.AppContext.MainWindow.Ask(StringLookup.Get(452219204), string.Concat(StringLookup.Get(452219222), LocalizationResources.AppResources.RouterDisplayName, StringLookup.Get(452219032)), MessageBoxImage.Question)) {
+            if (Ask(StringLookup.Get(452219204), string.Concat(StringLookup.Get(452219222), LocalizationResources.AppResources.RouterDisplayName, StringLookup.Get(452219032)))) {
                 Log.Info(string.Concat(StringLookup.Get(452219045), LocalizationResources.AppResources.RouterDisplayName));
                 Reboot();
                 return;
@@ -2241,11 +2240,11 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
         }
         else {
             if (!string.IsNullOrEmpty(lastError)) {
-                Configurator.AppContext.MainWindow.ShowMessage(lastError, MessageBoxImage.Asterisk);
+                ShowMessage(lastError, false);
                 return;
             }
             Log.Info(StringLookup.Get(452219087));
-            Configurator.AppContext.MainWindow.ShowMessage(StringLookup.Get(452219132), MessageBoxImage.Asterisk);
+            ShowMessage(StringLookup.Get(452219132), false);
         }
     }
     private bool RegisterLanDevice(out string error) {
