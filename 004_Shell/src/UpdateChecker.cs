@@ -19,7 +19,7 @@ internal sealed partial class UpdateChecker
                 {
                     result = UpdateOutcome.Cancelled;
                 }
-                else if (updateChoice == MessageBoxHelper.UpdateChoice.Later)
+                else if (updateChoice == MessageBoxHelper.UpdateChoice.Continue)
                 {
                     result = UpdateOutcome.Postponed;
                 }
@@ -29,13 +29,13 @@ internal sealed partial class UpdateChecker
                 }
                 return result;
             }
-            updateChoice = apLauncher.ShowUpdateDialog();
+            updateChoice = apLauncher.CreateAlternateDialog();
             switch (updateChoice)
             {
                 case MessageBoxHelper.UpdateChoice.Cancel:
                     result = UpdateOutcome.Cancelled;
                     break;
-                case MessageBoxHelper.UpdateChoice.Later:
+                case MessageBoxHelper.UpdateChoice.Continue:
                     result = UpdateOutcome.Postponed;
                     break;
                 default:
@@ -76,7 +76,7 @@ internal sealed partial class UpdateChecker
         bool elevated;
         try
         {
-            elevated = Environment.OSVersion.Version.Major >= 6 ? OsVersionProbe.IsElevated() : OsVersionProbe.IsElevatedLegacy();
+            elevated = PlatformHelper.IsAdministrator();
             if (!elevated)
             {
                 Serilog.Log.Logger.Information(StringDecoder.GetString(1375963263));

@@ -1,3 +1,4 @@
+using Shell;
 using System;
 using BrandingResources;
 using Tools;
@@ -24,13 +25,13 @@ internal sealed class UpdateDialogBuilder : ViewModelBase, IDeviceCatalog
         {
             default:
                 break;
-            case UpdateChecker.UpdateOutcome.Mandatory:
+            case UpdateChecker.UpdateOutcome.Failed:
                 return InstallAction.InstallMandatory;
-            case UpdateChecker.UpdateOutcome.Optional:
+            case UpdateChecker.UpdateOutcome.Success:
                 return InstallAction.InstallOptional;
-            case UpdateChecker.UpdateOutcome.None:
+            case UpdateChecker.UpdateOutcome.Cancelled:
                 return InstallAction.None;
-            case UpdateChecker.UpdateOutcome.Skipped:
+            case UpdateChecker.UpdateOutcome.Postponed:
                 return InstallAction.Skip;
         }
 
@@ -44,7 +45,7 @@ internal sealed class UpdateDialogBuilder : ViewModelBase, IDeviceCatalog
         return MessageBoxHelper.ShowUpdateChoice(string.Format(LocalizationResources_Global.UpdateAvailable, (object)(BrandingResources.AppResources.ProductName + StringDecoder.GetString(1375944868))), string.Format(LocalizationResources_Global.ToolsUpdate, (object)(BrandingResources.AppResources.ProductDisplayName + StringDecoder.GetString(1375944868))), MessageKind.Information, false);
     }
 
-    public MessageBoxHelper.UpdateChoice CreateOptionalUpdateDialog()
+    public MessageBoxHelper.UpdateChoice CreateAlternateDialog()
     {
         string str = string.Format(LocalizationResources_Global.OptionalUpdateAvailable, (object)(BrandingResources.AppResources.ProductName + StringDecoder.GetString(1375944868)));
         string environmentNewLine = Environment.NewLine;

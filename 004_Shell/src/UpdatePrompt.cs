@@ -1,3 +1,4 @@
+using Shell;
 using System;
 
 /// <summary>
@@ -21,13 +22,13 @@ internal sealed class UpdatePrompt : ViewModelBase, IDeviceCatalog
         // against the offered version.
         switch (checker.Evaluate(this, updateInfo))
         {
-            case UpdateChecker.UpdateOutcome.UpdateAvailable:
+            case UpdateChecker.UpdateOutcome.Success:
                 result = InstallAction.Update;
                 break;
-            case UpdateChecker.UpdateOutcome.UpdateRequired:
+            case UpdateChecker.UpdateOutcome.Failed:
                 result = InstallAction.ForceUpdate;
                 break;
-            case UpdateChecker.UpdateOutcome.UpToDate:
+            case UpdateChecker.UpdateOutcome.Cancelled:
                 result = InstallAction.None;
                 break;
             // Any outcome not mapped above throws, so a new outcome value must get its own case
@@ -54,7 +55,7 @@ internal sealed class UpdatePrompt : ViewModelBase, IDeviceCatalog
     /// Same prompt as the update dialog with a changelog line appended, separated by the platform
     /// newline.
     /// </summary>
-    public MessageBoxHelper.UpdateChoice CreateChangelogDialog()
+    public MessageBoxHelper.UpdateChoice CreateAlternateDialog()
     {
         string productName = BrandingResources.AppResources.ProductName + StringDecoder.GetString(1375944868);
         return MessageBoxHelper.ShowUpdatePrompt(

@@ -1,0 +1,177 @@
+extern alias RemoteShell;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+using ComponentUpdate = RemoteShell::Tools.ProductUpdate.ComponentUpdate;
+using ComponentUpdateInfo = RemoteShell::ComponentUpdateInfo;
+using DownloadResult = RemoteShell::DownloadResult;
+using FileDownloader = RemoteShell::FileDownloader;
+using IDeviceCatalog = RemoteShell::IDeviceCatalog;
+using InstallAction = RemoteShell::InstallAction;
+using IntValueObject = RemoteShell::IntValueObject;
+using UpdateChecker = RemoteShell::UpdateChecker;
+using UpdateChoice = RemoteShell::MessageBoxHelper.UpdateChoice;
+using UpdateDialogBuilder = RemoteShell::UpdateDialogBuilder;
+using UpdatePrompt = RemoteShell::UpdatePrompt;
+using ValuePair = RemoteShell::ValuePair;
+using WebSocketServer = RemoteShell::WebSocketServer;
+using ZENSATIAVersion = ZENSATIA.Common.ZENSATIAVersion;
+
+namespace Program.Tests;
+
+// 004_Shell [12 of 15]: VNC bridge, update check and download, cloud connection.
+public class CloudAndUpdateTests
+{
+    [Fact]
+    public async Task WebSocketBytesReachTheTcpServerThroughTheBridgeAndComeBack()
+    {
+        var echo = new TcpListener(IPAddress.Loopback, 0);
+        echo.Start();
+        _ = Task.Run(async () =>
+        {
+            using var client = await echo.AcceptTcpClientAsync();
+            var stream = client.GetStream();
+            var buffer = new byte[4096];
+            int read;
+            while ((read = await stream.ReadAsync(buffer)) > 0)
+                await stream.WriteAsync(buffer.AsMemory(0, read));
+        });
+
+        var bridge = new WebSocketServer("127.0.0.1", ((IPEndPoint)echo.LocalEndpoint).Port);
+        _ = bridge.RunAsync();
+        try
+        {
+            using var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri($"ws://localhost:{bridge.Port}/"), CancellationToken.None);
+            byte[] sent = { 1, 2, 3, 250, 0, 42 };
+            await socket.SendAsync(sent, WebSocketMessageType.Binary, true, CancellationToken.None);
+
+            var received = new List<byte>();
+            var buffer = new byte[1024];
+            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            while (received.Count < sent.Length)
+            {
+                var result = await socket.ReceiveAsync(buffer, timeout.Token);
+                received.AddRange(buffer[..result.Count]);
+            }
+
+            Assert.Equal(sent, received.ToArray());
+        }
+        finally
+        {
+            bridge.Stop();
+            echo.Stop();
+        }
+    }
+
+    [Fact]
+    public async Task FileDownloaderWritesTheServedFileWithProgressAndThrowsForAMissingFile()
+    {
+        byte[] content = new byte[50_000];
+        new Random(7).NextBytes(content);
+        using var server = new FileServer(content);
+        string target = Path.Combine(Path.GetTempPath(), "h012-" + Guid.NewGuid() + ".zip");
+        var progress = new List<int>();
+        try
+        {
+            using var downloader = new FileDownloader();
+            DownloadResult result = await downloader.DownloadAsync(new ValuePair(server.Url + "DownloadTools.zip", target), p => progress.Add(p.GetValue()), CancellationToken.None);
+
+            Assert.Equal(DownloadResult.Done, result);
+            Assert.Equal(content, File.ReadAllBytes(target));
+            Assert.Equal(100, progress[^1]);
+            Assert.True(progress.Count > 1);
+
+            // A missing file: the status error reaches the caller (UpdateDownloadWindow), whose
+            // result then stays at its default, Failed.
+            await Assert.ThrowsAsync<HttpRequestException>(() => downloader.DownloadAsync(new ValuePair(server.Url + "missing.zip", target), _ => { }, CancellationToken.None));
+            Assert.Equal(DownloadResult.Failed, default(DownloadResult));
+        }
+        finally
+        {
+            File.Delete(target);
+        }
+    }
+
+    [Fact]
+    public void EvaluateOutcomesFollowTheChoiceAndTheCallersMapThem()
+    {
+        var checker = new UpdateChecker();
+        ComponentUpdateInfo Info(string? url) => new(new ComponentUpdate { URL = url, Version = new ZENSATIAVersion(2, 0, 0, 0) }, new ZENSATIAVersion(1, 0, 0, 0));
+
+        Assert.Equal(UpdateChecker.UpdateOutcome.Cancelled, checker.Evaluate(new Catalog(UpdateChoice.Cancel), Info("http://127.0.0.1/setup")));
+        Assert.Equal(UpdateChecker.UpdateOutcome.Postponed, checker.Evaluate(new Catalog(UpdateChoice.Continue), Info("http://127.0.0.1/setup")));
+        // Update chosen, but the address is no http(s) address: nothing is started.
+        Assert.Equal(UpdateChecker.UpdateOutcome.Failed, checker.Evaluate(new Catalog(UpdateChoice.Update), Info("ftp://127.0.0.1/setup")));
+
+        // No download address known (URL unset): Evaluate fails before any dialog, and each caller
+        // takes its Failed branch.
+        Assert.Equal(InstallAction.ForceUpdate, new UpdatePrompt(Info(null)).ResolveUpdateAction());
+        Assert.Equal(InstallAction.InstallMandatory, new UpdateDialogBuilder(Info(null)).GetInstallAction());
+    }
+
+    private sealed class Catalog(UpdateChoice choice) : IDeviceCatalog
+    {
+        public UpdateChoice CreateUpdateDialog() => choice;
+
+        public UpdateChoice CreateAlternateDialog() => choice;
+    }
+
+    /// <summary>Serves one file at /DownloadTools.zip on 127.0.0.1; anything else is 404.</summary>
+    private sealed class FileServer : IDisposable
+    {
+        private readonly HttpListener listener = new();
+
+        public FileServer(byte[] content)
+        {
+            int port = FreePort();
+            Url = $"http://127.0.0.1:{port}/";
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = await listener.GetContextAsync(); } catch { return; }
+                    if (context.Request.Url!.AbsolutePath == "/DownloadTools.zip")
+                    {
+                        context.Response.ContentLength64 = content.Length;
+                        for (int offset = 0; offset < content.Length; offset += 8192)
+                        {
+                            await context.Response.OutputStream.WriteAsync(content.AsMemory(offset, Math.Min(8192, content.Length - offset)));
+                            await context.Response.OutputStream.FlushAsync();
+                        }
+                    }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public string Url { get; }
+
+        public void Dispose() => listener.Close();
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+    }
+}
