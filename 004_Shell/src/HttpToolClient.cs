@@ -6,11 +6,11 @@ using System.Runtime.InteropServices;
 /// Sends requests through native functions in Tools0.dll, which return a success flag along with
 /// the status code and the response body.
 /// </summary>
-internal sealed class HttpToolClient : IRequestClient
+internal sealed partial class HttpToolClient : IRequestClient
 {
-    private readonly string user;
+    private readonly string apiAddress;
     
-    private readonly string password;
+    private readonly string clientId;
     
     private readonly ISessionFactory3 sessionFactory;
 
@@ -50,13 +50,13 @@ internal sealed class HttpToolClient : IRequestClient
     /// <summary>
     /// HttpOpen class -constructor
     /// </summary>
-    /// <param name="user"></param>
-    /// <param name="password"></param>
+    /// <param name="apiAddress"></param>
+    /// <param name="clientId"></param>
     /// <param name="sessionFactory"></param>
-    public HttpToolClient(string user, string password, ISessionFactory3 sessionFactory)
+    public HttpToolClient(string apiAddress, string clientId, ISessionFactory3 sessionFactory)
     {
-        this.user = user;
-        this.password = password;
+        this.apiAddress = apiAddress;
+        this.clientId = clientId;
         this.sessionFactory = sessionFactory;
     }
 

@@ -10,10 +10,13 @@ using System.Net.WebSockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
+using CloudStandIn;
 using ComponentUpdate = RemoteShell::Tools.ProductUpdate.ComponentUpdate;
 using ComponentUpdateInfo = RemoteShell::ComponentUpdateInfo;
+using DefaultConnectionSettings = RemoteShell::DefaultConnectionSettings;
 using DownloadResult = RemoteShell::DownloadResult;
 using FileDownloader = RemoteShell::FileDownloader;
+using HttpToolClient = RemoteShell::HttpToolClient;
 using IDeviceCatalog = RemoteShell::IDeviceCatalog;
 using InstallAction = RemoteShell::InstallAction;
 using IntValueObject = RemoteShell::IntValueObject;
@@ -21,6 +24,7 @@ using UpdateChecker = RemoteShell::UpdateChecker;
 using UpdateChoice = RemoteShell::MessageBoxHelper.UpdateChoice;
 using UpdateDialogBuilder = RemoteShell::UpdateDialogBuilder;
 using UpdatePrompt = RemoteShell::UpdatePrompt;
+using ServiceHolder = RemoteShell::ServiceHolder;
 using ValuePair = RemoteShell::ValuePair;
 using WebSocketServer = RemoteShell::WebSocketServer;
 using ZENSATIAVersion = ZENSATIA.Common.ZENSATIAVersion;
@@ -30,6 +34,32 @@ namespace Program.Tests;
 // 004_Shell [12 of 15]: VNC bridge, update check and download, cloud connection.
 public class CloudAndUpdateTests
 {
+    [Fact]
+    public void TheUserComesFromTheManagementApiThroughTheNativeHttpCall()
+    {
+        UseTempSettingsFolder();
+        using var api = new ManagementApi();
+        api.Clients["client-7"] = true;
+        api.Users["target-1"] = new StandInUser { Username = "operator", Email = "op@example.invalid" };
+
+        var holder = new ServiceHolder(new HttpToolClient(api.Url, "client-7", new DefaultConnectionSettings()));
+        var user = holder.GetUser("target-1");
+
+        Assert.Equal("operator", user.Username);
+        Assert.Equal(api.Users["target-1"].Id, user.Id);
+        // Unknown user, unknown client: no user (the caller retries, then reports it).
+        Assert.Null(holder.GetUser("nobody"));
+        Assert.Null(new ServiceHolder(new HttpToolClient(api.Url, "stranger", new DefaultConnectionSettings())).GetUser("target-1"));
+    }
+
+    // ConfigStore (read for the proxy) is a singleton under XDG_DATA_HOME: a temp folder, as in
+    // RemoteClientBaseTests.
+    private static void UseTempSettingsFolder()
+    {
+        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
+    }
+
     [Fact]
     public async Task WebSocketBytesReachTheTcpServerThroughTheBridgeAndComeBack()
     {

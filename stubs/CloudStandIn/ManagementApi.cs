@@ -1,0 +1,89 @@
+// Stand-in for the management web API that 004_Shell's HttpToolClient calls (through the native
+// Tools0.dll, whose stand-in is stubs/Tools0): an HTTP server on 127.0.0.1 that answers from its
+// own state. GET api/users/{id} answers the user with that id as JSON when the Authorization header
+// carries a registered client id (401 otherwise, 404 for an unknown user).
+using System;
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+
+namespace CloudStandIn
+{
+    public sealed class StandInUser
+    {
+        public Guid Id { get; set; } = Guid.NewGuid();
+        public string Username { get; set; } = string.Empty;
+        public string Email { get; set; } = string.Empty;
+        public string Firstname { get; set; } = string.Empty;
+        public string Lastname { get; set; } = string.Empty;
+        public string FullName { get; set; } = string.Empty;
+    }
+
+    public sealed class ManagementApi : IDisposable
+    {
+        private readonly HttpListener listener = new();
+
+        public ManagementApi(int port = 0)
+        {
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+
+            Url = $"http://127.0.0.1:{port}/";
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            _ = Task.Run(ServeAsync);
+        }
+
+        public string Url { get; }
+
+        /// <summary>Users by the id the client asks for.</summary>
+        public ConcurrentDictionary<string, StandInUser> Users { get; } = new();
+
+        /// <summary>Client ids allowed to call the API.</summary>
+        public ConcurrentDictionary<string, bool> Clients { get; } = new();
+
+        private async Task ServeAsync()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+
+                string path = context.Request.Url!.AbsolutePath.Trim('/');
+                string? client = context.Request.Headers["Authorization"];
+                int status;
+                string body = string.Empty;
+                if (client == null || !Clients.ContainsKey(client))
+                    status = 401;
+                else if (context.Request.HttpMethod == "GET" && path.StartsWith("api/users/") && Users.TryGetValue(path["api/users/".Length..], out var user))
+                    (status, body) = (200, JsonSerializer.Serialize(user));
+                else
+                    status = 404;
+
+                byte[] bytes = Encoding.UTF8.GetBytes(body);
+                context.Response.StatusCode = status;
+                context.Response.ContentType = "application/json";
+                context.Response.ContentLength64 = bytes.Length;
+                await context.Response.OutputStream.WriteAsync(bytes);
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose() => listener.Close();
+    }
+}
