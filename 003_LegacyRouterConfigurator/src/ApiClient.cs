@@ -13,6 +13,7 @@ public enum ResponseStatus
     Ok,
     NoContent,
     Unauthorized,
+    Forbidden,
     Error,
     ConnectionFailed,
 }
@@ -71,6 +72,7 @@ internal sealed partial class ApiClient : IApiClient, ILoginObserver
             using HttpResponseMessage response = http.Send(request);
             if (response.StatusCode == HttpStatusCode.NoContent) return new ApiResponse<T> { Status = ResponseStatus.NoContent };
             if (response.StatusCode == HttpStatusCode.Unauthorized) return new ApiResponse<T> { Status = ResponseStatus.Unauthorized };
+            if (response.StatusCode == HttpStatusCode.Forbidden) return new ApiResponse<T> { Status = ResponseStatus.Forbidden };
             if (!response.IsSuccessStatusCode) return new ApiResponse<T> { Status = ResponseStatus.Error };
             string text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
             return new ApiResponse<T> { Status = ResponseStatus.Ok, Data = JsonConvert.DeserializeObject<T>(text) };

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Configurator;
+using AppContext = Configurator.AppContext;
 using LegacyRouterConfigurator.APIClient;
 using LegacyRouterConfigurator.Login;
 

@@ -37,4 +37,7 @@ internal sealed class Notifier
         Directory.CreateDirectory(directory);
         store.Save();
     }
+
+    /// <summary>Records a state the application reports (e.g. the sign-in mode) among the settings.</summary>
+    public void Publish(string key, string value) => SetSetting(key, value);
 }

@@ -4,12 +4,17 @@ using System.Windows.Controls;
 namespace Configurator
 {
     /// <summary>
-    /// Sign-in with a password (MainWindow.LoginLink). Its view model, LoginViewModel over
-    /// AppContext.Session, comes with the sign-in work ([15 of 15]).
+    /// Sign-in with a password (MainWindow.LoginLink), over the session's LoginViewModel.
     /// </summary>
     public partial class LoginPage : Page
     {
-        public LoginPage() => InitializeComponent();
+        public LoginPage()
+        {
+            InitializeComponent();
+            DataContext = LoginViewModel.Shared;
+        }
+
+        private void OnExternalSignIn(object sender, RoutedEventArgs e) => LoginViewModel.Shared.SwitchLoginMode(false);
 
         private void OnPasswordChanged(object sender, RoutedEventArgs e) => AppContext.Session.UserPassword = Password.Password;
     }
