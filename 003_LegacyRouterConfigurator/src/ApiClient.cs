@@ -1,7 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Http;
+using System.IO;
 using System.Net.Http.Headers;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 using LegacyRouterConfigurator.Login;
@@ -39,14 +42,15 @@ internal sealed partial class ApiClient : IApiClient, ILoginObserver
     private readonly HttpClient http;
     private readonly string certificateDir;
     private readonly ClientOptions options;
+    private Uri baseAddress;
 
     public ApiClient(string certificateDir, string webApiUrl, ClientOptions options)
     {
         this.certificateDir = certificateDir;
         this.options = options;
         // A URL that is not absolute leaves the client without a server: its calls then fail.
-        http = new HttpClient();
-        if (Uri.TryCreate(webApiUrl, UriKind.Absolute, out Uri baseAddress)) http.BaseAddress = baseAddress;
+        http = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = IsTrusted });
+        Uri.TryCreate(webApiUrl, UriKind.Absolute, out baseAddress);
     }
 
     public ApiResponse<T> Get<T>(string path) => Call<T>(HttpMethod.Get, path, null);
@@ -59,13 +63,19 @@ internal sealed partial class ApiClient : IApiClient, ILoginObserver
 
     public void OnLoginSucceeded(JwtToken token) => http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.Token);
 
-    public void OnLoginFailed(string reason) => http.DefaultRequestHeaders.Authorization = null;
+    /// <summary>Drops the token; the settings pass the new server URL here when it changes, and later calls go there.</summary>
+    public void OnLoginFailed(string reason)
+    {
+        http.DefaultRequestHeaders.Authorization = null;
+        if (Uri.TryCreate(reason, UriKind.Absolute, out Uri newAddress)) baseAddress = newAddress;
+    }
 
     public void OnLoggedOut() => http.DefaultRequestHeaders.Authorization = null;
 
     private ApiResponse<T> Call<T>(HttpMethod method, string path, object body)
     {
-        var request = new HttpRequestMessage(method, path);
+        if (baseAddress == null) return new ApiResponse<T> { Status = ResponseStatus.ConnectionFailed };
+        var request = new HttpRequestMessage(method, new Uri(baseAddress, path));
         if (body != null) request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
         try
         {
@@ -81,5 +91,17 @@ internal sealed partial class ApiClient : IApiClient, ILoginObserver
         {
             return new ApiResponse<T> { Status = ResponseStatus.ConnectionFailed };
         }
+    }
+
+    /// <summary>A server certificate is trusted as usual, or when it chains to the CA imported into the certificate folder.</summary>
+    private bool IsTrusted(HttpRequestMessage request, X509Certificate2 certificate, X509Chain chain, SslPolicyErrors errors)
+    {
+        string caFile = Path.Combine(certificateDir, Configurator.AppContext.CaBundleFilename);
+        if (errors != SslPolicyErrors.RemoteCertificateChainErrors || !File.Exists(caFile)) return errors == SslPolicyErrors.None;
+        using var custom = new X509Chain();
+        custom.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+        custom.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+        custom.ChainPolicy.CustomTrustStore.Add(X509CertificateLoader.LoadCertificateFromFile(caFile));
+        return custom.Build(certificate);
     }
 }

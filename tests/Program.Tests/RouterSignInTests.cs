@@ -28,7 +28,11 @@ public class RouterSignInTests : IAsyncLifetime
     {
         AppPaths.DataDirectory = dataDirectory;
         server = await ManagementApiStandIn.ManagementApiStandIn.StartAsync();
-        Configurator.AppContext.Session = settings = new SettingsViewModel { WebApiUrl = server.Url, Domain = server.Domain, UserName = server.Username };
+        Configurator.AppContext.Session = settings = new SettingsViewModel();
+        // As in the program, the client exists (the router page made it) before the URL is set.
+        settings.GetApiClient();
+        settings.WebApiUrl = server.Url;
+        (settings.Domain, settings.UserName) = (server.Domain, server.Username);
         settings.UserPassword = server.Password;
     }
 
