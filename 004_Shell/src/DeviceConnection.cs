@@ -405,6 +405,8 @@ public sealed class ContentMessage : IMessage<ContentMessage>, IMessage, IEquata
 
 internal sealed class ConnectingState : HandlerBase
 {
+    public ConnectingState(SerialPortConnection owner) : base(owner) { }
+
     public override void OnBegin()
     {
         Owner.ExecuteOnUIThread();

@@ -6,9 +6,9 @@ internal sealed class EditionInfo
 {
     private string description;
 
-    private Shell.ActivationStatus encapsulation;
+    private App.AudioDevices.DataPortMode encapsulation;
 
-    public EditionInfo(string description, Shell.ActivationStatus encapsulation)
+    public EditionInfo(string description, App.AudioDevices.DataPortMode encapsulation)
     {
         this.description = description;
         this.encapsulation = encapsulation;
@@ -22,7 +22,7 @@ internal sealed class EditionInfo
         }
     }
 
-    public Shell.ActivationStatus Encapsulation
+    public App.AudioDevices.DataPortMode Encapsulation
     {
         get
         {

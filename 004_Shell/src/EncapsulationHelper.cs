@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using ZENSATIA.Common;
+using Encapsulation = App.AudioDevices.DataPortMode;
 
 using LocalizationResources;
 

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 /// <summary>
 /// Two records match when port number and both endpoint strings are equal; both arguments must be
 /// non-null.

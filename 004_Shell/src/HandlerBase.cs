@@ -7,6 +7,9 @@ internal class HandlerBase
 
     public HandlerBase(SerialPortConnection owner) => Owner = owner;
 
+    public virtual void Connect()
+    { }
+
     public virtual void OnBegin()
     { }
 
@@ -26,5 +29,9 @@ internal class HandlerBase
     { }
 
     public virtual void OnComplete()
+    { }
+
+    /// <summary>The device accepted the port configuration request.</summary>
+    public virtual void OnAccepted()
     { }
 }

@@ -328,7 +328,7 @@ internal struct JobRecord
 internal struct ProfileHolder
 {
     [Length(0)]
-    public List<ItemRecord> Items;
+    public List<ItemRecord> Sessions;
     [Length(1)]
     public ConnectionStatus Status;
 }
@@ -359,7 +359,7 @@ internal struct ClientInfo2
 internal struct ServiceHolder2
 {
     [Length(0)]
-    public ServiceRecord Service;
+    public ServiceRecord Target;
 }
 
 /// <summary>
@@ -876,7 +876,7 @@ internal struct RectRecord
     [Length(3)]
     public int Height;
     [Length(4)]
-    public byte[] Pixels;
+    public byte[] Data;
 }
 
 [WireFormat]
@@ -1369,7 +1369,7 @@ internal struct SizeRecord
 }
 
 [WireFormat]
-internal struct OptionFlags
+internal partial struct OptionFlags
 {
     [Length(0)]
     public bool IsEnabled;
@@ -1629,14 +1629,20 @@ internal struct ChannelRecord
 }
 
 [WireFormat]
-internal struct ServiceRecord
+internal sealed class ServiceRecord
 {
     [Length(0)]
-    public KeyValueEntry Entry;
+    public KeyValueEntry PortKey;
     [Length(1)]
-    public string Name;
+    public string Manufacturer;
     [Length(2)]
-    public int Port;
+    public int PortNumber;
+    [Length(3)]
+    public int DeviceType;
+    [Length(4)]
+    public UsbId UsbId;
+    [Length(5)]
+    public UsbEndpoint Endpoint;
 }
 
 [WireFormat]
@@ -1652,13 +1658,13 @@ internal struct PathPair
 internal struct ItemRecord
 {
     [Length(0)]
-    public int Id;
+    public int SessionID;
     [Length(1)]
-    public string Name;
+    public string SessionName;
     [Length(2)]
-    public string Description;
+    public string Username;
     [Length(3)]
-    public bool IsEnabled;
+    public bool Active;
     [Length(4)]
     public bool IsDefault;
 }

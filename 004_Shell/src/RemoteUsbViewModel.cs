@@ -8,6 +8,8 @@ using System.Windows;
 using System.Windows.Input;
 using LocalizationResources;
 using Shell;
+using UsbDeviceType = USBType;
+using UsbMountState = App.AudioDevices.MountState;
 
 internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisposable, IUsbHost
 {
@@ -80,7 +82,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         }
     }
 
-    public bool IsUECSupportedForOS => PlatformInfo.IsWindows8OrLater();
+    public bool IsUECSupportedForOS => PlatformHelper.IsWindows8OrNewer();
 
     public bool ShowConnectionFlow => RemoteUSBDevices.Any(e => e.Status == UsbMountState.Mounted);
 
@@ -132,7 +134,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
     {
         // The device is looked up by the same key as ChangeUSBMountStatus(ServiceRecord, ...). If
         // the list was rebuilt without it, the user sees the mount error and nothing is opened.
-        var device = RemoteUSBDevices.FirstOrDefault(d => d.USBPortInfo.GetDeviceId() == e.PortKey.DeviceId && d.USBPortInfo.GetBusNumber() == e.PortKey.BusNumber
+        var device = RemoteUSBDevices.FirstOrDefault(d => d.USBPortInfo.GetPrefix() == e.PortKey.DeviceId && d.USBPortInfo.GetSuffix() == e.PortKey.BusNumber
                                             && (int)d.Type == e.DeviceType);
         if (device == null)
         {
@@ -208,7 +210,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         // Devices are matched on device id, bus number and device type together. A record that
         // matches no listed device is logged and ignored, so a response for a device already
         // dropped from the list leaves every status unchanged.
-        var device = RemoteUSBDevices.FirstOrDefault(d => d.USBPortInfo.GetDeviceId() == usbKey.PortKey.DeviceId && d.USBPortInfo.GetBusNumber() == usbKey.PortKey.BusNumber
+        var device = RemoteUSBDevices.FirstOrDefault(d => d.USBPortInfo.GetPrefix() == usbKey.PortKey.DeviceId && d.USBPortInfo.GetSuffix() == usbKey.PortKey.BusNumber
                                             && (int)d.Type == usbKey.DeviceType);
         if (device == null)
         {
@@ -403,7 +405,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         var machineID = Device.DeviceID;
         // On a non-local connection, a message is handled only when its header machine id matches
         // this session's DeviceID. A null DeviceID drops every such message.
-        if (!Device.PlatformContext.GetLocalConnexionInfo().IsLocalConnection && (machineID is null || !PlatformInfo.BytesEqual(mh.Header.MachineId, machineID)))
+        if (!Device.PlatformContext.GetLocalConnexionInfo().IsLocalConnection && (machineID is null || !PlatformHelper.BytesEqual(mh.Header.MachineId, machineID)))
         {
             return;
         }

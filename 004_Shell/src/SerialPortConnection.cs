@@ -5,8 +5,10 @@ using System.Linq;
 using System.Threading;
 using Serilog;
 using Shell;
+using EncapsulationMode = App.AudioDevices.DataPortMode;
+using FlowControl = App.AudioDevices.FlowControl;
 
-internal sealed class SerialPortConnection : SerialConnectionViewModel
+internal sealed partial class SerialPortConnection : SerialConnectionViewModel
 {
     private IList<EditionInfo> _encapsulationTypes;
 
@@ -302,7 +304,7 @@ internal sealed class SerialPortConnection : SerialConnectionViewModel
     /// Every call into the current handler is made under the state lock, so transitions cannot
     /// interleave with the setup worker or disposal.
     /// </summary>
-    public override void Connect()
+    public override void SendConnectingMessage()
     {
         lock (_stateLocker)
         {
@@ -379,7 +381,7 @@ internal sealed class SerialPortConnection : SerialConnectionViewModel
     {
         Log.Information(StringDecoder.GetString(1375954345) + PhysicalPort + StringDecoder.GetString(1375954012));
 
-        device.SendCommand(
+        device.Send(
             ChannelEvent.SerialPortConfig,
             new UserSettings()
             {
@@ -407,7 +409,7 @@ internal sealed class SerialPortConnection : SerialConnectionViewModel
     {
         Log.Information(StringDecoder.GetString(1375954018) + PhysicalPort);
 
-        device.SendCommand(
+        device.Send(
             ChannelEvent.SerialPortConfig,
             new UserSettings()
             {

@@ -2,6 +2,8 @@
 /// Every transition, whether begun, completed or cancelled, ends in a fresh StateTransition.
 /// </summary>
 internal sealed class TransitionHandler : HandlerBase {
+    public TransitionHandler(SerialPortConnection owner) : base(owner) { }
+
     public override void OnBegin() => Owner.CurrentState = new StateTransition(Owner);
 
     public override void OnComplete() {

@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Threading;
 using LocalizationResources;
 using Shell;
+using UsbMountState = App.AudioDevices.MountState;
 
 #endregion
 

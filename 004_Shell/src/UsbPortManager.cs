@@ -102,7 +102,7 @@ internal sealed class UsbPortManager
             primaryId = ExtractPrimaryId(primaryValue.ToString());
             secondaryId = ExtractSecondaryId(secondaryValue.ToString());
             // A port matches only when both its primary and secondary ids equal the item's.
-            if (primaryId == item.USBPortInfo.GetPrimaryId() && secondaryId == item.USBPortInfo.GetSecondaryId())
+            if (primaryId == item.USBPortInfo.GetPrefix() && secondaryId == item.USBPortInfo.GetSuffix())
                 return port;
 
             port++;

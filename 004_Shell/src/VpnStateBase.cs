@@ -1,5 +1,7 @@
 internal sealed class VpnStateBase : HandlerBase
 {
+    public VpnStateBase(SerialPortConnection owner) : base(owner) { }
+
     public override void OnBegin()
     {
         // Beginning always moves to the reset state.

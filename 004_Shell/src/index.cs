@@ -149,7 +149,9 @@ public sealed class NameMessage : Google.Protobuf.IMessage<NameMessage>
 	}
 }
 internal sealed class StateTransition : HandlerBase {
-	public override void __n72e31ca57cacbd68b28d0c0d() {
+    public StateTransition(SerialPortConnection owner) : base(owner) { }
+
+	public override void Connect() {
 		Owner.SendPortConfigRequest();
 		Owner.CurrentState = new ActiveChannelState(Owner);
 	}

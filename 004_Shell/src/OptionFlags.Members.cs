@@ -1,0 +1,12 @@
+/// <summary>
+/// Slot 0 of OptionFlags is the flag that turns the screen stream on or off: RemoteDisplay names it
+/// IsActive when it stops the stream.
+/// </summary>
+internal partial struct OptionFlags
+{
+    public bool IsActive
+    {
+        get => IsEnabled;
+        set => IsEnabled = value;
+    }
+}

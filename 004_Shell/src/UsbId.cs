@@ -1,0 +1,9 @@
+/// <summary>A USB device's vendor and product id.</summary>
+[WireFormat]
+internal struct UsbId
+{
+    [Length(0)]
+    public int Vid;
+    [Length(1)]
+    public int Pid;
+}
