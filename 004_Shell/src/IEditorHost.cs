@@ -4,7 +4,7 @@ using System.Windows.Input;
 /// The context, view and content come back typed as object, so callers have to cast them to the
 /// concrete types.
 /// </summary>
-internal interface IEditorHost
+internal partial interface IEditorHost
 {
     object GetContext();
     void SetContext(object context);

@@ -52,7 +52,7 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
     private int _displayHeight;
     private int _displayDepthBytes;
     private RelayCommand2? _screenshotCommand;
-    private DeviceInfo.SessionInfo? _currentSession;
+    private Tools.DeviceInfo.SessionInfo? _currentSession;
     private int _updateEventsCount;
     private DisplayMode? _currentDisplayMode;
     private bool _firstFrame = true;
@@ -175,11 +175,11 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
     {
         while (true)
         {
-            if (PlatformInfo.GetTickCount() - this._statsStartTick >= 5000)
+            if (PlatformHelper.GetTickCount() - this._statsStartTick >= 5000)
             {
                 if (this._statsFrameCount > 0)
                 {
-                    var seconds = (PlatformInfo.GetTickCount() - this._statsStartTick) / 1000.0;
+                    var seconds = (PlatformHelper.GetTickCount() - this._statsStartTick) / 1000.0;
                     var statsSummary = string.Create(
                                        CultureInfo.InvariantCulture,
                                        $"Screen output stats: {this._statsFrameCount / seconds:0.0} frames/s, " +
@@ -193,7 +193,7 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
                 }
 
                 this.ResetStats();
-                this._statsStartTick = PlatformInfo.GetTickCount();
+                this._statsStartTick = PlatformHelper.GetTickCount();
             }
 
             Thread.Sleep(100);
@@ -266,7 +266,7 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
                     IsSharing = false,
                 };
 
-                this._deviceSession.SendMessage(ChannelEvent.ScreenSharingRequest, message, SendOptions.None);
+                this._deviceSession.Send(ChannelEvent.ScreenSharingRequest, message, SendOptions.None);
             }
             else
             {
@@ -275,7 +275,7 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
                     IsActive = false,
                 };
 
-                this._deviceSession.SendMessage(ChannelEvent.MultiSessionUpdate, message, SendOptions.None);
+                this._deviceSession.Send(ChannelEvent.MultiSessionUpdate, message, SendOptions.None);
             }
 
             AppBootstrapper.MainWindow.Dispatcher.Invoke(() => this.DisposeScreenSharing());
@@ -560,7 +560,7 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
         this._currentDisplayMode = displayMode;
     }
 
-    private static bool IsRDPSession(DeviceInfo.SessionInfo session)
+    private static bool IsRDPSession(Tools.DeviceInfo.SessionInfo session)
     {
         return session.SessionName.Contains("Microsoft-RDP", StringComparison.InvariantCultureIgnoreCase);
     }
@@ -667,7 +667,7 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
             }
             else
             {
-                var d = new DeviceInfo.SessionInfo(s);
+                var d = new Tools.DeviceInfo.SessionInfo(s);
                 this._deviceSession.DeviceInfo.AddDesktopSession(d);
             }
 

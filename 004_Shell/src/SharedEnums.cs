@@ -44,6 +44,11 @@ internal enum ChannelEvent
     SerialPortConfig,
     ConfigureAdapter,
     FirewallRules,
+    ScreenUpdate,
+    ScreenRectUpdate,
+    ScreenDisplayChanged,
+    ScreenResolutionChanged,
+    SessionListResponse,
 }
 
 /// <summary>How a frame is sent: at once, or queued behind the frames before it.</summary>
