@@ -7,9 +7,9 @@ using System.Collections.Generic;
 /// </summary>
 sealed class EndpointComparer : IEqualityComparer<ServiceRecord>
 {
-    public Boolean Equals(ServiceRecord? c1, ServiceRecord? c2)
+    public Boolean Equals(ServiceRecord c1, ServiceRecord c2)
     {
-        return c1!.PortNumber == c2!.PortNumber &&
+        return c1.PortNumber == c2.PortNumber &&
             c1.Endpoint.Remote1 == c2.Endpoint.Remote1 &&
             c1.Endpoint.Remote2 == c2.Endpoint.Remote2;
     }

@@ -1632,7 +1632,7 @@ internal struct ChannelRecord
 internal sealed class ServiceRecord
 {
     [Length(0)]
-    public KeyValueEntry PortKey;
+    public KeyValueEntry Endpoint;
     [Length(1)]
     public string Manufacturer;
     [Length(2)]
@@ -1641,8 +1641,6 @@ internal sealed class ServiceRecord
     public int DeviceType;
     [Length(4)]
     public UsbId UsbId;
-    [Length(5)]
-    public UsbEndpoint Endpoint;
 }
 
 [WireFormat]

@@ -84,9 +84,9 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
     public bool IsUECSupportedForOS => PlatformHelper.IsWindows8OrNewer();
 
-    public bool ShowConnectionFlow => RemoteUSBDevices.Any(e => e.Status == UsbMountState.Mounted);
+    public bool ShowConnectionFlow => RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounted);
 
-    public string OverallStatusDisplay => RemoteUSBDevices.Any(e => e.Status == UsbMountState.Mounted) ?
+    public string OverallStatusDisplay => RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounted) ?
                                         LocalizationResources_DeviceConnection.USBStatus_Mounted :
                                         LocalizationResources_DeviceConnection.USBStatus_Unmounted;
 
@@ -95,8 +95,8 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
     /// flag.
     /// </summary>
     public bool MountUnmountEnumerateAvailable =>
-        !(RemoteUSBDevices.Any(e => e.Status == UsbMountState.Mounting) ||
-          RemoteUSBDevices.Any(e => e.Status == UsbMountState.Unmounting));
+        !(RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounting) ||
+          RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Unmounting));
 
     // ===============================
     // Basic session logic
@@ -123,7 +123,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
     bool GetUnmountingMaxDeviceRestrictions()
     {
-        var availableDevices = RemoteUSBDevices.Where(e => e.Status == UsbMountState.Mounted).Count();
+        var availableDevices = RemoteUSBDevices.Where(e => e.Status == App.AudioDevices.MountState.Mounted).Count();
         return availableDevices >= 4;
     }
 
@@ -134,7 +134,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
     {
         // The device is looked up by the same key as ChangeUSBMountStatus(ServiceRecord, ...). If
         // the list was rebuilt without it, the user sees the mount error and nothing is opened.
-        var device = RemoteUSBDevices.FirstOrDefault(d => d.USBPortInfo.GetPrefix() == e.PortKey.DeviceId && d.USBPortInfo.GetSuffix() == e.PortKey.BusNumber
+        var device = RemoteUSBDevices.FirstOrDefault(d => d.USBPortInfo.GetPrefix() == e.Endpoint.Remote1 && d.USBPortInfo.GetSuffix() == e.Endpoint.Remote2
                                             && (int)d.Type == e.DeviceType);
         if (device == null)
         {
@@ -145,7 +145,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
         if (_usbPortManager.OpenDevice(device))
         {
-            ChangeUSBMountStatus(device, UsbMountState.Mounted);
+            ChangeUSBMountStatus(device, App.AudioDevices.MountState.Mounted);
             Serilog.Log.Logger.Information($"Mounted device: {UsbDeviceExtensions.DescribeDevice(e)}");
         }
         else
@@ -154,7 +154,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
             // sent first so the remote side stops sharing it. Only then is the item reset to
             // Unmounted and the error shown.
             RequestUnmount(device);
-            ChangeUSBMountStatus(device, UsbMountState.Unmounted);
+            ChangeUSBMountStatus(device, App.AudioDevices.MountState.Unmounted);
             ShowMountInitiationErrorMessage(e);
             Serilog.Log.Logger.Error($"Error mounting device: {UsbDeviceExtensions.DescribeDevice(e)}");
         }
@@ -176,26 +176,26 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         foreach (var device in usbDevices.Where(e => e.Type != UsbDeviceType.MassStorage))
         {
             RemoteUSBDevices.Add(device);
-            if (oldDevices.Any(e => e.Status == UsbMountState.Unmounting && e.Equals(device)))
+            if (oldDevices.Any(e => e.Status == App.AudioDevices.MountState.Unmounting && e.Equals(device)))
             {
-                ChangeUSBMountStatus(device, UsbMountState.Unmounting);
+                ChangeUSBMountStatus(device, App.AudioDevices.MountState.Unmounting);
             }
 
             // The three checks are independent. If the snapshot holds equal items in several
             // states, the last matching check (Mounted) wins.
-            if (oldDevices.Any(e => e.Status == UsbMountState.Mounting && e.Equals(device)))
+            if (oldDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounting && e.Equals(device)))
             {
-                ChangeUSBMountStatus(device, UsbMountState.Mounting);
+                ChangeUSBMountStatus(device, App.AudioDevices.MountState.Mounting);
             }
 
-            if (oldDevices.Any(e => e.Status == UsbMountState.Mounted && e.Equals(device)))
+            if (oldDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounted && e.Equals(device)))
             {
-                ChangeUSBMountStatus(device, UsbMountState.Mounted);
+                ChangeUSBMountStatus(device, App.AudioDevices.MountState.Mounted);
             }
         }
     }
 
-    private void ChangeUSBMountStatus(UsbPortItem device, UsbMountState status)
+    private void ChangeUSBMountStatus(UsbPortItem device, App.AudioDevices.MountState status)
     {
         device.Status = status;
 
@@ -205,12 +205,12 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         RaisePropertyChanged(nameof(MountUnmountEnumerateAvailable));
     }
 
-    private void ChangeUSBMountStatus(ServiceRecord usbKey, UsbMountState status)
+    private void ChangeUSBMountStatus(ServiceRecord usbKey, App.AudioDevices.MountState status)
     {
         // Devices are matched on device id, bus number and device type together. A record that
         // matches no listed device is logged and ignored, so a response for a device already
         // dropped from the list leaves every status unchanged.
-        var device = RemoteUSBDevices.FirstOrDefault(d => d.USBPortInfo.GetPrefix() == usbKey.PortKey.DeviceId && d.USBPortInfo.GetSuffix() == usbKey.PortKey.BusNumber
+        var device = RemoteUSBDevices.FirstOrDefault(d => d.USBPortInfo.GetPrefix() == usbKey.Endpoint.Remote1 && d.USBPortInfo.GetSuffix() == usbKey.Endpoint.Remote2
                                             && (int)d.Type == usbKey.DeviceType);
         if (device == null)
         {
@@ -272,11 +272,11 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         var status = SelectedDevice.Status;
         switch (status)
         {
-            case UsbMountState.NotAvailable:
+            case App.AudioDevices.MountState.NotAvailable:
                 Serilog.Log.Logger.Information($"Device is not currently available: {SelectedDevice}");
                 break;
 
-            case UsbMountState.Unmounted:
+            case App.AudioDevices.MountState.Unmounted:
                 // The limit is four mounted devices. With four already Mounted, a fifth request is
                 // refused. Items still in Mounting do not count toward the limit.
                 if (GetUnmountingMaxDeviceRestrictions())
@@ -288,7 +288,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
                 // For a Linux session, a second device with the same name as one already mounted
                 // is refused and the user is warned.
-                if (Device.DeviceInfo.IsLinux && RemoteUSBDevices.Any(e => e.Status == UsbMountState.Mounted && e.Name == SelectedDevice.Name))
+                if (Device.DeviceInfo.IsLinux && RemoteUSBDevices.Any(e => e.Status == App.AudioDevices.MountState.Mounted && e.Name == SelectedDevice.Name))
                 {
                     Serilog.Log.Logger.Information($"Device is unmounted & this is Linux VPN server: {SelectedDevice}");
                     ShowDuplicateName(SelectedDevice);
@@ -296,13 +296,13 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
                 }
 
                 // Update the device status immediately
-                ChangeUSBMountStatus(SelectedDevice, UsbMountState.Mounting);
+                ChangeUSBMountStatus(SelectedDevice, App.AudioDevices.MountState.Mounting);
                 MountDevice(SelectedDevice);
                 break;
 
-            case UsbMountState.Mounted:
+            case App.AudioDevices.MountState.Mounted:
                 // Update the device status immediately
-                ChangeUSBMountStatus(SelectedDevice, UsbMountState.Unmounting);
+                ChangeUSBMountStatus(SelectedDevice, App.AudioDevices.MountState.Unmounting);
                 // The release and the remote unmount request run off the UI thread. The status has
                 // already been set to Unmounting so the UI locks other actions meanwhile.
                 Task.Factory.StartNew(device => DisconnectAndUnmount(device as UsbPortItem), SelectedDevice);
@@ -388,7 +388,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
         // ToList fixes the set first, so a list rebuild during the loop does not change which
         // devices are detached.
-        mountedDevices.ForEach(c => ChangeUSBMountStatus(c, UsbMountState.Unmounting));
+        mountedDevices.ForEach(c => ChangeUSBMountStatus(c, App.AudioDevices.MountState.Unmounting));
         mountedDevices.ForEach(DisconnectAndUnmount);
     }
 

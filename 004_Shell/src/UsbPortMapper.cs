@@ -5,14 +5,14 @@ internal static class UsbPortMapper
 {
     public static UsbPortItem ToPortItem(ServiceRecord record)
     {
-        return new UsbPortItem(new LabelPair(record.PortKey.DeviceId, record.PortKey.BusNumber), record.Manufacturer, UsbMountState.Unmounted, (USBType)record.DeviceType);
+        return new UsbPortItem(new LabelPair(record.Endpoint.Remote1, record.Endpoint.Remote2), record.Manufacturer, UsbMountState.Unmounted, (USBType)record.DeviceType);
     }
 
     public static ServiceRecord ToPortDescriptor(UsbPortItem item)
     {
         return new ServiceRecord
         {
-            PortKey = new KeyValueEntry { DeviceId = item.USBPortInfo.GetPrefix(), BusNumber = item.USBPortInfo.GetSuffix() },
+            Endpoint = new KeyValueEntry { Remote1 = item.USBPortInfo.GetPrefix(), Remote2 = item.USBPortInfo.GetSuffix() },
             Manufacturer = item.Name,
             DeviceType = (int)item.Type,
         };
