@@ -34,6 +34,7 @@ internal static partial class ProtoReflection
             new[] { "FirstValue", "SecondValue", "ThirdValue" }, null, null, null, null);
 
         Define(file, 5, "NameMessage", Field("name", 1, FieldDescriptorProto.Types.Type.String));
+        clrTypes[5] = new GeneratedClrTypeInfo(typeof(NameMessage), NameMessage.Parser, new[] { "Name" }, null, null, null, null);
 
         Define(file, 6, "StatusMessage3", EnumField("status", 1, ".StatusMessage3.ResultCode"));
         file.MessageType[6].EnumType.Add(Enum("ResultCode", "SUCCESS", "GENERIC_ERROR"));
@@ -63,6 +64,8 @@ internal static partial class ProtoReflection
             EnumField("status", 1, ".StatusMessage.StatusCode"),
             Field("detail", 2, FieldDescriptorProto.Types.Type.String));
         file.MessageType[19].EnumType.Add(Enum("StatusCode", "SUCCESS", "GENERIC_ERROR", "FEATURE_DISABLED"));
+        clrTypes[19] = new GeneratedClrTypeInfo(typeof(StatusMessage), StatusMessage.Parser,
+            new[] { "Status", "Detail" }, null, new[] { typeof(StatusMessage.StatusValues.StatusCode) }, null, null);
 
         JoinBuiltMessages(clrTypes);
         return FileDescriptor.FromGeneratedCode(file.ToByteArray(), Array.Empty<FileDescriptor>(),

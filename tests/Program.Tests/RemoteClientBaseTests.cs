@@ -14,6 +14,7 @@ using ConnectionCredential = RemoteShell::ConnectionCredential;
 using ItemBatch = RemoteShell::ItemBatch;
 using LabeledStrings = RemoteShell::LabeledStrings;
 using ServerListMessage = RemoteShell::ServerListMessage;
+using StatusMessage = RemoteShell::StatusMessage;
 using StringDecoder = RemoteShell::StringDecoder;
 using TextTriplet = RemoteShell::TextTriplet;
 using static RemoteShell::ConfigMappingExtensions;
@@ -39,6 +40,8 @@ public class RemoteClientBaseTests
         Assert.Equal("", parsed.Servers[1].SecondValue);
         Assert.Equal("ServerListMessage", ServerListMessage.ReflectionDescriptor.Name);
         Assert.Contains("\"firstValue\": \"10.0.0.0\"", parsed.ToString());
+        var status = new StatusMessage { Status = StatusMessage.StatusValues.StatusCode.FeatureDisabled, Detail = "vpn" };
+        Assert.Equal("{ \"status\": \"FEATURE_DISABLED\", \"detail\": \"vpn\" }", StatusMessage.Parser.ParseFrom(status.ToByteArray()).ToString());
     }
 
     [Fact]
