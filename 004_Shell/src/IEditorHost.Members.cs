@@ -1,7 +1,6 @@
 /// <summary>The session's remote feature views: the screen display and the window it shows in.</summary>
 internal partial interface IEditorHost
 {
-    void Initialize();
     void AddFeature(object feature);
     object GetFeature();
     object GetDisplay();
