@@ -1,6 +1,6 @@
 internal sealed class ActionRunner : IWorker
 {
-    public void RunAction(global::System.Action action)
+    public void Post(global::System.Action action)
     {
         if (action != null)
         {
@@ -16,7 +16,7 @@ internal sealed class ActionRunner : IWorker
         }
     }
 
-    public global::System.Threading.Tasks.Task TryRunAction(global::System.Action action)
+    public global::System.Threading.Tasks.Task RunAsync(global::System.Action action)
     {
         return global::System.Threading.Tasks.Task.Run(action);
     }

@@ -45,7 +45,7 @@ internal sealed partial class Pairing { }
 
 internal sealed partial class FileItem { }
 
-internal partial class Item3 { }
+internal partial interface Item3 { }
 
 internal sealed partial class ConnectionEventArgs : EventArgs { }
 

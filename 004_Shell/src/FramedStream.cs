@@ -5,7 +5,7 @@ using System;
 /// incoming packets from that prefix. The prefix is skipped when a cipher is present or the stream
 /// is virtual.
 /// </summary>
-internal sealed class FramedStream : QueuedSender
+internal sealed partial class FramedStream : QueuedSender, IConnection
 {
     private readonly bool _isVirtual;
 
@@ -18,8 +18,9 @@ internal sealed class FramedStream : QueuedSender
     private readonly byte[] _receiveMessage = new byte[65536];
 
     public FramedStream(
-        IConnection connection,
-        bool isVirtual = false) : base(connection)
+        System.IO.Stream connection,
+        System.Net.IPEndPoint remoteEndPoint,
+        bool isVirtual = false) : base(connection, remoteEndPoint)
     {
         _isVirtual = isVirtual;
     }
@@ -189,7 +190,7 @@ internal sealed class FramedStream : QueuedSender
                     byte[] message;
                     if (HasCipher())
                     {
-                        message = Cipher.Decode(
+                        message = Cipher.InverseTransform(
                             _receiveMessage,
                             2,
                             _messageSize);
@@ -240,10 +241,10 @@ internal sealed class FramedStream : QueuedSender
                 this,
                 new ProgressInfo()
                 {
-                    Data =
+                    Buffer =
                         (byte[])packet,
                     Offset = 0,
-                    Count =
+                    Length =
                         ((byte[])packet).Length,
                 });
         }

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
+using Shell;
 
 internal sealed partial class VpnClient : VpnConnectionBase
 {
@@ -15,7 +16,7 @@ internal sealed partial class VpnClient : VpnConnectionBase
     private Thread keepAliveThread;
     /// <summary>
     /// Tick value of the last successful keep-alive send. The keep-alive loop compares it against
-    /// PlatformInfo.GetTickCount().
+    /// PlatformHelper.GetTickCount().
     /// </summary>
     private int lastKeepAliveTick;
     private byte[] keepAlivePacket;
@@ -158,14 +159,14 @@ internal sealed partial class VpnClient : VpnConnectionBase
     {
         while (vpnStatus == VpnStatus.Started)
         {
-            if (PlatformInfo.GetTickCount() - this.lastKeepAliveTick > 5000 && vpnStatus == VpnStatus.Started)
+            if (PlatformHelper.GetTickCount() - this.lastKeepAliveTick > 5000 && vpnStatus == VpnStatus.Started)
             { // 5sec
                 // Send failures are swallowed so the loop keeps running. The tick is not updated
                 // on failure, so the next poll retries at once.
                 try
                 {
                     connection.Send(keepAlivePacket, 0, keepAlivePacket.Length);
-                    this.lastKeepAliveTick = PlatformInfo.GetTickCount();
+                    this.lastKeepAliveTick = PlatformHelper.GetTickCount();
                 }
                 catch { }
             }
@@ -410,7 +411,7 @@ internal sealed partial class VpnClient : VpnConnectionBase
     {
         if (deviceContext.TAP == 1)
         {
-            deviceContext.SendEvent(ChannelEvent.ConfigureAdapter, new Frame4()
+            deviceContext.Send(ChannelEvent.ConfigureAdapter, new Frame4()
             {
                 Id = port,
                 Kind = ConnectionKind.VirtualAdapter,
@@ -419,20 +420,20 @@ internal sealed partial class VpnClient : VpnConnectionBase
         }
         // User mode with a missing address, mask or first segment falls back to Runtime
         // assignment.
-        if (IPAssignmentMode == Devices.IpAssignmentMode.User)
+        if (IPAssignmentMode == IpAssignmentMode.User)
         {
             if (string.IsNullOrWhiteSpace(UserTapIP) || string.IsNullOrWhiteSpace(UserTapMask) || string.IsNullOrWhiteSpace(DelimitedText.GetSegmentOrDefault(UserTapIP, 0, string.Empty)))
             {
-                IPAssignmentMode = Devices.IpAssignmentMode.Runtime;
+                IPAssignmentMode = IpAssignmentMode.Runtime;
             }
         }
         switch (IPAssignmentMode)
         {
-            case Devices.IpAssignmentMode.Runtime:
+            case IpAssignmentMode.Runtime:
                 setRuntimeIpAddress();
                 break;
 
-            case Devices.IpAssignmentMode.User:
+            case IpAssignmentMode.User:
                 CurrentTapIP = UserTapIP;
                 CurrentTapMask = UserTapMask;
 
@@ -669,7 +670,7 @@ internal sealed partial class VpnClient : VpnConnectionBase
             Owner = CommandKind.SetAddressList,
             Name = vpnIPAddressesString
         };
-        deviceContext.SendEvent(ChannelEvent.ConfigureAdapter, virtualAdapterAddressRequest, SendOptions.None);
+        deviceContext.Send(ChannelEvent.ConfigureAdapter, virtualAdapterAddressRequest, SendOptions.None);
     }
 
     public override string GetAdapterId()
@@ -821,7 +822,7 @@ internal sealed partial class VpnClient : VpnConnectionBase
     private void onFramedDataReceived(object sender, ProgressInfo e)
     {
         // Inbound data whose start matches the keep-alive packet is dropped, not forwarded.
-        if (vpnStatus == VpnStatus.Started && !PlatformInfo.BytesEqual(e.Buffer, keepAlivePacket, e.Offset, 0, keepAlivePacket.Length))
+        if (vpnStatus == VpnStatus.Started && !PlatformHelper.BytesEqual(e.Buffer, keepAlivePacket, e.Offset, 0, keepAlivePacket.Length))
         {
             processPacket(e.Buffer, e.Offset, e.Length, TrafficDirection.Inbound);
         }
@@ -829,7 +830,7 @@ internal sealed partial class VpnClient : VpnConnectionBase
     private void onConnectionDataReceived(object sender, DataEventArgs2 e)
     {
         // This overload compares from the start of e.Data, not from e.Offset2.
-        if (vpnStatus == VpnStatus.Started && !PlatformInfo.BytesEqual(e.Data, keepAlivePacket, keepAlivePacket.Length))
+        if (vpnStatus == VpnStatus.Started && !PlatformHelper.BytesEqual(e.Data, keepAlivePacket, keepAlivePacket.Length))
         {
             processPacket(e.Data, e.Offset2, e.Count2, TrafficDirection.Inbound);
         }

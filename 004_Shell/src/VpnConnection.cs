@@ -31,7 +31,7 @@ internal sealed class VpnConnection : Item3, IDisposable, INotifyPropertyChanged
     /// <summary>
     /// <i>Holds the value of <see cref="IPAssignmentMode"/>.</i>
     /// </summary>
-    private Shell.IpAssignmentMode ipAssignmentMode;
+    private IpAssignmentMode ipAssignmentMode;
     /// <summary>
     /// <i>Holds the value of <see cref="IsVPNReady"/>.</i>
     /// </summary>
@@ -182,11 +182,11 @@ internal sealed class VpnConnection : Item3, IDisposable, INotifyPropertyChanged
     /// <summary>
     /// Indicates IP assignment mode. Can it be auto or some static IP/NET.
     /// </summary>
-    public Shell.IpAssignmentMode IPAssignmentMode
+    public IpAssignmentMode IPAssignmentMode
     {
         get
         {
-            Shell.IpAssignmentMode result = ipAssignmentMode;
+            IpAssignmentMode result = ipAssignmentMode;
             return result;
         }
         // The assignment mode is stored as given and has no effect on the constant connection

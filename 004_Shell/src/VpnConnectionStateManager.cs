@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Data;
 using Shell;
 
-internal abstract class VpnConnectionBase : Item3, IDisposable, INotifyPropertyChanged
+internal abstract partial class VpnConnectionBase : Item3, IDisposable, INotifyPropertyChanged
 {
     protected IDocumentHost settings;
     protected IStreamHost deviceInfo;

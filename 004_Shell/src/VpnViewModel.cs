@@ -27,8 +27,8 @@ internal sealed class VpnViewModel : INotifyPropertyChanged
     private string currentUserTapMask = string.Empty;
 
     readonly IList<AssignmentOption> ipAssignmentEntries = new List<AssignmentOption> {
-        new AssignmentOption(Shell.IpAssignmentMode.Runtime               , LocalizationResources_Global.IPAssignedByRuntime                   ),
-        new AssignmentOption(Shell.IpAssignmentMode.User                  , LocalizationResources_Global.IPAssignedByUser                      ),
+        new AssignmentOption(IpAssignmentMode.Runtime               , LocalizationResources_Global.IPAssignedByRuntime                   ),
+        new AssignmentOption(IpAssignmentMode.User                  , LocalizationResources_Global.IPAssignedByUser                      ),
     };
 
     private UserTapIPEntry? selectedUserTapIP;

@@ -1,0 +1,7 @@
+/// <summary>How a connection receives.</summary>
+[System.Flags]
+internal enum ConnectionOptions
+{
+    None = 0,
+    ContinuousReceive = 1,
+}
