@@ -6,7 +6,7 @@ using System.Threading;
 /// A VPN connection that never connects: it reports a disconnected, error-free state
 /// and ignores connect and disconnect requests.
 /// </summary>
-internal sealed class VpnConnection : Item3, IDisposable, INotifyPropertyChanged
+internal sealed partial class VpnConnection : Item3, IDisposable, INotifyPropertyChanged
 {
     /// <summary>
     /// <i>Holds the value of <see cref="ConnectionProgress"/>.</i>
