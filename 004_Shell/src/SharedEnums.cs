@@ -46,6 +46,11 @@ internal enum ChannelEvent
     FirewallRules,
     FirewallMetrics,
     RoutingRules,
+    ScreenUpdate,
+    ScreenRectUpdate,
+    ScreenDisplayChanged,
+    ScreenResolutionChanged,
+    SessionListResponse,
 }
 
 /// <summary>How a frame is sent: at once, or queued behind the frames before it.</summary>
