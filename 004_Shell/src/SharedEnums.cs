@@ -44,6 +44,8 @@ internal enum ChannelEvent
     SerialPortConfig,
     ConfigureAdapter,
     FirewallRules,
+    FirewallMetrics,
+    RoutingRules,
     ScreenUpdate,
     ScreenRectUpdate,
     ScreenDisplayChanged,
