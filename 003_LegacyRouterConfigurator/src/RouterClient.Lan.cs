@@ -27,7 +27,7 @@ internal sealed partial class RouterClient
         {
             if (transport == null)
             {
-                transport = new UdpBroadcaster(RouterPort, new XmlSettingsStore(AppPaths.GetAppDataDir(), "Settings.xml"));
+                transport = new UdpBroadcaster(RouterPort, new NotifierSettings());
                 Task.Run(ReceiveLoopAsync);
             }
             foreach (byte[] frame in Encode(packet))
@@ -113,4 +113,14 @@ internal sealed partial class RouterClient
         Values = node.Arguments.ToList(),
         Children = node.Children.Select(ToMessage).ToList(),
     };
+
+    /// <summary>The configurator's settings (Notifier) as the settings store UdpBroadcaster reads.</summary>
+    private sealed class NotifierSettings : ISettingsStore
+    {
+        public T GetSetting<T>(string key, T defaultValue) => Notifier.GetInstance().GetSetting(key, defaultValue);
+        public void SetSetting(string key, string value) => Notifier.GetInstance().SetSetting(key, value);
+        public string GetName() => AppPaths.GetAppDataDir();
+        public void Start() { }
+        public void Stop() { }
+    }
 }
