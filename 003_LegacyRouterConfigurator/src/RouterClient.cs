@@ -4,8 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Talks to routers on the LAN: wraps each request in a RouterPacket (protocol version, session,
 /// code in Flags, header tree) and hands each packet received to the registered handlers.
-/// The network transport (Transmit, and calling Receive for each reply) belongs to the LAN work
-/// ([14 of 15]); until it is there, requests are built but go nowhere.
+/// The network transport (Transmit, and calling Receive for each reply) is in RouterClient.Lan.cs.
 /// </summary>
 internal sealed partial class RouterClient
 {
