@@ -13,7 +13,7 @@ using Xunit;
 /// into the settings sections, applying changes, reboot. The view model runs without a page
 /// (no dispatcher): router packets are handled on the thread that receives them.
 /// </summary>
-[Collection("003 statics")]
+[Collection("003 settings")]
 public class RouterLanTests : IDisposable
 {
     // The router's interface names and the admin user are the code's hidden strings (stand-ins "s" + key).
