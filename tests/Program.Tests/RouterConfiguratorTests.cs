@@ -14,6 +14,7 @@ using Xunit;
 /// takes a WPF Dispatcher, which cannot load here, so the editors are joined to an instance made
 /// without running it (its settings fields then hold their defaults).
 /// </summary>
+[Collection("003 settings")]
 public class RouterConfiguratorTests : IDisposable
 {
     private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "rc-tests-" + Guid.NewGuid().ToString("N"));

@@ -17,6 +17,7 @@ using Xunit;
 /// against the management API stand-in on 127.0.0.1 (its URL in the settings). Steps that end in
 /// a WPF dialog or the dispatcher are reached through the view model's own methods before them.
 /// </summary>
+[Collection("003 settings")]
 public class RouterSignInTests : IAsyncLifetime
 {
     private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "rsi-tests-" + Guid.NewGuid().ToString("N"));
