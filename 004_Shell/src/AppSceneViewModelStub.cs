@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Input;
 
 /// <summary>
@@ -6,7 +7,7 @@ using System.Windows.Input;
 /// </summary>
 sealed class AppSceneViewModelStub : IEditorHost
 {
-    public Object? GetHost() => null;
+    public Object? GetView() => null;
     public Object? GetContent() => null;
     public Object? GetSelection() => null;
     public Object? GetContext() => null;
@@ -29,11 +30,12 @@ sealed class AppSceneViewModelStub : IEditorHost
     public void SetDocument(Object? obj, Boolean selectingAnnotation) { }
     public void SelectItem(Int32 toggle, Boolean flag) { }
     public void SelectTool(Int32 request) { }
-    public void OnDispatchMessageToWebView(AnnotationTarget commandtype, Int32 p1, Int32 p2) { }
-    public void Refresh2() { }
+    public void Annotate(AnnotationTarget commandtype, Int32 p1, Int32 p2) { }
+    public void Clear() { }
     public void Apply(ApplyResult result) { }
     public void DrawFreehandShape() { }
     public void Undo() { }
+    public void Initialize() { }
     public void LoadContent(Byte[] json) { }
     public void Refresh() { }
     public void Open(RemoteDeviceSession session) { }

@@ -100,6 +100,7 @@ public interface ILicenseService
     bool IsAvailable();
     bool IsPending();
     bool IsStopped();
+    bool IsLinuxPeerToPeerMode();
 }
 
 /// <summary>

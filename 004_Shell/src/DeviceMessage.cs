@@ -20,7 +20,12 @@ internal sealed class DeviceMessage
 
     public T Read<T>()
     {
-        return JsonSerializer.Deserialize<T>(Body, JsonOptions);
+        return Read<T>(Body);
+    }
+
+    public static T Read<T>(byte[] body)
+    {
+        return JsonSerializer.Deserialize<T>(body, JsonOptions);
     }
 
     public static byte[] Serialize(object payload)

@@ -6,6 +6,7 @@ using System.Windows.Input;
 /// </summary>
 internal interface IEditorHost
 {
+    void Initialize();
     object GetContext();
     void SetContext(object context);
     object GetView();

@@ -9,7 +9,7 @@ using Shell;
 /// unused number.
 /// </summary>
 [WireFormat]
-internal struct SessionRecord
+internal partial struct SessionRecord
 {
     [Length(0)]
     public int Id;
@@ -369,17 +369,13 @@ internal struct ServiceHolder2
 internal sealed class LicenseInfo
 {
     [Length(0)]
-    public string Key;
+    public string SourceDirectory;
     [Length(1)]
-    public string Holder;
-    /// <summary>
-    /// Expires is kept as a string, so any date parsing and its culture rules happen where it is
-    /// read.
-    /// </summary>
+    public string FileName;
     [Length(2)]
-    public string Expires;
+    public string TargetDirectory;
     [Length(3)]
-    public bool IsActive;
+    public bool IsFolder;
 }
 
 [WireFormat]
@@ -657,14 +653,14 @@ internal struct StampRecord
     [Length(0)]
     public string Name;
     [Length(1)]
-    public bool IsSet;
+    public bool IsFolder;
     /// <summary>
-    /// Ticks and Time are stored as separate values, so nothing here keeps them in step.
+    /// Size and Modified are stored as separate values, so nothing here keeps them in step.
     /// </summary>
     [Length(2)]
-    public long Ticks;
+    public long Size;
     [Length(3)]
-    public DateTime Time;
+    public DateTime Modified;
 }
 
 /// <summary>
@@ -772,7 +768,7 @@ internal struct SlotRecord
 /// numbers.
 /// </summary>
 [WireFormat]
-internal struct DeviceRecord
+internal partial struct DeviceRecord
 {
     /// <summary>
     /// Result holds an ActivationResult, whose members start at 1, so a default-constructed record
@@ -883,7 +879,7 @@ internal struct RectRecord
 internal struct FlagHolder
 {
     [Length(0)]
-    public bool Flag;
+    public bool Value;
 }
 
 [WireFormat]
@@ -1099,7 +1095,7 @@ internal struct ColorRecord
 }
 
 [WireFormat]
-internal struct ModelRecord
+internal partial struct ModelRecord
 {
     [Length(0)]
     public string Name;
@@ -1372,11 +1368,11 @@ internal struct SizeRecord
 internal struct OptionFlags
 {
     [Length(0)]
-    public bool IsEnabled;
+    public bool HasClientLocalQualityMetricsHistory;
     [Length(1)]
-    public bool IsVisible;
+    public bool IsClientLocalQualityMetricsHistoryComplete;
     [Length(2)]
-    public uint Mask;
+    public uint SupportedEncodingFlags;
     [Length(3)]
     public int Minimum;
     [Length(4)]
@@ -1649,7 +1645,7 @@ internal struct PathPair
 }
 
 [WireFormat]
-internal struct ItemRecord
+internal partial struct ItemRecord
 {
     [Length(0)]
     public int Id;

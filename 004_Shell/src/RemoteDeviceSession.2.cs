@@ -329,7 +329,7 @@ internal sealed partial class RemoteDeviceSession
 
     public void NotifyTransferState(DocumentRefVariant state, InsertPosition result, string name, string directory)
     {
-        documentHost.ReportTransferState(state, result, name, directory);
+        documentHost.Insert(state, result, name, directory);
     }
 
     internal void CancelTransfers()
@@ -358,7 +358,7 @@ internal sealed partial class RemoteDeviceSession
     private void AskTransferAnswer(string path, bool isFolder, long clientVersion)
     {
         transferAnswer = TransferAnswer.None;
-        documentHost.AskOverwrite(path, isFolder);
+        documentHost.Navigate(path, isFolder);
         while (transferAnswer == TransferAnswer.None)
         {
             transferSignal.WaitOne();

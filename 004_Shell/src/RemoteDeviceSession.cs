@@ -143,7 +143,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 		foreach (var p in partnerIDs)
 			chatParticipants.Add(p);
 		ChatParticipants = chatParticipants;
-        receiver.add_FrameReceived(new Callback(Receiver_FrameReceived));
+        receiver.FrameReceived += new Callback(Receiver_FrameReceived);
         VpnInitiator = ctx.GetPlatformLogicFactory().CreateVpnInitiatorLogic(this, host,
             ctx.GetSettingsManager().CreateRemoteAccessSettingsManager(ctx.GetLocalDeviceId()),
             ctx.GetVpnSettingsFactory().CreateLocalVpnSettingsManager(this, clientInfo, ctx.GetLocalDeviceId()),
@@ -160,9 +160,9 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
         remoteFeatures = ctx.CreateRemoteFeatures(this);
         processManager = new DeviceRequestChannel(this);
         fde = di;
-        lastResponseTick = PlatformInfo.GetTickCount();
-        lastSentKeepAliveMessageTime = PlatformInfo.GetTickCountOneDayAgo();
-        lastMemoryPollTick = PlatformInfo.GetTickCountOneDayAgo();
+        lastResponseTick = PlatformHelper.GetTickCount();
+        lastSentKeepAliveMessageTime = PlatformHelper.GetTickCountMinusDay();
+        lastMemoryPollTick = PlatformHelper.GetTickCountMinusDay();
         remoteFeatures.Initialize();
         IsOwn = di.IsOwn;
         fbw = di.GUID;
@@ -985,7 +985,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
         {
             Thread.Sleep(100);
             CheckPeerTimeouts();
-            int now = PlatformInfo.GetTickCount();
+            int now = PlatformHelper.GetTickCount();
             if (EnableMemoryPolling)
             {
                 if (now - lastMemoryPollTick > 10000)
@@ -1010,7 +1010,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
     public void CheckPeerTimeouts()
 	{
-        int now = PlatformInfo.GetTickCount();
+        int now = PlatformHelper.GetTickCount();
 		if (IsDeviceConnected || IsDeviceWaiting)
 		{
             if (now - lastResponseTick > fde.PeerResponseTimeout)
@@ -1021,7 +1021,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 			}
             else if (fde.PeerToPeerKeepAliveTime > 0 && now - lastSentKeepAliveMessageTime > fde.PeerToPeerKeepAliveTime)
 			{
-				lastSentKeepAliveMessageTime = PlatformInfo.GetTickCount();
+				lastSentKeepAliveMessageTime = PlatformHelper.GetTickCount();
 				roundTripTimeWatch.Restart();
                 Send(ChannelEvent.PingFromDevice, null);
 			}
@@ -1030,7 +1030,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	private void HandleConnecting()
 	{
-		lastResponseTick = PlatformInfo.GetTickCount();
+		lastResponseTick = PlatformHelper.GetTickCount();
 	}
 
     private void ReleaseResources()
@@ -1129,7 +1129,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public void RefreshDeviceState()
 	{
-        lastResponseTick = PlatformInfo.GetTickCount();
+        lastResponseTick = PlatformHelper.GetTickCount();
         connectionManager.SendLoginRequest(DeviceID, AnonymousID, AnonymousPassword, useCompression);
 	}
 

@@ -44,6 +44,8 @@ internal enum ChannelEvent
     SerialPortConfig,
     ConfigureAdapter,
     FirewallRules,
+    ProcessList,
+    KillProcess,
 }
 
 /// <summary>How a frame is sent: at once, or queued behind the frames before it.</summary>

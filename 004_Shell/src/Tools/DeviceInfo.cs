@@ -114,7 +114,7 @@ internal sealed class DeviceInfo : INotifyPropertyChanged
     public void AddReachableIPAddress(string ip, string mask)
     {
         _ipAddresses.Clear();
-        try { _ipAddresses.Add(new global::IpAddressPair(ip, mask)); } catch { }
+        try { _ipAddresses.Add(new global::IpAddressPair(System.Net.IPAddress.Parse(ip), System.Net.IPAddress.Parse(mask))); } catch { }
     }
 
     /// <summary>
@@ -1396,7 +1396,7 @@ internal sealed class DeviceInfo : INotifyPropertyChanged
                 Select(text => new IpAddressPair(text)).
                 Where(pair => !pair.HasNoFirstAddress()));
 
-            return new ReadOnlyList<IpAddressPair>(list);
+            return list.AsReadOnly();
         }
 
         /// <summary>

@@ -1,0 +1,4 @@
+/// <summary>The base of a session's message router (MessageBus).</summary>
+internal abstract class EventHubBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>Sizes of a file transfer.</summary>
+internal static class ExpiryDefaults
+{
+    /// <summary>Raw bytes per file chunk, before compression.</summary>
+    public const int ChunkSize = 32768;
+}

@@ -1,0 +1,8 @@
+using System.Collections;
+
+/// <summary>Files asked of the device (ChannelEvent.RequestFiles): LicenseInfo entries.</summary>
+[MessageRecord]
+internal sealed class FileRequestList
+{
+    [Length(0)] public ArrayList Files;
+}

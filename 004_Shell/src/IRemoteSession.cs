@@ -1,0 +1,5 @@
+/// <summary>A session with a device.</summary>
+internal interface IRemoteSession
+{
+    bool IsConnected();
+}

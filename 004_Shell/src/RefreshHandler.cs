@@ -1,0 +1,2 @@
+/// <summary>Raised when the session's file transfers change.</summary>
+internal delegate void RefreshHandler();

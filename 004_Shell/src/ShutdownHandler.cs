@@ -1,0 +1,2 @@
+/// <summary>Raised when the session's connection starts or stops.</summary>
+internal delegate void ShutdownHandler();
