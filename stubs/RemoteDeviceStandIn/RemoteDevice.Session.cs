@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 namespace RemoteDeviceStandIn;
 
-// Keep-alive and chat: a keep-alive is answered with one, a chat message is echoed back.
+// Keep-alive and chat: a keep-alive is answered with one, a chat line is echoed back in the
+// device's name.
 internal sealed partial class RemoteDevice
 {
     public List<string> ChatLog { get; } = new();
@@ -14,12 +15,13 @@ internal sealed partial class RemoteDevice
         On(ChannelEvent.Disconnect, (link, _) => link.Receiver.Disconnect());
         On(ChannelEvent.ChatMessage, (link, message) =>
         {
+            var line = message.Read<NameValuePair>();
             lock (ChatLog)
             {
-                ChatLog.Add(System.Text.Encoding.UTF8.GetString(message.Body));
+                ChatLog.Add(line.Value);
             }
 
-            link.Send(ChannelEvent.ChatMessage, message.Body);
+            link.Send(ChannelEvent.ChatMessage, new NameValuePair { Name = Name, Value = line.Value });
         });
     }
 

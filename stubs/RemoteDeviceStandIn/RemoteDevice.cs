@@ -22,6 +22,8 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 
+using ZENSATIA.Common;
+
 namespace RemoteDeviceStandIn;
 
 internal delegate void MessageHandler(DeviceLink link, DeviceMessage message);
@@ -65,6 +67,9 @@ internal sealed partial class RemoteDevice : IDisposable
     public X509Certificate2 Certificate { get; }
 
     public string Name { get; set; } = "RemoteDeviceStandIn";
+
+    /// <summary>The device software's version (ZENSATIAVersion number 15.0.0.0), sent in the login answer.</summary>
+    public long SoftwareVersion { get; set; } = new ZENSATIAVersion(15, 0, 0, 0).ToNumber();
 
     public byte[] MachineId { get; } = Guid.NewGuid().ToByteArray();
 
@@ -230,7 +235,7 @@ internal sealed partial class RemoteDevice : IDisposable
             Ack = new Metadata2
             {
                 ChunkSize = ServerConnector.ProtocolVersion,
-                Size = Environment.Version.Major,
+                Size = SoftwareVersion,
                 Limit = (int)Environment.OSVersion.Platform,
                 Title = IPAddress.Loopback.ToString(),
                 Description = IPAddress.Loopback.ToString(),

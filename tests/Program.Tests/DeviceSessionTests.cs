@@ -4,9 +4,29 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Diagnostics;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
+using AttachTarget = RemoteShell::AttachTarget;
+using ChannelEvent = RemoteShell::ChannelEvent;
+using ClientOptions2 = RemoteShell::ClientOptions2;
+using ConnectionStatus = RemoteShell::Shell.ConnectionStatus;
+using DeviceInfo = RemoteShell::Tools.DeviceInfo;
+using FileItem = RemoteShell::FileItem;
+using IDocumentHost = RemoteShell::IDocumentHost;
+using InsertPosition = RemoteShell::InsertPosition;
+using LocalConnection = RemoteShell::LocalConnection;
+using NameValuePair = RemoteShell::NameValuePair;
+using Pairing = RemoteShell::Pairing;
+using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
+using SendOptions = RemoteShell::SendOptions;
+using SessionHandle = RemoteShell::SessionHandle;
+using StringRecord = RemoteShell::StringRecord;
+using TextValue2 = RemoteShell::TextValue2;
+using TransferAnswer = RemoteShell::TransferAnswer;
 using AuthenticationResult = RemoteShell::AuthenticationResult;
 using ConfigStore = RemoteShell::ConfigStore;
 using ConnectionCredential = RemoteShell::ConnectionCredential;
@@ -125,6 +145,218 @@ public class DeviceSessionTests : IDisposable
         Assert.Equal(0, again.CertificatePrompts);
         using var other = new RemoteDevice(Password, _folder, 0);
         Assert.True(new PinnedCertificateStore(Store()).Validate(IPAddress.Loopback, other.Certificate).IsFlagged());
+    }
+
+    // A logged-in session on the stand-in device, made as the connection flow makes it.
+    private async Task<(RemoteDeviceSession Session, Window Host)> OpenSessionAsync(TransferAnswer answer = TransferAnswer.Overwrite)
+    {
+        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedOnce, Endpoint(_device, Password)), new Hold(), new PinnedCertificateStore(Store()), Store());
+        var connected = (DeviceConnector.ConnectionOutcome.ConnectedSession)await connector.RunAsync();
+        var profile = connected.GetProfile();
+        var options = new ClientOptions2();
+        options.Initialize(string.Empty);
+        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
+        var info = new DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), connected.GetHost(), null);
+        var host = new Window(answer);
+        var session = new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), host, connector, options);
+        host.Session = session;
+        session.DeviceConnectionStatus = ConnectionStatus.Connected;
+        return (session, host);
+    }
+
+    private static void Until(Func<bool> condition)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(15), "timed out");
+            Thread.Sleep(20);
+        }
+    }
+
+    private static List<FileItem> Files(params string[] names) => names.Select(n => new FileItem { Name = n }).ToList();
+
+    [Fact]
+    public async Task BrowsesTheDeviceFoldersIntoBackAndUp()
+    {
+        Directory.CreateDirectory(Path.Combine(_folder, "inbox", "sub"));
+        File.WriteAllText(Path.Combine(_folder, "inbox", "note.txt"), "12345");
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+
+        session.NavigateTo("inbox");
+        Until(() => session.FolderItems.Any(f => f.Name == "note.txt"));
+        Assert.Equal(5, session.FolderItems.Single(f => f.Name == "note.txt").Size);
+        Assert.True(session.FolderItems.Single(f => f.Name == "sub").IsFolder);
+
+        session.NavigateTo("inbox\\sub");
+        Until(() => session.FullPath == "inbox\\sub" && session.FolderItems.All(f => f.Name != "note.txt"));
+        session.NavigateBack();
+        Until(() => session.FullPath == "inbox" && session.FolderItems.Any(f => f.Name == "note.txt"));
+        File.WriteAllText(Path.Combine(_folder, "inbox", "later.txt"), "x");
+        session.NavigateUp();
+        Until(() => session.FolderItems.Any(f => f.Name == "later.txt"));
+    }
+
+    [Fact]
+    public async Task RenamesCreatesAFolderAndRunsAFileOnTheDevice()
+    {
+        Directory.CreateDirectory(Path.Combine(_folder, "inbox"));
+        File.WriteAllText(Path.Combine(_folder, "inbox", "old.txt"), "x");
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+        session.NavigateTo("inbox");
+        Until(() => session.FolderItems.Any(f => f.Name == "old.txt"));
+
+        session.SelectedFile = session.FolderItems.Single(f => f.Name == "old.txt");
+        session.RequestFileRename("new.txt");
+        session.CreateRemoteFolder("inbox", "made");
+
+        Until(() => session.FolderItems.Any(f => f.Name == "new.txt"));
+        Until(() => Directory.Exists(Path.Combine(_folder, "inbox", "made")));
+        Assert.False(File.Exists(Path.Combine(_folder, "inbox", "old.txt")));
+    }
+
+    [Fact]
+    public async Task UploadsThenDownloadsAFileWithIdenticalBytes()
+    {
+        Directory.CreateDirectory(Path.Combine(_folder, "inbox"));
+        var local = Directory.CreateTempSubdirectory("local-folder").FullName;
+        var bytes = new byte[100_000];
+        new Random(7).NextBytes(bytes);
+        File.WriteAllBytes(Path.Combine(local, "data.bin"), bytes);
+        var (session, host) = await OpenSessionAsync();
+        using var _s = session;
+        session.NavigateTo("inbox");
+        Until(() => session.FullPath == "inbox");
+
+        session.UploadFiles(local, Files("data.bin"), null);
+        Until(() => host.States.Contains(RemoteDeviceSession.DocumentRefVariant.Completed) && !session.IsTransferingFiles);
+        Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(_folder, "inbox", "data.bin")));
+
+        var back = Directory.CreateTempSubdirectory("local-back").FullName;
+        host.States.Clear();
+        session.DownloadFiles(back, "inbox", Files("data.bin"));
+        Until(() => !session.IsTransferingFiles);
+        Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(back, "data.bin")));
+    }
+
+    [Fact]
+    public async Task AnUploadOfAnExistingFileResumesWhereTheDeviceCopyEnds()
+    {
+        Directory.CreateDirectory(Path.Combine(_folder, "inbox"));
+        var local = Directory.CreateTempSubdirectory("local-folder").FullName;
+        var bytes = Enumerable.Range(0, 70_000).Select(i => (byte)(i * 31)).ToArray();
+        File.WriteAllBytes(Path.Combine(local, "big.bin"), bytes);
+        // The device's copy holds 40000 other bytes: a resume keeps them and sends only the rest.
+        File.WriteAllBytes(Path.Combine(_folder, "inbox", "big.bin"), new byte[40_000]);
+        var (session, host) = await OpenSessionAsync(TransferAnswer.Resume);
+        using var _s = session;
+        session.NavigateTo("inbox");
+        Until(() => session.FullPath == "inbox");
+
+        session.UploadFiles(local, Files("big.bin"), null);
+
+        Until(() => host.States.Contains(RemoteDeviceSession.DocumentRefVariant.Completed) && !session.IsTransferingFiles);
+        Assert.Equal(new[] { "inbox\\big.bin".Replace("\\", RemoteShell::StringDecoder.GetString(1375941733)) }, host.Asked);
+        Assert.Equal(new byte[40_000].Concat(bytes.Skip(40_000)), File.ReadAllBytes(Path.Combine(_folder, "inbox", "big.bin")));
+    }
+
+    [Fact]
+    public async Task ExportsTheDeviceLogIntoALocalFile()
+    {
+        _device.LogText = "line one\nline two\n";
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+
+        var result = await session.StartDeviceLogTransfer().WaitAsync(TimeSpan.FromSeconds(15));
+
+        Assert.True(result.GetSuccess());
+        Assert.Equal(_device.LogText, File.ReadAllText(result.GetMessage().Replace(RemoteShell::StringDecoder.GetString(1375941733), Path.DirectorySeparatorChar.ToString())));
+    }
+
+    [Fact]
+    public async Task ListsTheDeviceProcessesAndKillsOneById()
+    {
+        using var sleeper = Process.Start(new ProcessStartInfo("sleep", "60") { UseShellExecute = false });
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+
+        var processes = await session.ProcessManager.GetItemsAsync(CancellationToken.None);
+        Assert.Contains(processes, p => p.ProcessId == sleeper.Id && p.Name == "sleep");
+
+        Assert.True(await session.ProcessManager.GetItemAsync(sleeper.Id, CancellationToken.None));
+        Assert.True(sleeper.WaitForExit(5000));
+        Assert.False(await session.ProcessManager.GetItemAsync(sleeper.Id, CancellationToken.None));
+    }
+
+    [Fact]
+    public async Task PollsTheDeviceMemory()
+    {
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+
+        session.RequestMemoryUpdate();
+
+        Until(() => session.TotalMemoryMB > 0);
+        Assert.True(session.AvailableMemoryMB <= session.TotalMemoryMB);
+        Assert.True(session.TotalDiskMB > 0);
+    }
+
+    [Fact]
+    public async Task AChatLineGoesToTheDeviceAndItsAnswerComesBack()
+    {
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+        var received = new TaskCompletionSource<(string, string)>();
+        session.UIFeatures.ChatMessageReceived += (who, text) => received.TrySetResult((who, text));
+
+        session.Send(ChannelEvent.ChatMessage, new NameValuePair { Value = "hello device" }, SendOptions.None);
+
+        Assert.Equal((_device.Name, "hello device"), await received.Task.WaitAsync(TimeSpan.FromSeconds(15)));
+        Assert.Contains("hello device", _device.ChatLog);
+    }
+
+    // The connection window: the overwrite question answered as the test says; transfer states kept.
+    private sealed class Window : IDocumentHost
+    {
+        private readonly TransferAnswer _answer;
+
+        public Window(TransferAnswer answer) => _answer = answer;
+
+        public RemoteDeviceSession Session { get; set; }
+
+        public List<RemoteDeviceSession.DocumentRefVariant> States { get; } = new();
+
+        public List<string> Asked { get; } = new();
+
+        public void Navigate(string path, bool isFolder)
+        {
+            Asked.Add(path);
+            Session.SignalTransferResult(_answer, false);
+        }
+
+        public void Insert(RemoteDeviceSession.DocumentRefVariant document, InsertPosition position, string name, string value)
+        {
+            lock (States)
+            {
+                States.Add(document);
+            }
+        }
+
+        public void Open(RemoteDeviceSession session) { }
+        public bool IsDirty() => false;
+        public void Attach(AttachTarget target) { }
+        public void Detach() { }
+        public void Bind(SessionHandle session) { }
+        public void Track(Pairing pairing) { }
+        public void Register(StringRecord record) { }
+        public void Dispatch(TextValue2 value) { }
+        public void Flush() { }
+        public void Reload() { }
+        public void Select(string name) { }
+        public void AddFiles(IReadOnlyCollection<FileItem> files) { }
+        public void Remove(string name) { }
     }
 
     // The connection window's part: one endpoint request, then a stop; the certificate answer is
