@@ -51,6 +51,8 @@ internal enum ChannelEvent
     ScreenDisplayChanged,
     ScreenResolutionChanged,
     SessionListResponse,
+    ProcessList,
+    KillProcess,
 }
 
 /// <summary>How a frame is sent: at once, or queued behind the frames before it.</summary>
