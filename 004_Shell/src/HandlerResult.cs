@@ -1,0 +1,7 @@
+/// <summary>The window's answer to a certificate error on the relay link.</summary>
+internal enum HandlerResult
+{
+    Ignore,
+    AcceptCertificate,
+    RejectCertificate,
+}
