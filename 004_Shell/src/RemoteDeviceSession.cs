@@ -125,6 +125,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
         ConnectionEndCommentEnabled = false;
         remoteDesktopEncoding = sp.RemoteDesktopEncoding;
 		connectionManager = sp;
+		sp.AddDeviceHandler(fbw, Receiver_FrameReceived);
 		if (ctx.GetNetworkMonitor().IsLocalConnectionEnabled())
 			if (!ctx.IsServerApplicationInstance())
 				remoteFeatures.OpenWith(this, sp);

@@ -8,6 +8,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -138,19 +139,20 @@ namespace CloudStandIn
                     answer.Device = new DeviceRecord
                     {
                         Result = ActivationResult.Ok,
-                        KeyData = login.ToByteArray(),
-                        Name = endpoint.GetName().Title,
+                        GuidBytes = login.ToByteArray(),
+                        DeviceName = success.ChatParticipants.FirstOrDefault(),
+                        PrivateIP = endpoint.GetName().Title,
+                        ProtocolVersion = endpoint.GetName().ChunkSize,
                         Host = target.Host,
                         Port = target.Port,
                         IsOnline = true,
-                        Channel = (int)endpoint.GetName().ChunkSize,
                     };
                 }
                 else
                 {
                     connector.Disconnect();
                     answer.Code = LoginResponseCode.RefusedAuthenticationError;
-                    answer.Device = new DeviceRecord { Result = ActivationResult.DeviceNotFound, KeyData = login.ToByteArray() };
+                    answer.Device = new DeviceRecord { Result = ActivationResult.DeviceNotFound, GuidBytes = login.ToByteArray() };
                 }
             }
 

@@ -1,8 +1,10 @@
 extern alias RemoteShell;
 
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -12,6 +14,16 @@ using System.Threading.Tasks;
 using Xunit;
 using CloudStandIn;
 using ComponentUpdate = RemoteShell::Tools.ProductUpdate.ComponentUpdate;
+using ConfigFactory = RemoteShell::ConfigFactory;
+using ConnectionError = RemoteShell::ConnectionError;
+using ConnectionManager = RemoteShell::ConnectionManager;
+using DeviceRecord = RemoteShell::DeviceRecord;
+using FrameData = RemoteShell::FrameData;
+using HandlerResult = RemoteShell::HandlerResult;
+using IFileTransferService = RemoteShell::IFileTransferService;
+using LoginResponseCode = RemoteShell::LoginResponseCode;
+using RemoteDevice = RemoteDeviceStandIn.RemoteDevice;
+using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
 using ComponentUpdateInfo = RemoteShell::ComponentUpdateInfo;
 using DefaultConnectionSettings = RemoteShell::DefaultConnectionSettings;
 using DownloadResult = RemoteShell::DownloadResult;
@@ -50,6 +62,95 @@ public class CloudAndUpdateTests
         // Unknown user, unknown client: no user (the caller retries, then reports it).
         Assert.Null(holder.GetUser("nobody"));
         Assert.Null(new ServiceHolder(new HttpToolClient(api.Url, "stranger", new DefaultConnectionSettings())).GetUser("target-1"));
+    }
+
+    [Fact]
+    public void TheCloudLoginReachesTheDeviceThroughTheRelay()
+    {
+        using var device = new RemoteDevice("device-secret", Directory.CreateTempSubdirectory("cloud-device").FullName, 0).Start();
+        using var relay = new Relay();
+        relay.Targets["target-1"] = new RelayTarget("127.0.0.1", device.Port, "device-secret");
+        var login = Guid.NewGuid();
+        relay.Logins[login] = "target-1";
+
+        // The relay's certificate is self-signed: the window is asked, accepts, and the link is
+        // made again; the login request goes out once the link is up.
+        var window = new Window(login, HandlerResult.AcceptCertificate);
+        ConnectionManager manager = ConfigFactory.CreateConfig(window, "127.0.0.1:" + relay.Port, new DefaultConnectionSettings(), false, null);
+        window.Manager = manager;
+        manager.Connect("target-1", true);
+
+        DeviceRecord record = window.Accepted.Task.Wait(TimeSpan.FromSeconds(20)) ? window.Accepted.Task.Result : throw new TimeoutException(string.Join(", ", window.Calls));
+        Assert.Equal(device.Name, record.DeviceName);
+        Assert.Equal(login, new Guid(record.GuidBytes));
+        Assert.Equal(new[] { "certificate VerifyCertificateChainFailed", "certificate VerifyCertificateChainFailed", "login request", "code Accepted" }, window.Calls);
+        Assert.True(manager.IsConnected);
+        manager.RemoveAllDevices();
+
+        // A login id the relay did not issue is refused, and no session is asked for.
+        var stranger = new Window(Guid.NewGuid(), HandlerResult.AcceptCertificate);
+        stranger.Manager = ConfigFactory.CreateConfig(stranger, "127.0.0.1:" + relay.Port, new DefaultConnectionSettings(), false, null);
+        stranger.Manager.Connect("target-1", true);
+        Assert.True(SpinWait.SpinUntil(() => stranger.Calls.Contains("code RefusedInvalidLogin"), TimeSpan.FromSeconds(20)));
+        Assert.False(stranger.Accepted.Task.IsCompleted);
+
+        // A rejected certificate: no link, no login request.
+        var wary = new Window(login, HandlerResult.RejectCertificate);
+        wary.Manager = ConfigFactory.CreateConfig(wary, "127.0.0.1:" + relay.Port, new DefaultConnectionSettings(), false, null);
+        wary.Manager.Connect("target-1", true);
+        Assert.True(SpinWait.SpinUntil(() => wary.Calls.Count > 0, TimeSpan.FromSeconds(20)));
+        Thread.Sleep(200);
+        Assert.Equal(new[] { "certificate VerifyCertificateChainFailed" }, wary.Calls);
+        Assert.False(wary.Manager.IsConnected);
+    }
+
+    /// <summary>The window's side of a cloud connection, as DeviceConnectionViewModel does it.</summary>
+    private sealed class Window(Guid login, HandlerResult answer) : IFileTransferService
+    {
+        private bool accepted;
+
+        public ConnectionManager Manager = null!;
+
+        public ConcurrentQueue<string> Calls { get; } = new();
+
+        public TaskCompletionSource<DeviceRecord> Accepted { get; } = new();
+
+        public HandlerResult CreateTransfer(ConnectionError error)
+        {
+            Calls.Enqueue("certificate " + error);
+            if (error == ConnectionError.None || accepted)
+                return HandlerResult.Ignore;
+
+            Manager.Disconnect(Manager.IsLastConnectionInteractive);
+            accepted = answer == HandlerResult.AcceptCertificate;
+            return answer;
+        }
+
+        public void PauseTransfer()
+        {
+            Calls.Enqueue("login request");
+            Manager.SendLoginRequest(login.ToByteArray(), null, null, true);
+        }
+
+        public void RetryTransfer(LoginResponseCode code, int attempts) => Calls.Enqueue("code " + code);
+
+        public RemoteDeviceSession ResolveTransfer(DeviceRecord record)
+        {
+            Accepted.TrySetResult(record);
+            return null!;
+        }
+
+        public void ValidateTransfer(DeviceRecord record) => Calls.Enqueue("refused " + record.Result);
+
+        public void UpdateTransfer(RemoteDeviceSession deviceSession) => Calls.Enqueue("rejected");
+
+        public void StartTransfer(string value) { }
+
+        public void CancelTransfer() { }
+
+        public void EnqueueTransfer(FrameData frame) { }
+
+        public void RemoveTransfer(RemoteDeviceSession deviceSession) { }
     }
 
     // ConfigStore (read for the proxy) is a singleton under XDG_DATA_HOME: a temp folder, as in
