@@ -44,11 +44,15 @@ internal enum ChannelEvent
     SerialPortConfig,
     ConfigureAdapter,
     FirewallRules,
+    FirewallMetrics,
+    RoutingRules,
     ScreenUpdate,
     ScreenRectUpdate,
     ScreenDisplayChanged,
     ScreenResolutionChanged,
     SessionListResponse,
+    ProcessList,
+    KillProcess,
 }
 
 /// <summary>How a frame is sent: at once, or queued behind the frames before it.</summary>
