@@ -122,11 +122,17 @@ public class RouterSignInTests : IAsyncLifetime
         free.Start();
         server.RedirectUri = $"http://127.0.0.1:{((System.Net.IPEndPoint)free.LocalEndpoint).Port}/signin/";
         free.Stop();
-        server.UseIdentityProvider = true;
         settings.EMail = server.Email;
         var model = new LoginViewModel(settings);
-        object validation = typeof(LoginViewModel).GetMethod("Validate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, null);
-        var provider = (IdentityProviderInfo)validation.GetType().GetMethod("GetIdentityProvider").Invoke(validation, null);
+        IdentityProviderInfo LookUp()
+        {
+            object validation = typeof(LoginViewModel).GetMethod("Validate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, null);
+            return (IdentityProviderInfo)validation.GetType().GetMethod("GetIdentityProvider").Invoke(validation, null);
+        }
+        // A domain without an identity provider signs in with a password (no provider).
+        Assert.Null(LookUp());
+        server.UseIdentityProvider = true;
+        IdentityProviderInfo provider = LookUp();
         Assert.NotNull(provider);
 
         // The user in the browser: the provider's sign-in form, posted with the account's password.
@@ -149,9 +155,15 @@ public class RouterSignInTests : IAsyncLifetime
         await browsing;
 
         Assert.Equal(OperationEventArgs.Outcome.Succeeded, outcome.GetOutcome());
-        object[] args = { outcome.GetDetail(), outcome.GetSource(), outcome.GetCorrelationId(), null, null };
-        var token = (JwtToken)typeof(LoginViewModel).GetMethod("TryConnectToDevice", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, args);
-        Assert.Equal(FailureReason.None, (FailureReason)args[3]);
+        (JwtToken Token, FailureReason Reason) Exchange(string detail)
+        {
+            object[] args = { detail, outcome.GetSource(), outcome.GetCorrelationId(), null, null };
+            var result = (JwtToken)typeof(LoginViewModel).GetMethod("TryConnectToDevice", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, args);
+            return (result, (FailureReason)args[3]);
+        }
+        Assert.Equal((null, FailureReason.InvalidCredentials), Exchange(outcome.GetDetail() + "x"));
+        var (token, reason) = Exchange(outcome.GetDetail());
+        Assert.Equal(FailureReason.None, reason);
         settings.SessionObserver = null;
         settings.SignIn(token);
         Assert.NotNull(new UserInfoClient(settings.GetApiClient()).GetUserAccountContext());
