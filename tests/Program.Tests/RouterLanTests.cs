@@ -3,7 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Configurator;
+using LegacyRouterConfigurator.APIClient;
 using RouterStandIn;
 using Xunit;
 
@@ -11,7 +13,8 @@ using Xunit;
 /// The router configurator's LAN work (003) against the stand-in router on 127.0.0.1, reached
 /// through the settings DiscoveryAddress / DiscoveryPort: discovery, reading the configuration
 /// into the settings sections, applying changes, reboot. The view model runs without a page
-/// (no dispatcher): router packets are handled on the thread that receives them.
+/// (no dispatcher): router packets are handled on the thread that receives them. Registration
+/// signs in to the management API stand-in.
 /// </summary>
 [Collection("003 settings")]
 public class RouterLanTests : IDisposable
@@ -165,5 +168,35 @@ public class RouterLanTests : IDisposable
 
         Eventually(() => configuration.Rebooted);
         Assert.Equal(1, router.Reboots);
+    }
+
+    [Fact]
+    public async Task Registration_WithAPrivateServer_SendsItsCertificate_ThenTheAccessServers()
+    {
+        await using var server = await ManagementApiStandIn.ManagementApiStandIn.StartAsync();
+        SettingsViewModel settings = Configurator.AppContext.Session;
+        settings.SelectedServerOption = SettingsViewModel.ServerOption.PrivateServerOptionType;
+        settings.WebApiUrl = server.Url;
+        (settings.Domain, settings.UserName, settings.UserPassword) = (server.Domain, server.Username, server.Password);
+        new LoginViewModel(settings).ConnectCommand.Execute(null);
+        Eventually(() => settings.SignedIn, 10000);
+        byte[] certificate = { 0x30, 0x82, 1, 2, 3 };
+        Directory.CreateDirectory(settings.CertificateDir);
+        File.WriteAllBytes(Path.Combine(settings.CertificateDir, "s452214183"), certificate);
+        DirectoryFolderResponse site = new DirectoryClient(settings.GetApiClient()).GetDirectory().Folders.Single(f => f.Name == "Site A");
+        RouterConfigurationViewModel configuration = ReadConfiguration();
+        configuration.RegistrationInitialName = "Router 1";
+        configuration.RegistrationInitialFolder = new DirectoryFolder(site);
+        configuration.LANGenerateIdentity = true;
+
+        configuration.ApplyLANConfigurationCommand.Execute(null);
+
+        Eventually(() => !configuration.ApplyDomain);
+        ManagementApiStandIn.ManagementApiStandIn.Device device = Assert.Single(server.Devices);
+        Assert.Equal((site.Id, "Router 1"), (device.FolderID, device.DeviceName));
+        Assert.Equal(certificate, router.ServerCertificate);
+        Assert.Equal(device.IdentificationBlob, Convert.ToBase64String(router.AccessBlob));
+        Assert.Equal(server.AccessServerAddresses, router.AccessServers);
+        Assert.True(router.Received.IndexOf(2057) < router.Received.IndexOf(2055));
     }
 }
