@@ -1,0 +1,23 @@
+/// <summary>
+/// The session's remote features: its screen display (RemoteDisplay, made on Initialize) and the
+/// feature window the screen is shown in (added by the connection view).
+/// </summary>
+sealed partial class AppSceneViewModelStub
+{
+    private readonly RemoteDeviceSession session;
+    private RemoteDisplay? display;
+    private object? feature;
+
+    public AppSceneViewModelStub(RemoteDeviceSession session)
+    {
+        this.session = session;
+    }
+
+    public void AddFeature(object feature) => this.feature = feature;
+
+    public object GetFeature() => feature!;
+
+    public object GetDisplay() => display!;
+
+    public object GetRemoteDesktopControl() => feature!;
+}
