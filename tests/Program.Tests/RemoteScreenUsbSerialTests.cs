@@ -1,0 +1,170 @@
+extern alias RemoteShell;
+
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+using AttachTarget = RemoteShell::AttachTarget;
+using AuthenticationResult = RemoteShell::AuthenticationResult;
+using ClientOptions2 = RemoteShell::ClientOptions2;
+using ConfigStore = RemoteShell::ConfigStore;
+using ConnectionCredential = RemoteShell::ConnectionCredential;
+using ConnectionStatus = RemoteShell::Shell.ConnectionStatus;
+using DeviceConnector = RemoteShell::DeviceConnector;
+using DeviceInfo = RemoteShell::Tools.DeviceInfo;
+using FileItem = RemoteShell::FileItem;
+using IConnectionFactory = RemoteShell::IConnectionFactory;
+using IDocumentHost = RemoteShell::IDocumentHost;
+using InsertPosition = RemoteShell::InsertPosition;
+using IResourceHandle = RemoteShell::IResourceHandle;
+using LocalConnection = RemoteShell::LocalConnection;
+using MessageKind = RemoteShell::Shell.MessageKind;
+using Pairing = RemoteShell::Pairing;
+using PinnedCertificateStore = RemoteShell::PinnedCertificateStore;
+using RecordBase = RemoteShell::RecordBase;
+using RemoteDevice = RemoteDeviceStandIn.RemoteDevice;
+using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
+using SerialConnectionState = RemoteShell::SerialConnectionState;
+using SerialPortConnection = RemoteShell::SerialPortConnection;
+using SessionHandle = RemoteShell::SessionHandle;
+using StatusSnapshot = RemoteShell::StatusSnapshot;
+using StringRecord = RemoteShell::StringRecord;
+using TextValue2 = RemoteShell::TextValue2;
+using DeviceConnection = LocalizationResources.LocalizationResources_DeviceConnection;
+
+namespace Program.Tests;
+
+// 004_Shell [10 of 15]: remote screen, remote USB and the virtual serial port against the stand-in
+// device on 127.0.0.1 (its serial bridge listens on 127.0.0.1:7777, the port the client names).
+public class RemoteScreenUsbSerialTests : IDisposable
+{
+    private const string Password = "device-secret";
+
+    private readonly string _folder = Directory.CreateTempSubdirectory("screen-usb-serial").FullName;
+    private readonly RemoteDevice _device;
+
+    public RemoteScreenUsbSerialTests()
+    {
+        _device = new RemoteDevice(Password, _folder, 0).Start();
+    }
+
+    public void Dispose()
+    {
+        _device.Dispose();
+    }
+
+    [Fact]
+    public async Task TheSerialPortOpensOnTheDeviceThenFallsBackToIdleWhenTheLocalPortNeverAppears()
+    {
+        var session = await OpenSessionAsync();
+        var serial = new SerialPortConnection(session) { BaudRate = 9600, DataBits = 8 };
+
+        serial.SendConnectingMessage();
+
+        Assert.Equal(SerialConnectionState.Active, serial.SerialStatus);
+        Until(() => _device.SerialBridgeLinks.Count == 1);
+        Assert.StartsWith("0,9600,8,", _device.SerialBridgeLinks[0]);
+        Until(() => serial.SerialStatus == SerialConnectionState.Idle);
+        Assert.Equal(DeviceConnection.SerialStatus_ConnectLocalPortFailed, serial.ErrorDisplay);
+        Until(() => _device.OpenSerialPorts.Count == 0);
+        Assert.False(VirtualComDriver.IsInstalled(serial.VirtualPort));
+    }
+
+    [Fact]
+    public async Task APortTheDeviceHasOpenAlreadyIsRefusedAsRemotePortInUse()
+    {
+        var session = await OpenSessionAsync();
+        var first = new SerialPortConnection(session);
+        _device.OpenSerialPorts[first.PhysicalPort] = default;
+
+        first.SendConnectingMessage();
+
+        Until(() => first.SerialStatus == SerialConnectionState.Idle);
+        Assert.Equal(DeviceConnection.SerialStatus_RemotePortAlreadyInUse, first.ErrorDisplay);
+        Assert.Empty(_device.SerialBridgeLinks);
+    }
+
+    private static ConfigStore Store()
+    {
+        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
+        return ConfigStore.GetInstance();
+    }
+
+    // A logged-in session on the stand-in device, made as the connection flow makes it.
+    private async Task<RemoteDeviceSession> OpenSessionAsync()
+    {
+        var endpoint = new RecordBase.EndpointRecord(new ConnectionCredential("127.0.0.1", "stand-in", Password), false, _device.Port);
+        var connector = new DeviceConnector(new Prompts(endpoint), new Hold(), new PinnedCertificateStore(Store()), Store());
+        var connected = (DeviceConnector.ConnectionOutcome.ConnectedSession)await connector.RunAsync();
+        var profile = connected.GetProfile();
+        var options = new ClientOptions2();
+        options.Initialize(string.Empty);
+        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
+        var info = new DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), connected.GetHost(), null);
+        var session = new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), new Window(), connector, options);
+        session.DeviceConnectionStatus = ConnectionStatus.Connected;
+        return session;
+    }
+
+    private static void Until(Func<bool> condition)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(15), "timed out");
+            Thread.Sleep(20);
+        }
+    }
+
+    private sealed class Window : IDocumentHost
+    {
+        public void Navigate(string path, bool isFolder) { }
+        public void Insert(RemoteDeviceSession.DocumentRefVariant document, InsertPosition position, string name, string value) { }
+        public void Open(RemoteDeviceSession session) { }
+        public bool IsDirty() => false;
+        public void Attach(AttachTarget target) { }
+        public void Detach() { }
+        public void Bind(SessionHandle session) { }
+        public void Track(Pairing pairing) { }
+        public void Register(StringRecord record) { }
+        public void Dispatch(TextValue2 value) { }
+        public void Flush() { }
+        public void Reload() { }
+        public void Select(string name) { }
+        public void AddFiles(IReadOnlyCollection<FileItem> files) { }
+        public void Remove(string name) { }
+    }
+
+    // The connection window's part: one endpoint request, the certificate trusted once.
+    private sealed class Prompts : IConnectionFactory
+    {
+        private readonly Queue<RecordBase> _requests = new();
+
+        public Prompts(RecordBase.EndpointRecord endpoint) => _requests.Enqueue(endpoint);
+
+        public IDisposable OpenSession() => new MemoryStream();
+
+        public Task<RecordBase> ReadHeaderAsync() =>
+            Task.FromResult(_requests.Count > 0 ? _requests.Dequeue() : new RecordBase.SimpleRecord());
+
+        public Task<AuthenticationResult> AuthenticateAsync(X509Certificate2 certificate, StatusSnapshot validation) =>
+            Task.FromResult(AuthenticationResult.TrustedOnce);
+
+        public Task SendAsync(string message, string title, MessageKind kind) => Task.CompletedTask;
+    }
+
+    // SingleInstanceGuard's named wait handle runs on Windows only.
+    private sealed class Hold : IResourceHandle
+    {
+        public bool TryAcquire(string name) => true;
+
+        public void Release()
+        {
+        }
+    }
+}
