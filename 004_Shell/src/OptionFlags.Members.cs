@@ -6,7 +6,7 @@ internal partial struct OptionFlags
 {
     public bool IsActive
     {
-        get => IsEnabled;
-        set => IsEnabled = value;
+        get => HasClientLocalQualityMetricsHistory;
+        set => HasClientLocalQualityMetricsHistory = value;
     }
 }

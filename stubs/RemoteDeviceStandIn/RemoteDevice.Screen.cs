@@ -47,7 +47,7 @@ internal sealed partial class RemoteDevice
                 ScreenViewers.Add(link);
             }
 
-            var codec = request.Mask == CodecEncoding;
+            var codec = request.SupportedEncodingFlags == CodecEncoding;
             link.Send(ChannelEvent.ScreenDisplayChanged, new DisplayChangeInfo
             {
                 Width = ScreenWidth,
