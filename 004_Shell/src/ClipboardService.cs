@@ -24,4 +24,14 @@ internal sealed class ClipboardService
     public string GetLocalDirectory() => _localDirectory;
 
     public string GetRemoteDirectory() => _remoteDirectory;
+
+    // The local file view's names for the same copy: the session the files came from, the files,
+    // and the local folder they are pasted into.
+    public RemoteDeviceSession ThisClipboard() => _sourceSession;
+
+    public List<FileItem> TransferFiles() => _selectedFiles;
+
+    public string GetFullPathForTransfer() => _localDirectory;
+
+    public void SetFullPathForTransfer(string localDirectory) => _localDirectory = localDirectory;
 }

@@ -3,7 +3,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Media;
-using Tools.DeviceInfo;
+using static Tools.DeviceInfo;
 
 /// <summary>
 /// View model for one device. It forwards changes of DeviceDetails and of the connection manager as

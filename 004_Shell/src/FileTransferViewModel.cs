@@ -5,8 +5,8 @@ using System.Windows.Input;
 internal sealed class FileTransferViewModel
 {
     private readonly RemoteDeviceSession _session;
-    private IFileBrowserViewModel _leftPane;
-    private IFileBrowserViewModel _rightPane;
+    private IFileBrowserNode _leftPane;
+    private IFileBrowserNode _rightPane;
     private ICommand _transferFromLeftCommand;
     private ICommand _transferFromRightCommand;
 
@@ -15,22 +15,22 @@ internal sealed class FileTransferViewModel
         _session = session;
     }
 
-    public IFileBrowserViewModel GetLeftPane()
+    public IFileBrowserNode GetLeftPane()
     {
         return _leftPane;
     }
 
-    public void SetLeftPane(IFileBrowserViewModel value)
+    public void SetLeftPane(IFileBrowserNode value)
     {
         _leftPane = value;
     }
 
-    public IFileBrowserViewModel GetRightPane()
+    public IFileBrowserNode GetRightPane()
     {
         return _rightPane;
     }
 
-    public void SetRightPane(IFileBrowserViewModel value)
+    public void SetRightPane(IFileBrowserNode value)
     {
         _rightPane = value;
     }

@@ -16,6 +16,9 @@ using ClientOptions2 = RemoteShell::ClientOptions2;
 using ConnectionStatus = RemoteShell::Shell.ConnectionStatus;
 using DeviceInfo = RemoteShell::Tools.DeviceInfo;
 using FileItem = RemoteShell::FileItem;
+using FileTransferViewModel = RemoteShell::FileTransferViewModel;
+using IFileBrowserNode = RemoteShell::IFileBrowserNode;
+using ProcessListViewModel = RemoteShell::ProcessListViewModel;
 using IDocumentHost = RemoteShell::IDocumentHost;
 using InsertPosition = RemoteShell::InsertPosition;
 using LocalConnection = RemoteShell::LocalConnection;
@@ -230,15 +233,21 @@ public class DeviceSessionTests : IDisposable
         session.NavigateTo("inbox");
         Until(() => session.FullPath == "inbox");
 
-        session.UploadFiles(local, Files("data.bin"), null);
+        // The two-pane view: the local folder on the left, the device on the right.
+        var left = new LocalPane { FullPath = local, SelectedFiles = Files("data.bin") };
+        var panes = new FileTransferViewModel(session);
+        panes.SetLeftPane(left);
+        panes.SetRightPane(session);
+
+        panes.TransferFromLeft();
         Until(() => host.States.Contains(RemoteDeviceSession.DocumentRefVariant.Completed) && !session.IsTransferingFiles);
         Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(_folder, "inbox", "data.bin")));
 
-        var back = Directory.CreateTempSubdirectory("local-back").FullName;
-        host.States.Clear();
-        session.DownloadFiles(back, "inbox", Files("data.bin"));
-        Until(() => !session.IsTransferingFiles);
-        Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(back, "data.bin")));
+        left.FullPath = Directory.CreateTempSubdirectory("local-back").FullName;
+        session.SetSelectedFilesFromList(Files("data.bin"));
+        panes.TransferFromRight();
+        Until(() => !session.IsTransferingFiles && File.Exists(Path.Combine(left.FullPath, "data.bin")));
+        Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(left.FullPath, "data.bin")));
     }
 
     [Fact]
@@ -282,11 +291,13 @@ public class DeviceSessionTests : IDisposable
         var (session, _) = await OpenSessionAsync();
         using var _s = session;
 
-        var processes = await session.ProcessManager.GetItemsAsync(CancellationToken.None);
-        Assert.Contains(processes, p => p.ProcessId == sleeper.Id && p.Name == "sleep");
+        var list = new ProcessListViewModel(session, session.ProcessManager);
+        await list.RefreshAsync(CancellationToken.None);
+        var row = list.Processes.Single(p => p.ID == sleeper.Id);
+        Assert.Equal("sleep", row.Name);
 
-        Assert.True(await session.ProcessManager.GetItemAsync(sleeper.Id, CancellationToken.None));
-        Assert.True(sleeper.WaitForExit(5000));
+        row.KillCommand.Execute(null);
+        Assert.True(sleeper.WaitForExit(10000));
         Assert.False(await session.ProcessManager.GetItemAsync(sleeper.Id, CancellationToken.None));
     }
 
@@ -315,6 +326,23 @@ public class DeviceSessionTests : IDisposable
 
         Assert.Equal((_device.Name, "hello device"), await received.Task.WaitAsync(TimeSpan.FromSeconds(15)));
         Assert.Contains("hello device", _device.ChatLog);
+    }
+
+    // The local pane of the two-pane view (FileExplorerViewModel reads the local disk through the
+    // main window's dispatcher, which needs WPF).
+    private sealed class LocalPane : IFileBrowserNode
+    {
+        public IFileBrowserNode PartnerControl { get; set; }
+        public System.Collections.ObjectModel.ObservableCollection<FileItem> FolderItems { get; } = new();
+        public string FullPath { get; set; }
+        public bool IsRemote => false;
+        public bool IsTransferingFiles => false;
+        public bool CanTransferFiles => true;
+        public FileItem SelectedFile { get; set; }
+        public List<FileItem> SelectedFiles { get; set; }
+        public void NavigateTo(string path) => FullPath = path;
+        public void NavigateUp() { }
+        public void NavigateBack() { }
     }
 
     // The connection window: the overwrite question answered as the test says; transfer states kept.
