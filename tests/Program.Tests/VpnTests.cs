@@ -2,10 +2,42 @@ extern alias RemoteShell;
 
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
+using AttachTarget = RemoteShell::AttachTarget;
+using AuthenticationResult = RemoteShell::AuthenticationResult;
+using ClientOptions2 = RemoteShell::ClientOptions2;
+using ConfigStore = RemoteShell::ConfigStore;
+using ConnectionCredential = RemoteShell::ConnectionCredential;
+using DeviceConnector = RemoteShell::DeviceConnector;
+using FileItem = RemoteShell::FileItem;
+using HostNetwork = VirtualAdapter.HostNetwork;
+using IConnectionFactory = RemoteShell::IConnectionFactory;
+using IDocumentHost = RemoteShell::IDocumentHost;
+using InMemoryAdapter = VirtualAdapter.InMemoryAdapter;
+using InsertPosition = RemoteShell::InsertPosition;
+using IResourceHandle = RemoteShell::IResourceHandle;
+using LocalConnection = RemoteShell::LocalConnection;
+using MessageKind = RemoteShell::Shell.MessageKind;
+using Pairing = RemoteShell::Pairing;
+using PinnedCertificateStore = RemoteShell::PinnedCertificateStore;
+using RecordBase = RemoteShell::RecordBase;
+using RemoteDevice = RemoteDeviceStandIn.RemoteDevice;
+using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
+using RoutingRuleInfo = RemoteShell::RoutingRuleInfo;
+using SessionHandle = RemoteShell::SessionHandle;
+using StatusSnapshot = RemoteShell::StatusSnapshot;
+using StringRecord = RemoteShell::StringRecord;
+using TextValue2 = RemoteShell::TextValue2;
+using VpnClient = RemoteShell::VpnClient;
+using VpnLogicFactory = RemoteShell::VpnLogicFactory;
+using VpnStatus = RemoteShell::VpnStatus;
 using DeviceService = RemoteShell::DeviceService;
 using FrameSegment = RemoteShell::FrameSegment;
 using PacketParser = RemoteShell::PacketParser;
@@ -82,5 +114,147 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         Assert.True(DeviceService.Instance().SetPort("lo", false, "10.8.0.2", "255.255.255.0"));
         Assert.Equal("static 10.8.0.2 255.255.255.0", File.ReadAllText(Path.Combine(service.NetshState, "lo")).Trim());
         Assert.False(DeviceService.Instance().SetPort("h011-no-adapter", true, "", ""));
+    }
+
+    private const string Password = "vpn-secret";
+
+    private static ConfigStore Store()
+    {
+        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
+        return ConfigStore.GetInstance();
+    }
+
+    private static void WaitFor(Func<bool> condition, string what)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out waiting for " + what);
+            Thread.Sleep(50);
+        }
+    }
+
+    /// <summary>An ICMP echo request (or reply) frame between 10.8.0.2 and 10.8.0.1.</summary>
+    private static byte[] Echo(byte type, byte[] data)
+    {
+        var icmp = new byte[8 + data.Length];
+        icmp[0] = type;
+        icmp[5] = 1;
+        icmp[7] = 1;
+        data.CopyTo(icmp, 8);
+        uint sum = 0;
+        for (int i = 0; i < icmp.Length; i += 2)
+            sum += (uint)(icmp[i] << 8 | (i + 1 < icmp.Length ? icmp[i + 1] : 0));
+        while (sum >> 16 != 0)
+            sum = (sum & 0xFFFF) + (sum >> 16);
+        icmp[2] = (byte)(~sum >> 8);
+        icmp[3] = (byte)~sum;
+        return Ipv4Frame(1, 0, false, icmp, 1);
+    }
+
+    // A LAN session with the stand-in device whose VPN initiator is made by VpnLogicFactory over
+    // the in-memory adapter "lo" (a name this machine lists, so the helper service's netsh
+    // stand-in takes its address); the network setup goes to HostNetwork.
+    private async Task<(RemoteDeviceSession Session, VpnClient Vpn, HostNetwork Network)> ConnectAsync(RemoteDevice device, InMemoryAdapter adapter)
+    {
+        var network = new HostNetwork(service.SocketPath, NullLogger<UnixSocketGrpcClient>.Instance);
+        DeviceService.Instance().SetBackend(network);
+        var connector = new DeviceConnector(new Prompts(device), new Hold(), new PinnedCertificateStore(Store()), Store());
+        var connected = Assert.IsType<DeviceConnector.ConnectionOutcome.ConnectedSession>(await connector.RunAsync());
+        var profile = connected.GetProfile();
+        var info = new RemoteShell::Tools.DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), "127.0.0.1", null);
+        var options = new ClientOptions2 { PlatformLogicFactory = new VpnLogicFactory(adapter) };
+        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
+        var session = new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), new Host(), connector, options);
+        return (session, Assert.IsType<VpnClient>(session.VpnInitiator), network);
+    }
+
+    [Fact]
+    public async Task VpnConnectsWithThePeersRulesBridgesAPacketAndDisconnects()
+    {
+        using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0).Start();
+        device.VpnRoutes.Add(new RoutingRuleInfo { destination = "192.168.50.0", netmask = "255.255.255.0", gateway = "10.8.0.1" });
+        using var adapter = new InMemoryAdapter("lo");
+        var (session, vpn, network) = await ConnectAsync(device, adapter);
+
+        vpn.ToggleVPN();
+        WaitFor(() => vpn.vpnStatus == VpnStatus.Connected && vpn.IsVPNReady, "the VPN to connect");
+
+        // The peer's address for the adapter went to the helper service, its route to the host.
+        Assert.Equal("10.8.0.2", vpn.CurrentTapIP);
+        Assert.Equal("static 10.8.0.2 255.255.255.0", File.ReadAllText(Path.Combine(service.NetshState, "lo")).Trim());
+        Assert.Equal(("10.8.0.2", "255.255.255.0"), Assert.Single(network.AddressesOf("lo")));
+        Assert.True(vpn.RoutingRulesApplied);
+        Assert.Equal(("192.168.50.0", "255.255.255.0", "10.8.0.1", "lo"), Assert.Single(network.Routes));
+        Assert.Equal(RemoteShell::ServicePolicy.AllowAll, device.VpnFirewall?.Policy);
+
+        // A ping through the adapter reaches the device, and its answer comes back to the adapter.
+        byte[] request = Echo(8, new byte[] { 1, 2, 3, 4 });
+        Assert.True(adapter.Send(request));
+        byte[] reply = adapter.Take(TimeSpan.FromSeconds(10));
+        Assert.NotNull(reply);
+        Assert.Contains(device.VpnFrames, frame => frame.SequenceEqual(request));
+        Assert.Equal(0, reply[34]);
+        Assert.Equal(new byte[] { 10, 8, 0, 1, 10, 8, 0, 2 }, reply.Skip(26).Take(8));
+        Assert.Equal(new byte[] { 1, 2, 3, 4 }, reply.Skip(42));
+
+        vpn.ToggleVPN();
+        Assert.Equal(VpnStatus.Stopped, vpn.vpnStatus);
+        Assert.Empty(network.Routes);
+        WaitFor(() => device.VpnLinkPorts.Count == 0, "the device to close the packet link");
+        session.Dispose();
+    }
+
+    // The connection window's part: the stand-in's endpoint, its certificate trusted once.
+    private sealed class Prompts : IConnectionFactory
+    {
+        private readonly Queue<RecordBase> requests = new();
+
+        public Prompts(RemoteDevice device)
+        {
+            requests.Enqueue(new RecordBase.EndpointRecord(new ConnectionCredential("127.0.0.1", "stand-in", Password), false, device.Port));
+        }
+
+        public IDisposable OpenSession() => new MemoryStream();
+
+        public Task<RecordBase> ReadHeaderAsync() => Task.FromResult(requests.Count > 0 ? requests.Dequeue() : new RecordBase.SimpleRecord());
+
+        public Task<AuthenticationResult> AuthenticateAsync(X509Certificate2 certificate, StatusSnapshot validation) => Task.FromResult(AuthenticationResult.TrustedOnce);
+
+        public Task SendAsync(string message, string title, MessageKind kind) => Task.CompletedTask;
+    }
+
+    // SingleInstanceGuard's named wait handle runs on Windows only.
+    private sealed class Hold : IResourceHandle
+    {
+        public bool TryAcquire(string name) => true;
+
+        public void Release()
+        {
+        }
+    }
+
+    // The connection window as the session's document host: it keeps the VPN's error reports.
+    private sealed class Host : IDocumentHost
+    {
+        public List<AttachTarget> Errors { get; } = new();
+
+        public void Attach(AttachTarget target) => Errors.Add(target);
+
+        public void Open(RemoteDeviceSession session) { }
+        public bool IsDirty() => false;
+        public void Navigate(string path, bool value) { }
+        public void Detach() { }
+        public void Insert(RemoteDeviceSession.DocumentRefVariant document, InsertPosition position, string name, string value) { }
+        public void Bind(SessionHandle session) { }
+        public void Track(Pairing pairing) { }
+        public void Register(StringRecord record) { }
+        public void Dispatch(TextValue2 value) { }
+        public void Flush() { }
+        public void Reload() { }
+        public void Select(string name) { }
+        public void AddFiles(IReadOnlyCollection<FileItem> files) { }
+        public void Remove(string name) { }
     }
 }
