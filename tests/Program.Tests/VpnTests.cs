@@ -177,6 +177,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         device.VpnRoutes.Add(new RoutingRuleInfo { destination = "192.168.50.0", netmask = "255.255.255.0", gateway = "10.8.0.1" });
         using var adapter = new InMemoryAdapter("lo");
         var (session, vpn, network) = await ConnectAsync(device, adapter);
+        vpn.IPAssignmentMode = RemoteShell::IpAssignmentMode.Runtime;
 
         vpn.ToggleVPN();
         WaitFor(() => vpn.vpnStatus == VpnStatus.Connected && vpn.IsVPNReady, "the VPN to connect");
@@ -203,6 +204,46 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         Assert.Equal(VpnStatus.Stopped, vpn.vpnStatus);
         Assert.Empty(network.Routes);
         WaitFor(() => device.VpnLinkPorts.Count == 0, "the device to close the packet link");
+        session.Dispose();
+    }
+
+    [Fact]
+    public async Task UserTapAddressIsGivenToThePeerAndSavedForTheDevice()
+    {
+        using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0).Start();
+        using var adapter = new InMemoryAdapter("lo");
+        var (session, vpn, _) = await ConnectAsync(device, adapter);
+
+        vpn.IPAssignmentMode = RemoteShell::IpAssignmentMode.User;
+        vpn.UserTapIP = "10.8.0.9";
+        vpn.UserTapMask = "255.255.255.0";
+        vpn.ToggleVPN();
+        WaitFor(() => vpn.vpnStatus == VpnStatus.Connected, "the VPN to connect");
+
+        Assert.Equal("10.8.0.9", vpn.CurrentTapIP);
+        Assert.Contains(device.VpnCommands, c => c.Owner == RemoteShell::CommandKind.SetIpAddress && c.Name == "10.8.0.9");
+        Assert.Equal(((int)RemoteShell::IpAssignmentMode.User, "10.8.0.9", "255.255.255.0"), new RemoteShell::TapAddressStore().Decrypt(session.DeviceID));
+        vpn.ToggleVPN();
+        session.Dispose();
+    }
+
+    [Fact]
+    public async Task UserTapAddressWithoutAFirstEntryIsRefusedForThePeersAddress()
+    {
+        using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0).Start();
+        using var adapter = new InMemoryAdapter("lo");
+        var (session, vpn, _) = await ConnectAsync(device, adapter);
+
+        vpn.IPAssignmentMode = RemoteShell::IpAssignmentMode.User;
+        vpn.UserTapIP = ";10.8.0.9";
+        vpn.UserTapMask = "255.255.255.0";
+        vpn.ToggleVPN();
+        WaitFor(() => vpn.vpnStatus == VpnStatus.Connected, "the VPN to connect");
+
+        Assert.Equal(RemoteShell::IpAssignmentMode.Runtime, vpn.IPAssignmentMode);
+        Assert.Equal("10.8.0.2", vpn.CurrentTapIP);
+        Assert.DoesNotContain(device.VpnCommands, c => c.Owner == RemoteShell::CommandKind.SetIpAddress);
+        vpn.ToggleVPN();
         session.Dispose();
     }
 
