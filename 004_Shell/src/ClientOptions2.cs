@@ -93,7 +93,7 @@ internal sealed class ClientOptions2
     {
         public static readonly NoVpn Instance = new();
 
-        public Item3 CreateVpnInitiatorLogic(RemoteDeviceSession session, IDocumentHost host, object remoteAccessSettings, object vpnSettings, object applicationSettings) => new();
+        public Item3 CreateVpnInitiatorLogic(RemoteDeviceSession session, IDocumentHost host, object remoteAccessSettings, object vpnSettings, object applicationSettings) => new VpnConnection();
 
         public object CreateRemoteAccessSettingsManager(string localDeviceId) => null;
 

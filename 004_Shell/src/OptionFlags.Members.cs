@@ -6,7 +6,14 @@ internal partial struct OptionFlags
 {
     public bool IsActive
     {
-        get => IsEnabled;
-        set => IsEnabled = value;
+        get => HasClientLocalQualityMetricsHistory;
+        set => HasClientLocalQualityMetricsHistory = value;
+    }
+
+    /// <summary>Slot 2, the encodings the client takes, as the screen code names it.</summary>
+    public uint Mask
+    {
+        get => SupportedEncodingFlags;
+        set => SupportedEncodingFlags = value;
     }
 }

@@ -57,9 +57,3 @@ internal partial struct SessionRecord
     [Length(69)] public bool IsPeerToPeerConnected;
 }
 
-internal partial struct ItemRecord
-{
-    [Length(5)] public int SessionID;
-    [Length(6)] public string SessionName;
-    [Length(7)] public string Username;
-}

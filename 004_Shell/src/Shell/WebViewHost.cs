@@ -84,7 +84,7 @@ namespace Shell
         private void CoreWebView2_WebResourceRequested(object? sender, CoreWebView2WebResourceRequestedEventArgs e)
         {
             CoreWebView2Deferral deferral = e.GetDeferral();
-            string text = e.Request.Uri.Substring(11);
+            string text = new Uri(e.Request.Uri).AbsolutePath;
             e.Response = GetWebResourceResponse(text);
             deferral?.Complete();
         }
@@ -137,8 +137,9 @@ namespace Shell
             // response, anything else throws.
             return extension.ToLowerInvariant() switch
             {
+                ".html" => "text/html",
                 ".js" or ".css" => "application/javascript",
-                "png" => "image/png",
+                ".png" => "image/png",
                 _ => throw new ArgumentOutOfRangeException(extension),
             };
         }
