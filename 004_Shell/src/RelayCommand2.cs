@@ -24,7 +24,7 @@ internal sealed class RelayCommand2 : ICommand
     /// </summary>
     /// <param name="execute">The action to run when the command executes.</param>
     /// <param name="canExecute">Decides whether the command can execute (null means always).</param>
-    public RelayCommand2(Action<object?> execute, Predicate<object?>? canExecute)
+    public RelayCommand2(Action<object?> execute, Predicate<object?>? canExecute = null)
     {
         // The execute delegate is required; a null canExecute is allowed and means the command is
         // always available.
