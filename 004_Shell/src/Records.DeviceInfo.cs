@@ -56,4 +56,3 @@ internal partial struct SessionRecord
     [Length(68)] public byte[] OriginGuidBytes;
     [Length(69)] public bool IsPeerToPeerConnected;
 }
-
