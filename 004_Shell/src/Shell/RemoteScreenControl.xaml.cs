@@ -27,7 +27,7 @@ namespace Shell
         }
 
         /// <summary>Raised when the user asks for the chat (ChatPanel toggles it).</summary>
-        public ChatPanel.ToggleHandler? Command;
+        public Action? Command;
 
         public Action? OpenChatRequested;
 
