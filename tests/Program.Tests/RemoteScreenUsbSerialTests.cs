@@ -35,6 +35,10 @@ using StatusSnapshot = RemoteShell::StatusSnapshot;
 using StringRecord = RemoteShell::StringRecord;
 using TextValue2 = RemoteShell::TextValue2;
 using DeviceConnection = LocalizationResources.LocalizationResources_DeviceConnection;
+using ChannelEvent = RemoteShell::ChannelEvent;
+using MountState = RemoteShell::App.AudioDevices.MountState;
+using RemoteUsbViewModel = RemoteShell::RemoteUsbViewModel;
+using System.Linq;
 
 namespace Program.Tests;
 
@@ -86,6 +90,65 @@ public class RemoteScreenUsbSerialTests : IDisposable
         Until(() => first.SerialStatus == SerialConnectionState.Idle);
         Assert.Equal(DeviceConnection.SerialStatus_RemotePortAlreadyInUse, first.ErrorDisplay);
         Assert.Empty(_device.SerialBridgeLinks);
+    }
+
+    // RequestEnumerate sends only on a session through the cloud (SupportsRemoteUSB asks
+    // IsRemoteConnection); on this LAN session the test sends the same request.
+    private async Task<(RemoteDeviceSession Session, RemoteUsbViewModel Usb)> OpenUsbAsync()
+    {
+        new InstallerRepairer().RunSecondaryRepair();
+        new InstallerRepairer().RunPrimaryRepair();
+        var session = await OpenSessionAsync();
+        var usb = new RemoteUsbViewModel(session, null);
+        session.Send(ChannelEvent.UsbEnumerateRequest, null);
+        Until(() => usb.RemoteUSBDevices.Count == 6);
+        return (session, usb);
+    }
+
+    private static void Toggle(RemoteUsbViewModel usb, int index)
+    {
+        usb.SelectedDevice = usb.RemoteUSBDevices[index];
+        usb.MountUnmountCommand.Execute(null);
+    }
+
+    [Fact]
+    public async Task MountingSharesTheDeviceIntoTheLocalHubAndUnmountingReleasesIt()
+    {
+        var (_, usb) = await OpenUsbAsync();
+        Assert.DoesNotContain(usb.RemoteUSBDevices, d => d.Type == RemoteShell::USBType.MassStorage);
+        var item = usb.RemoteUSBDevices[0];
+
+        Toggle(usb, 0);
+
+        Until(() => item.Status == MountState.Mounted);
+        Assert.True(UecInstaller.IsPortPowered(item.USBPortInfo.GetPrefix(), item.USBPortInfo.GetSuffix()));
+        Assert.True(_device.UsbDevices.Single(d => d.Key.Endpoint.Remote1 == item.USBPortInfo.GetPrefix()).Value);
+
+        Toggle(usb, 0);
+
+        Until(() => item.Status == MountState.Unmounted);
+        Assert.False(_device.UsbDevices.Single(d => d.Key.Endpoint.Remote1 == item.USBPortInfo.GetPrefix()).Value);
+        Assert.False(UecInstaller.IsPortPowered(item.USBPortInfo.GetPrefix(), item.USBPortInfo.GetSuffix()));
+    }
+
+    // The refusal shows a message box, which needs WPF: here its call throws, after the limit was
+    // checked and before anything is sent.
+    [Fact]
+    public async Task AFifthMountIsRefusedWithoutAskingTheDevice_TheMessageBoxPartNeedsWindows()
+    {
+        var (_, usb) = await OpenUsbAsync();
+        for (var i = 0; i < 4; i++)
+        {
+            Toggle(usb, i);
+            var item = usb.RemoteUSBDevices[i];
+            Until(() => item.Status == MountState.Mounted);
+        }
+
+        Assert.Contains("PresentationFramework", Assert.Throws<FileNotFoundException>(() => Toggle(usb, 4)).Message);
+
+        Thread.Sleep(300);
+        Assert.Equal(MountState.Unmounted, usb.RemoteUSBDevices[4].Status);
+        Assert.Equal(4, _device.UsbDevices.Count(d => d.Value));
     }
 
     private static ConfigStore Store()
