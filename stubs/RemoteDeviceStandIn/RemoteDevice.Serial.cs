@@ -41,8 +41,15 @@ internal sealed partial class RemoteDevice
                     }
                     else
                     {
-                        OpenSerialPorts[request.Name ?? string.Empty] = request;
-                        StartSerialBridge();
+                        try
+                        {
+                            StartSerialBridge();
+                            OpenSerialPorts[request.Name ?? string.Empty] = request;
+                        }
+                        catch (SocketException)
+                        {
+                            error = ErrorCode.ConnectToRemotePortFailed;
+                        }
                     }
                 }
                 else
@@ -70,8 +77,22 @@ internal sealed partial class RemoteDevice
                 return;
             }
 
-            _serialBridge = new TcpListener(IPAddress.Loopback, SerialBridgePort);
-            _serialBridge.Start();
+            // The port is fixed (the client names it): another process may hold it for a while.
+            var listener = new TcpListener(IPAddress.Loopback, SerialBridgePort);
+            for (var attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    listener.Start();
+                    break;
+                }
+                catch (SocketException) when (attempt < 50)
+                {
+                    System.Threading.Thread.Sleep(200);
+                }
+            }
+
+            _serialBridge = listener;
         }
 
         _ = Task.Run(async () =>
