@@ -20,12 +20,12 @@ internal sealed class InMemoryAdapter : IStreamHost
 
     /// <param name="name">The adapter's name as the machine lists it.</param>
     /// <param name="mtu">What the driver reports when the adapter is opened.</param>
-    /// <param name="bandwidth">The adapter's bandwidth settings handed to the peer (null: none).</param>
+    /// <param name="bandwidth">The adapter's bandwidth settings handed to the peer (default: its link speed, 100 Mbit/s).</param>
     public InMemoryAdapter(string name, int mtu = 1500, byte[] bandwidth = null)
     {
         this.name = name;
         this.mtu = mtu;
-        this.bandwidth = bandwidth;
+        this.bandwidth = bandwidth ?? BitConverter.GetBytes(100_000_000L);
     }
 
     public void AddReceiveHandler(StateChangedHandler handler) => receiveHandlers += handler;

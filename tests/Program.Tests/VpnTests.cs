@@ -125,12 +125,12 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         return ConfigStore.GetInstance();
     }
 
-    private static void WaitFor(Func<bool> condition, string what)
+    private static void WaitFor(Func<bool> condition, Func<string> what)
     {
         var watch = Stopwatch.StartNew();
         while (!condition())
         {
-            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out waiting for " + what);
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out waiting for " + what());
             Thread.Sleep(50);
         }
     }
@@ -180,7 +180,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         vpn.IPAssignmentMode = RemoteShell::IpAssignmentMode.Runtime;
 
         vpn.ToggleVPN();
-        WaitFor(() => vpn.vpnStatus == VpnStatus.Connected && vpn.IsVPNReady, "the VPN to connect");
+        WaitFor(() => vpn.vpnStatus == VpnStatus.Connected && vpn.IsVPNReady, () => "the VPN to connect " + vpn.Step + " " + vpn.ErrorCode + " " + vpn.vpnStatus);
 
         // The peer's address for the adapter went to the helper service, its route to the host.
         Assert.Equal("10.8.0.2", vpn.CurrentTapIP);
@@ -189,6 +189,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         Assert.True(vpn.RoutingRulesApplied);
         Assert.Equal(("192.168.50.0", "255.255.255.0", "10.8.0.1", "lo"), Assert.Single(network.Routes));
         Assert.Equal(RemoteShell::ServicePolicy.AllowAll, device.VpnFirewall?.Policy);
+        Assert.Contains(device.VpnCommands, c => c.Owner == RemoteShell::CommandKind.SetBandwidth);
 
         // A ping through the adapter reaches the device, and its answer comes back to the adapter.
         byte[] request = Echo(8, new byte[] { 1, 2, 3, 4 });
@@ -203,7 +204,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         vpn.ToggleVPN();
         Assert.Equal(VpnStatus.Stopped, vpn.vpnStatus);
         Assert.Empty(network.Routes);
-        WaitFor(() => device.VpnLinkPorts.Count == 0, "the device to close the packet link");
+        WaitFor(() => device.VpnLinkPorts.Count == 0, () => "the device to close the packet link");
         session.Dispose();
     }
 
@@ -218,7 +219,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         vpn.UserTapIP = "10.8.0.9";
         vpn.UserTapMask = "255.255.255.0";
         vpn.ToggleVPN();
-        WaitFor(() => vpn.vpnStatus == VpnStatus.Connected, "the VPN to connect");
+        WaitFor(() => vpn.vpnStatus == VpnStatus.Connected, () => "the VPN to connect");
 
         Assert.Equal("10.8.0.9", vpn.CurrentTapIP);
         Assert.Contains(device.VpnCommands, c => c.Owner == RemoteShell::CommandKind.SetIpAddress && c.Name == "10.8.0.9");
@@ -238,7 +239,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         vpn.UserTapIP = ";10.8.0.9";
         vpn.UserTapMask = "255.255.255.0";
         vpn.ToggleVPN();
-        WaitFor(() => vpn.vpnStatus == VpnStatus.Connected, "the VPN to connect");
+        WaitFor(() => vpn.vpnStatus == VpnStatus.Connected, () => "the VPN to connect");
 
         Assert.Equal(RemoteShell::IpAssignmentMode.Runtime, vpn.IPAssignmentMode);
         Assert.Equal("10.8.0.2", vpn.CurrentTapIP);
