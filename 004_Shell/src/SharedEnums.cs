@@ -53,6 +53,11 @@ internal enum ChannelEvent
     SessionListResponse,
     ProcessList,
     KillProcess,
+    AudioCallOffer,
+    AudioCallAnswer,
+    AudioCallCandidate,
+    AudioCallHangup,
+    AudioCallToggle,
 }
 
 /// <summary>How a frame is sent: at once, or queued behind the frames before it.</summary>

@@ -1,7 +1,8 @@
 // Stand-in for the management web API that 004_Shell's HttpToolClient calls (through the native
 // Tools0.dll, whose stand-in is stubs/Tools0): an HTTP server on 127.0.0.1 that answers from its
 // own state. GET api/users/{id} answers the user with that id as JSON when the Authorization header
-// carries a registered client id (401 otherwise, 404 for an unknown user).
+// carries a registered client id (401 otherwise, 404 for an unknown user); GET api/ice-servers
+// answers the STUN / TURN servers it holds for the audio call.
 using System;
 using System.Collections.Concurrent;
 using System.Net;
@@ -20,6 +21,13 @@ namespace CloudStandIn
         public string Firstname { get; set; } = string.Empty;
         public string Lastname { get; set; } = string.Empty;
         public string FullName { get; set; } = string.Empty;
+    }
+
+    public sealed class StandInIceServer
+    {
+        public string Url { get; set; } = string.Empty;
+        public string Username { get; set; } = string.Empty;
+        public string Credential { get; set; } = string.Empty;
     }
 
     public sealed class ManagementApi : IDisposable
@@ -47,6 +55,9 @@ namespace CloudStandIn
         /// <summary>Users by the id the client asks for.</summary>
         public ConcurrentDictionary<string, StandInUser> Users { get; } = new();
 
+        /// <summary>The ICE servers handed to audio calls.</summary>
+        public ConcurrentQueue<StandInIceServer> IceServers { get; } = new();
+
         /// <summary>Client ids allowed to call the API.</summary>
         public ConcurrentDictionary<string, bool> Clients { get; } = new();
 
@@ -72,6 +83,8 @@ namespace CloudStandIn
                     status = 401;
                 else if (context.Request.HttpMethod == "GET" && path.StartsWith("api/users/") && Users.TryGetValue(path["api/users/".Length..], out var user))
                     (status, body) = (200, JsonSerializer.Serialize(user));
+                else if (context.Request.HttpMethod == "GET" && path == "api/ice-servers")
+                    (status, body) = (200, JsonSerializer.Serialize(IceServers.ToArray()));
                 else
                     status = 404;
 

@@ -36,6 +36,7 @@ using UpdateChecker = RemoteShell::UpdateChecker;
 using UpdateChoice = RemoteShell::MessageBoxHelper.UpdateChoice;
 using UpdateDialogBuilder = RemoteShell::UpdateDialogBuilder;
 using UpdatePrompt = RemoteShell::UpdatePrompt;
+using ServiceBase = RemoteShell::ServiceBase;
 using ServiceHolder = RemoteShell::ServiceHolder;
 using ValuePair = RemoteShell::ValuePair;
 using WebSocketServer = RemoteShell::WebSocketServer;
@@ -151,6 +152,22 @@ public class CloudAndUpdateTests
         public void EnqueueTransfer(FrameData frame) { }
 
         public void RemoveTransfer(RemoteDeviceSession deviceSession) { }
+    }
+
+    [Fact]
+    public async Task TheAudioCallGetsItsIceServersFromTheManagementApi()
+    {
+        UseTempSettingsFolder();
+        using var api = new ManagementApi();
+        api.Clients["client-7"] = true;
+        api.IceServers.Enqueue(new StandInIceServer { Url = "stun:127.0.0.1:3478" });
+        api.IceServers.Enqueue(new StandInIceServer { Url = "turn:127.0.0.1:3478", Username = "u1", Credential = "p1" });
+
+        var selection = await new ServiceBase(new HttpToolClient(api.Url, "client-7", new DefaultConnectionSettings())).__n842494c1ea6e5025e2db1deb();
+
+        Assert.Equal(new[] { "stun:127.0.0.1:3478", "turn:127.0.0.1:3478" }, selection.GetFiles().Select(s => s.GetServerAddress()));
+        Assert.False(selection.GetFiles()[0].HasUserName());
+        Assert.Equal(("u1", "p1"), (selection.GetFiles()[1].Username, selection.GetFiles()[1].Password));
     }
 
     // ConfigStore (read for the proxy) is a singleton under XDG_DATA_HOME: a temp folder, as in

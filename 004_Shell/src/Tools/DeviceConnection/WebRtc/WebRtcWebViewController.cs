@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using LocalizationResources;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
@@ -5,8 +9,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Polly;
 using Shell;
-using Tools.Common.Helpers;
-using Tools.DeviceConnection.Codecs;
 using Tools.DeviceConnection.WebRtc.Core;
 
 namespace Tools.DeviceConnection.WebRtc;
@@ -205,9 +207,8 @@ public class WebRtcWebViewController
         // returned task is not awaited, so the call does not wait for the script to finish.
         AppBootstrapper.MainWindow.Dispatcher.Invoke(() =>
         {
-            // The device IDs are inserted into the script text as they are, without quoting or
-            // serialization, unlike the ICE server list.
-            return webView.ExecuteScriptAsync($"InitialiseAudioCall({JsonConvert.SerializeObject(iceServers)}, {inputDeviceId}, {outputDeviceId})");
+            // The device IDs go in as JSON string literals, like the ICE server list.
+            return webView.ExecuteScriptAsync($"InitialiseAudioCall({JsonConvert.SerializeObject(iceServers)}, {JsonConvert.SerializeObject(inputDeviceId)}, {JsonConvert.SerializeObject(outputDeviceId)})");
         });
     }
 
