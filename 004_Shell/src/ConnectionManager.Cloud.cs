@@ -63,9 +63,9 @@ internal sealed partial class ConnectionManager
     }
 
     /// <summary>The end-of-session comment, to the device's session through the relay.</summary>
-    public void SendPairingRequest(Guid deviceId, int connectionId, string comment)
+    public void SendPairingRequest(byte[] deviceId, int connectionId, string comment)
     {
-        SendMessage(deviceId.ToByteArray(), ChannelEvent.SessionReset, comment, SendOptions.None);
+        SendMessage(deviceId, ChannelEvent.SessionReset, comment, SendOptions.None);
     }
 
     private async Task ConnectToRelayAsync()
