@@ -405,7 +405,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         var machineID = Device.DeviceID;
         // On a non-local connection, a message is handled only when its header machine id matches
         // this session's DeviceID. A null DeviceID drops every such message.
-        if (!Device.PlatformContext.GetLocalConnexionInfo().IsLocalConnection && (machineID is null || !PlatformHelper.BytesEqual(mh.Header.MachineId, machineID)))
+        if (!Device.PlatformContext.GetCommandHandler().IsLocalConnection && (machineID is null || !PlatformHelper.BytesEqual(mh.Header.MachineId, machineID)))
         {
             return;
         }
