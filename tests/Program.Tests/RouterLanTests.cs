@@ -159,6 +159,21 @@ public class RouterLanTests : IDisposable
     }
 
     [Fact]
+    public void LoadingAnotherRouterState_StopsTheWaitForUnacknowledgedChanges()
+    {
+        RouterConfigurationViewModel configuration = ReadConfiguration();
+        router.Dispose();
+        configuration.LANConfiguration.EnableDHCP = true;
+        configuration.ApplyLANConfigurationCommand.Execute(null);
+        var wait = (Thread)typeof(RouterConfigurationViewModel).GetField("applyThread", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(configuration);
+        Assert.True(wait.IsAlive);
+
+        configuration.LoadRouterState();
+
+        Assert.False(wait.IsAlive);
+    }
+
+    [Fact]
     public void Reboot_IsAcknowledged()
     {
         RouterConfigurationViewModel configuration = Discover();
