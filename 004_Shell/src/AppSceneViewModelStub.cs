@@ -5,7 +5,7 @@ using System.Windows.Input;
 /// No-op host for when the window runs without a scene: getters return null, false or empty, and
 /// setters and methods ignore their input.
 /// </summary>
-sealed class AppSceneViewModelStub : IEditorHost
+sealed partial class AppSceneViewModelStub : IEditorHost
 {
     public Object? GetView() => null;
     public Object? GetContent() => null;
