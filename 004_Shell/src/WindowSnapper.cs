@@ -45,7 +45,7 @@ internal sealed class WindowSnapper
 
     public void Maximize()
     {
-        window.WindowState = WindowState.Minimized;
+        window.WindowState = WindowState.Maximized;
     }
 
     public void DockToCurrentScreen()
