@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace RemoteDeviceStandIn;
 
-// The device's side of the client's VPN (VpnClient): it takes the VPN's second link as a packet
+// The device's side of the client's VPN (VpnClient): it takes the VPN's second link (VpnPort) as a packet
 // link (one uint16-framed Ethernet frame per message, FramedStream), hands the client its routing
 // rules once the link is up, answers the firewall policy with its metrics, assigns the client's
 // adapter address when asked for one, acknowledges the adapter flags, and ends the link on the
@@ -16,6 +16,9 @@ namespace RemoteDeviceStandIn;
 internal sealed partial class RemoteDevice
 {
     private readonly ConcurrentDictionary<int, FramedStream> _vpnLinks = new();
+
+    /// <summary>The second-link port of the device's VPN service; other ports are handled as before.</summary>
+    public int VpnPort { get; set; } = VpnLogicFactory.DefaultVpnPort;
 
     /// <summary>The device's own address on the VPN.</summary>
     public string VpnAddress { get; set; } = "10.8.0.1";
@@ -41,7 +44,8 @@ internal sealed partial class RemoteDevice
 
     partial void AddVpnHandlers()
     {
-        SecondLinkHandler = ServeVpnLinkAsync;
+        var otherLinks = SecondLinkHandler;
+        SecondLinkHandler = (stream, port) => port == VpnPort ? ServeVpnLinkAsync(stream, port) : otherLinks(stream, port);
         On(ChannelEvent.FirewallRules, (link, message) =>
         {
             VpnFirewall = message.Read<FirewallRuleSet>();
