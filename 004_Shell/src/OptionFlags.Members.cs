@@ -9,4 +9,11 @@ internal partial struct OptionFlags
         get => HasClientLocalQualityMetricsHistory;
         set => HasClientLocalQualityMetricsHistory = value;
     }
+
+    /// <summary>Slot 2, the encodings the client takes, as the screen code names it.</summary>
+    public uint Mask
+    {
+        get => SupportedEncodingFlags;
+        set => SupportedEncodingFlags = value;
+    }
 }
