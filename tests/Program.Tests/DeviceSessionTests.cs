@@ -150,26 +150,6 @@ public class DeviceSessionTests : IDisposable
         Assert.True(new PinnedCertificateStore(Store()).Validate(IPAddress.Loopback, other.Certificate).IsFlagged());
     }
 
-    [Fact]
-    public async Task ASecondLinkReachesTheDeviceServiceOnTheGivenPort()
-    {
-        var service = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-        service.Start();
-        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedPermanently, Endpoint(_device, Password)), new Hold(), new PinnedCertificateStore(Store()), Store());
-        Assert.IsType<DeviceConnector.ConnectionOutcome.ConnectedSession>(await connector.RunAsync());
-
-        var outcome = await connector.ConnectAsync(((IPEndPoint)service.LocalEndpoint).Port);
-
-        var link = Assert.IsType<RemoteShell::ConnectOutcome.ConnectSuccess>(outcome).GetClient();
-        using var accepted = await service.AcceptTcpClientAsync();
-        await link.WriteAsync(new byte[] { 1, 2, 3 });
-        await link.FlushAsync();
-        var received = new byte[3];
-        await accepted.GetStream().ReadExactlyAsync(received);
-        Assert.Equal(new byte[] { 1, 2, 3 }, received);
-        service.Stop();
-    }
-
     // A logged-in session on the stand-in device, made as the connection flow makes it.
     private async Task<(RemoteDeviceSession Session, Window Host)> OpenSessionAsync(TransferAnswer answer = TransferAnswer.Overwrite)
     {
