@@ -477,7 +477,7 @@ internal sealed partial class DeviceConnectionViewModel : IFileTransferService, 
     {
     }
 
-    public void ShowDeviceDialog(string message, bool flag)
+    public void Navigate(string message, bool flag)
     {
         AppBootstrapper.MainWindow.Dispatcher.Invoke(() =>
         {
@@ -491,7 +491,7 @@ internal sealed partial class DeviceConnectionViewModel : IFileTransferService, 
         ShowConnectionError(message, $"{StringDecoder.GetString(1375948087)}{target}", LocalizationResources.LocalizationResources_DeviceConnection.VPNConnectionFailedTitle);
     }
 
-    public void ReportFileTransferStatus(RemoteDeviceSession.DocumentRefVariant state, InsertPosition failure, string remotePath, string localPath)
+    public void Insert(RemoteDeviceSession.DocumentRefVariant state, InsertPosition failure, string remotePath, string localPath)
     {
         var log = string.Empty;
 
@@ -610,7 +610,7 @@ internal sealed partial class DeviceConnectionViewModel : IFileTransferService, 
     {
     }
 
-    public void ReceiveFiles(IReadOnlyCollection<FileItem> files)
+    public void AddFiles(IReadOnlyCollection<FileItem> files)
     {
     }
 
