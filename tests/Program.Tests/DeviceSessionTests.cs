@@ -63,12 +63,7 @@ public class DeviceSessionTests : IDisposable
         _device.Dispose();
     }
 
-    private static ConfigStore Store()
-    {
-        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
-        return ConfigStore.GetInstance();
-    }
+    private static ConfigStore Store() => StandInSessionKit.Store();
 
     private static RecordBase.EndpointRecord Endpoint(RemoteDevice device, string password) =>
         new(new ConnectionCredential("127.0.0.1", "stand-in", password), false, device.Port);
@@ -385,50 +380,5 @@ public class DeviceSessionTests : IDisposable
         public void Select(string name) { }
         public void AddFiles(IReadOnlyCollection<FileItem> files) { }
         public void Remove(string name) { }
-    }
-
-    // The connection window's part: one endpoint request, then a stop; the certificate answer is
-    // fixed; messages are kept.
-    private sealed class Prompts : IConnectionFactory
-    {
-        private readonly AuthenticationResult _answer;
-        private readonly Queue<RecordBase> _requests = new();
-
-        public Prompts(AuthenticationResult answer, RecordBase.EndpointRecord endpoint)
-        {
-            _answer = answer;
-            _requests.Enqueue(endpoint);
-        }
-
-        public int CertificatePrompts { get; private set; }
-
-        public List<string> Messages { get; } = new();
-
-        public IDisposable OpenSession() => new MemoryStream();
-
-        public Task<RecordBase> ReadHeaderAsync() =>
-            Task.FromResult(_requests.Count > 0 ? _requests.Dequeue() : new RecordBase.SimpleRecord());
-
-        public Task<AuthenticationResult> AuthenticateAsync(X509Certificate2 certificate, StatusSnapshot validation)
-        {
-            CertificatePrompts++;
-            return Task.FromResult(_answer);
-        }
-
-        public Task SendAsync(string message, string title, MessageKind kind)
-        {
-            Messages.Add(message);
-            return Task.CompletedTask;
-        }
-    }
-
-    // SingleInstanceGuard's named wait handle runs on Windows only.
-    private sealed class Hold : IResourceHandle
-    {
-        public bool TryAcquire(string name) => true;
-
-        public void Release()
-        {
-        }
     }
 }

@@ -151,18 +151,13 @@ public class RemoteScreenUsbSerialTests : IDisposable
         Assert.Equal(4, _device.UsbDevices.Count(d => d.Value));
     }
 
-    private static ConfigStore Store()
-    {
-        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
-        return ConfigStore.GetInstance();
-    }
+    private static ConfigStore Store() => StandInSessionKit.Store();
 
     // A logged-in session on the stand-in device, made as the connection flow makes it.
     private async Task<RemoteDeviceSession> OpenSessionAsync()
     {
         var endpoint = new RecordBase.EndpointRecord(new ConnectionCredential("127.0.0.1", "stand-in", Password), false, _device.Port);
-        var connector = new DeviceConnector(new Prompts(endpoint), new Hold(), new PinnedCertificateStore(Store()), Store());
+        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedOnce, endpoint), new Hold(), new PinnedCertificateStore(Store()), Store());
         var connected = (DeviceConnector.ConnectionOutcome.ConnectedSession)await connector.RunAsync();
         var profile = connected.GetProfile();
         var options = new ClientOptions2();
@@ -201,33 +196,5 @@ public class RemoteScreenUsbSerialTests : IDisposable
         public void Select(string name) { }
         public void AddFiles(IReadOnlyCollection<FileItem> files) { }
         public void Remove(string name) { }
-    }
-
-    // The connection window's part: one endpoint request, the certificate trusted once.
-    private sealed class Prompts : IConnectionFactory
-    {
-        private readonly Queue<RecordBase> _requests = new();
-
-        public Prompts(RecordBase.EndpointRecord endpoint) => _requests.Enqueue(endpoint);
-
-        public IDisposable OpenSession() => new MemoryStream();
-
-        public Task<RecordBase> ReadHeaderAsync() =>
-            Task.FromResult(_requests.Count > 0 ? _requests.Dequeue() : new RecordBase.SimpleRecord());
-
-        public Task<AuthenticationResult> AuthenticateAsync(X509Certificate2 certificate, StatusSnapshot validation) =>
-            Task.FromResult(AuthenticationResult.TrustedOnce);
-
-        public Task SendAsync(string message, string title, MessageKind kind) => Task.CompletedTask;
-    }
-
-    // SingleInstanceGuard's named wait handle runs on Windows only.
-    private sealed class Hold : IResourceHandle
-    {
-        public bool TryAcquire(string name) => true;
-
-        public void Release()
-        {
-        }
     }
 }

@@ -118,12 +118,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
 
     private const string Password = "vpn-secret";
 
-    private static ConfigStore Store()
-    {
-        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
-        return ConfigStore.GetInstance();
-    }
+    private static ConfigStore Store() => StandInSessionKit.Store();
 
     private static void WaitFor(Func<bool> condition, Func<string> what)
     {
@@ -160,7 +155,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
     {
         var network = new HostNetwork(service.SocketPath, NullLogger<UnixSocketGrpcClient>.Instance);
         DeviceService.Instance().SetBackend(network);
-        var connector = new DeviceConnector(new Prompts(device), new Hold(), new PinnedCertificateStore(Store()), Store());
+        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedOnce, new RecordBase.EndpointRecord(new ConnectionCredential("127.0.0.1", "stand-in", Password), false, device.Port)), new Hold(), new PinnedCertificateStore(Store()), Store());
         var connected = Assert.IsType<DeviceConnector.ConnectionOutcome.ConnectedSession>(await connector.RunAsync());
         var profile = connected.GetProfile();
         var info = new RemoteShell::Tools.DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), "127.0.0.1", null);
@@ -246,35 +241,6 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         Assert.DoesNotContain(device.VpnCommands, c => c.Owner == RemoteShell::CommandKind.SetIpAddress);
         vpn.ToggleVPN();
         session.Dispose();
-    }
-
-    // The connection window's part: the stand-in's endpoint, its certificate trusted once.
-    private sealed class Prompts : IConnectionFactory
-    {
-        private readonly Queue<RecordBase> requests = new();
-
-        public Prompts(RemoteDevice device)
-        {
-            requests.Enqueue(new RecordBase.EndpointRecord(new ConnectionCredential("127.0.0.1", "stand-in", Password), false, device.Port));
-        }
-
-        public IDisposable OpenSession() => new MemoryStream();
-
-        public Task<RecordBase> ReadHeaderAsync() => Task.FromResult(requests.Count > 0 ? requests.Dequeue() : new RecordBase.SimpleRecord());
-
-        public Task<AuthenticationResult> AuthenticateAsync(X509Certificate2 certificate, StatusSnapshot validation) => Task.FromResult(AuthenticationResult.TrustedOnce);
-
-        public Task SendAsync(string message, string title, MessageKind kind) => Task.CompletedTask;
-    }
-
-    // SingleInstanceGuard's named wait handle runs on Windows only.
-    private sealed class Hold : IResourceHandle
-    {
-        public bool TryAcquire(string name) => true;
-
-        public void Release()
-        {
-        }
     }
 
     // The connection window as the session's document host: it keeps the VPN's error reports.
