@@ -1,7 +1,7 @@
 /// <summary>
 /// Connection status that is always online.
 /// </summary>
-internal sealed class AlwaysOnlineStatus : DeviceConnectionViewModel2
+internal sealed partial class AlwaysOnlineStatus : DeviceConnectionViewModel2
 {
     /// <summary>
     /// Checks whether this back-end is configured to be always online.

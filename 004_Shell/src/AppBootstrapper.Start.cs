@@ -1,3 +1,8 @@
+using System;
+using System.IO;
+using Serilog;
+using Serilog.Extensions.Logging;
+
 namespace Shell;
 
 internal static partial class AppBootstrapper
@@ -10,7 +15,8 @@ internal static partial class AppBootstrapper
     static partial void StartConnection(MainWindow2 window, StartOptions options)
     {
         var settings = new DefaultConnectionSettings();
-        var clientOptions = new ServiceHost(new ActionRunner(), options.ConfigName);
+        // ServiceHost (a ClientOptions2 with another version's services) stays out: see README.
+        var clientOptions = CreateClientOptions(Environment.GetEnvironmentVariable("ProgramData") ?? Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
         if (options.IsCloud)
         {
             var cloud = new DeviceConnectionViewModel(window, options.ConfigName, options.ApiAddress, options.AccountGuid, options.TargetId, options.LoginGuid,
@@ -21,5 +27,19 @@ internal static partial class AppBootstrapper
 
         var lan = new DeviceConnectionViewModel(window, options.ClientId, settings, Logs, options.OptionsValue, clientOptions);
         _ = lan.ConnectAsync(new SingleInstanceGuard(window));
+    }
+
+    /// <summary>
+    /// The sessions' options with the VPN's host side: the helper service (001_Common, its socket
+    /// under the machine's application data folder, as the service puts it) sets the adapter's
+    /// addresses through DeviceService, and a session's VPN is a VpnClient over the adapter
+    /// (TextSource, the program's own source without a driver: the TAP adapter is not installed by
+    /// this client).
+    /// </summary>
+    internal static ClientOptions2 CreateClientOptions(string programData)
+    {
+        string socket = Path.Combine(programData, BrandingResources.AppResources.RelativeApplicationDataPath, "Service", "Services.Tools", "service.sock");
+        DeviceService.Instance().SetBackend(new UnixSocketGrpcClient(socket, Microsoft.Extensions.Logging.LoggerFactoryExtensions.CreateLogger<UnixSocketGrpcClient>(new SerilogLoggerFactory(Log.Logger))));
+        return new ClientOptions2 { PlatformLogicFactory = new VpnLogicFactory(new TextSource(BrandingResources.AppResources.ProductName)) };
     }
 }

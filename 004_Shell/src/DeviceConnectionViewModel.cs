@@ -939,7 +939,7 @@ internal sealed partial class DeviceConnectionViewModel : IFileTransferService, 
 
     private void SendEndComment(RemoteDeviceSession deviceSession)
     {
-        var dialog = new ConnectionEndCommentDialog();
+        var dialog = new InputPromptWindow();
         dialog.ShowDialog();
 
         connectionManager.SendPairingRequest(deviceSession.DeviceInfo.GUID, deviceSession.ConnectionID, dialog.InputBox.Text);

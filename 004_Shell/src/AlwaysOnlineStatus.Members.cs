@@ -1,0 +1,6 @@
+internal sealed partial class AlwaysOnlineStatus
+{
+    public AlwaysOnlineStatus(IAsyncSource connection) : base(connection)
+    {
+    }
+}
