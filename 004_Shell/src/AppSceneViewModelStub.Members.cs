@@ -1,3 +1,5 @@
+using Tools.DeviceConnection.WebRtc;
+
 /// <summary>
 /// The session's remote features: its screen display (RemoteDisplay, made on Initialize) and the
 /// feature window the screen is shown in (added by the connection view).
@@ -20,4 +22,7 @@ sealed partial class AppSceneViewModelStub
     public object GetDisplay() => display!;
 
     public object GetRemoteDesktopControl() => feature!;
+
+    /// <summary>The audio call, when the audio job makes one for the session.</summary>
+    public RemoteAudioCall RemoteAudioCall { get; set; } = null!;
 }

@@ -57,7 +57,7 @@ internal sealed class ClientOptions2
 
     public DeviceUiFeatures CreateUiFeatures(RemoteDeviceSession session) => new();
 
-    public IEditorHost CreateRemoteFeatures(RemoteDeviceSession session) => new AppSceneViewModelStub();
+    public IEditorHost CreateRemoteFeatures(RemoteDeviceSession session) => new AppSceneViewModelStub(session);
 
     public IFileSession CreateFileSession(RemoteDeviceSession session) => new LocalFileSession();
 

@@ -7,7 +7,7 @@ using LocalizationResources;
 using Tools;
 using Tools.DeviceConnection.WebRtc;
 using Tools.DeviceConnection.WebRtc.Core;
-using Tools.DeviceInfo;
+using static Tools.DeviceInfo;
 
 internal sealed class DeviceViewModel3 : INotifyPropertyChanged, IDisposable
 {
@@ -16,7 +16,7 @@ internal sealed class DeviceViewModel3 : INotifyPropertyChanged, IDisposable
     // Cached collections so binding consumers see the same instance across accesses.
     private readonly ObservableCollection<string> displays;
 
-    private readonly ObservableCollection<SessionInfo> desktopSessions;
+    private readonly ObservableCollection<Tools.DeviceInfo.SessionInfo> desktopSessions;
 
     public DeviceViewModel3(RemoteDeviceSession window)
     {
@@ -26,7 +26,7 @@ internal sealed class DeviceViewModel3 : INotifyPropertyChanged, IDisposable
         this.UpdateDisplaysCollection();
 
         // Starts as a copy; later changes reach it only through SyncCollection.
-        this.desktopSessions = new ObservableCollection<SessionInfo>(window.DeviceInfo.DesktopSessionsList);
+        this.desktopSessions = new ObservableCollection<Tools.DeviceInfo.SessionInfo>(window.DeviceInfo.DesktopSessionsList);
 
         // Both subscriptions must be removed in Dispose, or the session keeps this view model
         // alive.
@@ -44,12 +44,12 @@ internal sealed class DeviceViewModel3 : INotifyPropertyChanged, IDisposable
     {
         switch (e.PropertyName)
         {
-            case nameof(DeviceInfo.DisplayCount):
-            case nameof(DeviceInfo.PrimaryDisplayIndex):
+            case nameof(Tools.DeviceInfo.DisplayCount):
+            case nameof(Tools.DeviceInfo.PrimaryDisplayIndex):
                 this.UpdateDisplaysCollection();
                 break;
 
-            case nameof(DeviceInfo.DesktopSessionsList):
+            case nameof(Tools.DeviceInfo.DesktopSessionsList):
                 SyncCollection(this.desktopSessions, this.mainWindow.DeviceInfo.DesktopSessionsList);
                 break;
 
@@ -219,7 +219,7 @@ internal sealed class DeviceViewModel3 : INotifyPropertyChanged, IDisposable
     public ObservableCollection<string> Displays => this.displays;
 
     // Cached collection so bindings persist.
-    public ObservableCollection<SessionInfo> DesktopSessions => this.desktopSessions;
+    public ObservableCollection<Tools.DeviceInfo.SessionInfo> DesktopSessions => this.desktopSessions;
 
     /// <summary>
     /// Null checks let Dispose run even if the session's device info has already been cleared.

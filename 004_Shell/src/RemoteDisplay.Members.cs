@@ -1,3 +1,4 @@
+using Shell;
 using System;
 
 /// <summary>The device's screen messages, dispatched to the display's handlers.</summary>

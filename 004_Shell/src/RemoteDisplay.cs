@@ -616,7 +616,7 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
     {
         if (this._updateEventsCount > 10 && IsRDPSession(this._currentSession!))
         {
-            AppBootstrapper.MainWindow.GetNotificationArea().ShowNotification(LocalizationResources_DeviceConnection.RemoteDesktop_WarningLoadingRDPSession);
+            AppBootstrapper.MainWindow.GetNotificationArea().ShowMessage(LocalizationResources_DeviceConnection.RemoteDesktop_WarningLoadingRDPSession);
         }
 
         if (this._deviceSession.RemoteFeatures.GetRemoteDesktopControl() == null)
