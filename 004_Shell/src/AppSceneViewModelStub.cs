@@ -35,7 +35,7 @@ sealed partial class AppSceneViewModelStub : IEditorHost
     public void Apply(ApplyResult result) { }
     public void DrawFreehandShape() { }
     public void Undo() { }
-    public void Initialize() => display ??= new RemoteDisplay(session);
+    public void Initialize() { }
     public void LoadContent(Byte[] json) { }
     public void Refresh() { }
     public void Open(RemoteDeviceSession session) { }
