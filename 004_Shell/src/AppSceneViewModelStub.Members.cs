@@ -1,8 +1,8 @@
 using Tools.DeviceConnection.WebRtc;
 
 /// <summary>
-/// The session's remote features: its screen display (RemoteDisplay, made on Initialize) and the
-/// feature window the screen is shown in (added by the connection view).
+/// The session's remote features: its screen display (RemoteDisplay) and the feature window the
+/// screen is shown in (added by the connection view, which makes the display with it).
 /// </summary>
 sealed partial class AppSceneViewModelStub
 {
@@ -15,7 +15,12 @@ sealed partial class AppSceneViewModelStub
         this.session = session;
     }
 
-    public void AddFeature(object feature) => this.feature = feature;
+    /// <summary>The feature window is the screen's view: the display is made with it.</summary>
+    public void AddFeature(object feature)
+    {
+        this.feature = feature;
+        display ??= new RemoteDisplay(session);
+    }
 
     public object GetFeature() => feature!;
 
