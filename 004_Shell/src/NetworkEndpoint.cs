@@ -1,7 +1,7 @@
 /// <summary>
 /// Describes a network endpoint of a device.
 /// </summary>
-internal sealed class NetworkEndpoint : IDeviceRecord
+internal sealed partial class NetworkEndpoint : IDeviceRecord
 {
     /// <summary>
     /// Holds the value of <see cref="ID"/>

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
 using LocalizationResources;
+using Shell;
 
 internal static class NodeFactory
 {
@@ -52,25 +53,23 @@ internal sealed class VpnViewModel : INotifyPropertyChanged
 
     private void VpnInitiator_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
-        // Initiator notifications arrive with the "GpsConfigInitiator." prefix, so names are
-        // compared in that prefixed form and not as bare property names.
-        if (e.PropertyName == "GpsConfigInitiator" + "." + nameof(Device.VpnInitiator.UserTapIP)
-         || e.PropertyName == "GpsConfigInitiator" + "." + nameof(Device.VpnInitiator.UserTapMask))
+        if (e.PropertyName == nameof(Device.VpnInitiator.UserTapIP)
+         || e.PropertyName == nameof(Device.VpnInitiator.UserTapMask))
         {
             UpdateUserTapIPs();
         }
 
-        if (e.PropertyName == "GpsConfigInitiator" + "." + nameof(Device.VpnInitiator.vpnStatus))
+        if (e.PropertyName == nameof(Device.VpnInitiator.vpnStatus))
         {
             RaisePropertyChanged(nameof(StatusDisplay));
         }
 
-        if (e.PropertyName == "GpsConfigInitiator" + "." + nameof(Device.VpnInitiator.qualityData))
+        if (e.PropertyName == nameof(Device.VpnInitiator.qualityData))
         {
             RaisePropertyChanged(nameof(OverallConnectionQualityDisplay));
         }
 
-        if (e.PropertyName == "GpsConfigInitiator" + "." + nameof(Device.VpnInitiator.ErrorCode))
+        if (e.PropertyName == nameof(Device.VpnInitiator.ErrorCode))
         {
             RaisePropertyChanged(nameof(VPNInitiatorErrorDisplay));
         }
@@ -140,8 +139,8 @@ internal sealed class VpnViewModel : INotifyPropertyChanged
     public Brush ConnectionQualityColor => qualityModel.ConnectionQualityColor;
     public string OverallConnectionQualityDisplay => qualityModel.OverallConnectionQualityDisplay;
     public bool IsLocalConnection => qualityModel.IsLocalConnection;
-    public ConnectionQualityMonitor LocalQualityUI => qualityModel.LocalQualityUI;
-    public ConnectionQualityMonitor RemoteQualityUI => qualityModel.RemoteQualityUI;
+    public NetworkStatistics LocalQualityUI => qualityModel.LocalQualityUI;
+    public NetworkStatistics RemoteQualityUI => qualityModel.RemoteQualityUI;
 
     public ObservableCollection<UserTapIPEntry> UserTapIPs { get; } = new ObservableCollection<UserTapIPEntry>();
 
@@ -190,10 +189,10 @@ internal sealed class VpnViewModel : INotifyPropertyChanged
     {
         get
         {
-            if (!IpAddressUtil.IsValidIPv4(CurrentUserTapIP))
+            if (!IpAddressHelper.IsValidIPv4(CurrentUserTapIP))
                 return false;
 
-            if (!IpAddressUtil.IsValidIPv4(CurrentUserTapMask))
+            if (!IpAddressHelper.IsValidIPv4(CurrentUserTapMask))
                 return false;
 
              return true;
