@@ -7,7 +7,8 @@ internal static class ConnectionStatusMessages
     public static string GetConnectionStatusMessage(RemoteDeviceSession session)
     {
         var vpn = session.VpnInitiator;
-        if (vpn == null || vpn.vpnStatus != VpnStatus.Error)
+        // A failed attempt stops the VPN and keeps its code until the next attempt starts.
+        if (vpn.ErrorCode == ErrorCodeKind.None && vpn.vpnStatus != VpnStatus.Error)
             return string.Empty;
 
         var message = vpn.ErrorCode.GetErrorMessage();

@@ -243,6 +243,26 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         session.Dispose();
     }
 
+    [Fact]
+    public async Task AFailedVpnConnectReachesTheViewModelAsItsProblemText()
+    {
+        // No address from the peer: the adapter must take one by DHCP, which only Windows waits for.
+        using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0) { VpnClientAddress = "" }.Start();
+        using var adapter = new InMemoryAdapter("lo");
+        var (session, vpn, _) = await ConnectAsync(device, adapter);
+        var view = new RemoteShell::VpnViewModel(session, new RemoteShell::ConnectionQualityModel(session));
+        Assert.Equal(string.Empty, view.VPNProblemDisplay);
+
+        vpn.IPAssignmentMode = RemoteShell::IpAssignmentMode.Runtime;
+        view.ConnectCommand.Execute(null);
+        WaitFor(() => vpn.ErrorCode != RemoteShell::ErrorCodeKind.None, () => "the VPN to fail " + vpn.Step);
+
+        Assert.Equal(RemoteShell::ErrorCodeKind.VirtualAdapterInstallError, vpn.ErrorCode);
+        Assert.Equal(VpnStatus.Stopped, vpn.vpnStatus);
+        Assert.Equal(LocalizationResources.LocalizationResources_DeviceConnection.GenericError, view.VPNProblemDisplay);
+        session.Dispose();
+    }
+
     // The connection window as the session's document host: it keeps the VPN's error reports.
     private sealed class Host : IDocumentHost
     {
