@@ -23,7 +23,7 @@ internal sealed class DeviceViewModel : INotifyPropertyChanged, IDisposable
 
     // Collections
     private readonly ObservableCollection<DeviceEntry2> licenses;
-    private readonly ObservableCollection<SessionInfo> desktopSessions;
+    private readonly ObservableCollection<Tools.DeviceInfo.SessionInfo> desktopSessions;
     private readonly ObservableCollection<string> displays = new ObservableCollection<string>();
 
     public DeviceViewModel(Tools.DeviceInfo devInfo, ConnectionManager connectionManager)
@@ -40,7 +40,7 @@ internal sealed class DeviceViewModel : INotifyPropertyChanged, IDisposable
 
         // Collections initialization
         licenses = new ObservableCollection<DeviceEntry2>(devInfo.LicensesList);
-        desktopSessions = new ObservableCollection<SessionInfo>(devInfo.DesktopSessionsList);
+        desktopSessions = new ObservableCollection<Tools.DeviceInfo.SessionInfo>(devInfo.DesktopSessionsList);
 
         // Displays collection initialization
         RefreshDisplays();
@@ -57,7 +57,7 @@ internal sealed class DeviceViewModel : INotifyPropertyChanged, IDisposable
 
     #region *** Properties ***
     public ObservableCollection<DeviceEntry2> Licenses => licenses;
-    public ObservableCollection<SessionInfo> DesktopSessions => desktopSessions;
+    public ObservableCollection<Tools.DeviceInfo.SessionInfo> DesktopSessions => desktopSessions;
     public ObservableCollection<string> Displays => displays;
     public Tools.DeviceInfo DeviceInfo => deviceInfo;
 
@@ -366,7 +366,7 @@ internal sealed class DeviceViewModel : INotifyPropertyChanged, IDisposable
 
             case nameof(Tools.DeviceInfo.DesktopSessionsList):
                 // Refresh desktop sessions
-                UpdateCollection<SessionInfo>(DesktopSessions, DeviceInfo.DesktopSessionsList);
+                UpdateCollection<Tools.DeviceInfo.SessionInfo>(DesktopSessions, DeviceInfo.DesktopSessionsList);
                 break;
 
             // Reloads the same LicensesList as the LicensesList case.

@@ -1,3 +1,5 @@
+using System;
+
 /// <summary>
 /// Supplies an empty display name wherever a provider is required but no label should be shown.
 /// </summary>

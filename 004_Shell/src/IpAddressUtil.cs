@@ -8,6 +8,9 @@ internal static class IpAddressUtil
     /// <summary>The address as a number, first octet highest (Shell.IpAddressHelper.IPv4ToUInt32).</summary>
     public static uint ToUInt32(string address) => Shell.IpAddressHelper.IPv4ToUInt32(address);
 
+    /// <summary>The addresses of "address|mask" entries with their masks left out, separators kept.</summary>
+    public static string ExtractHosts(string text) => System.Text.RegularExpressions.Regex.Replace(text ?? string.Empty, @"\|[0-9.]*", string.Empty);
+
     /// <summary>
     /// Reads "address|mask" entries split by the list separator; entries that are not two valid
     /// addresses are left out.

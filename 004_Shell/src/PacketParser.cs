@@ -8,6 +8,16 @@ internal static class PacketParser
 {
     private const int EthernetHeaderLength = 14;
 
+    /// <summary>Six bytes per address as "00:11:22:33:44:55", one address per line; none gives "".</summary>
+    public static string FormatMacAddress(byte[] addresses)
+    {
+        if (addresses == null) return string.Empty;
+        var lines = new string[addresses.Length / 6];
+        for (int i = 0; i < lines.Length; i++)
+            lines[i] = BitConverter.ToString(addresses, i * 6, 6).Replace('-', ':');
+        return string.Join("\n", lines);
+    }
+
     internal enum IpVersion
     {
         Unknown,

@@ -11,7 +11,7 @@ internal sealed class ProductNameConverter : System.Windows.Data.IMultiValueConv
     {
         // Fewer than three values or any of the wrong type yields an empty string rather than an
         // exception, so a binding that is not yet resolved shows nothing.
-        if (e.Length < 3 || !(e[0] is Shell.LicenseType licenseType) || !(e[1] is int licenseMode) || !(e[2] is uint licenseFlags)) {
+        if (e.Length < 3 || !(e[0] is LicenseType licenseType) || !(e[1] is int licenseMode) || !(e[2] is uint licenseFlags)) {
             return string.Empty;
         }
         string productName = BrandingResources.AppResources.ProductDisplayName;
@@ -22,36 +22,36 @@ internal sealed class ProductNameConverter : System.Windows.Data.IMultiValueConv
         // Only Pro, Pro20 and ProDemo have a restricted variant; the cloud runtime editions use
         // the cloud product name as their prefix.
         switch (licenseType) {
-            case Shell.LicenseType.Pro:
+            case LicenseType.Pro:
                 if (!isRestricted) {
                     return productName + StringDecoder.GetString(1375947815);
                 }
                 return productName + StringDecoder.GetString(1375947818);
-            case Shell.LicenseType.Pro20:
+            case LicenseType.Pro20:
                 if (!isRestricted) {
                     return productName + StringDecoder.GetString(1375947837);
                 }
                 return productName + StringDecoder.GetString(1375947981);
-            case Shell.LicenseType.ProR:
+            case LicenseType.ProR:
                 return productName + StringDecoder.GetString(1375947993);
-            case Shell.LicenseType.Free:
+            case LicenseType.Free:
                 return productName + StringDecoder.GetString(1375948023);
-            case Shell.LicenseType.Basic:
+            case LicenseType.Basic:
                 return productName + StringDecoder.GetString(1375948027);
-            case Shell.LicenseType.BasicDemo:
+            case LicenseType.BasicDemo:
                 return productName + StringDecoder.GetString(1375947916);
-            case Shell.LicenseType.ProDemo:
+            case LicenseType.ProDemo:
                 if (!isRestricted) {
                     return productName + StringDecoder.GetString(1375947930);
                 }
                 return productName + StringDecoder.GetString(1375947946);
-            case Shell.LicenseType.Expired:
+            case LicenseType.Expired:
                 return productName + StringDecoder.GetString(1375947590);
-            case Shell.LicenseType.WrongOEM:
+            case LicenseType.WrongOEM:
                 return productName + StringDecoder.GetString(1375947593);
-            case Shell.LicenseType.UniQloudRuntime:
+            case LicenseType.UniQloudRuntime:
                 return cloudProductName + StringDecoder.GetString(1375947624);
-            case Shell.LicenseType.UniQloudRuntimeDemo:
+            case LicenseType.UniQloudRuntimeDemo:
                 return cloudProductName + StringDecoder.GetString(1375947643);
             // An unknown edition gets no product name prefix at all.
             default:

@@ -14,8 +14,8 @@ public sealed class DeviceStateTextConverter : IValueConverter
     /// <inheritdoc />
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        // The cast throws if value is null or not a DeviceState.
-        if ((DeviceState)value == DeviceState.Waiting)
+        // The cast throws if value is null or not a ConnectionStatus.
+        if ((ConnectionStatus)value == ConnectionStatus.Waiting)
         {
             return LocalizationResources.LocalizationResources_DeviceConnection.WaitingForUserAuthorization;
         }
