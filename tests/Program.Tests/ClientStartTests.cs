@@ -13,6 +13,10 @@ using LocalDevicesViewModel = RemoteShell::LocalDevicesViewModel;
 using LocalDeviceViewModel = RemoteShell::LocalDeviceViewModel;
 using RecordBase = RemoteShell::RecordBase;
 using StartOptions = RemoteShell::StartOptions;
+using AppBootstrapper = RemoteShell::Shell.AppBootstrapper;
+using ClientOptions2 = RemoteShell::ClientOptions2;
+using DeviceService = RemoteShell::DeviceService;
+using VpnLogicFactory = RemoteShell::VpnLogicFactory;
 
 namespace Program.Tests;
 
@@ -23,8 +27,15 @@ public class ClientStartCollection { }
 
 // 004_Shell [8 of 15]: the client's start, main window and saved devices.
 [Collection(nameof(ClientStartTests))]
-public class ClientStartTests
+public class ClientStartTests : IClassFixture<CommonServiceFixture>
 {
+    private readonly CommonServiceFixture service;
+
+    public ClientStartTests(CommonServiceFixture service)
+    {
+        this.service = service;
+    }
+
     private static ConfigStore Store()
     {
         if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
@@ -145,5 +156,26 @@ public class ClientStartTests
         Assert.Throws<FormatException>(() => StartOptions.Parse(new[] { "--loginGuid", "not-a-guid" }));
         Assert.Throws<ArgumentException>(() => StartOptions.Parse(new[] { "--targetId" }));
         Assert.Throws<ArgumentException>(() => StartOptions.Parse(new[] { "--unknown", "x" }));
+    }
+
+    // What the start hands DeviceConnectionViewModel besides the command line's values (the view
+    // model itself needs its WPF window): the sessions' options, whose kind the view model's
+    // constructor reads from --options, with the VPN's host side, the helper service found under
+    // the machine's application data folder as the service puts its socket there.
+    [Fact]
+    public void StartGivesTheViewModelSessionOptionsWithTheHelperServiceForTheVpn()
+    {
+        StartOptions lan = StartOptions.Parse(new[] { "--clientId", "c3", "--options", "service" });
+
+        ClientOptions2 options = AppBootstrapper.CreateClientOptions(service.Root);
+        options.Initialize(lan.OptionsValue);
+
+        Assert.True(options.IsServiceInstance());
+        Assert.False(options.IsSerialClientInstance());
+        Assert.IsType<VpnLogicFactory>(options.GetPlatformLogicFactory());
+        Assert.True(DeviceService.Instance().Initialize());
+
+        AppBootstrapper.CreateClientOptions(Directory.CreateTempSubdirectory("no-helper").FullName);
+        Assert.False(DeviceService.Instance().Initialize());
     }
 }
