@@ -16,7 +16,7 @@ internal abstract class DeviceConnectionViewModel2 : IConnectionState, INotifyPr
     protected DeviceConnectionViewModel2(IAsyncSource connection)
     {
         this.connection = connection;
-        ReconnectCommand = new AsyncRelayCommand(ReconnectAsync, () => !IsReconnecting);
+        ReconnectCommand = new AsyncRelayCommand(ReconnectAsync);
     }
 
     public event PropertyChangedEventHandler PropertyChanged;
@@ -34,7 +34,6 @@ internal abstract class DeviceConnectionViewModel2 : IConnectionState, INotifyPr
         {
             isReconnecting = value;
             RaisePropertyChanged(nameof(IsReconnecting));
-            ((AsyncRelayCommand)ReconnectCommand).NotifyCanExecuteChanged();
         }
     }
 
