@@ -161,7 +161,7 @@ internal sealed class SubdeviceServiceViewModel : INotifyPropertyChanged
             // runs without asking.
             if (launcher.Validate())
             {
-                var message = launcher.LaunchWarningMessage();
+                var message = launcher.GetDetails();
                 // Prefixed with a newline so a non-empty warning appears on its own line below the
                 // question.
                 if (!string.IsNullOrWhiteSpace(message))
@@ -171,7 +171,7 @@ internal sealed class SubdeviceServiceViewModel : INotifyPropertyChanged
                     return;
             }
 
-            launcher.Launch();
+            launcher.Apply();
         }
         catch (Exception ex)
         {

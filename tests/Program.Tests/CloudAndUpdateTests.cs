@@ -39,7 +39,12 @@ using UpdatePrompt = RemoteShell::UpdatePrompt;
 using ServiceBase = RemoteShell::ServiceBase;
 using ServiceHolder = RemoteShell::ServiceHolder;
 using ValuePair = RemoteShell::ValuePair;
-using WebSocketServer = RemoteShell::WebSocketServer;
+using IDeviceRecord = RemoteShell::IDeviceRecord;
+using IServiceNode = RemoteShell::IServiceNode;
+using LaunchActionFactory = RemoteShell::LaunchActionFactory;
+using NetworkEndpoint = RemoteShell::NetworkEndpoint;
+using ServiceType = RemoteShell::Tools.APIClient.Models.ServiceType;
+using VncLaunchAction = RemoteShell::VncLaunchAction;
 using ZENSATIAVersion = ZENSATIA.Common.ZENSATIAVersion;
 
 namespace Program.Tests;
@@ -179,7 +184,7 @@ public class CloudAndUpdateTests
     }
 
     [Fact]
-    public async Task WebSocketBytesReachTheTcpServerThroughTheBridgeAndComeBack()
+    public async Task TheVncLaunchBridgesWebSocketBytesToTheServiceAndBack()
     {
         var echo = new TcpListener(IPAddress.Loopback, 0);
         echo.Start();
@@ -193,8 +198,12 @@ public class CloudAndUpdateTests
                 await stream.WriteAsync(buffer.AsMemory(0, read));
         });
 
-        var bridge = new WebSocketServer("127.0.0.1", ((IPEndPoint)echo.LocalEndpoint).Port);
-        _ = bridge.RunAsync();
+        // The sub-device's VNC service, as a launch (SubdeviceServiceViewModel) gets it: its
+        // action starts the bridge that WebViewWindow is opened on. Other types have no action.
+        var service = new NetworkEndpoint { Type = (int)ServiceType.VNC, Port = ((IPEndPoint)echo.LocalEndpoint).Port };
+        var subdevice = new Subdevice("127.0.0.1");
+        Assert.Null(LaunchActionFactory.CreateAction(new NetworkEndpoint { Type = (int)ServiceType.Custom }, subdevice));
+        var bridge = ((VncLaunchAction)LaunchActionFactory.CreateAction(service, subdevice)).StartBridge();
         try
         {
             using var socket = new ClientWebSocket();
@@ -218,6 +227,14 @@ public class CloudAndUpdateTests
             bridge.Stop();
             echo.Stop();
         }
+    }
+
+    private sealed class Subdevice(string address) : IServiceNode
+    {
+        public int ID => 1;
+        public string Name => "camera";
+        public string Address => address;
+        public IEnumerable<IDeviceRecord> Services => [];
     }
 
     [Fact]
