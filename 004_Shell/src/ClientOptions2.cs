@@ -6,7 +6,7 @@ using System.Threading;
 /// options value), the local connection (a LAN link, set by the connection flow), the network
 /// activity monitor, the clipboard, and the factories for the session's parts.
 /// </summary>
-internal sealed class ClientOptions2
+internal sealed partial class ClientOptions2
 {
     public const string ServiceOption = "service";
     public const string SerialOption = "serial";
