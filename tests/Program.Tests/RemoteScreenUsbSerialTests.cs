@@ -39,6 +39,13 @@ using ChannelEvent = RemoteShell::ChannelEvent;
 using MountState = RemoteShell::App.AudioDevices.MountState;
 using RemoteUsbViewModel = RemoteShell::RemoteUsbViewModel;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Callback = RemoteShell::Callback;
+using DisplayChangeInfo = RemoteShell::DisplayChangeInfo;
+using RectBatch = RemoteShell::RectBatch;
+using RemoteDisplay = RemoteShell::RemoteDisplay;
 
 namespace Program.Tests;
 
@@ -60,6 +67,55 @@ public class RemoteScreenUsbSerialTests : IDisposable
     {
         _device.Dispose();
     }
+
+    // The session's screen request (RemoteDisplay.StartViewing sends it) gets the device's display
+    // description and its screen in tiles. The display's frame is a WPF WriteableBitmap filled on the
+    // main window's dispatcher, so the test sets the display up as ProcessServerDesktopSwitch does
+    // and hands each tile to its decoder (native codec for the mode the device reports).
+    [Fact]
+    public async Task TheScreenTilesTheDeviceSendsDecodeIntoItsOwnPixels()
+    {
+        var session = await OpenSessionAsync();
+        var mode = new TaskCompletionSource<DisplayChangeInfo>();
+        var batch = new TaskCompletionSource<RectBatch>();
+        session.AddStatusChangedHandler(new Callback((_, e) =>
+        {
+            if (e.Message.Header.Event == ChannelEvent.ScreenDisplayChanged)
+                mode.TrySetResult(e.Message.Read<DisplayChangeInfo>());
+            else if (e.Message.Header.Event == ChannelEvent.ScreenUpdate)
+                batch.TrySetResult(e.Message.Read<RectBatch>());
+        }));
+
+        session.RequestDeviceInfoUpdate();
+
+        var info = await mode.Task.WaitAsync(TimeSpan.FromSeconds(15));
+        var tiles = (await batch.Task.WaitAsync(TimeSpan.FromSeconds(15))).Rects;
+        Assert.Single(_device.ScreenViewers);
+        var display = (RemoteDisplay)RuntimeHelpers.GetUninitializedObject(typeof(RemoteDisplay));
+        var size = info.Width * info.Height * 3;
+        var decoded = Marshal.AllocHGlobal(size);
+        Set(display, "_screenSharingMode", info.ScreenSharingMode);
+        Set(display, "_displayWidth", info.Width);
+        Set(display, "_displayHeight", info.Height);
+        Set(display, "_screenUpdateTempPinnedPtr", Marshal.AllocHGlobal(size));
+        Set(display, "_screenUpdateDataPinnedPtr", decoded);
+        Set(display, "_isScreenSharingActive", true);
+        var decode = typeof(RemoteDisplay).GetMethod("ConvertBitmapToDDBdndrop", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        var frame = new byte[size];
+        foreach (var tile in tiles)
+        {
+            Assert.True((bool)decode.Invoke(display, new object[] { tile })!);
+            for (var row = 0; row < tile.Height; row++)
+                Marshal.Copy(decoded + (row * tile.Width * 3), frame, (((tile.Y + row) * info.Width) + tile.X) * 3, tile.Width * 3);
+        }
+
+        display.Dispose();
+        Assert.Equal(12, tiles.Count);
+        Assert.Equal(_device.Screen, frame);
+    }
+
+    private static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(target, value);
 
     [Fact]
     public async Task TheSerialPortOpensOnTheDeviceThenFallsBackToIdleWhenTheLocalPortNeverAppears()
