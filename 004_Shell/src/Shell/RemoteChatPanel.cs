@@ -35,6 +35,7 @@ namespace Shell
 		{
 			InitializeComponent();
 			ChatLog.SetDevice(device);
+			ChatLog.chatLog.PopoutRequested = TogglePopout;
 		}
 
 		/// <summary>
@@ -96,6 +97,7 @@ namespace Shell
 					DataContext = ChatLog.Device
 				};
 				Popout.ContentPanel.SetDevice(ChatLog.Device);
+				Popout.ContentPanel.chatLog.PopoutRequested = TogglePopout;
 				Popout.ContentPanel.chatLog.Toolbar.Visibility = ChatLog.chatLog.Toolbar.Visibility;
 				Popout.Show();
 				// History is copied after Show, so the popout starts with the docked panel's text.

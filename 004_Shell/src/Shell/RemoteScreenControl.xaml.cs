@@ -31,6 +31,9 @@ namespace Shell
 
         public Action? OpenChatRequested;
 
+        /// <summary>Raised by the dock / pop-out indicator (RemoteChatPanel toggles the full-screen pop-out).</summary>
+        public Action? PopoutRequested;
+
         /// <summary>Set while a scale index is copied from the docked view, not chosen by the user.</summary>
         public bool IsSyncingSelection { get; set; }
 
@@ -66,6 +69,8 @@ namespace Shell
         {
             Screen.InvalidateVisual();
         }
+
+        private void OnPopoutClick(object sender, System.Windows.Input.MouseButtonEventArgs e) => PopoutRequested?.Invoke();
 
         public void SaveState()
         {
