@@ -5,8 +5,9 @@ namespace RemoteDeviceStandIn;
 
 // The remote screen: the device's own screen is a pixel buffer (Width x Height, 3 bytes B, G, R
 // per pixel) that anyone may draw on. A client that turns the stream on (RequestScreenQualityMetric
-// with slot 0 set) gets the display description and then the whole screen in tiles, compressed with
-// the native bitmap codec when its encoding flags ask for it (2), else with zlib; turning it off
+// with slot 0 set) gets the display description, the whole screen in tiles, compressed with
+// the native bitmap codec when its encoding flags ask for it (2), else with zlib, and its desktop
+// session list; turning it off
 // (MultiSessionUpdate, or ScreenSharingRequest for older clients) stops the stream.
 internal sealed partial class RemoteDevice
 {
@@ -56,6 +57,12 @@ internal sealed partial class RemoteDevice
                 ScreenSharingMode = codec ? 0x10001u : 1u,
             });
             link.Send(ChannelEvent.ScreenUpdate, new RectBatch { Rects = Tiles(codec) });
+            // Its desktop sessions: the one this process runs in, active.
+            link.Send(ChannelEvent.SessionListResponse, new ProfileHolder
+            {
+                Sessions = new List<ItemRecord> { new() { SessionID = System.Diagnostics.Process.GetCurrentProcess().SessionId, SessionName = "Console", Username = System.Environment.UserName, Active = true, IsDefault = true } },
+                Status = Shell.ConnectionStatus.Success,
+            });
         });
         On(ChannelEvent.MultiSessionUpdate, (link, message) =>
         {
