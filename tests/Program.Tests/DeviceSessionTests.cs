@@ -18,6 +18,7 @@ using DeviceInfo = RemoteShell::Tools.DeviceInfo;
 using FileItem = RemoteShell::FileItem;
 using FileTransferViewModel = RemoteShell::FileTransferViewModel;
 using IFileBrowserNode = RemoteShell::IFileBrowserNode;
+using IFileBrowserViewModel = RemoteShell::IFileBrowserViewModel;
 using ProcessListViewModel = RemoteShell::ProcessListViewModel;
 using IDocumentHost = RemoteShell::IDocumentHost;
 using InsertPosition = RemoteShell::InsertPosition;
@@ -213,6 +214,28 @@ public class DeviceSessionTests : IDisposable
         Until(() => session.FolderItems.Any(f => f.Name == "new.txt"));
         Until(() => Directory.Exists(Path.Combine(_folder, "inbox", "made")));
         Assert.False(File.Exists(Path.Combine(_folder, "inbox", "old.txt")));
+    }
+
+    [Fact]
+    public async Task TheDevicePaneRenamesAndCreatesAFolderThroughItsOneArgumentCommands()
+    {
+        Directory.CreateDirectory(Path.Combine(_folder, "inbox"));
+        File.WriteAllText(Path.Combine(_folder, "inbox", "old.txt"), "x");
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+        IFileBrowserViewModel pane = session;
+        int refreshed = 0;
+        pane.ObserveFolderChanged(() => Interlocked.Increment(ref refreshed));
+        pane.NavigateTo("inbox");
+        Until(() => pane.FolderItems.Any(f => f.Name == "old.txt") && refreshed > 0);
+
+        pane.SelectedFile = pane.FolderItems.Single(f => f.Name == "old.txt");
+        Assert.True(pane.RenameCommand.CanExecute(null));
+        pane.RenameCommand.Execute("new.txt");
+        pane.NewFolderCommand.Execute("made");
+
+        Until(() => pane.FolderItems.Any(f => f.Name == "new.txt"));
+        Until(() => Directory.Exists(Path.Combine(_folder, "inbox", "made")));
     }
 
     [Fact]

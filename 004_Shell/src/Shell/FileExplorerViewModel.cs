@@ -12,7 +12,7 @@ using Serilog;
 namespace Shell;
 
 // use for remote file transfer
-internal sealed class FileExplorerViewModel : INotifyPropertyChanged, IFileBrowserNode
+internal sealed partial class FileExplorerViewModel : INotifyPropertyChanged, IFileBrowserNode
     {
         /// <summary>
         /// Assigned through the Device setter so the handler for the previous session is detached

@@ -389,7 +389,7 @@ namespace Shell
                 // is over the size limit. Nothing is copied.
                 if (GetTransferService()!.HasOversizedFiles(vm.SelectedFiles))
                 {
-                    MessageBoxHelper.ShowMessageWithButtons(string.Format(LocalizationResources_DeviceConnection.CurrentRuntimeVersionSupportsDownloadOfFilesSmallerThan2GB, AppResources.ProductWeb), AppBootstrapper.ErrorCaption, MessageKind.Warning, false, string.Empty);
+                    MessageBoxHelper.ShowMessageWithButtons(string.Format(LocalizationResources_DeviceConnection.CurrentRuntimeVersionSupportsDownloadOfFilesSmallerThan2GB, BrandingResources.AppResources.ProductWeb), AppBootstrapper.ErrorCaption, MessageKind.Warning, false, string.Empty);
                     return;
                 }
 

@@ -1,0 +1,25 @@
+using System;
+using System.Windows.Input;
+
+/// <summary>The device's pane of the two-pane transfer view.</summary>
+internal sealed partial class RemoteDeviceSession : IFileBrowserViewModel
+{
+    private ICommand? renameCommand;
+    private ICommand? deleteCommand;
+    private ICommand? newFolderCommand;
+
+    public ICommand RenameCommand => renameCommand ??= new RelayCommand2(name => RequestFileRename((string)name), _ => IsRenameEnabled);
+
+    /// <summary>No request of this client deletes a file on the device, so it never runs.</summary>
+    public ICommand DeleteCommand => deleteCommand ??= new RelayCommand2(_ => { }, _ => false);
+
+    public ICommand NewFolderCommand => newFolderCommand ??= new RelayCommand2(name => CreateRemoteFolder((string)name));
+
+    /// <summary>Runs the handler whenever FullPath changes.</summary>
+    public void ObserveNavigation(Action handler) =>
+        PropertyChanged += (_, e) => { if (e.PropertyName == StringDecoder.GetString(1375939505)) handler(); };
+
+    /// <summary>Runs the handler whenever a folder listing has been refreshed.</summary>
+    public void ObserveFolderChanged(Action handler) =>
+        uiFeatures.FileManagerEventHandler += (sender, _) => { if (sender == Sender.FolderRefreshed) handler(); };
+}
