@@ -6,7 +6,7 @@ using System.Threading;
 /// options value), the local connection (a LAN link, set by the connection flow), the network
 /// activity monitor, the clipboard, and the factories for the session's parts.
 /// </summary>
-internal sealed class ClientOptions2
+internal sealed partial class ClientOptions2
 {
     public const string ServiceOption = "service";
     public const string SerialOption = "serial";
@@ -57,7 +57,7 @@ internal sealed class ClientOptions2
 
     public DeviceUiFeatures CreateUiFeatures(RemoteDeviceSession session) => new();
 
-    public IEditorHost CreateRemoteFeatures(RemoteDeviceSession session) => new AppSceneViewModelStub();
+    public IEditorHost CreateRemoteFeatures(RemoteDeviceSession session) => new AppSceneViewModelStub(session);
 
     public IFileSession CreateFileSession(RemoteDeviceSession session) => new LocalFileSession();
 
