@@ -19,6 +19,8 @@ using FileItem = RemoteShell::FileItem;
 using FileTransferViewModel = RemoteShell::FileTransferViewModel;
 using IFileBrowserNode = RemoteShell::IFileBrowserNode;
 using IFileBrowserViewModel = RemoteShell::IFileBrowserViewModel;
+using DeviceViewModel = RemoteShell::DeviceViewModel;
+using SystemInfoViewModel = RemoteShell::SystemInfoViewModel;
 using ProcessListViewModel = RemoteShell::ProcessListViewModel;
 using IDocumentHost = RemoteShell::IDocumentHost;
 using InsertPosition = RemoteShell::InsertPosition;
@@ -330,6 +332,23 @@ public class DeviceSessionTests : IDisposable
         Until(() => session.TotalMemoryMB > 0);
         Assert.True(session.AvailableMemoryMB <= session.TotalMemoryMB);
         Assert.True(session.TotalDiskMB > 0);
+    }
+
+    [Fact]
+    public async Task TheSystemInfoViewPollsTheDeviceMemoryWhileShown()
+    {
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+        using var info = new SystemInfoViewModel(session, new DeviceViewModel(session.DeviceInfo, session.ServerProtocol));
+        var changed = new List<string>();
+        info.PropertyChanged += (_, e) => { lock (changed) changed.Add(e.PropertyName); };
+
+        // The view turns polling on while it is visible; the session's poll loop then asks the device.
+        session.EnableMemoryPolling = true;
+
+        Until(() => info.TotalMemoryMB > 0);
+        Assert.True(info.AvailableMemoryMB <= info.TotalMemoryMB);
+        lock (changed) Assert.Contains(nameof(SystemInfoViewModel.TotalMemoryMB), changed);
     }
 
     [Fact]
