@@ -8,6 +8,9 @@ internal sealed partial class ClientOptions2
     /// </summary>
     public IRequestClient ManagementApi { get; set; }
 
+    /// <summary>The audio call's page runs in WebView2, which the client has on Windows only.</summary>
+    public bool IsWindows => System.OperatingSystem.IsWindows();
+
     private RemoteAudioCall CreateAudioCall(RemoteDeviceSession session) =>
         ManagementApi == null ? null : new RemoteAudioCall(session, new ServiceBase(ManagementApi));
 }

@@ -174,7 +174,7 @@ namespace Shell
         private void HandleWebMessageReceived()
         {
             chatPanel?.ChatLog.ControlInterface.Commands.RestoreCall();
-            chatPanel?.Popout?.Content.ControlInterface.Commands.RestoreCall();
+            (chatPanel?.Popout?.Content as ChatPanel)?.ControlInterface.Commands.RestoreCall();
         }
     }
 }
