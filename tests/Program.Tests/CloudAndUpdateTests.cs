@@ -11,6 +11,7 @@ using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Reflection;
 using Xunit;
 using CloudStandIn;
 using ComponentUpdate = RemoteShell::Tools.ProductUpdate.ComponentUpdate;
@@ -40,6 +41,18 @@ using ServiceBase = RemoteShell::ServiceBase;
 using ServiceHolder = RemoteShell::ServiceHolder;
 using ValuePair = RemoteShell::ValuePair;
 using IDeviceRecord = RemoteShell::IDeviceRecord;
+using AudioCallTimeout = RemoteShell::AudioCallTimeout;
+using AuthenticationResult = RemoteShell::AuthenticationResult;
+using ChannelEvent = RemoteShell::ChannelEvent;
+using ClientOptions2 = RemoteShell::ClientOptions2;
+using ConnectionCredential = RemoteShell::ConnectionCredential;
+using DeviceConnector = RemoteShell::DeviceConnector;
+using DeviceInfo = RemoteShell::Tools.DeviceInfo;
+using IDocumentHost = RemoteShell::IDocumentHost;
+using LocalConnection = RemoteShell::LocalConnection;
+using PinnedCertificateStore = RemoteShell::PinnedCertificateStore;
+using RemoteAudioCall = RemoteShell::Tools.DeviceConnection.WebRtc.RemoteAudioCall;
+using TextValue = RemoteShell::TextValue;
 using IServiceNode = RemoteShell::IServiceNode;
 using LaunchActionFactory = RemoteShell::LaunchActionFactory;
 using NetworkEndpoint = RemoteShell::NetworkEndpoint;
@@ -173,6 +186,58 @@ public class CloudAndUpdateTests
         Assert.Equal(new[] { "stun:127.0.0.1:3478", "turn:127.0.0.1:3478" }, selection.GetFiles().Select(s => s.GetServerAddress()));
         Assert.False(selection.GetFiles()[0].HasUserName());
         Assert.Equal(("u1", "p1"), (selection.GetFiles()[1].Username, selection.GetFiles()[1].Password));
+    }
+
+    [Fact]
+    public async Task TheAudioCallSignalsOverTheSessionAndKeepsTheChosenDevices()
+    {
+        var store = StandInSessionKit.Store();
+        using var api = new ManagementApi();
+        api.Clients["client-7"] = true;
+        api.IceServers.Enqueue(new StandInIceServer { Url = "stun:127.0.0.1:3478" });
+        using var device = new RemoteDevice("audio-secret", Directory.CreateTempSubdirectory("audio-device").FullName, 0).Start();
+        // The device's side of the call: it takes the offer and answers it.
+        var offers = new BlockingCollection<AudioCallTimeout.Offer>();
+        device.On(ChannelEvent.AudioCallOffer, (link, message) =>
+        {
+            offers.Add(message.Read<AudioCallTimeout.Offer>());
+            link.Send(ChannelEvent.AudioCallAnswer, new AudioCallTimeout.Offer { Sdp = "v=0 answer" });
+        });
+
+        // A LAN session whose client knows the management API: its features get an audio call.
+        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedOnce, new(new ConnectionCredential("127.0.0.1", "stand-in", "audio-secret"), false, device.Port)), new Hold(), new PinnedCertificateStore(store), store);
+        var connected = (DeviceConnector.ConnectionOutcome.ConnectedSession)await connector.RunAsync();
+        var profile = connected.GetProfile();
+        var options = new ClientOptions2 { ManagementApi = new HttpToolClient(api.Url, "client-7", new DefaultConnectionSettings()) };
+        options.Initialize(string.Empty);
+        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
+        var info = new DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), connected.GetHost(), null);
+        using var session = new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), DispatchProxy.Create<IDocumentHost, NoHost>(), connector, options);
+        RemoteAudioCall call = session.RemoteFeatures.RemoteAudioCall;
+        Assert.NotNull(call);
+
+        // The page's offer goes over the session with the API's ICE servers; the answer comes back.
+        var signalling = new AudioCallTimeout(session, call);
+        var answers = new BlockingCollection<string>();
+        signalling.AddNotified(answer => answers.Add(answer.Text));
+        await signalling.SendOfferAsync(new TextValue("v=0 offer"), await new ServiceBase(options.ManagementApi).__n842494c1ea6e5025e2db1deb());
+        Assert.True(offers.TryTake(out var offer, TimeSpan.FromSeconds(10)));
+        Assert.Equal(("v=0 offer", "stun:127.0.0.1:3478"), (offer.Sdp, offer.IceServers.Single().Address));
+        Assert.True(answers.TryTake(out var sdp, TimeSpan.FromSeconds(10)));
+        Assert.Equal("v=0 answer", sdp);
+
+        // The chosen devices are kept in the settings store for the next call.
+        call.SaveSelectedInputDevice("Mic A");
+        call.SaveSelectedOutputDevice("Speaker B");
+        Assert.True(SpinWait.SpinUntil(() => store.GetString("OutputAudioDevice", "") == "Speaker B" && store.GetString("InputAudioDevice", "") == "Mic A", TimeSpan.FromSeconds(10)));
+        var next = new RemoteAudioCall(session, new ServiceBase(options.ManagementApi));
+        Assert.Equal(("Mic A", "Speaker B"), (next.SelectedInputDeviceLabel, next.SelectedOutputDeviceLabel));
+    }
+
+    /// <summary>A session host that takes every call and does nothing.</summary>
+    public class NoHost : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.ReturnType == typeof(bool) ? false : null;
     }
 
     // ConfigStore (read for the proxy) is a singleton under XDG_DATA_HOME: a temp folder, as in

@@ -50,8 +50,8 @@ namespace Shell
 
 		private async void AudioButton_Click(object sender, RoutedEventArgs e)
 		{
-			// Toggling, listing and selecting devices only run when the remote device reports
-			// Windows; on other platforms these handlers return without doing anything.
+			// Toggling, listing and selecting devices only run when the client runs on Windows
+			// (WebView2); elsewhere these handlers return without doing anything.
 			if (!Device.PlatformContext.IsWindows)
 			{
 				return;

@@ -1,0 +1,4 @@
+sealed partial class AppSceneViewModelStub
+{
+    public object GetRemoteAudioCall() => RemoteAudioCall;
+}
