@@ -263,6 +263,28 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         session.Dispose();
     }
 
+    [Fact]
+    public async Task TheViewModelsUserAddressListFollowsTheInitiatorsAddressStrings()
+    {
+        using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0).Start();
+        using var adapter = new InMemoryAdapter("lo");
+        var (session, vpn, _) = await ConnectAsync(device, adapter);
+        vpn.UserTapIP = "";
+        vpn.UserTapMask = "";
+        var view = new RemoteShell::VpnViewModel(session, new RemoteShell::ConnectionQualityModel(session));
+
+        // (Adding through the view asks a message box when the list is full, so it is WPF-only.)
+        vpn.UserTapIP = "10.8.0.9;10.9.0.9";
+        vpn.UserTapMask = "255.255.255.0;255.255.0.0";
+        Assert.Equal(new[] { ("10.8.0.9", "255.255.255.0"), ("10.9.0.9", "255.255.0.0") }, view.UserTapIPs.Select(e => (e.GetIPAddress(), e.GetSubnetMask())));
+
+        view.SelectedUserTapIP = view.UserTapIPs[0];
+        view.RemoveUserTapIPCommand.Execute(null);
+        Assert.Equal(("10.9.0.9", "255.255.0.0"), (vpn.UserTapIP, vpn.UserTapMask));
+        Assert.Equal("10.9.0.9", Assert.Single(view.UserTapIPs).GetIPAddress());
+        session.Dispose();
+    }
+
     // The connection window as the session's document host: it keeps the VPN's error reports.
     private sealed class Host : IDocumentHost
     {
