@@ -210,6 +210,7 @@ internal sealed partial class DeviceConnectionViewModel : IFileTransferService, 
         loadingDialog = CreateLoadingDialog(session);
 
         var client = new HttpToolClient(apiAddress, clientId, sessionFactory);
+        clientOptions.ManagementApi = client;
         // GetUserAsync retries three times, so four tries in all, one second apart, which holds
         // the dialog for about three seconds before a null user is reported. A null user shuts the
         // application down, and Connect is never called.

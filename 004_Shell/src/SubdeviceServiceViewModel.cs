@@ -48,7 +48,7 @@ internal sealed class SubdeviceServiceViewModel : INotifyPropertyChanged
     public ICommand LaunchServiceCommand => launchServiceCommand;
     public RemoteDeviceSession Device => viewModel;
     public IEnumerable<IServiceNode> Subdevices => subdevices;
-    public bool IsLocalConnection => Device.PlatformContext.GetConnectionContext().IsLocalConnection;
+    public bool IsLocalConnection => Device.PlatformContext.GetCommandHandler().IsLocalConnection;
     public IServiceNode SelectedSubdevice
     {
         get => selectedSubdevice;
