@@ -18,6 +18,9 @@ using DeviceInfo = RemoteShell::Tools.DeviceInfo;
 using FileItem = RemoteShell::FileItem;
 using FileTransferViewModel = RemoteShell::FileTransferViewModel;
 using IFileBrowserNode = RemoteShell::IFileBrowserNode;
+using IFileBrowserViewModel = RemoteShell::IFileBrowserViewModel;
+using DeviceViewModel = RemoteShell::DeviceViewModel;
+using SystemInfoViewModel = RemoteShell::SystemInfoViewModel;
 using ProcessListViewModel = RemoteShell::ProcessListViewModel;
 using IDocumentHost = RemoteShell::IDocumentHost;
 using InsertPosition = RemoteShell::InsertPosition;
@@ -216,6 +219,28 @@ public class DeviceSessionTests : IDisposable
     }
 
     [Fact]
+    public async Task TheDevicePaneRenamesAndCreatesAFolderThroughItsOneArgumentCommands()
+    {
+        Directory.CreateDirectory(Path.Combine(_folder, "inbox"));
+        File.WriteAllText(Path.Combine(_folder, "inbox", "old.txt"), "x");
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+        IFileBrowserViewModel pane = session;
+        int refreshed = 0;
+        pane.ObserveFolderChanged(() => Interlocked.Increment(ref refreshed));
+        pane.NavigateTo("inbox");
+        Until(() => pane.FolderItems.Any(f => f.Name == "old.txt") && refreshed > 0);
+
+        pane.SelectedFile = pane.FolderItems.Single(f => f.Name == "old.txt");
+        Assert.True(pane.RenameCommand.CanExecute(null));
+        pane.RenameCommand.Execute("new.txt");
+        pane.NewFolderCommand.Execute("made");
+
+        Until(() => pane.FolderItems.Any(f => f.Name == "new.txt"));
+        Until(() => Directory.Exists(Path.Combine(_folder, "inbox", "made")));
+    }
+
+    [Fact]
     public async Task UploadsThenDownloadsAFileWithIdenticalBytes()
     {
         Directory.CreateDirectory(Path.Combine(_folder, "inbox"));
@@ -307,6 +332,23 @@ public class DeviceSessionTests : IDisposable
         Until(() => session.TotalMemoryMB > 0);
         Assert.True(session.AvailableMemoryMB <= session.TotalMemoryMB);
         Assert.True(session.TotalDiskMB > 0);
+    }
+
+    [Fact]
+    public async Task TheSystemInfoViewPollsTheDeviceMemoryWhileShown()
+    {
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+        using var info = new SystemInfoViewModel(session, new DeviceViewModel(session.DeviceInfo, session.ServerProtocol));
+        var changed = new List<string>();
+        info.PropertyChanged += (_, e) => { lock (changed) changed.Add(e.PropertyName); };
+
+        // The view turns polling on while it is visible; the session's poll loop then asks the device.
+        session.EnableMemoryPolling = true;
+
+        Until(() => info.TotalMemoryMB > 0);
+        Assert.True(info.AvailableMemoryMB <= info.TotalMemoryMB);
+        lock (changed) Assert.Contains(nameof(SystemInfoViewModel.TotalMemoryMB), changed);
     }
 
     [Fact]
