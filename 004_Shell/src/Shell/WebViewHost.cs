@@ -173,8 +173,8 @@ namespace Shell
 
         private void HandleWebMessageReceived()
         {
-            chatPanel?.ChatLog.ControlInterface.Commands.RestoreCall();
-            (chatPanel?.Popout?.Content as ChatPanel)?.ControlInterface.Commands.RestoreCall();
+            chatPanel?.ChatLog.RestoreCall();
+            chatPanel?.Popout?.ContentPanel.RestoreCall();
         }
     }
 }
