@@ -34,12 +34,12 @@ internal static partial class AppBootstrapper
     /// under the machine's application data folder, as the service puts it) sets the adapter's
     /// addresses through DeviceService, and a session's VPN is a VpnClient over the adapter
     /// (TextSource, the program's own source without a driver: the TAP adapter is not installed by
-    /// this client).
+    /// this client). The devices' mode questions go to ModeSelector, as ServiceHost's were.
     /// </summary>
     internal static ClientOptions2 CreateClientOptions(string programData)
     {
         string socket = Path.Combine(programData, BrandingResources.AppResources.RelativeApplicationDataPath, "Service", "Services.Tools", "service.sock");
         DeviceService.Instance().SetBackend(new UnixSocketGrpcClient(socket, Microsoft.Extensions.Logging.LoggerFactoryExtensions.CreateLogger<UnixSocketGrpcClient>(new SerilogLoggerFactory(Log.Logger))));
-        return new ClientOptions2 { PlatformLogicFactory = new VpnLogicFactory(new TextSource(BrandingResources.AppResources.ProductName)) };
+        return new ClientOptions2 { PlatformLogicFactory = new VpnLogicFactory(new TextSource(BrandingResources.AppResources.ProductName)), Preferences = new ModeSelector() };
     }
 }

@@ -25,7 +25,7 @@ internal sealed class PlanLabelConverter : System.Windows.Data.IMultiValueConver
     }
 }
 
-public sealed class ModeSelector : ILicenseService
+public sealed partial class ModeSelector : ILicenseService
 {
     /// <summary>
     /// The mode is fixed at Stopped, so IsStopped is always true and the other two are always

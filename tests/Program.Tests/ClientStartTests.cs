@@ -173,6 +173,8 @@ public class ClientStartTests : IClassFixture<CommonServiceFixture>
         Assert.True(options.IsServiceInstance());
         Assert.False(options.IsSerialClientInstance());
         Assert.IsType<VpnLogicFactory>(options.GetPlatformLogicFactory());
+        // The devices' mode questions (file transfer and processes below protocol 1030, USB) need an answer.
+        Assert.False(options.GetPreferences().IsLinuxPeerToPeerMode());
         Assert.True(DeviceService.Instance().Initialize());
 
         AppBootstrapper.CreateClientOptions(Directory.CreateTempSubdirectory("no-helper").FullName);
