@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Windows.Controls;
+
 namespace Shell
 {
     internal sealed partial class MainWindow2
@@ -5,11 +8,76 @@ namespace Shell
         /// <summary>The view model the window shows (its DataContext).</summary>
         public DeviceConnectionViewModel GetViewModel() => (DeviceConnectionViewModel)DataContext;
 
-        /// <summary>The device's panels show the connected session.</summary>
+        /// <summary>
+        /// The device's panels show the connected session: each tab gets its view (or its view
+        /// model) for this session, the toolbar its audio call. The session's constructor calls this.
+        /// </summary>
         public void OnDeviceConnected(RemoteDeviceSession session)
         {
-            Panels.DataContext = session;
-            Show();
+            Dispatcher.Invoke(() =>
+            {
+                // The old views go with their session; ShowConnectedPage selects the panel anew.
+                Panels.SelectedIndex = -1;
+                var remoteChatPanel = new RemoteChatPanel(session);
+                DeviceInfoPanel.Content = new SystemInfoView(session);
+                RemoteDesktopPanel.Content = remoteChatPanel;
+                FilesPanel.Content = new DeviceListView(session);
+                ProcessesPanel.Content = new ProcessListView(session);
+                VpnView.DataContext = new VpnViewModel(session, new ConnectionQualityModel(session));
+                UsbView.DataContext = new RemoteUsbViewModel(session, new DeviceViewModel(session.DeviceInfo, session.ServerProtocol));
+                SerialView.DataContext = new SerialPortConnection(session);
+
+                // A session made without the management API has no audio call: its control stays off.
+                if (session.RemoteFeatures.RemoteAudioCall is { } audioCall)
+                {
+                    AudioCall.Device = session;
+                    AudioCall.EnableControls();
+                    // A device chosen for "the next call" is applied once the running call has ended.
+                    audioCall.AudioCallStopped += () => Dispatcher.Invoke(RaiseDeviceSelectionAcknowledged);
+                }
+
+                CallHost.OnLaunchedAsync(this, new MessageEventArgs(session));
+                CallHost.OnSessionChanged(this, new ValueEventArgs(remoteChatPanel));
+                // The tabs' Can* bindings read the device's checker, made for this session.
+                GetViewModel().Refresh();
+                Show();
+            });
+        }
+
+        private void RaiseDeviceSelectionAcknowledged()
+        {
+            var acknowledged = DeviceSelectionAcknowledged;
+            DeviceSelectionAcknowledged = null;
+            acknowledged?.Invoke();
+        }
+
+        /// <summary>
+        /// The views with a lifecycle (remote screen and chat, process list) run only while their
+        /// tab is selected; the USB tab asks the device for its USB devices when it is entered.
+        /// </summary>
+        private void Panels_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The lists inside the tabs raise this event too (it bubbles); a cleared selection
+            // belongs to a replaced session.
+            if (e.OriginalSource != Panels || Panels.SelectedIndex < 0)
+            {
+                return;
+            }
+
+            foreach (var left in e.RemovedItems.OfType<TabItem>())
+            {
+                (left.Content as IServiceLifecycle)?.Stop();
+            }
+
+            foreach (var entered in e.AddedItems.OfType<TabItem>())
+            {
+                (entered.Content as IServiceLifecycle)?.Start();
+            }
+
+            if (Panels.SelectedItem == UsbPanel)
+            {
+                ((RemoteUsbViewModel)UsbView.DataContext).RequestEnumerate();
+            }
         }
     }
 }
