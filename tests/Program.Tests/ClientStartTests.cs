@@ -36,12 +36,7 @@ public class ClientStartTests : IClassFixture<CommonServiceFixture>
         this.service = service;
     }
 
-    private static ConfigStore Store()
-    {
-        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
-        return ConfigStore.GetInstance();
-    }
+    private static ConfigStore Store() => StandInSessionKit.Store();
 
     // The device window is a WPF dialog: here each opening gives the next answer (null = cancel),
     // and the message boxes are recorded.

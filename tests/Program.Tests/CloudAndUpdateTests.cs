@@ -32,7 +32,6 @@ using FileDownloader = RemoteShell::FileDownloader;
 using HttpToolClient = RemoteShell::HttpToolClient;
 using IDeviceCatalog = RemoteShell::IDeviceCatalog;
 using InstallAction = RemoteShell::InstallAction;
-using IntValueObject = RemoteShell::IntValueObject;
 using UpdateChecker = RemoteShell::UpdateChecker;
 using UpdateChoice = RemoteShell::MessageBoxHelper.UpdateChoice;
 using UpdateDialogBuilder = RemoteShell::UpdateDialogBuilder;
@@ -42,15 +41,9 @@ using ServiceHolder = RemoteShell::ServiceHolder;
 using ValuePair = RemoteShell::ValuePair;
 using IDeviceRecord = RemoteShell::IDeviceRecord;
 using AudioCallTimeout = RemoteShell::AudioCallTimeout;
-using AuthenticationResult = RemoteShell::AuthenticationResult;
 using ChannelEvent = RemoteShell::ChannelEvent;
 using ClientOptions2 = RemoteShell::ClientOptions2;
-using ConnectionCredential = RemoteShell::ConnectionCredential;
-using DeviceConnector = RemoteShell::DeviceConnector;
-using DeviceInfo = RemoteShell::Tools.DeviceInfo;
 using IDocumentHost = RemoteShell::IDocumentHost;
-using LocalConnection = RemoteShell::LocalConnection;
-using PinnedCertificateStore = RemoteShell::PinnedCertificateStore;
 using RemoteAudioCall = RemoteShell::Tools.DeviceConnection.WebRtc.RemoteAudioCall;
 using TextValue = RemoteShell::TextValue;
 using IServiceNode = RemoteShell::IServiceNode;
@@ -205,14 +198,13 @@ public class CloudAndUpdateTests
         });
 
         // A LAN session whose client knows the management API: its features get an audio call.
-        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedOnce, new(new ConnectionCredential("127.0.0.1", "stand-in", "audio-secret"), false, device.Port)), new Hold(), new PinnedCertificateStore(store), store);
-        var connected = (DeviceConnector.ConnectionOutcome.ConnectedSession)await connector.RunAsync();
-        var profile = connected.GetProfile();
-        var options = new ClientOptions2 { ManagementApi = new HttpToolClient(api.Url, "client-7", new DefaultConnectionSettings()) };
-        options.Initialize(string.Empty);
-        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
-        var info = new DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), connected.GetHost(), null);
-        using var session = new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), DispatchProxy.Create<IDocumentHost, NoHost>(), connector, options);
+        ClientOptions2 options = null!;
+        using var session = await StandInSessionKit.OpenSessionAsync(device.Port, "audio-secret", DispatchProxy.Create<IDocumentHost, NoHost>(), () =>
+        {
+            options = StandInSessionKit.Options();
+            options.ManagementApi = new HttpToolClient(api.Url, "client-7", new DefaultConnectionSettings());
+            return options;
+        });
         RemoteAudioCall call = session.RemoteFeatures.RemoteAudioCall;
         Assert.NotNull(call);
 
@@ -234,19 +226,8 @@ public class CloudAndUpdateTests
         Assert.Equal(("Mic A", "Speaker B"), (next.SelectedInputDeviceLabel, next.SelectedOutputDeviceLabel));
     }
 
-    /// <summary>A session host that takes every call and does nothing.</summary>
-    public class NoHost : DispatchProxy
-    {
-        protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.ReturnType == typeof(bool) ? false : null;
-    }
-
-    // ConfigStore (read for the proxy) is a singleton under XDG_DATA_HOME: a temp folder, as in
-    // RemoteClientBaseTests.
-    private static void UseTempSettingsFolder()
-    {
-        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
-    }
+    // ConfigStore (read for the proxy) is a singleton under XDG_DATA_HOME: a temp folder.
+    private static void UseTempSettingsFolder() => StandInSessionKit.Store();
 
     [Fact]
     public async Task TheVncLaunchBridgesWebSocketBytesToTheServiceAndBack()

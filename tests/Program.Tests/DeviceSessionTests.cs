@@ -24,7 +24,6 @@ using SystemInfoViewModel = RemoteShell::SystemInfoViewModel;
 using ProcessListViewModel = RemoteShell::ProcessListViewModel;
 using IDocumentHost = RemoteShell::IDocumentHost;
 using InsertPosition = RemoteShell::InsertPosition;
-using LocalConnection = RemoteShell::LocalConnection;
 using NameValuePair = RemoteShell::NameValuePair;
 using Pairing = RemoteShell::Pairing;
 using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
@@ -37,13 +36,9 @@ using AuthenticationResult = RemoteShell::AuthenticationResult;
 using ConfigStore = RemoteShell::ConfigStore;
 using ConnectionCredential = RemoteShell::ConnectionCredential;
 using DeviceConnector = RemoteShell::DeviceConnector;
-using IConnectionFactory = RemoteShell::IConnectionFactory;
-using IResourceHandle = RemoteShell::IResourceHandle;
-using MessageKind = RemoteShell::Shell.MessageKind;
 using PinnedCertificateStore = RemoteShell::PinnedCertificateStore;
 using RecordBase = RemoteShell::RecordBase;
 using RemoteDevice = RemoteDeviceStandIn.RemoteDevice;
-using StatusSnapshot = RemoteShell::StatusSnapshot;
 
 namespace Program.Tests;
 
@@ -151,29 +146,14 @@ public class DeviceSessionTests : IDisposable
     // A logged-in session on the stand-in device, made as the connection flow makes it.
     private async Task<(RemoteDeviceSession Session, Window Host)> OpenSessionAsync(TransferAnswer answer = TransferAnswer.Overwrite)
     {
-        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedOnce, Endpoint(_device, Password)), new Hold(), new PinnedCertificateStore(Store()), Store());
-        var connected = (DeviceConnector.ConnectionOutcome.ConnectedSession)await connector.RunAsync();
-        var profile = connected.GetProfile();
-        var options = new ClientOptions2();
-        options.Initialize(string.Empty);
-        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
-        var info = new DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), connected.GetHost(), null);
         var host = new Window(answer);
-        var session = new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), host, connector, options);
+        var session = await StandInSessionKit.OpenSessionAsync(_device.Port, Password, host, StandInSessionKit.Options);
         host.Session = session;
         session.DeviceConnectionStatus = ConnectionStatus.Connected;
         return (session, host);
     }
 
-    private static void Until(Func<bool> condition)
-    {
-        var watch = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(15), "timed out");
-            Thread.Sleep(20);
-        }
-    }
+    private static void Until(Func<bool> condition) => StandInSessionKit.Until(condition);
 
     private static List<FileItem> Files(params string[] names) => names.Select(n => new FileItem { Name = n }).ToList();
 

@@ -56,12 +56,7 @@ public class RemoteClientBaseTests
 
     // ConfigStore is a singleton under %LOCALAPPDATA% (XDG_DATA_HOME here): point it at a temp
     // folder before its first use.
-    private static ConfigStore Store()
-    {
-        if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") is not { } home || !home.Contains("program-tests"))
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
-        return ConfigStore.GetInstance();
-    }
+    private static ConfigStore Store() => StandInSessionKit.Store();
 
     private static string S(int key) => StringDecoder.GetString(key);
 

@@ -8,32 +8,14 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
-using AttachTarget = RemoteShell::AttachTarget;
-using AuthenticationResult = RemoteShell::AuthenticationResult;
 using ClientOptions2 = RemoteShell::ClientOptions2;
 using ConfigStore = RemoteShell::ConfigStore;
-using ConnectionCredential = RemoteShell::ConnectionCredential;
 using ConnectionStatus = RemoteShell::Shell.ConnectionStatus;
-using DeviceConnector = RemoteShell::DeviceConnector;
-using DeviceInfo = RemoteShell::Tools.DeviceInfo;
-using FileItem = RemoteShell::FileItem;
-using IConnectionFactory = RemoteShell::IConnectionFactory;
 using IDocumentHost = RemoteShell::IDocumentHost;
-using InsertPosition = RemoteShell::InsertPosition;
-using IResourceHandle = RemoteShell::IResourceHandle;
-using LocalConnection = RemoteShell::LocalConnection;
-using MessageKind = RemoteShell::Shell.MessageKind;
-using Pairing = RemoteShell::Pairing;
-using PinnedCertificateStore = RemoteShell::PinnedCertificateStore;
-using RecordBase = RemoteShell::RecordBase;
 using RemoteDevice = RemoteDeviceStandIn.RemoteDevice;
 using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
 using SerialConnectionState = RemoteShell::SerialConnectionState;
 using SerialPortConnection = RemoteShell::SerialPortConnection;
-using SessionHandle = RemoteShell::SessionHandle;
-using StatusSnapshot = RemoteShell::StatusSnapshot;
-using StringRecord = RemoteShell::StringRecord;
-using TextValue2 = RemoteShell::TextValue2;
 using DeviceConnection = LocalizationResources.LocalizationResources_DeviceConnection;
 using ChannelEvent = RemoteShell::ChannelEvent;
 using MountState = RemoteShell::App.AudioDevices.MountState;
@@ -212,45 +194,10 @@ public class RemoteScreenUsbSerialTests : IDisposable
     // A logged-in session on the stand-in device, made as the connection flow makes it.
     private async Task<RemoteDeviceSession> OpenSessionAsync()
     {
-        var endpoint = new RecordBase.EndpointRecord(new ConnectionCredential("127.0.0.1", "stand-in", Password), false, _device.Port);
-        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedOnce, endpoint), new Hold(), new PinnedCertificateStore(Store()), Store());
-        var connected = (DeviceConnector.ConnectionOutcome.ConnectedSession)await connector.RunAsync();
-        var profile = connected.GetProfile();
-        var options = new ClientOptions2();
-        options.Initialize(string.Empty);
-        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
-        var info = new DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), connected.GetHost(), null);
-        var session = new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), new Window(), connector, options);
+        var session = await StandInSessionKit.OpenSessionAsync(_device.Port, Password, DispatchProxy.Create<IDocumentHost, NoHost>(), StandInSessionKit.Options);
         session.DeviceConnectionStatus = ConnectionStatus.Connected;
         return session;
     }
 
-    private static void Until(Func<bool> condition)
-    {
-        var watch = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(15), "timed out");
-            Thread.Sleep(20);
-        }
-    }
-
-    private sealed class Window : IDocumentHost
-    {
-        public void Navigate(string path, bool isFolder) { }
-        public void Insert(RemoteDeviceSession.DocumentRefVariant document, InsertPosition position, string name, string value) { }
-        public void Open(RemoteDeviceSession session) { }
-        public bool IsDirty() => false;
-        public void Attach(AttachTarget target) { }
-        public void Detach() { }
-        public void Bind(SessionHandle session) { }
-        public void Track(Pairing pairing) { }
-        public void Register(StringRecord record) { }
-        public void Dispatch(TextValue2 value) { }
-        public void Flush() { }
-        public void Reload() { }
-        public void Select(string name) { }
-        public void AddFiles(IReadOnlyCollection<FileItem> files) { }
-        public void Remove(string name) { }
-    }
+    private static void Until(Func<bool> condition) => StandInSessionKit.Until(condition);
 }

@@ -2,12 +2,24 @@ extern alias RemoteShell;
 
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using System.Threading.Tasks;
+using Xunit;
 using AuthenticationResult = RemoteShell::AuthenticationResult;
+using ClientOptions2 = RemoteShell::ClientOptions2;
 using ConfigStore = RemoteShell::ConfigStore;
+using ConnectionCredential = RemoteShell::ConnectionCredential;
+using DeviceConnector = RemoteShell::DeviceConnector;
+using DeviceInfo = RemoteShell::Tools.DeviceInfo;
 using IConnectionFactory = RemoteShell::IConnectionFactory;
+using IDocumentHost = RemoteShell::IDocumentHost;
+using LocalConnection = RemoteShell::LocalConnection;
+using PinnedCertificateStore = RemoteShell::PinnedCertificateStore;
+using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
 using IResourceHandle = RemoteShell::IResourceHandle;
 using MessageKind = RemoteShell::Shell.MessageKind;
 using RecordBase = RemoteShell::RecordBase;
@@ -16,7 +28,7 @@ using StatusSnapshot = RemoteShell::StatusSnapshot;
 namespace Program.Tests;
 
 // What the 004_Shell tests against the stand-in device share: the settings store in a temporary
-// folder, the connection window's prompts and the single-instance hold.
+// folder, the connection window's prompts, the single-instance hold and a connected session.
 internal static class StandInSessionKit
 {
     public static ConfigStore Store()
@@ -25,6 +37,46 @@ internal static class StandInSessionKit
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("program-tests").FullName);
         return ConfigStore.GetInstance();
     }
+
+    // A LAN session with the stand-in device on 127.0.0.1, made as DeviceConnectionViewModel makes
+    // one after DeviceConnector's run (certificate trusted once): the options, made after the run
+    // (so off the test's synchronization context: their dispatcher runs at once), get the connection.
+    public static async Task<RemoteDeviceSession> OpenSessionAsync(int port, string password, IDocumentHost host, Func<ClientOptions2> makeOptions)
+    {
+        var store = Store();
+        var endpoint = new RecordBase.EndpointRecord(new ConnectionCredential("127.0.0.1", "stand-in", password), false, port);
+        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedOnce, endpoint), new Hold(), new PinnedCertificateStore(store), store);
+        var connected = Assert.IsType<DeviceConnector.ConnectionOutcome.ConnectedSession>(await connector.RunAsync());
+        var profile = connected.GetProfile();
+        var options = makeOptions();
+        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
+        var info = new DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), connected.GetHost(), null);
+        return new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), host, connector, options);
+    }
+
+    // The options of a plain LAN session (no command-line options).
+    public static ClientOptions2 Options()
+    {
+        var options = new ClientOptions2();
+        options.Initialize(string.Empty);
+        return options;
+    }
+
+    public static void Until(Func<bool> condition)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(15), "timed out");
+            Thread.Sleep(20);
+        }
+    }
+}
+
+// A connection window that answers nothing (DispatchProxy.Create<IDocumentHost, NoHost>()).
+public class NoHost : DispatchProxy
+{
+    protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.ReturnType == typeof(bool) ? false : null;
 }
 
 // The connection window's part: one endpoint request, then a stop; the certificate answer is

@@ -11,28 +11,18 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 using AttachTarget = RemoteShell::AttachTarget;
-using AuthenticationResult = RemoteShell::AuthenticationResult;
 using ClientOptions2 = RemoteShell::ClientOptions2;
 using ConfigStore = RemoteShell::ConfigStore;
-using ConnectionCredential = RemoteShell::ConnectionCredential;
-using DeviceConnector = RemoteShell::DeviceConnector;
 using FileItem = RemoteShell::FileItem;
 using HostNetwork = VirtualAdapter.HostNetwork;
-using IConnectionFactory = RemoteShell::IConnectionFactory;
 using IDocumentHost = RemoteShell::IDocumentHost;
 using InMemoryAdapter = VirtualAdapter.InMemoryAdapter;
 using InsertPosition = RemoteShell::InsertPosition;
-using IResourceHandle = RemoteShell::IResourceHandle;
-using LocalConnection = RemoteShell::LocalConnection;
-using MessageKind = RemoteShell::Shell.MessageKind;
 using Pairing = RemoteShell::Pairing;
-using PinnedCertificateStore = RemoteShell::PinnedCertificateStore;
-using RecordBase = RemoteShell::RecordBase;
 using RemoteDevice = RemoteDeviceStandIn.RemoteDevice;
 using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
 using RoutingRuleInfo = RemoteShell::RoutingRuleInfo;
 using SessionHandle = RemoteShell::SessionHandle;
-using StatusSnapshot = RemoteShell::StatusSnapshot;
 using StringRecord = RemoteShell::StringRecord;
 using TextValue2 = RemoteShell::TextValue2;
 using VpnClient = RemoteShell::VpnClient;
@@ -155,13 +145,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
     {
         var network = new HostNetwork(service.SocketPath, NullLogger<UnixSocketGrpcClient>.Instance);
         DeviceService.Instance().SetBackend(network);
-        var connector = new DeviceConnector(new Prompts(AuthenticationResult.TrustedOnce, new RecordBase.EndpointRecord(new ConnectionCredential("127.0.0.1", "stand-in", Password), false, device.Port)), new Hold(), new PinnedCertificateStore(Store()), Store());
-        var connected = Assert.IsType<DeviceConnector.ConnectionOutcome.ConnectedSession>(await connector.RunAsync());
-        var profile = connected.GetProfile();
-        var info = new RemoteShell::Tools.DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), "127.0.0.1", null);
-        var options = new ClientOptions2 { PlatformLogicFactory = new VpnLogicFactory(adapter) };
-        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
-        var session = new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), new Host(), connector, options);
+        var session = await StandInSessionKit.OpenSessionAsync(device.Port, Password, new Host(), () => new ClientOptions2 { PlatformLogicFactory = new VpnLogicFactory(adapter) });
         return (session, Assert.IsType<VpnClient>(session.VpnInitiator), network);
     }
 
