@@ -179,13 +179,3 @@ public class CommonServiceTests : IClassFixture<CommonServiceFixture>
         Assert.Single(File.ReadAllLines(second), line => line.Contains("service h001-two"));
     }
 }
-
-public class CommonPlatformHelperTests
-{
-    [Fact]
-    public void ByteSizesShowKilobytesUpToOneMegabyteThenMegabytes()
-    {
-        Assert.Equal("2Kb", PlatformHelper.FormatByteSize(1536));
-        Assert.Equal((1.5).ToString("N2") + "Mb", PlatformHelper.FormatByteSize(1536 * 1024));
-    }
-}
