@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using BrandingResources;
 using Serilog;
@@ -29,11 +30,25 @@ internal sealed class CertificateStore
         var loaded = new X509Certificate2Collection();
         foreach (string file in Directory.EnumerateFiles(bpq(), "*.pem"))
         {
-            loaded.ImportFromPemFile(file);
+            loaded.AddRange(Read(file));
         }
 
         certificates = loaded;
         Log.Logger.Information("Loaded {Count} CA certificates from {Folder}", certificates.Count, bpq());
+    }
+
+    /// <summary>
+    /// The certificates of one .pem; a file that holds none throws.
+    /// </summary>
+    internal static X509Certificate2Collection Read(string file)
+    {
+        var read = new X509Certificate2Collection();
+        read.ImportFromPemFile(file);
+        if (read.Count == 0)
+        {
+            throw new CryptographicException($"{file} holds no certificate");
+        }
+        return read;
     }
 }
 
@@ -48,10 +63,12 @@ internal sealed class CertificateImporter
 
     /// <summary>
     /// False when the folder may not be written (administrator rights are needed); a missing
-    /// source throws FileNotFoundException.
+    /// source throws FileNotFoundException, and a source that holds no certificate throws before
+    /// the installed one is replaced.
     /// </summary>
     public bool dpr(string source, string destination)
     {
+        CertificateStore.Read(source);
         try
         {
             Directory.CreateDirectory(Path.GetDirectoryName(destination));

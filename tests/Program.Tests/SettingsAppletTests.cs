@@ -3,6 +3,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Xml.Linq;
 using App.Shell;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -158,15 +160,38 @@ public sealed class SettingsAppletTests : IDisposable
         Assert.Equal("secret", ReadSavedValues()["dec5.proxyPassword"]);
     }
 
+    // A CA certificate made here, written as the .pem the applet imports.
+    private string WriteCertificate(string name)
+    {
+        using var key = RSA.Create(2048);
+        var request = new CertificateRequest("CN=" + name, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        using var certificate = request.CreateSelfSigned(DateTimeOffset.Now, DateTimeOffset.Now.AddDays(1));
+        string file = Path.Combine(folder, name + ".pem");
+        File.WriteAllText(file, certificate.ExportCertificatePem());
+        return file;
+    }
+
+    private string Installed => Path.Combine(folder, "store", "InstalledSSLDecryptionCertificate.pem");
+
     [Fact]
     public void CertificateImportCopiesTheFileIntoTheFolder()
     {
-        string source = Path.Combine(folder, "ca.pem");
-        File.WriteAllText(source, "-----BEGIN CERTIFICATE-----\nMA==\n-----END CERTIFICATE-----\n");
-        string destination = Path.Combine(folder, "store", "InstalledSSLDecryptionCertificate.pem");
+        string source = WriteCertificate("ca");
 
-        Assert.True(CertificateImporter.dpo().dpr(source, destination));
-        Assert.Equal(File.ReadAllText(source), File.ReadAllText(destination));
-        Assert.Throws<FileNotFoundException>(() => CertificateImporter.dpo().dpr(Path.Combine(folder, "missing.pem"), destination));
+        Assert.True(CertificateImporter.dpo().dpr(source, Installed));
+        Assert.Equal(File.ReadAllText(source), File.ReadAllText(Installed));
+        Assert.Throws<FileNotFoundException>(() => CertificateImporter.dpo().dpr(Path.Combine(folder, "missing.pem"), Installed));
+    }
+
+    [Fact]
+    public void CertificateImportRefusesAFileWithNoCertificateAndKeepsTheInstalledOne()
+    {
+        CertificateImporter.dpo().dpr(WriteCertificate("ca"), Installed);
+        string installed = File.ReadAllText(Installed);
+        string empty = Path.Combine(folder, "empty.pem");
+        File.WriteAllText(empty, "no certificate here\n");
+
+        Assert.Throws<CryptographicException>(() => CertificateImporter.dpo().dpr(empty, Installed));
+        Assert.Equal(installed, File.ReadAllText(Installed));
     }
 }
