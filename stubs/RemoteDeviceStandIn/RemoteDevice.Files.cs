@@ -21,8 +21,11 @@ internal sealed partial class RemoteDevice
     /// <summary>The programs run through ChannelEvent.ExecuteFile (path and arguments).</summary>
     public List<string> Executed { get; } = new();
 
-    /// <summary>The device's own log, sent by ChannelEvent.TransferDeviceLogs.</summary>
-    public string LogText { get; set; } = "stand-in device log" + Environment.NewLine;
+    /// <summary>
+    /// The device's own log: ChannelEvent.ExportDeviceLogs writes it into a file (refused when it is
+    /// empty), which ChannelEvent.TransferDeviceLogs then sends.
+    /// </summary>
+    public string LogText { get; set; } = string.Empty;
 
     partial void AddFileHandlers()
     {
@@ -37,11 +40,16 @@ internal sealed partial class RemoteDevice
         On(ChannelEvent.TransferDeviceLogs, (link, message) =>
         {
             var target = message.Read<Marker22>().Text;
-            var log = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            File.WriteAllText(log, LogText);
-            _ = Task.Run(() => SendFilesAsync(link, new List<(string, string, string)> { (log, target, "device.log") }));
+            var log = link.State.TryGetValue("log", out var exported) ? (string)exported : ExportLog(link);
+            var files = new List<(string, string, string)>();
+            if (log != null)
+            {
+                files.Add((log, target, "device.log"));
+            }
+
+            _ = Task.Run(() => SendFilesAsync(link, files));
         });
-        On(ChannelEvent.ExportDeviceLogs, (link, _) => link.Send(ChannelEvent.ExportDeviceLogs, new Flag2 { Value = true }));
+        On(ChannelEvent.ExportDeviceLogs, (link, _) => link.Send(ChannelEvent.ExportDeviceLogs, new Flag2 { Value = ExportLog(link) != null }));
         On(ChannelEvent.CloseDeviceLogs, (_, _) => { });
         On(ChannelEvent.RenameFile, (link, message) =>
         {
@@ -82,6 +90,20 @@ internal sealed partial class RemoteDevice
 
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ToLocal(run.FilePath), run.Arguments ?? string.Empty) { UseShellExecute = false })?.Dispose();
         });
+    }
+
+    /// <summary>Writes the log into a new file kept for the link; null when there is no log.</summary>
+    private string ExportLog(DeviceLink link)
+    {
+        if (string.IsNullOrEmpty(LogText))
+        {
+            return null;
+        }
+
+        var file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        File.WriteAllText(file, LogText);
+        link.State["log"] = file;
+        return file;
     }
 
     /// <summary>The local path of a device path (parts joined by '\' or the client's separator).</summary>

@@ -43,13 +43,25 @@ internal sealed partial class RemoteDevice
             link.Send(ChannelEvent.RequestMemoryInfo, new MemoryInfo
             {
                 TotalMemoryMB = (uint)(memory.TotalAvailableMemoryBytes / MB),
-                AvailableMemoryMB = (uint)((memory.TotalAvailableMemoryBytes - memory.MemoryLoadBytes) / MB),
+                AvailableMemoryMB = (uint)(AvailableMemory(memory) / MB),
                 TotalDiskMB = (uint)(drive.TotalSize / MB),
                 AvailableDiskMB = (uint)(drive.AvailableFreeSpace / MB),
             });
         });
         On(ChannelEvent.RequestCapabilities, (_, _) => { });
         On(ChannelEvent.RelaySpeedQualityScreenResolution, (_, _) => { });
+    }
+
+    /// <summary>
+    /// This machine's available memory: MemAvailable of /proc/meminfo where the system has one,
+    /// else the free part the GC saw at its last collection.
+    /// </summary>
+    private static long AvailableMemory(GCMemoryInfo memory)
+    {
+        var line = File.Exists("/proc/meminfo") ? File.ReadLines("/proc/meminfo").FirstOrDefault(l => l.StartsWith("MemAvailable:")) : null;
+        return line != null
+            ? long.Parse(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]) * 1024
+            : memory.TotalAvailableMemoryBytes - memory.MemoryLoadBytes;
     }
 
     private static long WorkingSet(Process process)
