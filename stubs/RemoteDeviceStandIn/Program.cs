@@ -15,7 +15,7 @@ public static class Program
             ? int.Parse(args[2])
             : int.TryParse(Environment.GetEnvironmentVariable("REMOTE_DEVICE_PORT"), out var setting) ? setting : RemoteDevice.DefaultPort;
         using var device = new RemoteDevice(args[0], args.Length > 1 ? args[1] : Environment.CurrentDirectory, port).Start();
-        device.LogText = $"{DateTime.Now:u} stand-in device on 127.0.0.1:{device.Port}, serving {device.Folder}{Environment.NewLine}";
+        device.LogText = $"{DateTime.UtcNow:u} stand-in device on 127.0.0.1:{device.Port}, serving {device.Folder}{Environment.NewLine}";
         Console.Write(device.LogText);
         Thread.Sleep(Timeout.Infinite);
     }
