@@ -73,6 +73,19 @@ internal sealed partial class RemoteDevice : IDisposable
 
     public byte[] MachineId { get; } = Guid.NewGuid().ToByteArray();
 
+    /// <summary>The device's protocol version, sent in the login answer (the newest the client knows).</summary>
+    public uint ProtocolVersion { get; set; } = 1031;
+
+    /// <summary>The platform the device reports (PlatformID; 4 = Unix, which the client treats as Linux).</summary>
+    public PlatformID Platform { get; set; } = Environment.OSVersion.Platform;
+
+    /// <summary>The rights the device grants the logged-in client: every access right (not administration).</summary>
+    public Endpoint2 Rights { get; } = Endpoint2.AccessPermissions;
+
+    /// <summary>The features the device serves: files, processes, chat, VPN, USB and serial sharing, screen updates.</summary>
+    public ProtocolFlagSet Features { get; } = ProtocolFlagSet.FileTransfer | ProtocolFlagSet.ProcessExecution | ProtocolFlagSet.Chatable
+        | ProtocolFlagSet.VPN | ProtocolFlagSet.USBSharing | ProtocolFlagSet.SerialPortSharing | ProtocolFlagSet.DesktopUpdate;
+
     public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
     /// <summary>
@@ -234,9 +247,11 @@ internal sealed partial class RemoteDevice : IDisposable
         {
             Ack = new Metadata2
             {
-                ChunkSize = ServerConnector.ProtocolVersion,
+                Owner = Rights,
+                ChunkSize = ProtocolVersion,
+                Mask = (uint)Features,
                 Size = SoftwareVersion,
-                Limit = (int)Environment.OSVersion.Platform,
+                Limit = (int)Platform,
                 Title = IPAddress.Loopback.ToString(),
                 Description = IPAddress.Loopback.ToString(),
                 Author = IPAddress.Loopback.ToString(),
