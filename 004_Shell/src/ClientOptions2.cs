@@ -32,8 +32,11 @@ internal sealed partial class ClientOptions2
 
     public bool IsSerialClientInstance() => _options.Contains(SerialOption, StringComparison.OrdinalIgnoreCase);
 
-    /// <summary>A session through the cloud (not over a LAN link).</summary>
-    public bool IsRemoteConnection() => !_localConnection.IsLocalConnection;
+    /// <summary>
+    /// A session with a remote device, through the cloud or over a LAN link (RemoteUsbViewModel
+    /// takes the device's USB answers on both): the device's USB and serial sides are offered.
+    /// </summary>
+    public bool IsRemoteConnection() => true;
 
     public void SetLocalConnection(LocalConnection localConnection) => _localConnection = localConnection;
 
