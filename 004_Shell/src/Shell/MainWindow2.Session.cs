@@ -10,13 +10,17 @@ namespace Shell
 
         /// <summary>
         /// The device's panels show the connected session: each tab gets its view (or its view
-        /// model) for this session, the toolbar its audio call. The session's constructor calls this.
+        /// model) for this session, the toolbar its audio call. The session's constructor calls this,
+        /// before the connection flow gives the session its feature window (the screen's display):
+        /// the views are made after that, once the flow has returned to the dispatcher.
         /// </summary>
         public void OnDeviceConnected(RemoteDeviceSession session)
         {
-            Dispatcher.Invoke(() =>
+            Dispatcher.InvokeAsync(() =>
             {
-                // The old views go with their session; ShowConnectedPage selects the panel anew.
+                // The old views go with their session; the panel ShowConnectedPage selects (before
+                // or after this) is selected anew with the new views.
+                var panel = Panels.SelectedIndex;
                 Panels.SelectedIndex = -1;
                 var remoteChatPanel = new RemoteChatPanel(session);
                 DeviceInfoPanel.Content = new SystemInfoView(session);
@@ -40,6 +44,7 @@ namespace Shell
                 CallHost.OnSessionChanged(this, new ValueEventArgs(remoteChatPanel));
                 // The tabs' Can* bindings read the device's checker, made for this session.
                 GetViewModel().Refresh();
+                Panels.SelectedIndex = panel;
                 Show();
             });
         }
