@@ -367,6 +367,40 @@ namespace Shell
             }
         }
 
+        /// <summary>
+        /// Hands the list's selection to its pane: the device's pane takes it through
+        /// SetSelectedFilesFromList, the local pane as its SelectedFiles (the transfer reads both).
+        /// </summary>
+        private void FileList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (DataContext is RemoteDeviceSession session)
+            {
+                session.SetSelectedFilesFromList(FileList.SelectedItems);
+            }
+            else if (DataContext is FileExplorerViewModel local)
+            {
+                local.SelectedFiles = FileList.SelectedItems.Cast<FileItem>().ToList();
+            }
+        }
+
+        /// <summary>Runs the one selected program on the device (the session checks the selection and the rights).</summary>
+        private void Run_Click(object? sender, RoutedEventArgs? e)
+        {
+            (DataContext as RemoteDeviceSession)?.TryExecuteSelectedFile(string.Empty);
+        }
+
+        /// <summary>
+        /// The device gathers its logs, sends them into a temporary folder, and they are moved into
+        /// the user's folder.
+        /// </summary>
+        private async void ExportLogs_Click(object? sender, RoutedEventArgs? e)
+        {
+            if (DataContext is RemoteDeviceSession session && await session.ExportDeviceLogsAsync())
+            {
+                session.MoveExportedLogs(await session.StartDeviceLogTransfer());
+            }
+        }
+
         private void Transfer_Click(object? sender, RoutedEventArgs? e)
         {
             // Nothing happens until a transfer service has been set.
