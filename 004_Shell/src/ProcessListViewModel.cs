@@ -73,7 +73,7 @@ internal sealed class ProcessListViewModel : INotifyPropertyChanged
                 else
                 {
                     row.Name = item.Name;
-                    row.Memory = item.Memory;
+                    row.MemoryBytes = item.Memory;
                     row.CPU = item.CPU;
                 }
             }

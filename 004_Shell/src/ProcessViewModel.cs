@@ -17,7 +17,7 @@ internal sealed class ProcessViewModel : INotifyPropertyChanged
         client = provider;
 
         // Every change on the wrapped stats object is re-raised under the same property name, so
-        // bindings to Name, Memory and CPU follow it directly.
+        // bindings to Name and CPU follow it directly.
         adapter.PropertyChanged += (s, e) =>
         {
             PropertyChanged?.Invoke(this, e);
@@ -34,7 +34,7 @@ internal sealed class ProcessViewModel : INotifyPropertyChanged
         get => adapter.Name;
         set => adapter.Name = value;
     }
-    public uint Memory
+    public uint MemoryBytes
     {
         get => adapter.Memory;
         set => adapter.Memory = value;
@@ -53,7 +53,7 @@ internal sealed class ProcessViewModel : INotifyPropertyChanged
     /// "1,500" and any remainder is dropped.
     /// </summary>
     public string FormattedMemory => string.Format(
-        LocalizationResources_Global.FormattedMemory_KB, (Memory / 1024).ToString("N0"));
+        LocalizationResources_Global.FormattedMemory_KB, (MemoryBytes / 1024).ToString("N0"));
 
     public event PropertyChangedEventHandler? PropertyChanged;
 
