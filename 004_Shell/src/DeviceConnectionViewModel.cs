@@ -924,14 +924,7 @@ internal sealed partial class DeviceConnectionViewModel : IFileTransferService, 
 
         CheckDevice(info);
 
-        var localConnection = new LocalConnection(connector, connected.GetProfile().GetChannel());
-
-        clientOptions.SetLocalConnection(localConnection);
-
-        var newSession = new RemoteDeviceSession(info, connected.ChatParticipants, connected.GetProfile().GetChannel(), this, connector, clientOptions);
-        // Compression is on exactly for non-interactive sessions, and together with the VPN
-        // capability it is the condition for starting the VPN.
-        newSession.useCompression = !isInteractive;
+        var newSession = OpenLanSession(connected, connector, info, this, clientOptions);
 
         newSession.RemoteFeatures.AddFeature(new FeatureWindow());
 
