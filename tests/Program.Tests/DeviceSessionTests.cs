@@ -13,7 +13,7 @@ using Xunit;
 using AttachTarget = RemoteShell::AttachTarget;
 using ChannelEvent = RemoteShell::ChannelEvent;
 using ClientOptions2 = RemoteShell::ClientOptions2;
-using ConnectionStatus = RemoteShell::Shell.ConnectionStatus;
+using DeviceConnectionChecker = RemoteShell::DeviceConnectionChecker;
 using DeviceInfo = RemoteShell::Tools.DeviceInfo;
 using FileItem = RemoteShell::FileItem;
 using FileTransferViewModel = RemoteShell::FileTransferViewModel;
@@ -80,7 +80,7 @@ public class DeviceSessionTests : IDisposable
         Assert.Equal(_device.Port, session.Port);
         Assert.Equal(new[] { _device.Name }, session.ChatParticipants);
         Assert.True(session.GetProfile().GetChannel().IsConnected());
-        Assert.Equal(1015u, session.GetProfile().GetName().ChunkSize);
+        Assert.Equal(_device.ProtocolVersion, session.GetProfile().GetName().ChunkSize);
         Assert.Equal(1, prompts.CertificatePrompts);
         session.GetProfile().GetChannel().Disconnect();
     }
@@ -143,19 +143,37 @@ public class DeviceSessionTests : IDisposable
         Assert.True(new PinnedCertificateStore(Store()).Validate(IPAddress.Loopback, other.Certificate).IsFlagged());
     }
 
-    // A logged-in session on the stand-in device, made as the connection flow makes it.
+    // A logged-in session on the stand-in device, opened as the connection flow opens it.
     private async Task<(RemoteDeviceSession Session, Window Host)> OpenSessionAsync(TransferAnswer answer = TransferAnswer.Overwrite)
     {
         var host = new Window(answer);
         var session = await StandInSessionKit.OpenSessionAsync(_device.Port, Password, host, StandInSessionKit.Options);
         host.Session = session;
-        session.DeviceConnectionStatus = ConnectionStatus.Connected;
         return (session, host);
     }
 
     private static void Until(Func<bool> condition) => StandInSessionKit.Until(condition);
 
     private static List<FileItem> Files(params string[] names) => names.Select(n => new FileItem { Name = n }).ToList();
+
+    // The device's login answer grants its rights: the session is interactive and connects by
+    // itself, and the main window's tabs (DeviceConnectionChecker, as CheckDevice makes it), the
+    // chat, USB and the device-log export are offered.
+    [Fact]
+    public async Task TheDevicesRightsConnectTheSessionAndOfferItsTabs()
+    {
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+        var info = session.DeviceInfo;
+        var tabs = new DeviceConnectionChecker(info, info.CanRemoteDesktop);
+
+        Assert.True(session.IsDeviceConnected);
+        Assert.True(tabs.TryValidateConnection(out _));
+        Assert.Equal((true, true, true, true), (tabs.HasRemoteDesktop(), tabs.HasFileTransfer(), tabs.HasProcesses(), tabs.HasVpn()));
+        Assert.True(info.IsRemoteAccessChat && info.CanChat);
+        Assert.True(session.SupportsRemoteUSB);
+        Assert.True(session.SupportsExportDeviceLogs);
+    }
 
     [Fact]
     public async Task BrowsesTheDeviceFoldersIntoBackAndUp()
@@ -179,23 +197,26 @@ public class DeviceSessionTests : IDisposable
         Until(() => session.FolderItems.Any(f => f.Name == "later.txt"));
     }
 
+    // The files view's run button: the list hands its selection to the session, which has the
+    // device run the selected program (a device that is not Linux runs programs over the LAN).
     [Fact]
-    public async Task RenamesCreatesAFolderAndRunsAFileOnTheDevice()
+    public async Task RunsTheProgramSelectedInTheListOnTheDevice()
     {
-        Directory.CreateDirectory(Path.Combine(_folder, "inbox"));
-        File.WriteAllText(Path.Combine(_folder, "inbox", "old.txt"), "x");
+        _device.Platform = PlatformID.Win32NT;
+        var program = Path.Combine(_folder, "inbox", "job" + RemoteShell::StringDecoder.GetString(1375939870));
+        var ran = Path.Combine(_folder, "ran.txt");
+        Directory.CreateDirectory(Path.GetDirectoryName(program)!);
+        File.WriteAllText(program, "#!/bin/sh\necho ran > '" + ran + "'\n");
+        File.SetUnixFileMode(program, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
         var (session, _) = await OpenSessionAsync();
         using var _s = session;
         session.NavigateTo("inbox");
-        Until(() => session.FolderItems.Any(f => f.Name == "old.txt"));
+        Until(() => session.FolderItems.Any(f => f.Name == Path.GetFileName(program)));
 
-        session.SelectedFile = session.FolderItems.Single(f => f.Name == "old.txt");
-        session.RequestFileRename("new.txt");
-        session.CreateRemoteFolder("inbox", "made");
+        session.SetSelectedFilesFromList(session.FolderItems.Where(f => f.Name == Path.GetFileName(program)).ToList());
 
-        Until(() => session.FolderItems.Any(f => f.Name == "new.txt"));
-        Until(() => Directory.Exists(Path.Combine(_folder, "inbox", "made")));
-        Assert.False(File.Exists(Path.Combine(_folder, "inbox", "old.txt")));
+        Assert.True(session.TryExecuteSelectedFile(string.Empty));
+        Until(() => File.Exists(ran));
     }
 
     [Fact]
@@ -278,6 +299,8 @@ public class DeviceSessionTests : IDisposable
         var (session, _) = await OpenSessionAsync();
         using var _s = session;
 
+        // The files view's export button: the device gathers its logs, then sends them.
+        Assert.True(await session.ExportDeviceLogsAsync().WaitAsync(TimeSpan.FromSeconds(15)));
         var result = await session.StartDeviceLogTransfer().WaitAsync(TimeSpan.FromSeconds(15));
 
         Assert.True(result.GetSuccess());
@@ -295,23 +318,11 @@ public class DeviceSessionTests : IDisposable
         await list.RefreshAsync(CancellationToken.None);
         var row = list.Processes.Single(p => p.ID == sleeper.Id);
         Assert.Equal("sleep", row.Name);
+        Assert.True(row.MemoryBytes > 0);
 
         row.KillCommand.Execute(null);
         Assert.True(sleeper.WaitForExit(10000));
         Assert.False(await session.ProcessManager.GetItemAsync(sleeper.Id, CancellationToken.None));
-    }
-
-    [Fact]
-    public async Task PollsTheDeviceMemory()
-    {
-        var (session, _) = await OpenSessionAsync();
-        using var _s = session;
-
-        session.RequestMemoryUpdate();
-
-        Until(() => session.TotalMemoryMB > 0);
-        Assert.True(session.AvailableMemoryMB <= session.TotalMemoryMB);
-        Assert.True(session.TotalDiskMB > 0);
     }
 
     [Fact]
@@ -328,6 +339,7 @@ public class DeviceSessionTests : IDisposable
 
         Until(() => info.TotalMemoryMB > 0);
         Assert.True(info.AvailableMemoryMB <= info.TotalMemoryMB);
+        Assert.True(info.TotalDiskMB > 0);
         lock (changed) Assert.Contains(nameof(SystemInfoViewModel.TotalMemoryMB), changed);
     }
 

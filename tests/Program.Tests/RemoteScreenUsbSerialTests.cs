@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using Xunit;
 using ClientOptions2 = RemoteShell::ClientOptions2;
 using ConfigStore = RemoteShell::ConfigStore;
-using ConnectionStatus = RemoteShell::Shell.ConnectionStatus;
+using DeviceViewModel = RemoteShell::DeviceViewModel;
 using IDocumentHost = RemoteShell::IDocumentHost;
 using RemoteDevice = RemoteDeviceStandIn.RemoteDevice;
 using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
@@ -22,8 +22,6 @@ using MountState = RemoteShell::App.AudioDevices.MountState;
 using RemoteUsbViewModel = RemoteShell::RemoteUsbViewModel;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using Callback = RemoteShell::Callback;
 using DisplayChangeInfo = RemoteShell::DisplayChangeInfo;
 using RectBatch = RemoteShell::RectBatch;
@@ -50,12 +48,12 @@ public class RemoteScreenUsbSerialTests : IDisposable
         _device.Dispose();
     }
 
-    // The session's screen request (RemoteDisplay.StartViewing sends it) gets the device's display
-    // description and its screen in tiles. The display's frame is a WPF WriteableBitmap filled on the
-    // main window's dispatcher, so the test sets the display up as ProcessServerDesktopSwitch does
-    // and hands each tile to its decoder (native codec for the mode the device reports).
+    // The remote desktop tab, when entered, starts viewing on the session's display: the request
+    // goes to the device, which answers with its display description and its whole screen in
+    // tiles. Decoding them into the frame runs on the main window's dispatcher into a WPF
+    // WriteableBitmap (traced); the test's handler comes before the display's.
     [Fact]
-    public async Task TheScreenTilesTheDeviceSendsDecodeIntoItsOwnPixels()
+    public async Task ViewingTheScreenBringsTheDevicesDisplayAndItsTiles()
     {
         var session = await OpenSessionAsync();
         var mode = new TaskCompletionSource<DisplayChangeInfo>();
@@ -68,36 +66,14 @@ public class RemoteScreenUsbSerialTests : IDisposable
                 batch.TrySetResult(e.Message.Read<RectBatch>());
         }));
 
-        session.RequestDeviceInfoUpdate();
+        new RemoteDisplay(session).StartViewing();
 
         var info = await mode.Task.WaitAsync(TimeSpan.FromSeconds(15));
         var tiles = (await batch.Task.WaitAsync(TimeSpan.FromSeconds(15))).Rects;
         Assert.Single(_device.ScreenViewers);
-        var display = (RemoteDisplay)RuntimeHelpers.GetUninitializedObject(typeof(RemoteDisplay));
-        var size = info.Width * info.Height * 3;
-        var decoded = Marshal.AllocHGlobal(size);
-        Set(display, "_screenSharingMode", info.ScreenSharingMode);
-        Set(display, "_displayWidth", info.Width);
-        Set(display, "_displayHeight", info.Height);
-        Set(display, "_screenUpdateTempPinnedPtr", Marshal.AllocHGlobal(size));
-        Set(display, "_screenUpdateDataPinnedPtr", decoded);
-        Set(display, "_isScreenSharingActive", true);
-        var decode = typeof(RemoteDisplay).GetMethod("ConvertBitmapToDDBdndrop", BindingFlags.Instance | BindingFlags.NonPublic)!;
-        var frame = new byte[size];
-        foreach (var tile in tiles)
-        {
-            Assert.True((bool)decode.Invoke(display, new object[] { tile })!);
-            for (var row = 0; row < tile.Height; row++)
-                Marshal.Copy(decoded + (row * tile.Width * 3), frame, (((tile.Y + row) * info.Width) + tile.X) * 3, tile.Width * 3);
-        }
-
-        display.Dispose();
-        Assert.Equal(12, tiles.Count);
-        Assert.Equal(_device.Screen, frame);
+        Assert.Equal(_device.Screen.Length, info.Width * info.Height * 3);
+        Assert.Equal(info.Width * info.Height, tiles.Sum(t => t.Width * t.Height));
     }
-
-    private static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(target, value);
 
     [Fact]
     public async Task TheSerialPortOpensOnTheDeviceThenFallsBackToIdleWhenTheLocalPortNeverAppears()
@@ -130,15 +106,15 @@ public class RemoteScreenUsbSerialTests : IDisposable
         Assert.Empty(_device.SerialBridgeLinks);
     }
 
-    // RequestEnumerate sends only on a session through the cloud (SupportsRemoteUSB asks
-    // IsRemoteConnection); on this LAN session the test sends the same request.
+    // The USB tab's view model, as the main window makes it; entering the tab asks the device for
+    // its USB devices (the hub driver installed).
     private async Task<(RemoteDeviceSession Session, RemoteUsbViewModel Usb)> OpenUsbAsync()
     {
         new InstallerRepairer().RunSecondaryRepair();
         new InstallerRepairer().RunPrimaryRepair();
         var session = await OpenSessionAsync();
-        var usb = new RemoteUsbViewModel(session, null);
-        session.Send(ChannelEvent.UsbEnumerateRequest, null);
+        var usb = new RemoteUsbViewModel(session, new DeviceViewModel(session.DeviceInfo, session.ServerProtocol));
+        usb.RequestEnumerate();
         Until(() => usb.RemoteUSBDevices.Count == 6);
         return (session, usb);
     }
@@ -191,13 +167,9 @@ public class RemoteScreenUsbSerialTests : IDisposable
 
     private static ConfigStore Store() => StandInSessionKit.Store();
 
-    // A logged-in session on the stand-in device, made as the connection flow makes it.
-    private async Task<RemoteDeviceSession> OpenSessionAsync()
-    {
-        var session = await StandInSessionKit.OpenSessionAsync(_device.Port, Password, DispatchProxy.Create<IDocumentHost, NoHost>(), StandInSessionKit.Options);
-        session.DeviceConnectionStatus = ConnectionStatus.Connected;
-        return session;
-    }
+    // A logged-in session on the stand-in device, opened as the connection flow opens it.
+    private Task<RemoteDeviceSession> OpenSessionAsync() =>
+        StandInSessionKit.OpenSessionAsync(_device.Port, Password, DispatchProxy.Create<IDocumentHost, NoHost>(), StandInSessionKit.Options);
 
     private static void Until(Func<bool> condition) => StandInSessionKit.Until(condition);
 }

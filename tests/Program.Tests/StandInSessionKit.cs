@@ -17,7 +17,7 @@ using DeviceConnector = RemoteShell::DeviceConnector;
 using DeviceInfo = RemoteShell::Tools.DeviceInfo;
 using IConnectionFactory = RemoteShell::IConnectionFactory;
 using IDocumentHost = RemoteShell::IDocumentHost;
-using LocalConnection = RemoteShell::LocalConnection;
+using DeviceConnectionViewModel = RemoteShell::DeviceConnectionViewModel;
 using PinnedCertificateStore = RemoteShell::PinnedCertificateStore;
 using RemoteDeviceSession = RemoteShell::RemoteDeviceSession;
 using IResourceHandle = RemoteShell::IResourceHandle;
@@ -38,9 +38,11 @@ internal static class StandInSessionKit
         return ConfigStore.GetInstance();
     }
 
-    // A LAN session with the stand-in device on 127.0.0.1, made as DeviceConnectionViewModel makes
-    // one after DeviceConnector's run (certificate trusted once): the options, made after the run
-    // (so off the test's synchronization context: their dispatcher runs at once), get the connection.
+    // A LAN session with the stand-in device on 127.0.0.1, opened as DeviceConnectionViewModel's
+    // connection flow opens it (its window aside): DeviceConnector's run (certificate trusted
+    // once), the device's info from its login answer, then OpenLanSession, which connects the
+    // session when the device allows remote desktop. The options, made after the run (so off the
+    // test's synchronization context: their dispatcher runs at once), get the connection.
     public static async Task<RemoteDeviceSession> OpenSessionAsync(int port, string password, IDocumentHost host, Func<ClientOptions2> makeOptions)
     {
         var store = Store();
@@ -49,9 +51,8 @@ internal static class StandInSessionKit
         var connected = Assert.IsType<DeviceConnector.ConnectionOutcome.ConnectedSession>(await connector.RunAsync());
         var profile = connected.GetProfile();
         var options = makeOptions();
-        options.SetLocalConnection(new LocalConnection(connector, profile.GetChannel()));
-        var info = new DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), connected.GetHost(), null);
-        return new RemoteDeviceSession(info, connected.ChatParticipants, profile.GetChannel(), host, connector, options);
+        var info = new DeviceInfo(profile.GetName(), profile.GetId(), profile.GetFeatures(), connected.GetHost(), options.GetPreferences());
+        return DeviceConnectionViewModel.OpenLanSession(connected, connector, info, host, options);
     }
 
     // The options of a plain LAN session (no command-line options).
