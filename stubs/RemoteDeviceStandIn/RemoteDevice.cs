@@ -1,9 +1,10 @@
 // Stands in for the remote device that 004_Shell's client connects to over the LAN (TCP, port
 // 5936 by default): it listens on 127.0.0.1 only, presents a self-signed TLS certificate, checks
-// the session header's password digest, answers the login, and then speaks the client's own
-// frames (FrameReceiver, AesGcmCipher) and records. It does the work from its own state: it lists
-// and serves the files of the folder it is given and stores uploads there, reports its own
-// processes and memory, kills a process by id, and echoes chat.
+// the session header's password digest, answers the login with its rights and the features it
+// serves, and then speaks the client's own frames (FrameReceiver, AesGcmCipher) and records. It
+// does the work from its own state: it lists and serves the files of the folder it is given and
+// stores uploads there, reports its own processes and memory, kills a process by id, and echoes
+// chat.
 //
 // Other parts of the client add their device-side answers in their own files: a partial
 // RemoteDevice implementing one of the hooks below, registering handlers with On(type, handler)
