@@ -75,7 +75,7 @@ internal sealed partial class RemoteDevice : IDisposable
     public byte[] MachineId { get; } = Guid.NewGuid().ToByteArray();
 
     /// <summary>The device's protocol version, sent in the login answer (the newest the client knows).</summary>
-    public uint ProtocolVersion { get; set; } = 1031;
+    public uint ProtocolVersion { get; } = 1031;
 
     /// <summary>The platform the device reports (PlatformID; 4 = Unix, which the client treats as Linux).</summary>
     public PlatformID Platform { get; set; } = Environment.OSVersion.Platform;
