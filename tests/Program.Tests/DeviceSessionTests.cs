@@ -265,7 +265,9 @@ public class DeviceSessionTests : IDisposable
         Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(_folder, "inbox", "data.bin")));
 
         left.FullPath = Directory.CreateTempSubdirectory("local-back").FullName;
-        session.SetSelectedFilesFromList(Files("data.bin"));
+        // The device's list hands its selection (of the items it shows) to the session.
+        Until(() => session.FolderItems.Any(f => f.Name == "data.bin"));
+        session.SetSelectedFilesFromList(session.FolderItems.Where(f => f.Name == "data.bin").ToList());
         panes.TransferFromRight();
         Until(() => !session.IsTransferingFiles && File.Exists(Path.Combine(left.FullPath, "data.bin")));
         Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(left.FullPath, "data.bin")));
@@ -358,7 +360,7 @@ public class DeviceSessionTests : IDisposable
     }
 
     // The local pane of the two-pane view (FileExplorerViewModel reads the local disk through the
-    // main window's dispatcher, which needs WPF).
+    // main window's dispatcher, which needs WPF; its list hands it its selection as SelectedFiles).
     private sealed class LocalPane : IFileBrowserNode
     {
         public IFileBrowserNode PartnerControl { get; set; }
