@@ -1,9 +1,10 @@
 // Stands in for the remote device that 004_Shell's client connects to over the LAN (TCP, port
 // 5936 by default): it listens on 127.0.0.1 only, presents a self-signed TLS certificate, checks
-// the session header's password digest, answers the login, and then speaks the client's own
-// frames (FrameReceiver, AesGcmCipher) and records. It does the work from its own state: it lists
-// and serves the files of the folder it is given and stores uploads there, reports its own
-// processes and memory, kills a process by id, and echoes chat.
+// the session header's password digest, answers the login with its rights and the features it
+// serves, and then speaks the client's own frames (FrameReceiver, AesGcmCipher) and records. It
+// does the work from its own state: it lists and serves the files of the folder it is given and
+// stores uploads there, reports its own processes and memory, kills a process by id, and echoes
+// chat.
 //
 // Other parts of the client add their device-side answers in their own files: a partial
 // RemoteDevice implementing one of the hooks below, registering handlers with On(type, handler)
@@ -72,6 +73,19 @@ internal sealed partial class RemoteDevice : IDisposable
     public long SoftwareVersion { get; set; } = new ZENSATIAVersion(15, 0, 0, 0).ToNumber();
 
     public byte[] MachineId { get; } = Guid.NewGuid().ToByteArray();
+
+    /// <summary>The device's protocol version, sent in the login answer (the newest the client knows).</summary>
+    public uint ProtocolVersion { get; } = 1031;
+
+    /// <summary>The platform the device reports (PlatformID; 4 = Unix, which the client treats as Linux).</summary>
+    public PlatformID Platform { get; set; } = Environment.OSVersion.Platform;
+
+    /// <summary>The rights the device grants the logged-in client: every access right (not administration).</summary>
+    public Endpoint2 Rights { get; } = Endpoint2.AccessPermissions;
+
+    /// <summary>The features the device serves: files, processes, chat, VPN, USB and serial sharing, screen updates.</summary>
+    public ProtocolFlagSet Features { get; } = ProtocolFlagSet.FileTransfer | ProtocolFlagSet.ProcessExecution | ProtocolFlagSet.Chatable
+        | ProtocolFlagSet.VPN | ProtocolFlagSet.USBSharing | ProtocolFlagSet.SerialPortSharing | ProtocolFlagSet.DesktopUpdate;
 
     public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
@@ -234,9 +248,11 @@ internal sealed partial class RemoteDevice : IDisposable
         {
             Ack = new Metadata2
             {
-                ChunkSize = ServerConnector.ProtocolVersion,
+                Owner = Rights,
+                ChunkSize = ProtocolVersion,
+                Mask = (uint)Features,
                 Size = SoftwareVersion,
-                Limit = (int)Environment.OSVersion.Platform,
+                Limit = (int)Platform,
                 Title = IPAddress.Loopback.ToString(),
                 Description = IPAddress.Loopback.ToString(),
                 Author = IPAddress.Loopback.ToString(),
