@@ -150,7 +150,12 @@ internal sealed partial class ConnectionManager
         }
 
         RemoteDeviceSession resolved = callbacks.ResolveTransfer(answer.Device);
-        if (resolved != null)
-            devices[id] = resolved;
+        if (resolved == null)
+            return;
+
+        // The relay's link is the session's link; with it the session is connected.
+        devices[id] = resolved;
+        resolved.SetLink((FrameReceiver)sender);
+        resolved.DeviceConnectionStatus = Shell.ConnectionStatus.Connected;
     }
 }

@@ -18,13 +18,18 @@ internal sealed class P2PSession : IDisposable
 
     public void SetLink(FrameReceiver link) => _link = link;
 
-    /// <summary>Called when the session connects: a direct link is used once the relay hands one over (SetLink).</summary>
+    /// <summary>
+    /// Called when the session connects: a direct link is used once the relay hands one over
+    /// (SetLink), and the session is peer-to-peer connected while that link is up.
+    /// </summary>
     public void Connect()
     {
         if (_link != null && !_link.IsConnected())
         {
             _link = null;
         }
+
+        _session.IsP2PConnected = IsActive();
     }
 
     public bool IsActive() => _link?.IsConnected() == true;

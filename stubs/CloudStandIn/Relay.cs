@@ -4,7 +4,8 @@
 // own FrameReceiver format). A login request (ChannelEvent.ConnectionCommand) carrying a login id
 // this relay issued for that target makes the relay log in to the target device (the client's own
 // ServerConnector, with the device password it holds) and answer with the login code and the
-// device's record; after that, frames pass both ways between the client and the device.
+// device's record (what the device answered at that login); after that, frames pass both ways
+// between the client and the device.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -136,13 +137,23 @@ namespace CloudStandIn
                     device.FrameReceived += (_, e) => link.Send(e.Message.Header.LinkId, login.ToByteArray(), e.Message.Header.Event, e.Message.Body);
                     device.AddDisconnectedHandler((_, _) => link.Disconnect());
                     answer.Code = LoginResponseCode.Accepted;
+                    // The record holds what the device answered at its login (the fields the
+                    // client reads from it) and the address the relay reached it at.
+                    Metadata2 ack = endpoint.GetName();
                     answer.Device = new DeviceRecord
                     {
                         Result = ActivationResult.Ok,
                         GuidBytes = login.ToByteArray(),
                         DeviceName = success.ChatParticipants.FirstOrDefault(),
-                        PrivateIP = endpoint.GetName().Title,
-                        ProtocolVersion = endpoint.GetName().ChunkSize,
+                        PrivateIP = ack.Title,
+                        PrivateBridgeIP = ack.Description,
+                        PrivateWANIP = ack.Author,
+                        PublicIP = address.ToString(),
+                        TAP = ack.Version,
+                        Flags = ack.Mask,
+                        ClientVersion = ack.Size,
+                        PermissionMask = ack.Owner,
+                        ProtocolVersion = ack.ChunkSize,
                         Host = target.Host,
                         Port = target.Port,
                         IsOnline = true,

@@ -19,6 +19,9 @@ using ConfigFactory = RemoteShell::ConfigFactory;
 using ConnectionError = RemoteShell::ConnectionError;
 using ConnectionManager = RemoteShell::ConnectionManager;
 using DeviceRecord = RemoteShell::DeviceRecord;
+using DeviceInfo = RemoteShell::Tools.DeviceInfo;
+using NameValuePair = RemoteShell::NameValuePair;
+using SendOptions = RemoteShell::SendOptions;
 using FrameData = RemoteShell::FrameData;
 using HandlerResult = RemoteShell::HandlerResult;
 using IFileTransferService = RemoteShell::IFileTransferService;
@@ -77,9 +80,11 @@ public class CloudAndUpdateTests
     }
 
     [Fact]
-    public void TheCloudLoginReachesTheDeviceThroughTheRelay()
+    public void TheCloudSessionIsMadeThroughTheRelayAndItsFilesAndChatAnswer()
     {
-        using var device = new RemoteDevice("device-secret", Directory.CreateTempSubdirectory("cloud-device").FullName, 0).Start();
+        string folder = Directory.CreateTempSubdirectory("cloud-device").FullName;
+        File.WriteAllText(Path.Combine(folder, "note.txt"), "12345");
+        using var device = new RemoteDevice("device-secret", folder, 0).Start();
         using var relay = new Relay();
         relay.Targets["target-1"] = new RelayTarget("127.0.0.1", device.Port, "device-secret");
         var login = Guid.NewGuid();
@@ -92,11 +97,20 @@ public class CloudAndUpdateTests
         window.Manager = manager;
         manager.Connect("target-1", true);
 
-        DeviceRecord record = window.Accepted.Task.Wait(TimeSpan.FromSeconds(20)) ? window.Accepted.Task.Result : throw new TimeoutException(string.Join(", ", window.Calls));
-        Assert.Equal(device.Name, record.DeviceName);
-        Assert.Equal(login, new Guid(record.GuidBytes));
+        RemoteDeviceSession session = window.Accepted.Task.Wait(TimeSpan.FromSeconds(20)) ? window.Accepted.Task.Result : throw new TimeoutException(string.Join(", ", window.Calls));
         Assert.Equal(new[] { "certificate VerifyCertificateChainFailed", "certificate VerifyCertificateChainFailed", "login request", "code Accepted" }, window.Calls);
+        // The record is what the device answered at its login; the relay's link is the session's.
+        Assert.Equal((device.Name, login, "127.0.0.1"), (session.DeviceName, new Guid(session.DeviceID), session.PrivateBridgeIP));
+        StandInSessionKit.Until(() => session.IsDeviceConnected && session.IsP2PConnected);
         Assert.True(manager.IsConnected);
+
+        // Connected, the session lists the device's folder; a chat line is answered.
+        StandInSessionKit.Until(() => session.FolderItems.Any(f => f.Name == "note.txt"));
+        var chat = new TaskCompletionSource<(string, string)>();
+        session.UIFeatures.ChatMessageReceived += (who, text) => chat.TrySetResult((who, text));
+        session.Send(ChannelEvent.ChatMessage, new NameValuePair { Value = "hello through the relay" }, SendOptions.None);
+        Assert.True(chat.Task.Wait(TimeSpan.FromSeconds(15)));
+        Assert.Equal((device.Name, "hello through the relay"), chat.Task.Result);
         manager.RemoveAllDevices();
 
         // A login id the relay did not issue is refused, and no session is asked for.
@@ -125,7 +139,7 @@ public class CloudAndUpdateTests
 
         public ConcurrentQueue<string> Calls { get; } = new();
 
-        public TaskCompletionSource<DeviceRecord> Accepted { get; } = new();
+        public TaskCompletionSource<RemoteDeviceSession> Accepted { get; } = new();
 
         public HandlerResult CreateTransfer(ConnectionError error)
         {
@@ -146,10 +160,17 @@ public class CloudAndUpdateTests
 
         public void RetryTransfer(LoginResponseCode code, int attempts) => Calls.Enqueue("code " + code);
 
+        // The device and its session from the relay's record (the view model does this on its
+        // WPF dispatcher, and is the session's document host).
         public RemoteDeviceSession ResolveTransfer(DeviceRecord record)
         {
-            Accepted.TrySetResult(record);
-            return null!;
+            ClientOptions2 options = StandInSessionKit.Options();
+            var info = new DeviceInfo(Manager, options.GetPreferences());
+            info.UpdateFrom(record);
+            info.IsOnline = true;
+            var session = new RemoteDeviceSession(info, Manager, DispatchProxy.Create<IDocumentHost, NoHost>(), record.ConnectionId, options);
+            Accepted.TrySetResult(session);
+            return session;
         }
 
         public void ValidateTransfer(DeviceRecord record) => Calls.Enqueue("refused " + record.Result);
