@@ -16,7 +16,8 @@ internal static partial class AppBootstrapper
     {
         var settings = new DefaultConnectionSettings();
         // ServiceHost (a ClientOptions2 with another version's services) stays out: see README.
-        var clientOptions = CreateClientOptions(Environment.GetEnvironmentVariable("ProgramData") ?? Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
+        var clientOptions = CreateClientOptions(Environment.GetEnvironmentVariable("ProgramData") ?? Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+            Environment.GetEnvironmentVariable("VIRTUAL_ADAPTER") ?? BrandingResources.AppResources.ProductName);
         if (options.IsCloud)
         {
             var cloud = new DeviceConnectionViewModel(window, options.ConfigName, options.ApiAddress, options.AccountGuid, options.TargetId, options.LoginGuid,
@@ -30,16 +31,17 @@ internal static partial class AppBootstrapper
     }
 
     /// <summary>
-    /// The sessions' options with the VPN's host side: the helper service (001_Common, its socket
-    /// under the machine's application data folder, as the service puts it) sets the adapter's
-    /// addresses through DeviceService, and a session's VPN is a VpnClient over the adapter
-    /// (TextSource, the program's own source without a driver: the TAP adapter is not installed by
-    /// this client). The devices' mode questions go to ModeSelector, as ServiceHost's were.
+    /// The sessions' options with the VPN's host side. The TAP adapter is a driver that is not
+    /// here: a session's VPN is a VpnClient over the adapter stand-in (stubs/VirtualAdapter) of the
+    /// given name (the setting VIRTUAL_ADAPTER: one of the machine's adapters), and DeviceService's
+    /// backend is its network setup, which sets the adapter's address through the helper service
+    /// (001_Common, its socket under the machine's application data folder, as the service puts it).
+    /// The devices' mode questions go to ModeSelector, as ServiceHost's were.
     /// </summary>
-    internal static ClientOptions2 CreateClientOptions(string programData)
+    internal static ClientOptions2 CreateClientOptions(string programData, string adapterName)
     {
         string socket = Path.Combine(programData, BrandingResources.AppResources.RelativeApplicationDataPath, "Service", "Services.Tools", "service.sock");
-        DeviceService.Instance().SetBackend(new UnixSocketGrpcClient(socket, Microsoft.Extensions.Logging.LoggerFactoryExtensions.CreateLogger<UnixSocketGrpcClient>(new SerilogLoggerFactory(Log.Logger))));
-        return new ClientOptions2 { PlatformLogicFactory = new VpnLogicFactory(new TextSource(BrandingResources.AppResources.ProductName)), Preferences = new ModeSelector() };
+        DeviceService.Instance().SetBackend(new VirtualAdapter.HostNetwork(socket, Microsoft.Extensions.Logging.LoggerFactoryExtensions.CreateLogger<UnixSocketGrpcClient>(new SerilogLoggerFactory(Log.Logger))));
+        return new ClientOptions2 { PlatformLogicFactory = new VpnLogicFactory(new VirtualAdapter.InMemoryAdapter(adapterName)), Preferences = new ModeSelector() };
     }
 }

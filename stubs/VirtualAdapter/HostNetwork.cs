@@ -1,7 +1,8 @@
 // Stand-in for the part of the VPN's privileged network setup that the helper service (001_Common)
 // does not serve: extra adapter addresses, gateway and metrics, and the routes the peer asks for.
 // It keeps them in its own tables; setting the adapter's IPv4 still goes to the helper service
-// over its Unix socket (UnixSocketGrpcClient). This machine's network is not touched.
+// over its Unix socket (UnixSocketGrpcClient). Built into 004_Shell, whose start makes it
+// DeviceService's backend. This machine's network is not touched.
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Extensions.Logging;

@@ -1,14 +1,17 @@
 // Stand-in for the virtual TAP network adapter (and its driver) that 004_Shell's VPN bridges: an
-// in-memory adapter. Frames the machine "sends" through the adapter (Send) go to the VPN's receive
-// handlers; frames the VPN writes to the adapter are kept for the machine to take (Take).
+// in-memory adapter, built into 004_Shell, whose start gives it to the VPN. Frames the machine
+// "sends" through the adapter (Send) go to the VPN's receive handlers; frames the VPN writes to the
+// adapter are kept for the machine to take (Take). The machine finds an adapter by its name (Named).
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Threading;
 
 namespace VirtualAdapter;
 
 internal sealed class InMemoryAdapter : IStreamHost
 {
+    private static readonly ConcurrentDictionary<string, InMemoryAdapter> adapters = new();
     private readonly string name;
     private readonly int mtu;
     private readonly byte[] bandwidth;
@@ -26,7 +29,11 @@ internal sealed class InMemoryAdapter : IStreamHost
         this.name = name;
         this.mtu = mtu;
         this.bandwidth = bandwidth ?? BitConverter.GetBytes(100_000_000L);
+        adapters[name] = this;
     }
+
+    /// <summary>The adapter of that name (the last one made and not disposed), or null.</summary>
+    public static InMemoryAdapter Named(string name) => adapters.TryGetValue(name, out var adapter) ? adapter : null;
 
     public void AddReceiveHandler(StateChangedHandler handler) => receiveHandlers += handler;
 
@@ -73,6 +80,7 @@ internal sealed class InMemoryAdapter : IStreamHost
     {
         disposed = true;
         started = false;
+        adapters.TryRemove(new KeyValuePair<string, InMemoryAdapter>(name, this));
         closedHandlers?.Invoke(this, EventArgs.Empty);
     }
 

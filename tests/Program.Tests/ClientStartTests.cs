@@ -162,7 +162,7 @@ public class ClientStartTests : IClassFixture<CommonServiceFixture>
     {
         StartOptions lan = StartOptions.Parse(new[] { "--clientId", "c3", "--options", "service" });
 
-        ClientOptions2 options = AppBootstrapper.CreateClientOptions(service.Root);
+        ClientOptions2 options = AppBootstrapper.CreateClientOptions(service.Root, "lo");
         options.Initialize(lan.OptionsValue);
 
         Assert.True(options.IsServiceInstance());
@@ -172,7 +172,7 @@ public class ClientStartTests : IClassFixture<CommonServiceFixture>
         Assert.False(options.GetPreferences().IsLinuxPeerToPeerMode());
         Assert.True(DeviceService.Instance().Initialize());
 
-        AppBootstrapper.CreateClientOptions(Directory.CreateTempSubdirectory("no-helper").FullName);
+        AppBootstrapper.CreateClientOptions(Directory.CreateTempSubdirectory("no-helper").FullName, "lo");
         Assert.False(DeviceService.Instance().Initialize());
     }
 }

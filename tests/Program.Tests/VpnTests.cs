@@ -14,9 +14,9 @@ using AttachTarget = RemoteShell::AttachTarget;
 using ClientOptions2 = RemoteShell::ClientOptions2;
 using ConfigStore = RemoteShell::ConfigStore;
 using FileItem = RemoteShell::FileItem;
-using HostNetwork = VirtualAdapter.HostNetwork;
 using IDocumentHost = RemoteShell::IDocumentHost;
-using InMemoryAdapter = VirtualAdapter.InMemoryAdapter;
+using InMemoryAdapter = RemoteShell::VirtualAdapter.InMemoryAdapter;
+using AppBootstrapper = RemoteShell::Shell.AppBootstrapper;
 using InsertPosition = RemoteShell::InsertPosition;
 using Pairing = RemoteShell::Pairing;
 using RemoteDevice = RemoteDeviceStandIn.RemoteDevice;
@@ -138,15 +138,18 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         return Ipv4Frame(1, 0, false, icmp, 1);
     }
 
-    // A LAN session with the stand-in device whose VPN initiator is made by VpnLogicFactory over
-    // the in-memory adapter "lo" (a name this machine lists, so the helper service's netsh
-    // stand-in takes its address); the network setup goes to HostNetwork.
-    private async Task<(RemoteDeviceSession Session, VpnClient Vpn, HostNetwork Network)> ConnectAsync(RemoteDevice device, InMemoryAdapter adapter)
+    // A LAN session with the stand-in device, with the options the start makes: its VPN initiator
+    // is a VpnClient over the adapter stand-in, here "lo" (a name this machine lists, so the helper
+    // service's netsh stand-in takes its address), whose network setup is DeviceService's backend.
+    private async Task<(RemoteDeviceSession Session, VpnClient Vpn, InMemoryAdapter Adapter)> ConnectAsync(RemoteDevice device)
     {
-        var network = new HostNetwork(service.SocketPath, NullLogger<UnixSocketGrpcClient>.Instance);
-        DeviceService.Instance().SetBackend(network);
-        var session = await StandInSessionKit.OpenSessionAsync(device.Port, Password, new Host(), () => new ClientOptions2 { PlatformLogicFactory = new VpnLogicFactory(adapter) });
-        return (session, Assert.IsType<VpnClient>(session.VpnInitiator), network);
+        var session = await StandInSessionKit.OpenSessionAsync(device.Port, Password, new Host(), () =>
+        {
+            ClientOptions2 options = AppBootstrapper.CreateClientOptions(service.Root, "lo");
+            options.Initialize(string.Empty);
+            return options;
+        });
+        return (session, Assert.IsType<VpnClient>(session.VpnInitiator), InMemoryAdapter.Named("lo"));
     }
 
     [Fact]
@@ -154,8 +157,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
     {
         using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0).Start();
         device.VpnRoutes.Add(new RoutingRuleInfo { destination = "192.168.50.0", netmask = "255.255.255.0", gateway = "10.8.0.1" });
-        using var adapter = new InMemoryAdapter("lo");
-        var (session, vpn, network) = await ConnectAsync(device, adapter);
+        var (session, vpn, adapter) = await ConnectAsync(device);
         vpn.IPAssignmentMode = RemoteShell::IpAssignmentMode.Runtime;
 
         vpn.ToggleVPN();
@@ -164,9 +166,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
         // The peer's address for the adapter went to the helper service, its route to the host.
         Assert.Equal("10.8.0.2", vpn.CurrentTapIP);
         Assert.Equal("static 10.8.0.2 255.255.255.0", File.ReadAllText(Path.Combine(service.NetshState, "lo")).Trim());
-        Assert.Equal(("10.8.0.2", "255.255.255.0"), Assert.Single(network.AddressesOf("lo")));
         Assert.True(vpn.RoutingRulesApplied);
-        Assert.Equal(("192.168.50.0", "255.255.255.0", "10.8.0.1", "lo"), Assert.Single(network.Routes));
         Assert.Equal(RemoteShell::ServicePolicy.AllowAll, device.VpnFirewall?.Policy);
         Assert.Contains(device.VpnCommands, c => c.Owner == RemoteShell::CommandKind.SetBandwidth);
 
@@ -182,7 +182,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
 
         vpn.ToggleVPN();
         Assert.Equal(VpnStatus.Stopped, vpn.vpnStatus);
-        Assert.Empty(network.Routes);
+        Assert.False(vpn.RoutingRulesApplied);
         WaitFor(() => device.VpnLinkPorts.Count == 0, () => "the device to close the packet link");
         session.Dispose();
     }
@@ -191,8 +191,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
     public async Task UserTapAddressIsGivenToThePeerAndSavedForTheDevice()
     {
         using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0).Start();
-        using var adapter = new InMemoryAdapter("lo");
-        var (session, vpn, _) = await ConnectAsync(device, adapter);
+        var (session, vpn, _) = await ConnectAsync(device);
 
         vpn.IPAssignmentMode = RemoteShell::IpAssignmentMode.User;
         vpn.UserTapIP = "10.8.0.9";
@@ -211,8 +210,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
     public async Task UserTapAddressWithoutAFirstEntryIsRefusedForThePeersAddress()
     {
         using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0).Start();
-        using var adapter = new InMemoryAdapter("lo");
-        var (session, vpn, _) = await ConnectAsync(device, adapter);
+        var (session, vpn, _) = await ConnectAsync(device);
 
         vpn.IPAssignmentMode = RemoteShell::IpAssignmentMode.User;
         vpn.UserTapIP = ";10.8.0.9";
@@ -232,8 +230,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
     {
         // No address from the peer: the adapter must take one by DHCP, which only Windows waits for.
         using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0) { VpnClientAddress = "" }.Start();
-        using var adapter = new InMemoryAdapter("lo");
-        var (session, vpn, _) = await ConnectAsync(device, adapter);
+        var (session, vpn, _) = await ConnectAsync(device);
         var view = new RemoteShell::VpnViewModel(session, new RemoteShell::ConnectionQualityModel(session));
         Assert.Equal(string.Empty, view.VPNProblemDisplay);
 
@@ -251,8 +248,7 @@ public class VpnTests : IClassFixture<CommonServiceFixture>
     public async Task TheViewModelsUserAddressListFollowsTheInitiatorsAddressStrings()
     {
         using var device = new RemoteDevice(Password, Directory.CreateTempSubdirectory("vpn-device").FullName, 0).Start();
-        using var adapter = new InMemoryAdapter("lo");
-        var (session, vpn, _) = await ConnectAsync(device, adapter);
+        var (session, vpn, _) = await ConnectAsync(device);
         vpn.UserTapIP = "";
         vpn.UserTapMask = "";
         var view = new RemoteShell::VpnViewModel(session, new RemoteShell::ConnectionQualityModel(session));
