@@ -27,8 +27,9 @@ namespace Shell
                 UsbView.DataContext = new RemoteUsbViewModel(session, new DeviceViewModel(session.DeviceInfo, session.ServerProtocol));
                 SerialView.DataContext = new SerialPortConnection(session);
 
-                // A session made without the management API has no audio call: its control stays off.
-                if (session.RemoteFeatures.RemoteAudioCall is { } audioCall)
+                // A session made without the management API has no audio call, and CallHost makes
+                // the call's page only for a mobile-runtime device: elsewhere the control stays off.
+                if (session.DeviceInfo.IsMobileRuntime && session.RemoteFeatures.RemoteAudioCall is { } audioCall)
                 {
                     AudioCall.Device = session;
                     AudioCall.EnableControls();
