@@ -20,6 +20,7 @@ using ConnectionError = RemoteShell::ConnectionError;
 using ConnectionManager = RemoteShell::ConnectionManager;
 using DeviceRecord = RemoteShell::DeviceRecord;
 using DeviceInfo = RemoteShell::Tools.DeviceInfo;
+using AppBootstrapper = RemoteShell::Shell.AppBootstrapper;
 using NameValuePair = RemoteShell::NameValuePair;
 using SendOptions = RemoteShell::SendOptions;
 using FrameData = RemoteShell::FrameData;
@@ -90,9 +91,16 @@ public class CloudAndUpdateTests
         var login = Guid.NewGuid();
         relay.Logins[login] = "target-1";
 
+        // The sessions' options as the start makes them; the cloud window gives them the API.
+        using var api = new ManagementApi();
+        api.Clients["client-7"] = true;
+        ClientOptions2 options = AppBootstrapper.CreateClientOptions(Directory.CreateTempSubdirectory("no-helper").FullName, "lo");
+        options.Initialize(string.Empty);
+        options.ManagementApi = new HttpToolClient(api.Url, "client-7", new DefaultConnectionSettings());
+
         // The relay's certificate is self-signed: the window is asked, accepts, and the link is
         // made again; the login request goes out once the link is up.
-        var window = new Window(login, HandlerResult.AcceptCertificate);
+        var window = new Window(login, HandlerResult.AcceptCertificate, options);
         ConnectionManager manager = ConfigFactory.CreateConfig(window, "127.0.0.1:" + relay.Port, new DefaultConnectionSettings(), false, null);
         window.Manager = manager;
         manager.Connect("target-1", true);
@@ -131,7 +139,7 @@ public class CloudAndUpdateTests
     }
 
     /// <summary>The window's side of a cloud connection, as DeviceConnectionViewModel does it.</summary>
-    private sealed class Window(Guid login, HandlerResult answer) : IFileTransferService
+    private sealed class Window(Guid login, HandlerResult answer, ClientOptions2 options = null!) : IFileTransferService
     {
         private bool accepted;
 
@@ -164,7 +172,6 @@ public class CloudAndUpdateTests
         // WPF dispatcher, and is the session's document host).
         public RemoteDeviceSession ResolveTransfer(DeviceRecord record)
         {
-            ClientOptions2 options = StandInSessionKit.Options();
             var info = new DeviceInfo(Manager, options.GetPreferences());
             info.UpdateFrom(record);
             info.IsOnline = true;
