@@ -25,6 +25,9 @@ internal sealed partial class HttpToolClient
 
     public CachedValue<T> Fetch<T>(string path) => Fetch<T>(path, string.Empty);
 
+    /// <summary>A device's parameters from this API (RecordClient), with clientId as the token and the proxy setting.</summary>
+    public DeviceInfo2? OpenSession(ISessionFactory2 records, Guid deviceId) => records.OpenSession(deviceId, clientId, apiAddress, sessionFactory.CreateSession());
+
     public CachedValue<T> Send<T>(string path, object body) => Send<T>(path, string.Empty, body);
 
     private static string GetTarget(Uri api, string path, string query)

@@ -134,6 +134,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 			ctx.GetVpnSettingsFactory().CreateVpnSettingsManager(this, sp, ctx.GetLocalDeviceId()),
 			ctx.CreateApplicationSettings());
 		p2pSession = new P2PSession(this, sp);
+		ctx.ReceiveDeviceParameters(di);
 		host.Open(this);
 	}
 

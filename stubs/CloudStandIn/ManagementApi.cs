@@ -1,8 +1,12 @@
 // Stand-in for the management web API that 004_Shell's HttpToolClient calls (through the native
 // Tools0.dll, whose stand-in is stubs/Tools0): an HTTP server on 127.0.0.1 that answers from its
-// own state. GET api/users/{id} answers the user with that id as JSON when the Authorization header
-// carries a registered client id (401 otherwise, 404 for an unknown user); GET api/ice-servers
-// answers the STUN / TURN servers it holds for the audio call.
+// own state, under any path the client's API address has. GET api/users/{id} answers the user
+// with that id as JSON when the Authorization header carries a registered client id (401
+// otherwise, 404 for an unknown user); GET api/ice-servers answers the STUN / TURN servers it
+// holds for the audio call; GET {device id}/parameters (RecordClient, authorization "Bearer
+// <client id>") answers a registered device's parameters (DeviceInfo2) from its record: its name
+// and one sub-device offering a VNC service at the address the record holds (a setting: a host
+// and port on this machine).
 using System;
 using System.Collections.Concurrent;
 using System.Net;
@@ -10,6 +14,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Tools.APIClient.Models;
 
 namespace CloudStandIn
 {
@@ -28,6 +33,15 @@ namespace CloudStandIn
         public string Url { get; set; } = string.Empty;
         public string Username { get; set; } = string.Empty;
         public string Credential { get; set; } = string.Empty;
+    }
+
+    /// <summary>A registered device: its name and its sub-device's VNC service (id, address, port).</summary>
+    public sealed class StandInDevice
+    {
+        public string Name { get; set; } = string.Empty;
+        public Guid VncServiceId { get; set; } = Guid.NewGuid();
+        public string VncHost { get; set; } = string.Empty;
+        public int VncPort { get; set; }
     }
 
     public sealed class ManagementApi : IDisposable
@@ -58,6 +72,9 @@ namespace CloudStandIn
         /// <summary>The ICE servers handed to audio calls.</summary>
         public ConcurrentQueue<StandInIceServer> IceServers { get; } = new();
 
+        /// <summary>Registered devices by device id.</summary>
+        public ConcurrentDictionary<Guid, StandInDevice> Devices { get; } = new();
+
         /// <summary>Client ids allowed to call the API.</summary>
         public ConcurrentDictionary<string, bool> Clients { get; } = new();
 
@@ -76,15 +93,19 @@ namespace CloudStandIn
                 }
 
                 string path = context.Request.Url!.AbsolutePath.Trim('/');
-                string? client = context.Request.Headers["Authorization"];
+                string? client = context.Request.Headers["Authorization"]?.Replace("Bearer ", string.Empty);
+                string[] segments = path.Split('/');
                 int status;
                 string body = string.Empty;
                 if (client == null || !Clients.ContainsKey(client))
                     status = 401;
-                else if (context.Request.HttpMethod == "GET" && path.StartsWith("api/users/") && Users.TryGetValue(path["api/users/".Length..], out var user))
+                else if (context.Request.HttpMethod == "GET" && path.Contains("api/users/") && Users.TryGetValue(path[(path.IndexOf("api/users/") + "api/users/".Length)..], out var user))
                     (status, body) = (200, JsonSerializer.Serialize(user));
-                else if (context.Request.HttpMethod == "GET" && path == "api/ice-servers")
+                else if (context.Request.HttpMethod == "GET" && path.EndsWith("api/ice-servers"))
                     (status, body) = (200, JsonSerializer.Serialize(IceServers.ToArray()));
+                else if (context.Request.HttpMethod == "GET" && segments.Length > 1 && segments[^1] == "parameters"
+                    && Guid.TryParse(segments[^2], out Guid id) && Devices.TryGetValue(id, out var device))
+                    (status, body) = (200, JsonSerializer.Serialize(Parameters(id, device)));
                 else
                     status = 404;
 
@@ -96,6 +117,23 @@ namespace CloudStandIn
                 context.Response.Close();
             }
         }
+
+        /// <summary>The device's parameters as the client reads them, with its one sub-device.</summary>
+        private static DeviceInfo2 Parameters(Guid id, StandInDevice device) => new()
+        {
+            Name = device.Name,
+            Subdevices = new[]
+            {
+                new DeviceInfo3
+                {
+                    ID = 1,
+                    DeviceID = id,
+                    Name = device.Name + " VNC",
+                    Address = device.VncHost,
+                    Services = new[] { new DeviceEntry { ID = device.VncServiceId, Name = "VNC", Type = (int)ServiceType.VNC, Port = device.VncPort } },
+                },
+            },
+        };
 
         public void Dispose() => listener.Close();
     }

@@ -26,6 +26,11 @@ namespace Shell
                 VpnView.DataContext = new VpnViewModel(session, new ConnectionQualityModel(session));
                 UsbView.DataContext = new RemoteUsbViewModel(session, new DeviceViewModel(session.DeviceInfo, session.ServerProtocol));
                 SerialView.DataContext = new SerialPortConnection(session);
+                // The sub-devices are known once the session is made (the device's parameters from the
+                // management API); a service the start named (--proSessionGuid) is launched after the window shows.
+                var subdevices = new SubdeviceServiceViewModel(session);
+                SubdeviceView.DataContext = subdevices;
+                Dispatcher.BeginInvoke(subdevices.LaunchService);
 
                 // A session made without the management API has no audio call: its control stays off.
                 if (session.RemoteFeatures.RemoteAudioCall is { } audioCall)
