@@ -21,8 +21,8 @@ using System.Threading.Tasks;
 
 namespace CloudStandIn
 {
-    /// <summary>A device the relay reaches, and the password it logs in with.</summary>
-    public sealed record RelayTarget(string Host, int Port, string Password);
+    /// <summary>A device the relay reaches, the password it logs in with, and the licence the cloud holds for it.</summary>
+    public sealed record RelayTarget(string Host, int Port, string Password, Devices.LicenseType License = Devices.LicenseType.Undefined);
 
     public sealed class Relay : IDisposable
     {
@@ -156,6 +156,7 @@ namespace CloudStandIn
                         ProtocolVersion = ack.ChunkSize,
                         Host = target.Host,
                         Port = target.Port,
+                        LicenseType = target.License,
                         IsOnline = true,
                     };
                 }

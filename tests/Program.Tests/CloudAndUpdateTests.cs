@@ -49,10 +49,11 @@ using ClientOptions2 = RemoteShell::ClientOptions2;
 using IDocumentHost = RemoteShell::IDocumentHost;
 using RemoteAudioCall = RemoteShell::Tools.DeviceConnection.WebRtc.RemoteAudioCall;
 using TextValue = RemoteShell::TextValue;
-using IServiceNode = RemoteShell::IServiceNode;
 using LaunchActionFactory = RemoteShell::LaunchActionFactory;
-using NetworkEndpoint = RemoteShell::NetworkEndpoint;
-using ServiceType = RemoteShell::Tools.APIClient.Models.ServiceType;
+using AppBootstrapper = RemoteShell::Shell.AppBootstrapper;
+using StartOptions = RemoteShell::StartOptions;
+using LicenseType = RemoteShell::Devices.LicenseType;
+using SubdeviceServiceViewModel = RemoteShell::SubdeviceServiceViewModel;
 using VncLaunchAction = RemoteShell::VncLaunchAction;
 using ZENSATIAVersion = ZENSATIA.Common.ZENSATIAVersion;
 
@@ -131,7 +132,7 @@ public class CloudAndUpdateTests
     }
 
     /// <summary>The window's side of a cloud connection, as DeviceConnectionViewModel does it.</summary>
-    private sealed class Window(Guid login, HandlerResult answer) : IFileTransferService
+    private sealed class Window(Guid login, HandlerResult answer, ClientOptions2? options = null, IDocumentHost? host = null) : IFileTransferService
     {
         private bool accepted;
 
@@ -164,11 +165,11 @@ public class CloudAndUpdateTests
         // WPF dispatcher, and is the session's document host).
         public RemoteDeviceSession ResolveTransfer(DeviceRecord record)
         {
-            ClientOptions2 options = StandInSessionKit.Options();
-            var info = new DeviceInfo(Manager, options.GetPreferences());
+            ClientOptions2 sessionOptions = options ?? StandInSessionKit.Options();
+            var info = new DeviceInfo(Manager, sessionOptions.GetPreferences());
             info.UpdateFrom(record);
             info.IsOnline = true;
-            var session = new RemoteDeviceSession(info, Manager, DispatchProxy.Create<IDocumentHost, NoHost>(), record.ConnectionId, options);
+            var session = new RemoteDeviceSession(info, Manager, host ?? DispatchProxy.Create<IDocumentHost, NoHost>(), record.ConnectionId, sessionOptions);
             Accepted.TrySetResult(session);
             return session;
         }
@@ -251,8 +252,9 @@ public class CloudAndUpdateTests
     private static void UseTempSettingsFolder() => StandInSessionKit.Store();
 
     [Fact]
-    public async Task TheVncLaunchBridgesWebSocketBytesToTheServiceAndBack()
+    public async Task TheStartsProSessionGuidLaunchesTheSubdevicesVncServiceOverTheBridge()
     {
+        // The sub-device's VNC server: a TCP echo on this machine.
         var echo = new TcpListener(IPAddress.Loopback, 0);
         echo.Start();
         _ = Task.Run(async () =>
@@ -264,13 +266,36 @@ public class CloudAndUpdateTests
             while ((read = await stream.ReadAsync(buffer)) > 0)
                 await stream.WriteAsync(buffer.AsMemory(0, read));
         });
+        using var device = new RemoteDevice("vnc-secret", Directory.CreateTempSubdirectory("vnc-device").FullName, 0).Start();
+        using var relay = new Relay();
+        // A Pro device: only a Pro session takes the start's --proSessionGuid.
+        relay.Targets["target-1"] = new RelayTarget("127.0.0.1", device.Port, "vnc-secret", LicenseType.Pro);
+        var login = Guid.NewGuid();
+        relay.Logins[login] = "target-1";
+        // The API's record of the device (the relay names it by the login id it issued): one
+        // sub-device whose VNC service is the echo.
+        using var api = new ManagementApi();
+        api.Clients["client-7"] = true;
+        var registered = new StandInDevice { Name = "gateway", VncHost = "127.0.0.1", VncPort = ((IPEndPoint)echo.LocalEndpoint).Port };
+        api.Devices[login] = registered;
 
-        // The sub-device's VNC service, as a launch (SubdeviceServiceViewModel) gets it: its
-        // action starts the bridge that WebViewWindow is opened on. Other types have no action.
-        var service = new NetworkEndpoint { Type = (int)ServiceType.VNC, Port = ((IPEndPoint)echo.LocalEndpoint).Port };
-        var subdevice = new Subdevice("127.0.0.1");
-        Assert.Null(LaunchActionFactory.CreateAction(new NetworkEndpoint { Type = (int)ServiceType.Custom }, subdevice));
-        var bridge = ((VncLaunchAction)LaunchActionFactory.CreateAction(service, subdevice)).StartBridge();
+        // The start's cloud command line; the connecting window's options know the API.
+        StartOptions start = StartOptions.Parse(new[] { "--configName", "127.0.0.1:" + relay.Port, "--apiAddress", api.Url + "api", "--accountGuid", Guid.NewGuid().ToString(),
+            "--targetId", "target-1", "--loginGuid", login.ToString(), "--proSessionGuid", registered.VncServiceId.ToString(), "--clientId", "client-7" });
+        ClientOptions2 options = AppBootstrapper.CreateClientOptions(Directory.CreateTempSubdirectory("no-helper").FullName);
+        options.Initialize(start.OptionsValue);
+        options.ManagementApi = new HttpToolClient(start.ApiAddress, start.ClientId, new DefaultConnectionSettings());
+        var host = DispatchProxy.Create<IDocumentHost, ProSessionHost>();
+        ((ProSessionHost)(object)host).ProSessionGuid = start.ProSessionGuid;
+        var window = new Window(start.LoginGuid, HandlerResult.AcceptCertificate, options, host);
+        window.Manager = ConfigFactory.CreateConfig(window, start.ConfigName, new DefaultConnectionSettings(), false, options);
+        window.Manager.Connect(start.TargetId, start.IsInteractive);
+        RemoteDeviceSession session = window.Accepted.Task.Wait(TimeSpan.FromSeconds(20)) ? window.Accepted.Task.Result : throw new TimeoutException(string.Join(", ", window.Calls));
+
+        // The sub-device tab's view model selects the start's service; its launch bridges to the echo.
+        var subdevices = new SubdeviceServiceViewModel(session);
+        Assert.True(subdevices.SelectDefaultService());
+        var bridge = ((VncLaunchAction)LaunchActionFactory.CreateAction(subdevices.SelectedService, subdevices.SelectedSubdevice)).StartBridge();
         try
         {
             using var socket = new ClientWebSocket();
@@ -293,15 +318,22 @@ public class CloudAndUpdateTests
         {
             bridge.Stop();
             echo.Stop();
+            window.Manager.RemoveAllDevices();
         }
     }
 
-    private sealed class Subdevice(string address) : IServiceNode
+    // The view model's Open (DeviceConnectionViewModel.Open): a Pro session takes the start's
+    // --proSessionGuid.
+    public class ProSessionHost : DispatchProxy
     {
-        public int ID => 1;
-        public string Name => "camera";
-        public string Address => address;
-        public IEnumerable<IDeviceRecord> Services => [];
+        internal Guid? ProSessionGuid;
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args)
+        {
+            if (method!.Name == "Open" && args![0] is RemoteDeviceSession { IsPro: true } session && ProSessionGuid.HasValue)
+                session.sessionGuid = ProSessionGuid.Value;
+            return method.ReturnType == typeof(bool) ? false : null;
+        }
     }
 
     [Fact]
