@@ -20,6 +20,7 @@ using ConnectionError = RemoteShell::ConnectionError;
 using ConnectionManager = RemoteShell::ConnectionManager;
 using DeviceRecord = RemoteShell::DeviceRecord;
 using DeviceInfo = RemoteShell::Tools.DeviceInfo;
+using AppBootstrapper = RemoteShell::Shell.AppBootstrapper;
 using NameValuePair = RemoteShell::NameValuePair;
 using SendOptions = RemoteShell::SendOptions;
 using FrameData = RemoteShell::FrameData;
@@ -50,7 +51,6 @@ using IDocumentHost = RemoteShell::IDocumentHost;
 using RemoteAudioCall = RemoteShell::Tools.DeviceConnection.WebRtc.RemoteAudioCall;
 using TextValue = RemoteShell::TextValue;
 using LaunchActionFactory = RemoteShell::LaunchActionFactory;
-using AppBootstrapper = RemoteShell::Shell.AppBootstrapper;
 using StartOptions = RemoteShell::StartOptions;
 using LicenseType = RemoteShell::Devices.LicenseType;
 using SubdeviceServiceViewModel = RemoteShell::SubdeviceServiceViewModel;
@@ -91,9 +91,16 @@ public class CloudAndUpdateTests
         var login = Guid.NewGuid();
         relay.Logins[login] = "target-1";
 
+        // The sessions' options as the start makes them; the cloud window gives them the API.
+        using var api = new ManagementApi();
+        api.Clients["client-7"] = true;
+        ClientOptions2 options = AppBootstrapper.CreateClientOptions(Directory.CreateTempSubdirectory("no-helper").FullName, "lo");
+        options.Initialize(string.Empty);
+        options.ManagementApi = new HttpToolClient(api.Url, "client-7", new DefaultConnectionSettings());
+
         // The relay's certificate is self-signed: the window is asked, accepts, and the link is
         // made again; the login request goes out once the link is up.
-        var window = new Window(login, HandlerResult.AcceptCertificate);
+        var window = new Window(login, HandlerResult.AcceptCertificate, options);
         ConnectionManager manager = ConfigFactory.CreateConfig(window, "127.0.0.1:" + relay.Port, new DefaultConnectionSettings(), false, null);
         window.Manager = manager;
         manager.Connect("target-1", true);
@@ -132,7 +139,7 @@ public class CloudAndUpdateTests
     }
 
     /// <summary>The window's side of a cloud connection, as DeviceConnectionViewModel does it.</summary>
-    private sealed class Window(Guid login, HandlerResult answer, ClientOptions2? options = null, IDocumentHost? host = null) : IFileTransferService
+    private sealed class Window(Guid login, HandlerResult answer, ClientOptions2 options = null!, IDocumentHost? host = null) : IFileTransferService
     {
         private bool accepted;
 
@@ -165,11 +172,10 @@ public class CloudAndUpdateTests
         // WPF dispatcher, and is the session's document host).
         public RemoteDeviceSession ResolveTransfer(DeviceRecord record)
         {
-            ClientOptions2 sessionOptions = options ?? StandInSessionKit.Options();
-            var info = new DeviceInfo(Manager, sessionOptions.GetPreferences());
+            var info = new DeviceInfo(Manager, options.GetPreferences());
             info.UpdateFrom(record);
             info.IsOnline = true;
-            var session = new RemoteDeviceSession(info, Manager, host ?? DispatchProxy.Create<IDocumentHost, NoHost>(), record.ConnectionId, sessionOptions);
+            var session = new RemoteDeviceSession(info, Manager, host ?? DispatchProxy.Create<IDocumentHost, NoHost>(), record.ConnectionId, options);
             Accepted.TrySetResult(session);
             return session;
         }
@@ -282,7 +288,7 @@ public class CloudAndUpdateTests
         // The start's cloud command line; the connecting window's options know the API.
         StartOptions start = StartOptions.Parse(new[] { "--configName", "127.0.0.1:" + relay.Port, "--apiAddress", api.Url + "api", "--accountGuid", Guid.NewGuid().ToString(),
             "--targetId", "target-1", "--loginGuid", login.ToString(), "--proSessionGuid", registered.VncServiceId.ToString(), "--clientId", "client-7" });
-        ClientOptions2 options = AppBootstrapper.CreateClientOptions(Directory.CreateTempSubdirectory("no-helper").FullName);
+        ClientOptions2 options = AppBootstrapper.CreateClientOptions(Directory.CreateTempSubdirectory("no-helper").FullName, "lo");
         options.Initialize(start.OptionsValue);
         options.ManagementApi = new HttpToolClient(start.ApiAddress, start.ClientId, new DefaultConnectionSettings());
         var host = DispatchProxy.Create<IDocumentHost, ProSessionHost>();

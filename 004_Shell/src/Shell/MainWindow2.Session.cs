@@ -32,8 +32,9 @@ namespace Shell
                 SubdeviceView.DataContext = subdevices;
                 Dispatcher.BeginInvoke(subdevices.LaunchService);
 
-                // A session made without the management API has no audio call: its control stays off.
-                if (session.RemoteFeatures.RemoteAudioCall is { } audioCall)
+                // A session made without the management API has no audio call, and CallHost makes
+                // the call's page only for a mobile-runtime device: elsewhere the control stays off.
+                if (session.DeviceInfo.IsMobileRuntime && session.RemoteFeatures.RemoteAudioCall is { } audioCall)
                 {
                     AudioCall.Device = session;
                     AudioCall.EnableControls();
