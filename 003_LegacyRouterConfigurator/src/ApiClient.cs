@@ -7,6 +7,7 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
+using Configurator;
 using LegacyRouterConfigurator.Login;
 using Newtonsoft.Json;
 
@@ -34,8 +35,8 @@ internal sealed partial class ClientOptions
 }
 
 /// <summary>
-/// JSON client of the management web API at the server URL. It carries the signed-in user's
-/// token as a bearer token, following the sign-in outcomes it observes.
+/// JSON client of the management web API at the server URL, through the saved proxy. It carries
+/// the signed-in user's token as a bearer token, following the sign-in outcomes it observes.
 /// </summary>
 internal sealed partial class ApiClient : IApiClient, ILoginObserver
 {
@@ -49,7 +50,7 @@ internal sealed partial class ApiClient : IApiClient, ILoginObserver
         this.certificateDir = certificateDir;
         this.options = options;
         // A URL that is not absolute leaves the client without a server: its calls then fail.
-        http = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = IsTrusted });
+        http = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = IsTrusted, Proxy = new SavedProxy() });
         Uri.TryCreate(webApiUrl, UriKind.Absolute, out baseAddress);
     }
 
@@ -91,6 +92,30 @@ internal sealed partial class ApiClient : IApiClient, ILoginObserver
         {
             return new ApiResponse<T> { Status = ResponseStatus.ConnectionFailed };
         }
+    }
+
+    /// <summary>
+    /// The proxy the settings page saves (SettingsViewModel: ProxyType, ProxyAddress, ProxyPort and, for
+    /// HTTP, ProxyUserName / ProxyPassword), read for each request: Auto is the system's proxy, None none.
+    /// </summary>
+    private sealed class SavedProxy : IWebProxy, ICredentials
+    {
+        private static ProxyMode Mode => (ProxyMode)Notifier.GetInstance().GetSetting("ProxyType", (int)ProxyMode.None);
+
+        public ICredentials Credentials { get => this; set { } }
+
+        public Uri GetProxy(Uri destination) => Mode switch
+        {
+            ProxyMode.Auto => HttpClient.DefaultProxy.GetProxy(destination),
+            ProxyMode.HTTP or ProxyMode.SOCKS5 => new UriBuilder(Mode == ProxyMode.HTTP ? "http" : "socks5",
+                Notifier.GetInstance().GetSetting("ProxyAddress", string.Empty), Notifier.GetInstance().GetSetting("ProxyPort", 80)).Uri,
+            _ => null,
+        };
+
+        public bool IsBypassed(Uri host) => Mode == ProxyMode.Auto ? HttpClient.DefaultProxy.IsBypassed(host) : GetProxy(host) == null;
+
+        public NetworkCredential GetCredential(Uri uri, string authType) => Mode != ProxyMode.HTTP ? null
+            : new NetworkCredential(Notifier.GetInstance().GetSetting("ProxyUserName", string.Empty), Notifier.GetInstance().GetSetting("ProxyPassword", string.Empty));
     }
 
     /// <summary>A server certificate is trusted as usual, or when it chains to the CA imported into the certificate folder.</summary>

@@ -74,10 +74,20 @@ internal sealed class WanSettingsSection : SettingsSection
     }
 }
 
-internal sealed class LanAddressEntry
+/// <summary>One row of the LAN addresses; an edit is reported to the LAN section.</summary>
+internal sealed class LanAddressEntry : INotifyPropertyChanged
 {
-    public string IpAddress { get; set; }
-    public string SubnetMask { get; set; }
+    private string ipAddress, subnetMask;
+    public event PropertyChangedEventHandler PropertyChanged;
+    public string IpAddress { get => ipAddress; set => Set(ref ipAddress, value); }
+    public string SubnetMask { get => subnetMask; set => Set(ref subnetMask, value); }
+
+    private void Set(ref string field, string value, [CallerMemberName] string name = null)
+    {
+        if (field == value) return;
+        field = value;
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+    }
 }
 
 internal sealed class LanSettingsSection : SettingsSection
@@ -86,7 +96,11 @@ internal sealed class LanSettingsSection : SettingsSection
     private bool enableDhcp;
     public LanSettingsSection(RouterConfigurationViewModel configuration) : base(configuration)
     {
-        Addresses.CollectionChanged += (s, e) => MarkChanged(true);
+        Addresses.CollectionChanged += (s, e) =>
+        {
+            foreach (LanAddressEntry added in e.NewItems ?? Array.Empty<LanAddressEntry>()) added.PropertyChanged += (o, a) => MarkChanged(true);
+            MarkChanged(true);
+        };
     }
     public string MacAddress { get => macAddress; set { macAddress = value; OnPropertyChanged(nameof(MacAddress)); } }
     public bool EnableDHCP { get => enableDhcp; set => Set(ref enableDhcp, value); }

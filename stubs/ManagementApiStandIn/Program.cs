@@ -1,6 +1,5 @@
-// Runs the management API stand-in by hand: dotnet run --project stubs/ManagementApiStandIn -- [port]
+// Runs the management API stand-in by hand until Ctrl+C or SIGTERM: dotnet run --project stubs/ManagementApiStandIn -- [port]
 using System;
-using System.Threading;
 using System.Threading.Tasks;
 
 internal static class Program
@@ -9,6 +8,6 @@ internal static class Program
     {
         await using var server = await ManagementApiStandIn.ManagementApiStandIn.StartAsync(args.Length > 0 ? int.Parse(args[0]) : 0);
         Console.WriteLine($"{server.Url} (domain {server.Domain}, user {server.Username} / {server.Email}, password {server.Password})");
-        await Task.Delay(Timeout.Infinite);
+        await server.WaitForShutdownAsync();
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the maker's routers that 003_LegacyRouterConfigurator finds and configures over the
 // LAN. It listens on 127.0.0.1 and answers as one router does, in the discovery tool's wire format
-// (56-byte header, tagged-value tree body, fragments over 1450 bytes): discovery 2001 checks the
+// (56-byte header, tagged-value tree body, fragments over 1450 bytes, both ways): discovery 2001 checks the
 // user name and password hash and answers 2002 with the router's identity; each Get request is
 // answered (code + 1) from the router's own configuration, each Set request is applied to it and
 // acknowledged (status 0); reboot 2005 restarts it (sessions end), 2006. A client that has not
@@ -52,6 +52,7 @@ namespace RouterStandIn
         private readonly Task loop;
         private readonly HashSet<Guid> sessions = new();
         private readonly HashSet<(Guid, uint, ushort)> seen = new();
+        private readonly Dictionary<(Guid, uint), byte[][]> fragments = new();
         private readonly Dictionary<string, string> users = new();
         private TimeSpan clockOffset;
         private uint messageNumber;
@@ -75,7 +76,8 @@ namespace RouterStandIn
             [2011] = new Node(new object[0], new Node(new object[0], new Node(new object[] { "X1", (byte)0 }, new Node(new object[] { (byte)2, (byte)126 })))),
             [2027] = new Node(new object[] { true, false, false }, new Node(new object[0])),
             [2031] = new Node(new object[] { false }, new Node(new object[0])),
-            [GetRouting] = new Node(new object[] { true }, new Node(new object[0], Route("LAN", "10.10.0.0", "255.255.0.0"))),
+            // The LAN as the configurator names it (a hidden string: its stand-in "s" + key).
+            [GetRouting] = new Node(new object[] { true }, new Node(new object[0], Route("s452214476", "10.10.0.0", "255.255.0.0"))),
             [2045] = new Node(new object[0], new Node(new object[0])),
             [GetTime] = new Node(new object[] { (ushort)0, "1", 0, "", false, false, false }),
         };
@@ -136,13 +138,25 @@ namespace RouterStandIn
             uint frame = reader.ReadUInt32();
             ushort code = reader.ReadUInt16();
             ushort kind = reader.ReadUInt16();
-            var body = kind == 0 ? new Node(new object[0]) : ReadNode(new BinaryReader(new MemoryStream(packet, HeaderSize, kind)));
+            uint number = reader.ReadUInt32(), index = reader.ReadUInt32(), count = reader.ReadUInt32();
+            byte[] part = packet.AsSpan(HeaderSize, kind).ToArray();
             Node reply;
             lock (sessions)
             {
                 // The client sends each request through every interface it has: one copy is answered.
                 if (!seen.Add((client, frame, code)) || (code != Discovery && target != Id))
                     return;
+                if (count > 1)
+                {
+                    // A long request comes in fragments (message number, index, count): it is answered once all are in.
+                    byte[][] parts = fragments.TryGetValue((client, number), out byte[][]? kept) ? kept : fragments[(client, number)] = new byte[count][];
+                    parts[index] = part;
+                    if (parts.Any(p => p == null))
+                        return;
+                    fragments.Remove((client, number));
+                    part = parts.SelectMany(p => p).ToArray();
+                }
+                var body = part.Length == 0 ? new Node(new object[0]) : ReadNode(new BinaryReader(new MemoryStream(part)));
                 Received.Add(code);
                 reply = Handle(code, client, body);
             }

@@ -16,9 +16,12 @@ namespace Configurator
     internal static class AppContext
     {
         /// <summary>File name of the imported CA certificate in the session's certificate folder.</summary>
-        public const string CaBundleFilename = "ca-bundle.cert";
+        public static readonly string CaBundleFilename = StringLookup.Get(452214183);
 
         public static SettingsViewModel Session { get; set; }
+
+        /// <summary>The appearance (theme, font size, accent colour), made at the start.</summary>
+        public static ThemeSettings Theme { get; set; }
 
         public static MainWindow MainWindow { get; set; }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,15 +11,16 @@ namespace Configurator
 
         public static readonly Dictionary<RoutingInterface, string> InterfaceOptions = new Dictionary<RoutingInterface, string>
         {
-            { RoutingInterface.LAN, "LAN" }, { RoutingInterface.WAN, "WAN" }, { RoutingInterface.WIFI, "WiFi" },
+            { RoutingInterface.LAN, StringLookup.Get(452214476) }, { RoutingInterface.WAN, StringLookup.Get(452214490) }, { RoutingInterface.WIFI, "WiFi" },
         };
 
         public static readonly Dictionary<RoutingInterface, string> NetworkInterfaceIndexToString = new Dictionary<RoutingInterface, string>
         {
-            { RoutingInterface.LAN, "LAN" }, { RoutingInterface.WAN, "WAN" }, { RoutingInterface.WIFI, "WIFI" },
+            { RoutingInterface.LAN, StringLookup.Get(452214476) }, { RoutingInterface.WAN, StringLookup.Get(452214490) }, { RoutingInterface.WIFI, "WIFI" },
         };
 
-        public static readonly Dictionary<string, RoutingInterface> NetworkInterfaceStringToIndex = NetworkInterfaceIndexToString.ToDictionary(p => p.Value, p => p.Key);
+        /// <summary>The router's names read back; the configuration upper-cases them before the lookup.</summary>
+        public static readonly Dictionary<string, RoutingInterface> NetworkInterfaceStringToIndex = NetworkInterfaceIndexToString.ToDictionary(p => p.Value, p => p.Key, StringComparer.OrdinalIgnoreCase);
 
         public RoutingTableEntry()
         {
@@ -71,9 +73,10 @@ namespace Configurator
         public enum NetworkInterface { LAN = 0, WAN = 1, WIFI = 2, MODEM = 3 }
         public enum ProtocolType { TCP = 0, UDP = 1 }
 
-        public static readonly Dictionary<string, NetworkInterface> ConvertNetworkInterfaceString = new Dictionary<string, NetworkInterface>
+        /// <summary>The router's names; the configuration upper-cases them before the lookup.</summary>
+        public static readonly Dictionary<string, NetworkInterface> ConvertNetworkInterfaceString = new Dictionary<string, NetworkInterface>(StringComparer.OrdinalIgnoreCase)
         {
-            { "LAN", NetworkInterface.LAN }, { "WAN", NetworkInterface.WAN }, { "WIFI", NetworkInterface.WIFI }, { "MODEM", NetworkInterface.MODEM },
+            { StringLookup.Get(452214476), NetworkInterface.LAN }, { StringLookup.Get(452214490), NetworkInterface.WAN }, { "WIFI", NetworkInterface.WIFI }, { "MODEM", NetworkInterface.MODEM },
         };
 
         public static readonly Dictionary<string, ProtocolType> ProtocolStringToIndex = new Dictionary<string, ProtocolType>

@@ -5,7 +5,7 @@ using Serilog;
 namespace Configurator
 {
     /// <summary>
-    /// The router configurator's start: the log, the session (server settings), then the main window.
+    /// The router configurator's start: the log, the session (server settings), the appearance (its saved accent colour), then the main window.
     /// </summary>
     public partial class App : Application
     {
@@ -15,6 +15,7 @@ namespace Configurator
             Serilog.Log.Logger = new LoggerConfiguration().MinimumLevel.Debug()
                 .WriteTo.File(Path.Combine(AppPaths.GetAppDataDir(), "Logs", "LegacyRouterConfigurator.log")).CreateLogger();
             AppContext.Session = new SettingsViewModel();
+            AppContext.Theme = new ThemeSettings();
             var window = new MainWindow();
             AppContext.MainWindow = window;
             AppContext.Instance = window;

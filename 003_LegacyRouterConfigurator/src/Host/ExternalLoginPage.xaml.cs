@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Configurator
@@ -12,6 +13,12 @@ namespace Configurator
         {
             InitializeComponent();
             DataContext = LoginViewModel.Shared;
+        }
+
+        /// <summary>Choosing the other identifier (e-mail or user name) switches the sign-in to it.</summary>
+        private void OnIdentifierChosen(object sender, RoutedEventArgs e)
+        {
+            if (LoginViewModel.Shared.LoginByEmail != (sender == Email)) LoginViewModel.Shared.SwitchLoginMode(true);
         }
     }
 }

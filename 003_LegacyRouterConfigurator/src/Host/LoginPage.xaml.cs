@@ -16,6 +16,12 @@ namespace Configurator
 
         private void OnExternalSignIn(object sender, RoutedEventArgs e) => LoginViewModel.Shared.SwitchLoginMode(false);
 
+        /// <summary>Choosing the other identifier (e-mail or user name) switches the sign-in to it.</summary>
+        private void OnIdentifierChosen(object sender, RoutedEventArgs e)
+        {
+            if (LoginViewModel.Shared.LoginByEmail != (sender == Email)) LoginViewModel.Shared.SwitchLoginMode(true);
+        }
+
         private void OnPasswordChanged(object sender, RoutedEventArgs e) => AppContext.Session.UserPassword = Password.Password;
     }
 }

@@ -12,7 +12,7 @@ namespace Configurator
         {
             InitializeComponent();
             Navigation = new PageNavigator(this, new Uri("/src/Host/RouterPage.xaml", UriKind.Relative));
-            LoginLink = new Link { DisplayName = "Sign in", Source = new Uri("/src/Host/LoginPage.xaml", UriKind.Relative) };
+            LoginLink = new Link { DisplayName = StringLookup.Get(452199899), Source = new Uri("/src/Host/LoginPage.xaml", UriKind.Relative) };
             ExternalLoginLink = new Link { DisplayName = string.Empty, Source = new Uri("/src/Host/ExternalLoginPage.xaml", UriKind.Relative) };
             MenuLinks.Add(new Link { DisplayName = "Router", Source = Navigation.StartPage });
             MenuLinks.Add(new Link { DisplayName = "Settings", Source = new Uri("/src/Host/SettingsPage.xaml", UriKind.Relative) });

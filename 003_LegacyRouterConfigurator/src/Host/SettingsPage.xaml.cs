@@ -10,7 +10,7 @@ namespace Configurator
         {
             InitializeComponent();
             DataContext = AppContext.Session;
-            Appearance.DataContext = new ThemeSettings();
+            Appearance.DataContext = AppContext.Theme;
         }
 
         private void OnHelp(object sender, RoutedEventArgs e) => HelpLauncher.OpenHelp();
