@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Configurator;
 using LegacyRouterConfigurator.Login;
@@ -10,9 +9,7 @@ using Xunit;
 
 /// <summary>
 /// The router configurator (003): server settings, the routing and MAC white-list editors, the
-/// router password rules and the offline (USB) file. RouterConfigurationViewModel's constructor
-/// takes a WPF Dispatcher, which cannot load here, so the editors are joined to an instance made
-/// without running it (its settings fields then hold their defaults).
+/// router password rules, the offline (USB) file, help and the resources of its messages.
 /// </summary>
 [Collection("003 settings")]
 public class RouterConfiguratorTests : IDisposable
@@ -24,6 +21,7 @@ public class RouterConfiguratorTests : IDisposable
     {
         AppPaths.DataDirectory = dataDirectory;
         Configurator.AppContext.Instance = messages;
+        Configurator.AppContext.Session = new SettingsViewModel();
     }
 
     public void Dispose()
@@ -38,8 +36,8 @@ public class RouterConfiguratorTests : IDisposable
         public void ShowMessage(string key) => Shown.Add(key);
     }
 
-    private static RouterConfigurationViewModel UnconstructedConfiguration() =>
-        (RouterConfigurationViewModel)RuntimeHelpers.GetUninitializedObject(typeof(RouterConfigurationViewModel));
+    // The page passes its Dispatcher to the constructor that runs this one; WPF's Dispatcher does not load here.
+    private static RouterConfigurationViewModel PageConfiguration() => new RouterConfigurationViewModel();
 
     [Fact]
     public void ServerAndProxySettings_AreSavedAndReadBackByTheNextSession()
@@ -89,8 +87,8 @@ public class RouterConfiguratorTests : IDisposable
     [Fact]
     public void RoutingEditor_RefusesABadAddressABadNetmaskAndThe51stEntry()
     {
-        var configuration = UnconstructedConfiguration();
-        var routing = new RoutingViewModel(configuration);
+        var configuration = PageConfiguration();
+        RoutingViewModel routing = configuration.RoutingModeConfiguration;
 
         routing.CurrentRoutingTableEntry.IpAddress = "10.0.0.256";
         routing.CurrentRoutingTableEntry.SubnetMask = "255.255.255.0";
@@ -116,13 +114,15 @@ public class RouterConfiguratorTests : IDisposable
         routing.AddRoutingTableEntryCommand.Execute(null);
         Assert.Equal(50, routing.RoutingTableEntries.Count);
         Assert.Equal("TOO_MANY_STATIC_ROUTING_TABLE_ENTRIES", messages.Shown.Last());
+        // The main window shows each message by its resource text.
+        Assert.All(messages.Shown, key => Assert.NotNull(LocalizationResources.AppResources.ResourceManager.GetString(key)));
     }
 
     [Fact]
     public void MacWhiteList_AddsAValidAddressOnce_AndDropsOutOfRangeOrShortOctets()
     {
-        var configuration = UnconstructedConfiguration();
-        var sharing = new SharingViewModel(configuration);
+        var configuration = PageConfiguration();
+        SharingViewModel sharing = configuration.InternetSharingConfiguration;
         Assert.False(configuration.ApplyInternetSharing);
 
         void Add(params string[] octets)
@@ -147,7 +147,7 @@ public class RouterConfiguratorTests : IDisposable
     [Fact]
     public void RouterPassword_NeedsEightCharactersAndMixedCharacters_AndAMatchingConfirmation()
     {
-        var configuration = UnconstructedConfiguration();
+        var configuration = PageConfiguration();
         configuration.IsUSB = true;
 
         configuration.NewPassword = "Abc1234";
@@ -184,10 +184,18 @@ public class RouterConfiguratorTests : IDisposable
         Assert.Equal("false", (string)root.Element("LAN").Element("DHCP"));
         Assert.Equal("192.168.7.1", (string)root.Element("LAN").Element("Address").Element("IpAddress"));
         XElement written = root.Element("Routing").Element("Route");
-        Assert.Equal(("WAN", "10.2.0.0", "255.255.0.0"), ((string)written.Element("Interface"), (string)written.Element("IpAddress"), (string)written.Element("SubnetMask")));
+        Assert.Equal(("s452214490", "10.2.0.0", "255.255.0.0"), ((string)written.Element("Interface"), (string)written.Element("IpAddress"), (string)written.Element("SubnetMask")));
         Assert.Equal("0a-1b-2c-3d-4e-5f", (string)root.Element("InternetSharing").Element("MacAddress"));
         Assert.Null(root.Element("WAN"));
         Assert.DoesNotContain("NewPass1", File.ReadAllText(path));
         Assert.Equal(AppPaths.Encrypt("NewPass1"), (string)root.Element("Password").Element("Password"));
+    }
+
+    /// <summary>HelpLauncher hands the shell the page under the resources' folder (the program's own, where it starts).</summary>
+    [Fact]
+    public void HelpPage_ShipsWhereTheResourcesPoint()
+    {
+        string page = Path.Combine(LocalizationResources.AppResources.LegacyRouterConfiguratorAppDocumentFolder, "documents", LocalizationResources.AppResources.LegacyRouterConfiguratorDocumentPath, "about");
+        Assert.True(File.Exists(Path.Combine(System.AppContext.BaseDirectory, page)));
     }
 }

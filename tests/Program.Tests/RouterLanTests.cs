@@ -140,7 +140,8 @@ public class RouterLanTests : IDisposable
     public void ApplyLanConfiguration_ChangedLanAddressAndRoute_AreAcknowledgedAndReadBack()
     {
         RouterConfigurationViewModel configuration = ReadConfiguration();
-        configuration.LANConfiguration.Addresses[0] = new LanAddressEntry { IpAddress = "192.168.7.1", SubnetMask = "255.255.255.0" };
+        // An edit in the page's grid: the row's own address changes.
+        configuration.LANConfiguration.Addresses[0].IpAddress = "192.168.7.1";
         RoutingViewModel routing = configuration.RoutingModeConfiguration;
         (routing.CurrentRoutingTableEntry.NetworkInterface, routing.CurrentRoutingTableEntry.IpAddress, routing.CurrentRoutingTableEntry.SubnetMask) = (RoutingTableEntry.RoutingInterface.WAN, "10.2.0.0", "255.255.0.0");
         routing.AddRoutingTableEntryCommand.Execute(null);
@@ -150,12 +151,31 @@ public class RouterLanTests : IDisposable
 
         Eventually(() => !configuration.HasApplyPending);
         Assert.Equal(new[] { "192.168.7.1", "255.255.255.0" }, router.Interfaces[Lan].Addresses);
-        Assert.Equal(new[] { ("LAN", "10.10.0.0", "255.255.0.0"), ("WAN", "10.2.0.0", "255.255.0.0") }, router.Routes);
+        Assert.Equal(new[] { (Lan, "10.10.0.0", "255.255.0.0"), (Wan, "10.2.0.0", "255.255.0.0") }, router.Routes);
         Assert.Equal("10.0.0.1", router.Interfaces[Wan].Gateway);
 
         RouterConfigurationViewModel next = ReadConfiguration();
         Assert.Equal("192.168.7.1", next.LANConfiguration.Addresses.Single().IpAddress);
         Assert.Equal(new[] { "10.10.0.0", "10.2.0.0" }, next.RoutingModeConfiguration.RoutingTableEntries.Select(r => r.IpAddress));
+    }
+
+    [Fact]
+    public void ApplyLanConfiguration_ALongMacWhiteList_IsAcknowledgedAndReadBack()
+    {
+        RouterConfigurationViewModel configuration = ReadConfiguration();
+        SharingViewModel sharing = configuration.InternetSharingConfiguration;
+        // Forty addresses fill more than one datagram: the request goes out in fragments.
+        for (int i = 0; i < 40; i++)
+        {
+            (sharing.MacOctet1, sharing.MacOctet2, sharing.MacOctet3, sharing.MacOctet4, sharing.MacOctet5, sharing.MacOctet6) = ("0a", "1b", "2c", "3d", "4e", i.ToString("x2"));
+            sharing.AddMacAddressCommand.Execute(null);
+        }
+
+        configuration.ApplyLANConfigurationCommand.Execute(null);
+
+        Eventually(() => !configuration.HasApplyPending);
+        RouterConfigurationViewModel next = ReadConfiguration();
+        Eventually(() => next.InternetSharingConfiguration.WhiteList.Count == 40);
     }
 
     [Fact]
@@ -195,9 +215,11 @@ public class RouterLanTests : IDisposable
         (settings.Domain, settings.UserName, settings.UserPassword) = (server.Domain, server.Username, server.Password);
         new LoginViewModel(settings).ConnectCommand.Execute(null);
         Eventually(() => settings.SignedIn, 10000);
+        // The CA imported on the Settings page (ImportCACommand, past its file dialog).
         byte[] certificate = { 0x30, 0x82, 1, 2, 3 };
-        Directory.CreateDirectory(settings.CertificateDir);
-        File.WriteAllBytes(Path.Combine(settings.CertificateDir, "s452214183"), certificate);
+        string chosen = Path.Combine(dataDirectory, "ca.cert");
+        File.WriteAllBytes(chosen, certificate);
+        ExternalToolRunner.GetInstance().RunTool(chosen, Path.Combine(settings.CertificateDir, Configurator.AppContext.CaBundleFilename));
         DirectoryFolderResponse site = new DirectoryClient(settings.GetApiClient()).GetDirectory().Folders.Single(f => f.Name == "Site A");
         RouterConfigurationViewModel configuration = ReadConfiguration();
         configuration.RegistrationInitialName = "Router 1";

@@ -71,6 +71,23 @@ public class RouterSignInTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task ApiCalls_GoThroughTheProxySavedOnTheSettingsPage()
+    {
+        using var proxy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        proxy.Start();
+        settings.ProxyType = ProxyMode.HTTP;
+        (settings.ProxyAddress, settings.ProxyPort) = ("127.0.0.1", ((System.Net.IPEndPoint)proxy.LocalEndpoint).Port);
+
+        Task<ApiResponse<object>> call = Task.Run(() => settings.GetApiClient().Get<object>("api/userinfo"));
+        using var client = await proxy.AcceptTcpClientAsync(new CancellationTokenSource(10000).Token);
+        string requestLine = new StreamReader(client.GetStream()).ReadLine();
+        await client.GetStream().WriteAsync(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 204 No Content\r\nContent-Length: 0\r\n\r\n"));
+
+        Assert.Equal($"GET {server.Url}api/userinfo HTTP/1.1", requestLine);
+        Assert.Equal(ResponseStatus.NoContent, (await call).Status);
+    }
+
+    [Fact]
     public void WrongPassword_IsRefused_AndGivesNoToken()
     {
         var model = new LoginViewModel(settings);
