@@ -94,19 +94,17 @@ internal sealed class LineSocket
             if (Environment.TickCount - ticks > 1000 * 10)
                 return null;
 
-            r = s.BeginReceive(receivingBuffer, 0, receivingBuffer.Length, SocketFlags.None, receiveCallback, null);//When you dispose/close a socket which is involved in a BeginReceive/BeginAccept operation, the respective callback fires. Feature? Bug? [https://stackoverflow.com/questions/9801200/c-sharp-socket-close]
-            receiving = true;
+            if (!receiving)
+            {
+                receiving = true;
+                r = s.BeginReceive(receivingBuffer, 0, receivingBuffer.Length, SocketFlags.None, receiveCallback, null);//When you dispose/close a socket which is involved in a BeginReceive/BeginAccept operation, the respective callback fires. Feature? Bug? [https://stackoverflow.com/questions/9801200/c-sharp-socket-close]
+            }
             received = receivingCompleted.WaitOne(2500, false);
             if (receivingFailed)
                 throw new SocketException();
             receivingCompleted.Reset();
         } while (received);
-        if (receiving)
-        {
-            receiving = false;
-
-            s.EndReceive(r);
-        }
+        // a receive still outstanding completes in receiveCallback, which keeps its data for the next call
 
         return null;
     }
