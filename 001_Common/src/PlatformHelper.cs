@@ -22,7 +22,7 @@ public static class PlatformHelper
             bool isWow64 = false;
             // The WOW64 check runs only when the export lookup succeeds, so IsWow64Process is
             // never called otherwise; both results must be true.
-            bool isWow64Process = ModuleExportExists("svchost.exe", "wow64.dll") && IpHelperApi.IsWow64Process(IpHelperApi.GetCurrentProcess(), out isWow64);
+            bool isWow64Process = ModuleExportExists("kernel32.dll", "IsWow64Process") && IpHelperApi.IsWow64Process(IpHelperApi.GetCurrentProcess(), out isWow64);
             return isWow64Process & isWow64;
         }
         // Any platform other than Linux or Windows throws instead of returning false.
