@@ -223,10 +223,13 @@ namespace App
                 toggleIcon.Source = new BitmapImage(new Uri(StringTable.px(103085540), UriKind.Relative));
                 return;
             }
-            // DragMove blocks until the button is released, and mouse moves arrive while it runs,
-            // so the flag must be set before calling it.
+            // DragMove blocks until the button is released, so a maximized window is left to the
+            // mouse-move handler, which restores it before dragging.
             restoreOnDrag = window!.WindowState == WindowState.Maximized;
-            window.DragMove();
+            if (!restoreOnDrag)
+            {
+                window.DragMove();
+            }
         }
 
         private void OnTitleBarMouseMove(object? sender, MouseEventArgs e)

@@ -33,9 +33,11 @@ namespace App.Shell {
          InitializeComponent();
 
          // Initial value
-         if (MaximizeCommand == null) {
-            isMaximizable = false;
-         }
+         Loaded += delegate {
+            if (MaximizeCommand == null) {
+               isMaximizable = false;
+            }
+         };
       }
 
       public static readonly DependencyProperty MinimizeCommandProperty = DependencyProperty.Register("MinimizeCommand", typeof(ICommand), typeof(WindowToolbar), new UIPropertyMetadata(null));
@@ -126,7 +128,9 @@ namespace App.Shell {
             // DragMove blocks until the button is released; a maximised window cannot be moved, so
             // the restore is left to the mouse-move handler.
             restoreOnDrag = win.WindowState == WindowState.Maximized;
-            win.DragMove();
+            if (!restoreOnDrag) {
+               win.DragMove();
+            }
          }
       }
 

@@ -208,7 +208,8 @@ namespace App.Dialogs
                 // DragMove blocks until the button is released, and a maximized window cannot be
                 // moved. The flag lets MouseMove restore the window first.
                 m_shouldMoveWindowByMouse = thiswindow.WindowState == WindowState.Maximized;
-                thiswindow.DragMove();
+                if (!m_shouldMoveWindowByMouse)
+                    thiswindow.DragMove();
             }
         }
 
