@@ -93,8 +93,9 @@ internal sealed class AppSettings
             {
                 if (instance == null)
                 {
-                    instance = new AppSettings();
-                    instance.Load();
+                    var created = new AppSettings();
+                    created.Load();
+                    instance = created;
                 }
             }
         }
@@ -290,8 +291,7 @@ internal sealed class AppSettings
 
             document = ReadDocument();
             // Zoom and mounts are read before the values, outside their locks. If the zoom node is
-            // missing, nodes[0] is null and the whole load drops into the catch, so the values,
-            // per-device values and credentials are not reloaded.
+            // missing, the current zoom is kept and the rest of the file is still read.
             ReadZoom(document);
 
             if (OperatingSystem.IsLinux())
@@ -430,8 +430,10 @@ internal sealed class AppSettings
     private void ReadZoom(XmlDocument document)
     {
         XmlNodeList nodes = document.SelectNodes(ResourceLookup.ans(-657395044));
+        if (nodes == null || nodes.Count == 0)
+            return;
         // Parsed with the invariant culture so a saved "1.5" reads the same under any locale. A
-        // missing node or bad number throws up to Load.
+        // missing node keeps the current zoom; a bad number throws up to Load.
         SetZoom(Single.Parse(nodes[0].InnerText, NumberFormatInfo.InvariantInfo));
     }
 
