@@ -25,6 +25,7 @@ internal sealed partial class LoginViewModel : INotifyPropertyChanged
     private readonly IApiClient _ApiClient;
     private LoginSession _Session;
     private SessionDialog _SessionDialog;
+    private volatile bool _SessionEnded;
 
     public event PropertyChangedEventHandler PropertyChanged;
 
@@ -175,8 +176,16 @@ internal sealed partial class LoginViewModel : INotifyPropertyChanged
     private void ConnectCommandAuthenticationStart()
     {
         // Runs the external sign-in off the UI thread; the returned task is not awaited, so
-        // exceptions inside it are not seen here.
-        Task.Run(new Func<Task>(DoConnectCommandAuthenticationStartAsync));
+        // a failure inside it is logged and reported by the continuation.
+        Task.Run(new Func<Task>(DoConnectCommandAuthenticationStartAsync)).ContinueWith(t =>
+        {
+            Log.Error(t.Exception.ToString());
+            SafeUIThreadInvokeBeginInvoke(() =>
+            {
+                ShowAuthenticatingMessage = false;
+                ErrorMessage = GetErrorMessage(ValidationCode.None);
+            });
+        }, TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private void OnLoginProcessStateChanged(object sender, SessionStatusArgs state)
@@ -193,6 +202,7 @@ internal sealed partial class LoginViewModel : INotifyPropertyChanged
 
     private void DetachSessionHandlers()
     {
+        _SessionEnded = true;
         _Session.RemoveStatusHandler(OnLoginProcessStateChanged);
         _Session.RemoveCompletedHandler(OnLoginProcessResultDataChanged);
     }
@@ -619,6 +629,7 @@ internal sealed partial class LoginViewModel : INotifyPropertyChanged
             new LoginRequest(validation.GetIdentityProvider(), LoginByEmail ? Manager.EMail : null),
             SessionPrompt.Interactive, AppContext.MainHost, new ClientOptions(), null);
         // Handlers are attached before RunAsync so no status or completion event is missed.
+        _SessionEnded = false;
         _Session.AddStatusHandler(OnLoginProcessStateChanged);
         _Session.AddCompletedHandler(OnLoginProcessResultDataChanged);
         SafeUIThreadInvokeBeginInvoke(() => ShowAuthenticatingMessage = true);
@@ -632,6 +643,10 @@ internal sealed partial class LoginViewModel : INotifyPropertyChanged
 
     private void ShowSessionDialog()
     {
+        if (_SessionDialog != null || _SessionEnded)
+        {
+            return;
+        }
         _SessionDialog = new SessionDialog();
         // Cancelling stops the session and removes its handlers, so no completion outcome is
         // processed afterwards.
@@ -642,6 +657,7 @@ internal sealed partial class LoginViewModel : INotifyPropertyChanged
             DetachSessionHandlers();
         };
         _SessionDialog.ShowDialog();
+        _SessionDialog = null;
     }
 
     private void ValidateLoginSettings()
