@@ -2130,6 +2130,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
             }
             vpnMessage.Children.Add(pools);
             Send(SelectedRouter.GetRouterGuid(), RequestCode.SetVpnConfig, vpnMessage);
+            hasChanges = true;
         }
         if (ApplyDomain) {
             // A failed registration precondition also returns early. Sections already sent above
@@ -2582,6 +2583,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
         }
         catch (Exception ex) {
             Log.Error(StringLookup.Get(452218038) + ex.Message);
+            ShowMessage(StringLookup.Get(452218038) + ex.Message, true);
         }
     }
 }
