@@ -171,11 +171,10 @@ internal sealed class SharingViewModel : System.ComponentModel.INotifyPropertyCh
                         return;
                     }
 
-                    // The original strings are formatted, not the parsed numbers, so "a" gives a
-                    // 16-character string and fails the length check; "0a-1b-2c-3d-4e-5f" is 17.
-                    var macString = string.Format("{0:x2}-{1:x2}-{2:x2}-{3:x2}-{4:x2}-{5:x2}", MacOctet1, MacOctet2, MacOctet3, MacOctet4, MacOctet5, MacOctet6);
-                    // Duplicates are ignored, compared by exact text, so differing letter case
-                    // counts as a different address.
+                    // The parsed numbers are formatted as two lowercase hex digits each, so
+                    // "a" becomes "0a"; "0a-1b-2c-3d-4e-5f" is 17 characters.
+                    var macString = string.Format("{0:x2}-{1:x2}-{2:x2}-{3:x2}-{4:x2}-{5:x2}", octet1, octet2, octet3, octet4, octet5, octet6);
+                    // Duplicates are ignored, compared by the normalized text.
                     if (macString.Length == 17 && !whiteList.Contains(macString))
                     {
                         WhiteList.Add(macString);
@@ -283,9 +282,9 @@ internal sealed class SharingViewModel : System.ComponentModel.INotifyPropertyCh
             if (macOctet1 != value)
             {
                 macOctet1 = value;
-                // The notification name differs from the property name, so bindings to MacOctet1
-                // are not refreshed by it; the same holds for the five setters below.
-                OnPropertyChanged("MACField_1");
+                // The notification uses the property name so bindings to MacOctet1 are
+                // refreshed; the same holds for the five setters below.
+                OnPropertyChanged("MacOctet1");
             }
         }
     }
@@ -297,7 +296,7 @@ internal sealed class SharingViewModel : System.ComponentModel.INotifyPropertyCh
             if (macOctet2 != value)
             {
                 macOctet2 = value;
-                OnPropertyChanged("MACField_2");
+                OnPropertyChanged("MacOctet2");
             }
         }
     }
@@ -309,7 +308,7 @@ internal sealed class SharingViewModel : System.ComponentModel.INotifyPropertyCh
             if (macOctet3 != value)
             {
                 macOctet3 = value;
-                OnPropertyChanged("MACField_3");
+                OnPropertyChanged("MacOctet3");
             }
         }
     }
@@ -321,7 +320,7 @@ internal sealed class SharingViewModel : System.ComponentModel.INotifyPropertyCh
             if (macOctet4 != value)
             {
                 macOctet4 = value;
-                OnPropertyChanged("MACField_4");
+                OnPropertyChanged("MacOctet4");
             }
         }
     }
@@ -333,7 +332,7 @@ internal sealed class SharingViewModel : System.ComponentModel.INotifyPropertyCh
             if (macOctet5 != value)
             {
                 macOctet5 = value;
-                OnPropertyChanged("MACField_5");
+                OnPropertyChanged("MacOctet5");
             }
         }
     }
@@ -345,7 +344,7 @@ internal sealed class SharingViewModel : System.ComponentModel.INotifyPropertyCh
             if (macOctet6 != value)
             {
                 macOctet6 = value;
-                OnPropertyChanged("MACField_6");
+                OnPropertyChanged("MacOctet6");
             }
         }
     }
