@@ -47,7 +47,7 @@ internal sealed class ConfigStore
     #region Thread safe singleton code, do not modify
 
     private static readonly object mInitalizeLock = new object();
-    private static ConfigStore mInstance = null;
+    private static volatile ConfigStore mInstance = null;
 
     public static ConfigStore GetInstance()
     {
@@ -57,8 +57,9 @@ internal sealed class ConfigStore
             {
                 if (mInstance == null)
                 {
-                    mInstance = new ConfigStore();
-                    mInstance.Load();
+                    ConfigStore instance = new ConfigStore();
+                    instance.Load();
+                    mInstance = instance;
                 }
             }
         }
@@ -287,6 +288,11 @@ internal sealed class ConfigStore
                 // dictionary; a failure partway leaves only the entries read so far.
                 mConfiguration.Clear();
                 ReadConfigurationEntries(document);
+            }
+
+            if (OperatingSystem.IsLinux())
+            {
+                ReadRules(document);
             }
 
             lock (mScopedValuesLock)
@@ -865,9 +871,9 @@ internal sealed class ConfigStore
     {
         lock (mCredentialsLock)
         {
-            // The lock covers only the return; callers get the live list itself, so iterating it
-            // while Load or AddCredential runs is not protected.
-            return mCredentials;
+            // Callers get a copy taken under the lock, so later changes by Load or AddCredential
+            // do not affect their iteration.
+            return mCredentials.ToArray();
         }
     }
 
