@@ -384,10 +384,9 @@ internal sealed partial class DeviceConnectionViewModel : IFileTransferService, 
     private bool TryCreateSession(int connectionId, out RemoteDeviceSession result, Tools.DeviceInfo info)
     {
         result = new RemoteDeviceSession(info, connectionManager, this, connectionId, clientOptions);
-        // This reads the current session field, not the new result, so session must already be set
-        // when a non-interactive device arrives. The result is handed out even when this returns
-        // false, just without the feature window.
-        if (!isInteractive && session.PrivateBridgeIP.Length == 0)
+        // This reads the bridge address of the new result. The result is handed out even when this
+        // returns false, just without the feature window.
+        if (!isInteractive && result.PrivateBridgeIP.Length == 0)
         {
             var message = StringDecoder.GetString(1375948678);
             ShowConnectionError(message, message, StringDecoder.GetString(1375948295));
