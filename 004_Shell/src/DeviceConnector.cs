@@ -351,6 +351,7 @@ internal sealed class DeviceConnector : ClientInfo
                         _resolvedHost.GetDevice().GetAddress().Address),
                     StringDecoder.GetString(1375958782) + _resolvedHost.GetDevice().GetAddress().Address +
                     StringDecoder.GetString(1375958689));
+                client.Disconnect();
                 return new ConnectOutcome.ConnectFailure();
             }
         }
@@ -370,6 +371,7 @@ internal sealed class DeviceConnector : ClientInfo
                 string.Format(LocalizationResources_DeviceConnection.LocalVPNConnectionFailed_ConnectionReset,
                     _resolvedHost.GetDevice().GetAddress().Address),
                 $"{StringDecoder.GetString(1375958782)}{_resolvedHost.GetDevice().GetAddress().Address}{StringDecoder.GetString(1375958388)}{Environment.NewLine}{StringDecoder.GetString(1375958276)}");
+            client.Disconnect();
             return new ConnectOutcome.ConnectFailure();
         }
 
