@@ -66,17 +66,20 @@ internal sealed class FileDownloader : IDisposable
                     {
                         await fileStream.WriteAsync(buffer.AsMemory(0, loadedBytesRead), cancellationToken);
                         totalBytesRead += loadedBytesRead;
-                        // Assumes a Content-Length header; without one, Value throws
-                        // InvalidOperationException. For example, 4096 of 16384 bytes reports 25.
-                        var progress = (int)((double)totalBytesRead / response.Content.Headers.ContentLength!.Value * 100);
-                        progressReportAwaiter(new IntValueObject(progress));
+                        // Progress is reported only when a Content-Length header is present.
+                        // For example, 4096 of 16384 bytes reports 25.
+                        if (response.Content.Headers.ContentLength is long contentLength)
+                        {
+                            var progress = (int)((double)totalBytesRead / contentLength * 100);
+                            progressReportAwaiter(new IntValueObject(progress));
+                        }
                     }
 
                     // A cancellation observed after the loop still counts as Cancelled even if
                     // every byte arrived.
                     return cancellationToken.IsCancellationRequested
                                ? DownloadResult.Cancelled
-                               : IsComplete(totalBytesRead, response.Content.Headers.ContentLength.Value)
+                               : response.Content.Headers.ContentLength is not long expectedLength || IsComplete(totalBytesRead, expectedLength)
                                    ? DownloadResult.Done
                                    : DownloadResult.Failed;
                 }
