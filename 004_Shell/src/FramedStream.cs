@@ -15,7 +15,7 @@ internal sealed partial class FramedStream : QueuedSender, IConnection
 
     private StateChangedHandler _receiveCallback;
 
-    private readonly byte[] _receiveMessage = new byte[65536];
+    private readonly byte[] _receiveMessage = new byte[65535 + 2];
 
     public FramedStream(
         System.IO.Stream connection,
