@@ -42,6 +42,8 @@ internal sealed partial class LocalDeviceViewModel : ObservableObject
 	/// <remarks>Bound to <see cref="Password"/>.</remarks>
 	private string? password;
 
+	private readonly string? storedPassword;
+
 	#endregion
 	#region Output
 
@@ -68,6 +70,7 @@ internal sealed partial class LocalDeviceViewModel : ObservableObject
 			if (!string.IsNullOrWhiteSpace(localDevice.Password))
 			{
 				Password = StringDecoder.GetString(1375946779);
+				storedPassword = localDevice.Password;
 				hasStoredPassword = true;
 			}
 		}
@@ -83,7 +86,7 @@ internal sealed partial class LocalDeviceViewModel : ObservableObject
 	[RelayCommand(CanExecute = nameof(CanSave))]
 	private void Save(object? _)
 	{
-		result = new ConnectionCredential(Address!.Trim(), Name!.Trim(), Password);
+		result = new ConnectionCredential(Address!.Trim(), Name!.Trim(), hasStoredPassword ? storedPassword! : Password);
 
 		if (_ is not Window window)
 		{
