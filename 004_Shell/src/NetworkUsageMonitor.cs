@@ -142,9 +142,9 @@ internal sealed class NetworkUsageMonitor : INotifyPropertyChanged
             float sendPercent = 0;
             // Skipping a zero total leaves the share at 0 instead of dividing by zero.
             if (totalReceivedBytesPerSecond > 0)
-                recievePercent = (item.Value.Item3 * 100) / totalReceivedBytesPerSecond;
+                recievePercent = (item.Value.Item3 * 100f) / totalReceivedBytesPerSecond;
             if (totalSentBytesPerSecond > 0)
-                sendPercent = (item.Value.Item2 * 100) / totalSentBytesPerSecond;
+                sendPercent = (item.Value.Item2 * 100f) / totalSentBytesPerSecond;
             
             // Per-second rates divide totals by refreshInterval with integer division, so 2500
             // bytes over 2 gives 1250; a refreshInterval of zero throws here.
