@@ -26,6 +26,14 @@ internal sealed class ProcessViewModel : INotifyPropertyChanged
             if (e.PropertyName == nameof(Name)) {
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Icon"));
             }
+
+            // The formatted values are derived from CPU and Memory, so they are refreshed as well.
+            if (e.PropertyName == nameof(CPU)) {
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(FormattedCPU)));
+            }
+            if (e.PropertyName == nameof(ProcessStats.Memory)) {
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(FormattedMemory)));
+            }
         };
     }
 
@@ -63,6 +71,13 @@ internal sealed class ProcessViewModel : INotifyPropertyChanged
     /// </summary>
     private async void KillProcess(object p)
     {
-        await client.GetItemAsync((int)ID, CancellationToken.None);
+        try
+        {
+            await client.GetItemAsync((int)ID, CancellationToken.None);
+        }
+        catch (Exception)
+        {
+            // The process may already be gone or the connection lost; there is nothing to update here.
+        }
     }
 }
