@@ -82,7 +82,7 @@ internal sealed class RecordClient : ISessionFactory2
             case ProxyType.HTTP:
                 var httpProxy = new WebProxy(proxy.Address, proxy.Port);
                 // Credentials are attached only when a user name is present; the SOCKS5 branch
-                // never sets any.
+                // does the same.
                 if (!string.IsNullOrEmpty(proxy.GetUserName()))
                 {
                     httpProxy.Credentials = new NetworkCredential(proxy.GetUserName(), proxy.GetToken());
@@ -93,6 +93,10 @@ internal sealed class RecordClient : ISessionFactory2
 
             case ProxyType.SOCKS5:
                 var socksProxy = new WebProxy($"socks5://{proxy.Address}:{proxy.Port}");
+                if (!string.IsNullOrEmpty(proxy.GetUserName()))
+                {
+                    socksProxy.Credentials = new NetworkCredential(proxy.GetUserName(), proxy.GetToken());
+                }
                 handler.Proxy = socksProxy;
                 handler.UseProxy = true;
                 break;
