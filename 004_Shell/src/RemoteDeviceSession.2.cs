@@ -61,6 +61,12 @@ internal sealed partial class RemoteDeviceSession
 
         if (chunk.IsDirectory)
         {
+            if (IsUnsafeChunkName(chunk.Name))
+            {
+                SendAnswer(InsertPosition.InvalidName);
+                NotifyTransferState(DocumentRefVariant.Error, InsertPosition.InvalidName, chunk.Name, chunk.FullPath);
+                return;
+            }
             try
             {
                 string directory = Path.Combine(PathUtil.ToPlatformSeparators(chunk.FullPath), chunk.Name);
@@ -120,6 +126,11 @@ internal sealed partial class RemoteDeviceSession
                 if (chunk.FullPath != string.Empty && !Directory.Exists(chunk.FullPath))
                 {
                     SendAnswer(InsertPosition.TargetMissing);
+                }
+                else if (IsUnsafeChunkName(chunk.Name))
+                {
+                    SendAnswer(InsertPosition.InvalidName);
+                    return;
                 }
                 else
                 {
@@ -207,6 +218,12 @@ internal sealed partial class RemoteDeviceSession
                 if (!Directory.Exists(PathUtil.ToPlatformSeparators(chunk.FullPath)))
                 {
                     NotifyTransferState(DocumentRefVariant.Error, InsertPosition.TargetMissing, string.Empty, chunk.FullPath);
+                }
+                else if (IsUnsafeChunkName(chunk.Name))
+                {
+                    NotifyTransferState(DocumentRefVariant.Error, InsertPosition.InvalidName, chunk.Name, chunk.FullPath);
+                    SendAnswer(InsertPosition.InvalidName);
+                    return;
                 }
                 else
                 {
@@ -864,6 +881,11 @@ internal sealed partial class RemoteDeviceSession
             }
             Send(ChannelEvent.RequestFiles, request);
         }
+    }
+
+    private static bool IsUnsafeChunkName(string name)
+    {
+        return name != null && (Path.IsPathRooted(name) || name.Split('/', '\\').Any(part => part == ".."));
     }
 
     private void SendFileChunk(RemoteFileInfo chunk)
