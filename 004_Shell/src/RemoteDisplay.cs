@@ -325,7 +325,7 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
 
     private unsafe void WriteImageToCachedBitmap(IntPtr sourcepix, int x, int y, int w, int h)
     {
-        var targetpix = (int)sourcepix;
+        var targetpix = (long)sourcepix;
         var targetbackbuffer = this.FrameBitmap!.BackBuffer;
         var bytesPerPixel = (int)this.GetBytesPerPixel();
         if (this.GetPixelLayoutType() == 0)
@@ -337,8 +337,8 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
                 {
                     for (var yi = y; yi < y + h; yi++)
                     {
-                        var position = (int)this.FrameBitmap.BackBuffer + (xi * bytesPerPixel) + ((bytesPerPixel * this.DisplayWidth) + bitmapRowPaddingBytes) * yi;
-                        targetpix = (int)sourcepix + (2 * (xi - x)) + ((yi - y) * 2 * w);
+                        var position = (long)this.FrameBitmap.BackBuffer + (xi * bytesPerPixel) + ((bytesPerPixel * this.DisplayWidth) + bitmapRowPaddingBytes) * yi;
+                        targetpix = (long)sourcepix + (2 * (xi - x)) + ((yi - y) * 2 * w);
                         var pixelsPtr = (short*)position;
                         pixelsPtr[0] = *(short*)targetpix;
                     }
@@ -354,8 +354,8 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
             {
                 for (var yi = y; yi < y + h; yi++)
                 {
-                    var position = (int)this.FrameBitmap.BackBuffer + (xi * 4) + (4 * this.DisplayWidth * yi);
-                    targetpix = (int)sourcepix + (3 * (xi - x)) + ((yi - y) * 3 * w);
+                    var position = (long)this.FrameBitmap.BackBuffer + (xi * 4) + (4 * this.DisplayWidth * yi);
+                    targetpix = (long)sourcepix + (3 * (xi - x)) + ((yi - y) * 3 * w);
 
                     // BGRX format
                     var pixelsPtr = (byte*)position;
@@ -373,8 +373,8 @@ internal sealed partial class RemoteDisplay : INotifyPropertyChanged, IDisposabl
         {
             for (var yi = y; yi < y + h; yi++)
             {
-                var position = (int)this.FrameBitmap.BackBuffer + (xi * 4) + (4 * this.DisplayWidth * yi);
-                targetpix = (int)sourcepix + (xi - x) + ((yi - y) * w);
+                var position = (long)this.FrameBitmap.BackBuffer + (xi * 4) + (4 * this.DisplayWidth * yi);
+                targetpix = (long)sourcepix + (xi - x) + ((yi - y) * w);
 
                 // BGRX format
                 var pixelsPtr = (byte*)position;
