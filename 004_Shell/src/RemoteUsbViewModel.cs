@@ -267,8 +267,9 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
     private void MountSelectedUsbCommandHandler(object obj)
     {
-        // SelectedDevice is dereferenced without a check, so the command expects a selection to
-        // exist.
+        // With no selection the command does nothing.
+        if (SelectedDevice == null)
+            return;
         var status = SelectedDevice.Status;
         switch (status)
         {
