@@ -62,6 +62,9 @@ namespace Shell
                 currentDevice = value;
                 chatView.Device = value;
                 chatLog.Device = value;
+                chatLog.Command -= Toggle;
+                chatView.MessageAdded -= OnMessageAdded;
+                chatView.SendRequested -= Toggle;
                 // Toggle handlers are attached only for remote access chat sessions; otherwise the
                 // chat is never opened by messages or commands.
                 if (Device != null && Device.DeviceInfo.IsRemoteAccessChat)
