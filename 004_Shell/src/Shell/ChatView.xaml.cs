@@ -50,8 +50,12 @@ namespace Shell
 
             set
             {
-                // Each assignment of a non-null session subscribes this view to its chat event
-                // once more; setting the same session twice shows each message twice.
+                // Each assignment detaches this view from the previous session's chat event and
+                // subscribes it once to the new non-null session.
+                if (device != null)
+                {
+                    device.UIFeatures.ChatMessageReceived -= OnChatMessageReceived;
+                }
                 device = value;
                 if (device != null)
                 {
