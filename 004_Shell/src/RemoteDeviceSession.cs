@@ -1428,10 +1428,13 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
         {
             if (value != fullPath)
             {
-                fullPath = value;
                 if (!isNavigating)
                 {
-                    NavigateTo(fullPath);
+                    NavigateTo(value);
+                }
+                else
+                {
+                    fullPath = value;
                 }
                 RaisePropertyChanged(StringDecoder.GetString(1375939505));
             }

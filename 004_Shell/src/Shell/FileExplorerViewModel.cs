@@ -182,9 +182,10 @@ internal sealed partial class FileExplorerViewModel : INotifyPropertyChanged, IF
             {
                 if (value != fullPath)
                 {
-                    fullPath = value;
                     if (!changePathCanceled)
-                        NavigateTo(fullPath);
+                        NavigateTo(value);
+                    else
+                        fullPath = value;
                     RaisePropertyChanged("FullPath");
                 }
             }
