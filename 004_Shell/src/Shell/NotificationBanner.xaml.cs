@@ -57,11 +57,14 @@ public sealed partial class NotificationBanner : UserControl, INotifyPropertyCha
     var completion = new TaskCompletionSource<object>();
     // The timer fires once after the given delay and never repeats; the continuation runs off the
     // UI thread and relies on binding to marshal the change.
-    new Timer(_ =>
+    Timer? timer = null;
+    timer = new Timer(_ =>
       {
         completion.SetResult(null);
+        timer?.Dispose();
       }
-    ).Change(milliseconds, Timeout.Infinite);
+    );
+    timer.Change(milliseconds, Timeout.Infinite);
     return completion.Task;
   }
 
