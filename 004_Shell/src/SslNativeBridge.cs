@@ -156,8 +156,8 @@ internal partial struct SslNativeBridge
     public static EncryptedPayload GetDecryptedData(nint stream)
     {
         var payload = new EncryptedPayload();
-        // The native status is ignored here, so Handle always stays at its default value.
-        NativeMethods.SSLStreamGetDecryptedData(stream, out nint buffer, out uint size);
+        // The native status is stored in Handle so callers can tell a failed read from no data.
+        payload.Handle = (ConnectionError)NativeMethods.SSLStreamGetDecryptedData(stream, out nint buffer, out uint size);
         if (size > 0)
         {
             payload.Data = CopyFromNative(buffer, (int)size);
