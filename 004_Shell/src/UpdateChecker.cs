@@ -103,12 +103,6 @@ internal sealed partial class UpdateChecker
                 StartInfo = { FileName = url, UseShellExecute = true }
             };
             process.Start();
-            process.WaitForExit();
-            if (process.ExitCode != 0)
-            {
-                Serilog.Log.Logger.Error(StringDecoder.GetString(1375963370) + url);
-                return UpdateOutcome.Failed;
-            }
             return UpdateOutcome.Success;
         }
         catch (Exception ex)
