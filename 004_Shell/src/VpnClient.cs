@@ -262,6 +262,7 @@ internal sealed partial class VpnClient : VpnConnectionBase
                             startFirewallExchange();
                             break;
                         case ConnectionState.CS31_ExchangingFirewallRules:
+                            if (!firewallRulesSent && !channel.IsBusy()) sendFirewallRules();
                             if ((deviceContext.ClientVersion >= ZensatiaVersions.Version3_1_0_0 &&
                                  !firewallMetricsReceived)
                                 || !firewallRulesSent) break;
