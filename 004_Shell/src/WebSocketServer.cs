@@ -80,7 +80,16 @@ public sealed class WebSocketServer
                     context.Response.Close();
                     continue;
                 }
-                HttpListenerWebSocketContext webSocketContext = await context.AcceptWebSocketAsync(null);
+                HttpListenerWebSocketContext webSocketContext;
+                try
+                {
+                    webSocketContext = await context.AcceptWebSocketAsync(null);
+                }
+                catch (Exception ex)
+                {
+                    LogError(ex);
+                    continue;
+                }
                 SocketSession session = new SocketSession(targetHost, targetPort);
                 _ = Task.Run(async () => await session.ProcessAsync(webSocketContext.WebSocket, cancellation.Token));
             }
@@ -142,6 +151,7 @@ public sealed class WebSocketServer
                     int read = await stream.ReadAsync((Memory<byte>)buffer, token);
                     if (read == 0)
                     {
+                        await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, token);
                         break;
                     }
                     await socket.SendAsync(new ArraySegment<byte>(buffer, 0, read), WebSocketMessageType.Binary, true, token);
@@ -184,7 +194,10 @@ public sealed class WebSocketServer
             finally
             {
                 stream.Close();
-                await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, StringDecoder.GetString(1375969107), CancellationToken.None);
+                if (socket.State != WebSocketState.Closed)
+                {
+                    await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, StringDecoder.GetString(1375969107), CancellationToken.None);
+                }
             }
         }
     }
