@@ -40,13 +40,6 @@ namespace App
         public WindowChrome()
         {
             InitializeComponent();
-            // Read in the constructor, before any binding or property assignment has been applied,
-            // so this is usually still null and maximizing ends up disabled; a later command value
-            // does not reset the flag.
-            if (MaximizeCommand == null)
-            {
-                canMaximize = false;
-            }
         }
 
         public ICommand? MinimizeCommand
@@ -202,7 +195,7 @@ namespace App
             // which is not the case in the constructor.
             if (!canMaximize.HasValue)
             {
-                canMaximize = WindowStateChecker.aek(window);
+                canMaximize = MaximizeCommand != null && WindowStateChecker.aek(window);
             }
             // Double-click toggles maximize/restore; the icon is swapped to match the new state.
             if (e.ClickCount == 2)
