@@ -7,6 +7,8 @@ public sealed class SerilogSinkRegistry : ILogSinkConfigurator
 {
     private readonly List<ILogEventSink> sinks = new List<ILogEventSink>();
     private readonly object syncRoot = new object();
+    private Serilog.ILogger baseLogger;
+    private Serilog.ILogger builtLogger;
 
     /// <summary>
     /// Under the lock, every registered sink is added before the shared logger is replaced.
@@ -44,16 +46,20 @@ public sealed class SerilogSinkRegistry : ILogSinkConfigurator
     }
 
     /// <summary>
-    /// Callers hold syncRoot. The new logger wraps the previous one and adds each registered sink,
-    /// with the level taken from the shared switch.
+    /// Callers hold syncRoot. The new logger wraps the logger that was current before this registry
+    /// last built one, and adds each registered sink, with the level taken from the shared switch.
     /// </summary>
     private void RebuildLogger() {
+        if(baseLogger == null || !ReferenceEquals(Log.Logger, builtLogger)) {
+            baseLogger = Log.Logger;
+        }
         LoggerConfiguration configuration = new LoggerConfiguration()
             .MinimumLevel.ControlledBy(LoggingLevels.GetLevelSwitch())
-            .WriteTo.Logger(Log.Logger);
+            .WriteTo.Logger(baseLogger);
         foreach(ILogEventSink sink in sinks) {
             configuration = configuration.WriteTo.Sink(sink);
         }
         Log.Logger = configuration.CreateLogger();
+        builtLogger = Log.Logger;
     }
 }
