@@ -199,8 +199,12 @@ internal sealed class DifferenceConverter : IMultiValueConverter
 {
     public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
-        // Every value must be a boxed double, or the cast throws; at least two values are needed.
+        // A value that is not a boxed double yields an unset result; at least two values are needed.
         // Example: values 10.0 and 3.5 give 6.5. Extra values are ignored.
+        if (values.Any(v => v is not double))
+        {
+            return DependencyProperty.UnsetValue;
+        }
         var inputsValues = values.Select(v => (double)v).ToArray();
         return inputsValues[0] - inputsValues[1];
     }
