@@ -160,6 +160,18 @@ public sealed class SettingsAppletTests : IDisposable
         Assert.Equal("secret", ReadSavedValues()["dec5.proxyPassword"]);
     }
 
+    // A settings file with no zoom element, as Save writes none (its names are the hidden
+    // strings' stand-in tokens): the values are loaded all the same.
+    [Fact]
+    public void FileWithoutZoomStillLoadsTheValues()
+    {
+        File.WriteAllText(Path.Combine(folder, "settings.xml"),
+            "<s-657395636><s-657395609 s-657395605=\"dec5.proxyHost\" s-657395696=\"saved.test\" /></s-657395636>");
+
+        AppSettings.GetInstance().Load();
+        Assert.Equal("saved.test", AppSettings.GetInstance().GetString("dec5.proxyHost", string.Empty));
+    }
+
     // A CA certificate made here, written as the .pem the applet imports.
     private string WriteCertificate(string name)
     {
