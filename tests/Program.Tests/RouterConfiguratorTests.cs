@@ -145,6 +145,21 @@ public class RouterConfiguratorTests : IDisposable
     }
 
     [Fact]
+    public void MacWhiteList_StoresSingleDigitAndUppercaseOctetsAsTwoLowercaseDigits_AndShowsTheResetInputs()
+    {
+        SharingViewModel sharing = PageConfiguration().InternetSharingConfiguration;
+        (sharing.MacOctet1, sharing.MacOctet2, sharing.MacOctet3) = ("A", "1B", "2c");
+        (sharing.MacOctet4, sharing.MacOctet5, sharing.MacOctet6) = ("3d", "4e", "5F");
+        var changed = new List<string>();
+        sharing.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+
+        sharing.AddMacAddressCommand.Execute(null);
+
+        Assert.Equal(new[] { "0a-1b-2c-3d-4e-5f" }, sharing.WhiteList);
+        Assert.Contains(nameof(SharingViewModel.MacOctet1), changed);
+    }
+
+    [Fact]
     public void RouterPassword_NeedsEightCharactersAndMixedCharacters_AndAMatchingConfirmation()
     {
         var configuration = PageConfiguration();
