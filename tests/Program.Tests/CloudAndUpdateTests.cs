@@ -372,6 +372,27 @@ public class CloudAndUpdateTests
     }
 
     [Fact]
+    public async Task FileDownloaderWritesAFileServedWithoutContentLength()
+    {
+        byte[] content = new byte[20_000];
+        new Random(8).NextBytes(content);
+        using var server = new FileServer(content, chunked: true);
+        string target = Path.Combine(Path.GetTempPath(), "h012-" + Guid.NewGuid() + ".zip");
+        try
+        {
+            using var downloader = new FileDownloader();
+            DownloadResult result = await downloader.DownloadAsync(new ValuePair(server.Url + "DownloadTools.zip", target), _ => { }, CancellationToken.None);
+
+            Assert.Equal(DownloadResult.Done, result);
+            Assert.Equal(content, File.ReadAllBytes(target));
+        }
+        finally
+        {
+            File.Delete(target);
+        }
+    }
+
+    [Fact]
     public void EvaluateOutcomesFollowTheChoiceAndTheCallersMapThem()
     {
         var checker = new UpdateChecker();
@@ -400,7 +421,7 @@ public class CloudAndUpdateTests
     {
         private readonly HttpListener listener = new();
 
-        public FileServer(byte[] content)
+        public FileServer(byte[] content, bool chunked = false)
         {
             int port = FreePort();
             Url = $"http://127.0.0.1:{port}/";
@@ -414,7 +435,8 @@ public class CloudAndUpdateTests
                     try { context = await listener.GetContextAsync(); } catch { return; }
                     if (context.Request.Url!.AbsolutePath == "/DownloadTools.zip")
                     {
-                        context.Response.ContentLength64 = content.Length;
+                        if (chunked) context.Response.SendChunked = true;
+                        else context.Response.ContentLength64 = content.Length;
                         for (int offset = 0; offset < content.Length; offset += 8192)
                         {
                             await context.Response.OutputStream.WriteAsync(content.AsMemory(offset, Math.Min(8192, content.Length - offset)));
