@@ -145,6 +145,18 @@ public class RemoteScreenUsbSerialTests : IDisposable
         Assert.False(UecInstaller.IsPortPowered(item.USBPortInfo.GetPrefix(), item.USBPortInfo.GetSuffix()));
     }
 
+    // The mount button is enabled with no device selected: pressing it then does nothing.
+    [Fact]
+    public async Task MountingWithNoDeviceSelectedDoesNothing()
+    {
+        var (_, usb) = await OpenUsbAsync();
+
+        usb.MountUnmountCommand.Execute(null);
+
+        Assert.All(usb.RemoteUSBDevices, d => Assert.Equal(MountState.Unmounted, d.Status));
+        Assert.DoesNotContain(_device.UsbDevices, d => d.Value);
+    }
+
     // The refusal shows a message box, which needs WPF: here its call throws, after the limit was
     // checked and before anything is sent.
     [Fact]
