@@ -327,6 +327,26 @@ public class DeviceSessionTests : IDisposable
         Assert.False(await session.ProcessManager.GetItemAsync(sleeper.Id, CancellationToken.None));
     }
 
+    // A refresh that brings a process's new memory also tells the grid its shown (formatted) memory.
+    [Fact]
+    public async Task ARefreshedProcessRowShowsItsNewMemory()
+    {
+        var (session, _) = await OpenSessionAsync();
+        using var _s = session;
+        var list = new ProcessListViewModel(session, session.ProcessManager);
+        await list.RefreshAsync(CancellationToken.None);
+        var row = list.Processes.Single(p => p.ID == Environment.ProcessId);
+        var changed = new List<string>();
+        row.PropertyChanged += (_, e) => { lock (changed) changed.Add(e.PropertyName); };
+
+        var ballast = new byte[64 * 1024 * 1024];
+        Array.Fill(ballast, (byte)1);
+        await list.RefreshAsync(CancellationToken.None);
+
+        Until(() => { lock (changed) return changed.Contains(nameof(row.FormattedMemory)); });
+        GC.KeepAlive(ballast);
+    }
+
     [Fact]
     public async Task TheSystemInfoViewPollsTheDeviceMemoryWhileShown()
     {
