@@ -55,6 +55,7 @@ using StartOptions = RemoteShell::StartOptions;
 using LicenseType = RemoteShell::Devices.LicenseType;
 using SubdeviceServiceViewModel = RemoteShell::SubdeviceServiceViewModel;
 using VncLaunchAction = RemoteShell::VncLaunchAction;
+using WebSocketServer = RemoteShell::WebSocketServer;
 using ZENSATIAVersion = ZENSATIA.Common.ZENSATIAVersion;
 
 namespace Program.Tests;
@@ -325,6 +326,36 @@ public class CloudAndUpdateTests
             bridge.Stop();
             echo.Stop();
             window.Manager.RemoveAllDevices();
+        }
+    }
+
+    // The VNC bridge as StartBridge runs it: a bad upgrade request leaves it accepting, and the
+    // service closing its end closes the viewer's websocket.
+    [Fact]
+    public async Task TheVncBridgeOutlivesABadUpgradeAndClosesWhenTheServiceCloses()
+    {
+        var service = new TcpListener(IPAddress.Loopback, 0);
+        service.Start();
+        _ = Task.Run(async () => (await service.AcceptTcpClientAsync()).Close());
+        var bridge = new WebSocketServer("127.0.0.1", ((IPEndPoint)service.LocalEndpoint).Port);
+        _ = bridge.RunAsync();
+        using var bad = new TcpClient("localhost", bridge.Port);
+        try
+        {
+            // An upgrade request without the websocket key and version.
+            await bad.GetStream().WriteAsync(System.Text.Encoding.ASCII.GetBytes($"GET / HTTP/1.1\r\nHost: localhost:{bridge.Port}\r\nConnection: Upgrade\r\nUpgrade: websocket\r\n\r\n"));
+            await Task.Delay(500);
+
+            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            using var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri($"ws://localhost:{bridge.Port}/"), timeout.Token);
+            var result = await socket.ReceiveAsync(new byte[16], timeout.Token);
+            Assert.Equal(WebSocketMessageType.Close, result.MessageType);
+        }
+        finally
+        {
+            bridge.Stop();
+            service.Stop();
         }
     }
 
