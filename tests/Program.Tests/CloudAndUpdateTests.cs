@@ -55,6 +55,7 @@ using StartOptions = RemoteShell::StartOptions;
 using LicenseType = RemoteShell::Devices.LicenseType;
 using SubdeviceServiceViewModel = RemoteShell::SubdeviceServiceViewModel;
 using VncLaunchAction = RemoteShell::VncLaunchAction;
+using WebSocketServer = RemoteShell::WebSocketServer;
 using ZENSATIAVersion = ZENSATIA.Common.ZENSATIAVersion;
 
 namespace Program.Tests;
@@ -328,6 +329,36 @@ public class CloudAndUpdateTests
         }
     }
 
+    // The VNC bridge as StartBridge runs it: a bad upgrade request leaves it accepting, and the
+    // service closing its end closes the viewer's websocket.
+    [Fact]
+    public async Task TheVncBridgeOutlivesABadUpgradeAndClosesWhenTheServiceCloses()
+    {
+        var service = new TcpListener(IPAddress.Loopback, 0);
+        service.Start();
+        _ = Task.Run(async () => (await service.AcceptTcpClientAsync()).Close());
+        var bridge = new WebSocketServer("127.0.0.1", ((IPEndPoint)service.LocalEndpoint).Port);
+        _ = bridge.RunAsync();
+        using var bad = new TcpClient("localhost", bridge.Port);
+        try
+        {
+            // An upgrade request without the websocket key and version.
+            await bad.GetStream().WriteAsync(System.Text.Encoding.ASCII.GetBytes($"GET / HTTP/1.1\r\nHost: localhost:{bridge.Port}\r\nConnection: Upgrade\r\nUpgrade: websocket\r\n\r\n"));
+            await Task.Delay(500);
+
+            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            using var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri($"ws://localhost:{bridge.Port}/"), timeout.Token);
+            var result = await socket.ReceiveAsync(new byte[16], timeout.Token);
+            Assert.Equal(WebSocketMessageType.Close, result.MessageType);
+        }
+        finally
+        {
+            bridge.Stop();
+            service.Stop();
+        }
+    }
+
     // The view model's Open (DeviceConnectionViewModel.Open): a Pro session takes the start's
     // --proSessionGuid.
     public class ProSessionHost : DispatchProxy
@@ -372,6 +403,27 @@ public class CloudAndUpdateTests
     }
 
     [Fact]
+    public async Task FileDownloaderWritesAFileServedWithoutContentLength()
+    {
+        byte[] content = new byte[20_000];
+        new Random(8).NextBytes(content);
+        using var server = new FileServer(content, chunked: true);
+        string target = Path.Combine(Path.GetTempPath(), "h012-" + Guid.NewGuid() + ".zip");
+        try
+        {
+            using var downloader = new FileDownloader();
+            DownloadResult result = await downloader.DownloadAsync(new ValuePair(server.Url + "DownloadTools.zip", target), _ => { }, CancellationToken.None);
+
+            Assert.Equal(DownloadResult.Done, result);
+            Assert.Equal(content, File.ReadAllBytes(target));
+        }
+        finally
+        {
+            File.Delete(target);
+        }
+    }
+
+    [Fact]
     public void EvaluateOutcomesFollowTheChoiceAndTheCallersMapThem()
     {
         var checker = new UpdateChecker();
@@ -400,7 +452,7 @@ public class CloudAndUpdateTests
     {
         private readonly HttpListener listener = new();
 
-        public FileServer(byte[] content)
+        public FileServer(byte[] content, bool chunked = false)
         {
             int port = FreePort();
             Url = $"http://127.0.0.1:{port}/";
@@ -414,7 +466,8 @@ public class CloudAndUpdateTests
                     try { context = await listener.GetContextAsync(); } catch { return; }
                     if (context.Request.Url!.AbsolutePath == "/DownloadTools.zip")
                     {
-                        context.Response.ContentLength64 = content.Length;
+                        if (chunked) context.Response.SendChunked = true;
+                        else context.Response.ContentLength64 = content.Length;
                         for (int offset = 0; offset < content.Length; offset += 8192)
                         {
                             await context.Response.OutputStream.WriteAsync(content.AsMemory(offset, Math.Min(8192, content.Length - offset)));

@@ -40,13 +40,6 @@ namespace App
         public WindowChrome()
         {
             InitializeComponent();
-            // Read in the constructor, before any binding or property assignment has been applied,
-            // so this is usually still null and maximizing ends up disabled; a later command value
-            // does not reset the flag.
-            if (MaximizeCommand == null)
-            {
-                canMaximize = false;
-            }
         }
 
         public ICommand? MinimizeCommand
@@ -202,7 +195,7 @@ namespace App
             // which is not the case in the constructor.
             if (!canMaximize.HasValue)
             {
-                canMaximize = WindowStateChecker.aek(window);
+                canMaximize = MaximizeCommand != null && WindowStateChecker.aek(window);
             }
             // Double-click toggles maximize/restore; the icon is swapped to match the new state.
             if (e.ClickCount == 2)
@@ -223,10 +216,13 @@ namespace App
                 toggleIcon.Source = new BitmapImage(new Uri(StringTable.px(103085540), UriKind.Relative));
                 return;
             }
-            // DragMove blocks until the button is released, and mouse moves arrive while it runs,
-            // so the flag must be set before calling it.
+            // DragMove blocks until the button is released, so a maximized window is left to the
+            // mouse-move handler, which restores it before dragging.
             restoreOnDrag = window!.WindowState == WindowState.Maximized;
-            window.DragMove();
+            if (!restoreOnDrag)
+            {
+                window.DragMove();
+            }
         }
 
         private void OnTitleBarMouseMove(object? sender, MouseEventArgs e)
