@@ -119,7 +119,7 @@ public class RouterConfiguratorTests : IDisposable
     }
 
     [Fact]
-    public void MacWhiteList_AddsAValidAddressOnce_AndDropsOutOfRangeOrShortOctets()
+    public void MacWhiteList_AddsAValidAddressOnce_AndDropsOutOfRangeOctetsOrTheSameAddressInShortForm()
     {
         var configuration = PageConfiguration();
         SharingViewModel sharing = configuration.InternetSharingConfiguration;
