@@ -69,26 +69,26 @@ internal sealed class NetworkUsageMonitor : INotifyPropertyChanged
         //get the network relation
         string ipaddress = string.Empty, macaddress = string.Empty, key = string.Empty;
         byte[] bytesMacAddress = null;
-        // Packets for which bsy returns true all share one fixed key with empty IP and MAC, so
+        // Packets for which IsShortFrame returns true all share one fixed key with empty IP and MAC, so
         // they are totalled as a single entry.
-        if (!PacketParser.bsy(bytes, offset, pktlength))
+        if (!PacketParser.IsShortFrame(bytes, offset, pktlength))
         {
             if (isSender == TrafficDirection.Send)
             {
                 // Only IPv4 packets get an IP address; for any other version the address stays
                 // empty and the key is formed from the MAC part alone.
-                if (PacketParser.btb(bytes, offset, pktlength) == PacketParser.IpVersion.IPv4)
-                    PacketParser.btj(bytes, offset, pktlength, out ipaddress);
-                PacketParser.bte(bytes, offset, pktlength, out bytesMacAddress);
+                if (PacketParser.GetIpVersion(bytes, offset, pktlength) == PacketParser.IpVersion.IPv4)
+                    PacketParser.GetDestinationIp(bytes, offset, pktlength, out ipaddress);
+                PacketParser.GetDestinationMac(bytes, offset, pktlength, out bytesMacAddress);
             }
             else
             {
-                if (PacketParser.btb(bytes, offset, pktlength) == PacketParser.IpVersion.IPv4)
-                    PacketParser.btg(bytes, offset, pktlength, out ipaddress);
-                PacketParser.btd(bytes, offset, pktlength, out bytesMacAddress);
+                if (PacketParser.GetIpVersion(bytes, offset, pktlength) == PacketParser.IpVersion.IPv4)
+                    PacketParser.GetSourceIp(bytes, offset, pktlength, out ipaddress);
+                PacketParser.GetSourceMac(bytes, offset, pktlength, out bytesMacAddress);
             }
             
-            macaddress = PacketParser.btn(bytesMacAddress);
+            macaddress = PacketParser.FormatMac(bytesMacAddress);
 
             // The key joins IP and MAC, so one IP seen with two MAC addresses is counted as two
             // separate entries.

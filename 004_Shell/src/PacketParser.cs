@@ -40,7 +40,7 @@ internal static class PacketParser
 
         public static PacketHeader Parse(byte[] buffer, int offset, int length)
         {
-            if (btb(buffer, offset, length) != IpVersion.IPv4 || length < EthernetHeaderLength + 20)
+            if (GetIpVersion(buffer, offset, length) != IpVersion.IPv4 || length < EthernetHeaderLength + 20)
             {
                 return null;
             }
@@ -68,12 +68,12 @@ internal static class PacketParser
     }
 
     /// <summary>True for a frame too short to carry an Ethernet header (no addresses to read).</summary>
-    public static bool bsy(byte[] bytes, int offset, int length) => bytes == null || length < EthernetHeaderLength;
+    public static bool IsShortFrame(byte[] bytes, int offset, int length) => bytes == null || length < EthernetHeaderLength;
 
     /// <summary>The IP version of the frame's payload, from its EtherType.</summary>
-    public static IpVersion btb(byte[] bytes, int offset, int length)
+    public static IpVersion GetIpVersion(byte[] bytes, int offset, int length)
     {
-        if (bsy(bytes, offset, length))
+        if (IsShortFrame(bytes, offset, length))
         {
             return IpVersion.Unknown;
         }
@@ -87,19 +87,19 @@ internal static class PacketParser
     }
 
     /// <summary>Destination MAC address.</summary>
-    public static void bte(byte[] bytes, int offset, int length, out byte[] mac) => mac = bytes.AsSpan(offset, 6).ToArray();
+    public static void GetDestinationMac(byte[] bytes, int offset, int length, out byte[] mac) => mac = bytes.AsSpan(offset, 6).ToArray();
 
     /// <summary>Source MAC address.</summary>
-    public static void btd(byte[] bytes, int offset, int length, out byte[] mac) => mac = bytes.AsSpan(offset + 6, 6).ToArray();
+    public static void GetSourceMac(byte[] bytes, int offset, int length, out byte[] mac) => mac = bytes.AsSpan(offset + 6, 6).ToArray();
 
     /// <summary>IPv4 destination address, dotted.</summary>
-    public static void btj(byte[] bytes, int offset, int length, out string ip) => ip = ReadAddress(bytes, offset, length, 16);
+    public static void GetDestinationIp(byte[] bytes, int offset, int length, out string ip) => ip = ReadAddress(bytes, offset, length, 16);
 
     /// <summary>IPv4 source address, dotted.</summary>
-    public static void btg(byte[] bytes, int offset, int length, out string ip) => ip = ReadAddress(bytes, offset, length, 12);
+    public static void GetSourceIp(byte[] bytes, int offset, int length, out string ip) => ip = ReadAddress(bytes, offset, length, 12);
 
     /// <summary>A MAC address as six hex pairs joined by ':'.</summary>
-    public static string btn(byte[] mac) => mac == null ? string.Empty : BitConverter.ToString(mac).Replace('-', ':');
+    public static string FormatMac(byte[] mac) => mac == null ? string.Empty : BitConverter.ToString(mac).Replace('-', ':');
 
     private static string ReadAddress(byte[] bytes, int offset, int length, int field)
     {

@@ -26,7 +26,7 @@ internal sealed class ProtocolTrafficStats
         PacketParser.PacketHeader header = PacketParser.PacketHeader.Parse(bytes, offset, length);
         if (header != null)
             key = header.Protocol switch { 1 => "ICMP", 6 => "TCP", 17 => "UDP", _ => "IP " + header.Protocol };
-        else if (PacketParser.bsy(bytes, offset, length))
+        else if (PacketParser.IsShortFrame(bytes, offset, length))
             key = string.Empty;
         else
             key = "0x" + ((bytes[offset + 12] << 8) | bytes[offset + 13]).ToString("X4");
