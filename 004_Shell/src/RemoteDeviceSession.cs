@@ -34,63 +34,63 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
     private event ShutdownHandler? ConnectionStopped;
     private event RefreshHandler? FileTransferChanged;
 
-    private string faw;
-    private DateTime fax = DateTime.MinValue;
+    private string selectedRelayServerAddress;
+    private DateTime selectedRelayAddressExpiry = DateTime.MinValue;
     private Lock sessionLock = new Lock();
     private P2PSession p2pSession;
-    private Item3 fba;
-    private string fbf;
-    private bool fbg;
-    private bool fbh;
-    private NetworkStatistics fbi = new NetworkStatistics();
-    private NetworkStatistics fbj = new NetworkStatistics();
-    private NetworkStatistics.QualityLevel fbk = NetworkStatistics.QualityLevel.Unknown;
-    private uint fbl;
-    private long fbm;
-    private uint fbn;
+    private Item3 vpnInitiator;
+    private string systemTemporaryDirectory;
+    private bool enableMemoryPolling;
+    private bool isP2PConnected;
+    private NetworkStatistics localQuality = new NetworkStatistics();
+    private NetworkStatistics remoteQuality = new NetworkStatistics();
+    private NetworkStatistics.QualityLevel overallConnectionQuality = NetworkStatistics.QualityLevel.Unknown;
+    private uint protocolFlags;
+    private long clientVersion;
+    private uint protocolVersion;
     private bool isDisposed;
     public bool useCompression;
     public Guid sessionGuid = Guid.Empty;
-    private ObservableCollection<string> fbr;
-    private string fbs;
-    private bool fbt;
+    private ObservableCollection<string> chatParticipants;
+    private string chatLogArchive;
+    private bool isChatLogVisible;
     public static uint defaultEncoding = 2;
     public uint remoteDesktopEncoding = defaultEncoding;
-    private byte[] fbw;
-    private int fbx;
-    private bool fby;
-    private int fbz;
+    private byte[] deviceID;
+    private int connectionID;
+    private bool connectionEndCommentEnabled;
+    private int id;
     private LicenseType feq;
-    private string fcb;
-    private string fcc;
-    private uint fcd;
-    private uint fce;
-    private uint fcf;
-    private uint fcg;
-    private string fch;
-    private string fci;
-    private string fcj;
-    private string fck;
-    private string fcl;
+    private string anonymousID;
+    private string anonymousPassword;
+    private uint availableMemoryMB;
+    private uint totalMemoryMB;
+    private uint availableDiskMB;
+    private uint totalDiskMB;
+    private string cpuName;
+    private string osInfo;
+    private string computerName;
+    private string publicIP;
+    private string privateIP;
     public uint[] vpnIPLongs;
-    private string fcn;
-    private int fco;
+    private string privateBridgeIP;
+    private int tap;
     private uint[] tapUniqueIPAddresses = new uint[1];
-    private string fcq;
-    private string fcr;
-    private string fcs;
+    private string tapIP;
+    private string tapMask;
+    private string privateWANIP;
     public string reachableIP;
-    private string fcu;
-    private bool fcv;
-    private string fcw;
-    private ConnectionStatus fcx;
+    private string nonReachableIP;
+    private bool isOwn;
+    private string deviceName;
+    private ConnectionStatus deviceConnectionStatus;
     private Thread pollingThread;
     private int lastMemoryPollTick;
     private bool isPolling;
     private long roundTripTime;
     public int lastResponseTick;
     private int lastSentKeepAliveMessageTime;
-    private Tools.DeviceInfo fde;
+    private Tools.DeviceInfo deviceInfo;
     private ObservableCollection<string> recentPaths;
     private string fileExchangeLog;
     private string fullPath;
@@ -125,7 +125,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
         ConnectionEndCommentEnabled = false;
         remoteDesktopEncoding = sp.RemoteDesktopEncoding;
 		connectionManager = sp;
-		sp.AddDeviceHandler(fbw, Receiver_FrameReceived);
+		sp.AddDeviceHandler(deviceID, Receiver_FrameReceived);
 		if (ctx.GetNetworkMonitor().IsLocalConnectionEnabled())
 			if (!ctx.IsServerApplicationInstance())
 				remoteFeatures.OpenWith(this, sp);
@@ -161,13 +161,13 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
         uiFeatures = ctx.CreateUiFeatures(this);
         remoteFeatures = ctx.CreateRemoteFeatures(this);
         processManager = new DeviceRequestChannel(this);
-        fde = di;
+        deviceInfo = di;
         lastResponseTick = PlatformHelper.GetTickCount();
         lastSentKeepAliveMessageTime = PlatformHelper.GetTickCountMinusDay();
         lastMemoryPollTick = PlatformHelper.GetTickCountMinusDay();
         remoteFeatures.Initialize();
         IsOwn = di.IsOwn;
-        fbw = di.GUID;
+        deviceID = di.GUID;
         ID = di.ID;
         DeviceName = di.Name;
         PublicIP = di.PublicIP;
@@ -254,7 +254,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
                 ProtocolFlags = DeviceInfo.ProtocolFlags;
                 break;
             case "GUID":
-                fbw = DeviceInfo.GUID;
+                deviceID = DeviceInfo.GUID;
                 break;
             case "Name":
                 DeviceName = DeviceInfo.Name;
@@ -287,10 +287,10 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
     public string SelectedRelayServerAddress
     {
-        get => faw;
+        get => selectedRelayServerAddress;
         set
         {
-            faw = value; fax = value == null ? DateTime.MinValue : (DateTime.UtcNow + TimeSpan.FromMinutes(5));
+            selectedRelayServerAddress = value; selectedRelayAddressExpiry = value == null ? DateTime.MinValue : (DateTime.UtcNow + TimeSpan.FromMinutes(5));
         }
     }
 
@@ -298,17 +298,17 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
     {
         if (SelectedRelayServerAddress != null)
         {
-            return fax > DateTime.UtcNow;
+            return selectedRelayAddressExpiry > DateTime.UtcNow;
         }
         return false;
     }
 
     public Item3 VpnInitiator
     {
-		get => fba;
+		get => vpnInitiator;
         set
         {
-            fba = value;
+            vpnInitiator = value;
             RaisePropertyChanged(nameof(VpnInitiator));
         }
 	}
@@ -403,43 +403,43 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public string SystemTemporaryDirectory
 	{
-		get => fbf;
+		get => systemTemporaryDirectory;
         private set
         {
-            fbf = value;
+            systemTemporaryDirectory = value;
         }
     }
 
 	public bool EnableMemoryPolling
 	{
-		get => fbg;
-        set => fbg = value;
+		get => enableMemoryPolling;
+        set => enableMemoryPolling = value;
 	}
 
 	public bool IsP2PConnected
 	{
-		get => fbh;
+		get => isP2PConnected;
         set
         {
-            if (fbh == value)
+            if (isP2PConnected == value)
             {
                 return;
             }
-            fbh = value;
+            isP2PConnected = value;
             RaisePropertyChanged(nameof(IsP2PConnected));
         }
     }
 
-	public NetworkStatistics LocalQuality => fbi;
-	public NetworkStatistics RemoteQuality => fbj;
+	public NetworkStatistics LocalQuality => localQuality;
+	public NetworkStatistics RemoteQuality => remoteQuality;
 	public NetworkStatistics.QualityLevel OverallConnectionQuality
 	{
-		get => fbk;
+		get => overallConnectionQuality;
         set
         {
-            if (fbk != value)
+            if (overallConnectionQuality != value)
             {
-                fbk = value;
+                overallConnectionQuality = value;
                 RaisePropertyChanged(nameof(OverallConnectionQuality));
             }
         }
@@ -447,59 +447,59 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public bool CanVPN
 	{
-		get => fde?.CanVPN ?? false;
+		get => deviceInfo?.CanVPN ?? false;
 	}
 
 	public bool CanVirtualSerial
     {
-        get => context.IsRemoteConnection() && fde?.SupportsSerial == true && context.IsSerialClientInstance();
+        get => context.IsRemoteConnection() && deviceInfo?.SupportsSerial == true && context.IsSerialClientInstance();
     }
 
 	public bool SupportsRemoteUSB
     {
-		get => context.IsRemoteConnection() && fde?.SupportsUSB == true;
+		get => context.IsRemoteConnection() && deviceInfo?.SupportsUSB == true;
 	}
 
 	public bool IsDeviceOperatingSystemSupportingUSB
     {
-		get => context.IsRemoteConnection() && fde?.IsDeviceOperatingSystemSupportingUSB == true;
+		get => context.IsRemoteConnection() && deviceInfo?.IsDeviceOperatingSystemSupportingUSB == true;
 	}
 
 	public FamilyKind SystemFamily
 	{
-		get => fde.SystemFamily;
+		get => deviceInfo.SystemFamily;
 	}
 
 	public bool IsRouter
     {
-        get => fde.IsRouter;
+        get => deviceInfo.IsRouter;
     }
 
 	public uint ProtocolFlags
     {
-        get => fbl;
+        get => protocolFlags;
         set
         {
-			fbl = value;
+			protocolFlags = value;
 			RaisePropertyChanged(nameof(ProtocolFlags));
 		}
     }
 
 	public long ClientVersion
     {
-        get => fbm;
+        get => clientVersion;
         private set
         {
-			fbm = value;
+			clientVersion = value;
 		}
     }
 
 	public uint ProtocolVersion
     {
-        get => fbn;
+        get => protocolVersion;
 		private set
 		{
-			fbn = value;
+			protocolVersion = value;
 		}
 	}
 
@@ -507,33 +507,33 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public ObservableCollection<string> ChatParticipants
     {
-        get => fbr;
+        get => chatParticipants;
 		private set
         {
-            if (fbr == value)
+            if (chatParticipants == value)
             {
                 return;
             }
-			fbr = value;
+			chatParticipants = value;
 			RaisePropertyChanged(nameof(ChatParticipants));
 		}
 	}
 
 	public string ChatLogArchive
     {
-        get => fbs;
+        get => chatLogArchive;
 		set
 		{
-			fbs = value;
+			chatLogArchive = value;
 		}
 	}
 
 	public bool IsChatLogVisible
     {
-        get => fbt;
+        get => isChatLogVisible;
 		set
 		{
-			fbt = value;
+			isChatLogVisible = value;
 		}
 	}
 
@@ -550,30 +550,30 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public byte[] DeviceID
     {
-        get => fbw;
+        get => deviceID;
     }
 
 	public int ConnectionID
 	{
-		get => fbx;
+		get => connectionID;
         set
         {
-            fbx = value;
+            connectionID = value;
         }
 	}
 
 	public bool ConnectionEndCommentEnabled
     {
-        get => fby;
-        set => fby = value;
+        get => connectionEndCommentEnabled;
+        set => connectionEndCommentEnabled = value;
 	}
 
 	public int ID
 	{
-		get => fbz;
+		get => id;
         set
         {
-            fbz = value;
+            id = value;
         }
 	}
 
@@ -663,10 +663,10 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 	/// </summary>
 	public string AnonymousID
     {
-        get => fcb;
+        get => anonymousID;
         set
         {
-			fcb = value;
+			anonymousID = value;
 		}
     }
 	/// <summary>
@@ -674,89 +674,89 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 	/// </summary>
 	public string AnonymousPassword
     {
-        get => fcc;
+        get => anonymousPassword;
         set
         {
-			fcc = value;
+			anonymousPassword = value;
 		}
     }
 
 	public uint AvailableMemoryMB
     {
-        get => fcd;
+        get => availableMemoryMB;
         set
         {
-			fcd = value;
+			availableMemoryMB = value;
 			RaisePropertyChanged(nameof(AvailableMemoryMB));
 		}
     }
 
 	public uint TotalMemoryMB
     {
-        get => fce;
+        get => totalMemoryMB;
         set
         {
-			fce = value;
+			totalMemoryMB = value;
 			RaisePropertyChanged(nameof(TotalMemoryMB));
 		}
     }
 
 	public uint AvailableDiskMB
     {
-        get => fcf;
+        get => availableDiskMB;
         set
         {
-			fcf = value;
+			availableDiskMB = value;
 			RaisePropertyChanged(nameof(AvailableDiskMB));
 		}
     }
 
 	public uint TotalDiskMB
     {
-        get => fcg;
+        get => totalDiskMB;
         set
         {
-			fcg = value;
+			totalDiskMB = value;
 			RaisePropertyChanged(nameof(TotalDiskMB));
 		}
     }
 
 	public string CPUName
 	{
-		get => fch;
+		get => cpuName;
         set
         {
-            fch = value;
+            cpuName = value;
 			RaisePropertyChanged(nameof(CPUName));
 		}
 	}
 
 	public string OSInfo
     {
-        get => fci;
+        get => osInfo;
         set
         {
-			fci = value;
+			osInfo = value;
 			RaisePropertyChanged(nameof(OSInfo));
 		}
     }
 
 	public string ComputerName
 	{
-		get => fcj;
+		get => computerName;
         set
         {
-			fcj = value;
+			computerName = value;
 			RaisePropertyChanged(nameof(ComputerName));
 		}
 	}
 
 	public string PublicIP
     {
-        get => fck;
+        get => publicIP;
         set
         {
-			fck = value;
+			publicIP = value;
 			RaisePropertyChanged(nameof(PublicIP));
 		}
     }
@@ -765,10 +765,10 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public string PrivateIP
     {
-        get => fcl;
+        get => privateIP;
         set
         {
-			fcl = value;
+			privateIP = value;
 			RaisePropertyChanged(nameof(PrivateIP));
 			RaisePropertyChanged(nameof(ReachableIP));
 			RaisePropertyChanged(nameof(NonReachableIP));
@@ -777,10 +777,10 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public string PrivateBridgeIP
 	{
-		get => fcn;
+		get => privateBridgeIP;
         set
         {
-			fcn = value;
+			privateBridgeIP = value;
 			string[] addrs = PrivateBridgeIP.Split(';', StringSplitOptions.None);
 			vpnIPLongs = new uint[addrs.Length];
 			for (int i = 0; i < addrs.Length; i++)
@@ -799,24 +799,24 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public int TAP
 	{
-		get => fco;
+		get => tap;
 		set
 		{
-			fco = value;
+			tap = value;
 		}
 	}
 
     public string TAPIP
     {
-        get => fcq;
+        get => tapIP;
         set
         {
-            fcq = value;
+            tapIP = value;
             if (!string.IsNullOrEmpty(value))
             {
                 try
                 {
-                    tapUniqueIPAddresses = [IpAddressUtil.ToUInt32(fcq)];
+                    tapUniqueIPAddresses = [IpAddressUtil.ToUInt32(tapIP)];
                 }
                 catch (Exception)
                 {
@@ -827,19 +827,19 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
     }
 	public string TAPMask
     {
-        get => fcr;
+        get => tapMask;
         set
         {
-			fcr = value;
+			tapMask = value;
 		}
     }
 
     public string PrivateWANIP
 	{
-		get => fcs;
+		get => privateWANIP;
 		set
 		{
-			fcs = value;
+			privateWANIP = value;
 			RaisePropertyChanged(nameof(PrivateWANIP));
 			RaisePropertyChanged(nameof(ReachableIP));
 			RaisePropertyChanged(nameof(NonReachableIP));
@@ -858,10 +858,10 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public string NonReachableIP
     {
-        get => fcu;
+        get => nonReachableIP;
         set
         {
-			fcu = value;
+			nonReachableIP = value;
 			RaisePropertyChanged(nameof(NonReachableIP));
 		}
     }
@@ -880,10 +880,10 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public bool IsOwn
     {
-        get => fcv;
+        get => isOwn;
         set
         {
-			fcv = value;
+			isOwn = value;
 	        RaisePropertyChanged(nameof(IsOwn));
 	        RaisePropertyChanged(nameof(IsUnregistered));
         }
@@ -893,29 +893,29 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public string DeviceName
 	{
-		get => fcw;
+		get => deviceName;
         set
         {
-			fcw = value;
+			deviceName = value;
 			RaisePropertyChanged(nameof(DeviceName));
 		}
 	}
 
 	public ConnectionStatus DeviceConnectionStatus
     {
-        get => fcx;
+        get => deviceConnectionStatus;
         set
         {
-            if (fcx == value)
+            if (deviceConnectionStatus == value)
 			{
                 return;
 			}
-            if (fcx == ConnectionStatus.Disconnected)
+            if (deviceConnectionStatus == ConnectionStatus.Disconnected)
             {
                 HandleConnecting();
             }
-			fcx = value;
-            switch (fcx)
+			deviceConnectionStatus = value;
+            switch (deviceConnectionStatus)
             {
                 case ConnectionStatus.Disconnected:
                     OnDisconnected();
@@ -1015,13 +1015,13 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
         int now = PlatformHelper.GetTickCount();
 		if (IsDeviceConnected || IsDeviceWaiting)
 		{
-            if (now - lastResponseTick > fde.PeerResponseTimeout)
+            if (now - lastResponseTick > deviceInfo.PeerResponseTimeout)
 			{
                 Log.Logger.Information("Connection loss noticed from device:" + DeviceName);
 				DeviceConnectionStatus = ConnectionStatus.Disconnected;
 				IsP2PConnected = false;
 			}
-            else if (fde.PeerToPeerKeepAliveTime > 0 && now - lastSentKeepAliveMessageTime > fde.PeerToPeerKeepAliveTime)
+            else if (deviceInfo.PeerToPeerKeepAliveTime > 0 && now - lastSentKeepAliveMessageTime > deviceInfo.PeerToPeerKeepAliveTime)
 			{
 				lastSentKeepAliveMessageTime = PlatformHelper.GetTickCount();
 				roundTripTimeWatch.Restart();
@@ -1103,7 +1103,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 		}
 	}
 
-	public Tools.DeviceInfo DeviceInfo => this.fde;
+	public Tools.DeviceInfo DeviceInfo => this.deviceInfo;
 
 	public void CreateRemoteFolder(string folder)
 	{
@@ -1190,7 +1190,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 	{
         if (flags == PacketFlags.None)
         {
-            connectionManager.SendMessage(fbw, message, payload, options);
+            connectionManager.SendMessage(deviceID, message, payload, options);
             return;
         }
         Send(message, payload, options);
@@ -1235,7 +1235,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
         }
         if (sendViaServer)
         {
-            connectionManager.SendMessage(fbw, message, payload, options);
+            connectionManager.SendMessage(deviceID, message, payload, options);
         }
 	}
 
@@ -1341,7 +1341,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
             {
                 return false;
             }
-            return !fde.IsFirmwareZero;
+            return !deviceInfo.IsFirmwareZero;
         }
 		return fileName.Contains(StringDecoder.GetString(1375939870), StringComparison.InvariantCultureIgnoreCase) || fileName.Contains(StringDecoder.GetString(1375939877), StringComparison.InvariantCultureIgnoreCase) || fileName.Contains(StringDecoder.GetString(1375939880), StringComparison.InvariantCultureIgnoreCase);
 	}
