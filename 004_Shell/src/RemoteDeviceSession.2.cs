@@ -716,17 +716,17 @@ internal sealed partial class RemoteDeviceSession
 	{
         if (!string.IsNullOrEmpty(FullPath) && SelectedFiles != null && SelectedFiles.Count > 0)
         {
-            NameList2 cfl = new()
+            NameList2 fileList = new()
             {
                 Label = FullPath
             };
             ArrayList fileOperation = [];
-            foreach (TitledFlag sfa in SelectedFiles.Select(f => new TitledFlag { Title = f.Name, IsDefault = f.IsFolder }))
+            foreach (TitledFlag entry in SelectedFiles.Select(f => new TitledFlag { Title = f.Name, IsDefault = f.IsFolder }))
             {
-                fileOperation.Add(sfa);
+                fileOperation.Add(entry);
             }
-            cfl.Entries = fileOperation;
-            Send(ChannelEvent.CopyFiles, cfl);
+            fileList.Entries = fileOperation;
+            Send(ChannelEvent.CopyFiles, fileList);
         }
 	}
 
@@ -744,13 +744,13 @@ internal sealed partial class RemoteDeviceSession
                 filesToTransfer = [];
             }
             filesToTransfer.Clear();
-            foreach (FileItem wn in clipboardProvider.GetSelectedFiles())
+            foreach (FileItem file in clipboardProvider.GetSelectedFiles())
             {
                 filesToTransfer.Add(new LicenseInfo
                 {
                     SourceDirectory = clipboardProvider.GetLocalDirectory(),
-                    IsFolder = wn.IsFolder,
-                    FileName = wn.Name,
+                    IsFolder = file.IsFolder,
+                    FileName = file.Name,
                     TargetDirectory = transferFilesDestination
                 });
             }
@@ -790,7 +790,7 @@ internal sealed partial class RemoteDeviceSession
 
     public void SendFileSelectionToDevice(string path, TitledFlag item)
     {
-        NameList2 cfl = new()
+        NameList2 fileList = new()
         {
             Label = PathUtil.GetDirectoryName(path),
             Entries = new ArrayList()
@@ -800,8 +800,8 @@ internal sealed partial class RemoteDeviceSession
             Title = item.Title,
             IsDefault = item.IsDefault
         };
-        cfl.Entries.Add(entry);
-        Send(ChannelEvent.CopyFiles, cfl);
+        fileList.Entries.Add(entry);
+        Send(ChannelEvent.CopyFiles, fileList);
     }
 
     public void SendRenameRequest(string directory, TitledFlag item, string newName)

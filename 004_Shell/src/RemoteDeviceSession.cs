@@ -539,13 +539,13 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 
 	public void RequestDeviceInfoUpdate()
     {
-        OptionFlags wx = new()
+        OptionFlags request = new()
         {
             HasClientLocalQualityMetricsHistory = true,
             IsClientLocalQualityMetricsHistoryComplete = true,
             SupportedEncodingFlags = remoteDesktopEncoding,
         };
-        Send(ChannelEvent.RequestScreenQualityMetric, wx);
+        Send(ChannelEvent.RequestScreenQualityMetric, request);
     }
 
 	public byte[] DeviceID
@@ -646,12 +646,12 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 	{
         if (CanExecuteFile(Path))
 		{
-			PathPair ofa = new()
+			PathPair paths = new()
 			{
 				Source = Path,
 				Target = currentDirectory
 			};
-            Send(ChannelEvent.OpenFile, ofa);
+            Send(ChannelEvent.OpenFile, paths);
 			return true;
 		}
 
@@ -1141,8 +1141,8 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 		{
             if (context.IsServiceInstance())
             {
-                Buffer22 rrpe = new() { Bytes = DeviceID };
-                Send(ChannelEvent.Disconnect, rrpe, PacketFlags.None, default);
+                Buffer22 deviceId = new() { Bytes = DeviceID };
+                Send(ChannelEvent.Disconnect, deviceId, PacketFlags.None, default);
             }
             else
             {
@@ -1260,7 +1260,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 			}
             string[] vals = info.Name.Split('|', StringSplitOptions.None);
 			(string fileName, string displayName) = vals.Length == 2 ? (vals[1], vals[0]) : (info.Name, info.Name);
-			FileItem wn = new()
+			FileItem item = new()
 			{
 				Name = fileName,
 				DisplayName = displayName,
@@ -1268,12 +1268,12 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 				IsFolder = info.IsFolder,
 				DateModified = info.Modified
 			};
-			DateTime? dtw = wn.DateModified;
+			DateTime? dtw = item.DateModified;
 			if (dtw.HasValue ? dtw.GetValueOrDefault() == DateTime.MinValue : false)
 			{
-				wn.DateModified = null;
+				item.DateModified = null;
 			}
-            newList.Add(wn);
+            newList.Add(item);
         }
         newList.Sort(new FileSystemItemComparer(FileSystemItemComparer.SortKey.Name, 1));
 		if (!string.IsNullOrEmpty(FullPath))
