@@ -1268,8 +1268,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 				IsFolder = info.IsFolder,
 				DateModified = info.Modified
 			};
-			DateTime? dtw = item.DateModified;
-			if (dtw.HasValue ? dtw.GetValueOrDefault() == DateTime.MinValue : false)
+			if (item.DateModified == DateTime.MinValue)
 			{
 				item.DateModified = null;
 			}
