@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Shell;
 
-// The third part of RemoteDeviceSession (RemoteDeviceSession.cs, RemoteDeviceSession.2.cs): the
+// The third part of RemoteDeviceSession (RemoteDeviceSession.cs, RemoteDeviceSession.Transfers.cs): the
 // receive side that dispatches incoming messages: listing replies, transfer answers, chunks of
 // downloads and device logs, memory, chat, pings; answers a request is waiting for go to the
 // message router first.
