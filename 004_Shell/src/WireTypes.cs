@@ -1,6 +1,6 @@
 using System;
 
-// Types that the wire records (Records.cs, Records.2.cs) and their callers name but that are not in
+// Types that the wire records (Records.cs, Records.Messages.cs) and their callers name but that are not in
 // the repo. Only the members callers use; partial so a later caller's members go in a file beside.
 
 namespace Shell
