@@ -211,7 +211,7 @@ internal class RemoteAudioCall : IDisposable, INotifyPropertyChanged
 
     private void OnConnectionStateChanged(object? sender, IceConnectionStatusEventArgs e)
     {
-        Status = e.gdz().ConnectionStatus;
+        Status = e.GetStatus().ConnectionStatus;
         // On failure IsEnabled is reset so that the next toggle starts a new call instead of
         // trying to stop this one.
         if (Status == IceConnectionStatus.Failed)

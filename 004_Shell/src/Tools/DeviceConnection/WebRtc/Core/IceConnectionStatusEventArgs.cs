@@ -12,6 +12,6 @@ namespace Tools.DeviceConnection.WebRtc.Core
       this.status = status;
     }
 
-    public RtcIceConnectionStatus gdz() => status;
+    public RtcIceConnectionStatus GetStatus() => status;
   }
 }
