@@ -13,7 +13,7 @@ internal sealed class ServiceBase
     }
 
     /// <summary>The ICE servers; FileSelection refuses an empty list.</summary>
-    public Task<FileSelection> __n842494c1ea6e5025e2db1deb()
+    public Task<FileSelection> GetIceServersAsync()
     {
         return Task.Run(() => new FileSelection(client.Fetch<IceServerEntry[]>("api/ice-servers").GetData()?
             .Select(s => new Credentials3(s.Url, s.Username, s.Credential)).ToList()));

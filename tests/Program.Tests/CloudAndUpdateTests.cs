@@ -203,7 +203,7 @@ public class CloudAndUpdateTests
         api.IceServers.Enqueue(new StandInIceServer { Url = "stun:127.0.0.1:3478" });
         api.IceServers.Enqueue(new StandInIceServer { Url = "turn:127.0.0.1:3478", Username = "u1", Credential = "p1" });
 
-        var selection = await new ServiceBase(new HttpToolClient(api.Url, "client-7", new DefaultConnectionSettings())).__n842494c1ea6e5025e2db1deb();
+        var selection = await new ServiceBase(new HttpToolClient(api.Url, "client-7", new DefaultConnectionSettings())).GetIceServersAsync();
 
         Assert.Equal(new[] { "stun:127.0.0.1:3478", "turn:127.0.0.1:3478" }, selection.GetFiles().Select(s => s.GetServerAddress()));
         Assert.False(selection.GetFiles()[0].HasUserName());
@@ -241,7 +241,7 @@ public class CloudAndUpdateTests
         var signalling = new AudioCallTimeout(session, call);
         var answers = new BlockingCollection<string>();
         signalling.AddNotified(answer => answers.Add(answer.Text));
-        await signalling.SendOfferAsync(new TextValue("v=0 offer"), await new ServiceBase(options.ManagementApi).__n842494c1ea6e5025e2db1deb());
+        await signalling.SendOfferAsync(new TextValue("v=0 offer"), await new ServiceBase(options.ManagementApi).GetIceServersAsync());
         Assert.True(offers.TryTake(out var offer, TimeSpan.FromSeconds(10)));
         Assert.Equal(("v=0 offer", "stun:127.0.0.1:3478"), (offer.Sdp, offer.IceServers.Single().Address));
         Assert.True(answers.TryTake(out var sdp, TimeSpan.FromSeconds(10)));

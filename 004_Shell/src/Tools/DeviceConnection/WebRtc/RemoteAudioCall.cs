@@ -173,7 +173,7 @@ internal class RemoteAudioCall : IDisposable, INotifyPropertyChanged
 
     public async Task StartAsync()
     {
-        FileSelection configuration = await configurationProvider.__n842494c1ea6e5025e2db1deb();
+        FileSelection configuration = await configurationProvider.GetIceServersAsync();
 
         // Device ids come from the last CheckSelectedDevicesAsync. Without that check they stay
         // null and empty ids are passed. The web view controller must already be set.
