@@ -6,7 +6,7 @@ using Shell;
 
 internal sealed partial class UpdateChecker
 {
-    public UpdateOutcome Evaluate(IDeviceCatalog apLauncher, ComponentUpdateInfo arguments)
+    public UpdateOutcome Evaluate(IDeviceCatalog prompt, ComponentUpdateInfo arguments)
     {
         MessageBoxHelper.UpdateChoice updateChoice;
         UpdateOutcome result;
@@ -14,7 +14,7 @@ internal sealed partial class UpdateChecker
         {
             if (!HasInstallerSuffix(arguments.GetComponent().URL) || !CanHaveValidInstallers())
             {
-                updateChoice = apLauncher.CreateUpdateDialog();
+                updateChoice = prompt.CreateUpdateDialog();
                 if (updateChoice == MessageBoxHelper.UpdateChoice.Cancel)
                 {
                     result = UpdateOutcome.Cancelled;
@@ -29,7 +29,7 @@ internal sealed partial class UpdateChecker
                 }
                 return result;
             }
-            updateChoice = apLauncher.CreateAlternateDialog();
+            updateChoice = prompt.CreateAlternateDialog();
             switch (updateChoice)
             {
                 case MessageBoxHelper.UpdateChoice.Cancel:
