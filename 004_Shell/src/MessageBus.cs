@@ -1,15 +1,15 @@
 internal sealed class MessageBus : EventHubBase {
-	private readonly System.Collections.Generic.Dictionary<ChannelEvent, System.Collections.Generic.List<System.Action<byte[]>>> hee = new System.Collections.Generic.Dictionary<ChannelEvent, System.Collections.Generic.List<System.Action<byte[]>>>();
-	private readonly object hef = new object();
+	private readonly System.Collections.Generic.Dictionary<ChannelEvent, System.Collections.Generic.List<System.Action<byte[]>>> subscriptions = new System.Collections.Generic.Dictionary<ChannelEvent, System.Collections.Generic.List<System.Action<byte[]>>>();
+	private readonly object subscriptionsLock = new object();
 	/// <summary>
 	/// Subscribe to responses for an operation
 	/// </summary>
 	public void Subscribe(ChannelEvent operationType, System.Action<byte[]> callback) {
 		System.ArgumentNullException.ThrowIfNull(callback, StringDecoder.GetString(1375961546));
-		lock (hef) {
-			if (!hee.TryGetValue(operationType, out System.Collections.Generic.List<System.Action<byte[]>> callbacks)) {
+		lock (subscriptionsLock) {
+			if (!subscriptions.TryGetValue(operationType, out System.Collections.Generic.List<System.Action<byte[]>> callbacks)) {
 				callbacks = new System.Collections.Generic.List<System.Action<byte[]>>();
-				hee[operationType] = callbacks;
+				subscriptions[operationType] = callbacks;
 			}
 			callbacks.Add(callback);
 		}
@@ -19,11 +19,11 @@ internal sealed class MessageBus : EventHubBase {
 	/// </summary>
 	public void Unsubscribe(ChannelEvent operationType, System.Action<byte[]> callback) {
 		System.ArgumentNullException.ThrowIfNull(callback, StringDecoder.GetString(1375961546));
-		lock (hef) {
-			if (hee.TryGetValue(operationType, out System.Collections.Generic.List<System.Action<byte[]>> callbacks)) {
+		lock (subscriptionsLock) {
+			if (subscriptions.TryGetValue(operationType, out System.Collections.Generic.List<System.Action<byte[]>> callbacks)) {
 				_ = callbacks.Remove(callback);
 				if (callbacks.Count == 0) {
-					_ = hee.Remove(operationType);
+					_ = subscriptions.Remove(operationType);
 				}
 			}
 		}
@@ -33,8 +33,8 @@ internal sealed class MessageBus : EventHubBase {
 	/// </summary>
 	public bool Publish(ChannelEvent operationType, byte[] data) {
 		System.Action<byte[]>[] callbacksCopy;
-		lock (hef) {
-			if (!hee.TryGetValue(operationType, out System.Collections.Generic.List<System.Action<byte[]>> callbacks) || callbacks.Count == 0) {
+		lock (subscriptionsLock) {
+			if (!subscriptions.TryGetValue(operationType, out System.Collections.Generic.List<System.Action<byte[]>> callbacks) || callbacks.Count == 0) {
 				return false;
 			}
 			callbacksCopy = callbacks.ToArray();
