@@ -8,7 +8,7 @@ internal sealed class DeviceService
 {
     private static readonly object padlock = new();
     private static DeviceService _devprot;
-    private ClientBase3 dcn;
+    private ClientBase3 backend;
 
     static DeviceService()
     {
@@ -20,9 +20,9 @@ internal sealed class DeviceService
     /// <param name="c"></param>
     public void SetBackend(ClientBase3 c)
     {
-        // Every forwarding method below dereferences dcn, so this must run before any of them or
+        // Every forwarding method below dereferences backend, so this must run before any of them or
         // they throw NullReferenceException.
-        dcn = c;
+        backend = c;
     }
 
     /// <summary>
@@ -47,13 +47,13 @@ internal sealed class DeviceService
     public bool Initialize()
     {
         Log.Information("HardwareComm :: CheckPeerIsReadPeer");
-        return dcn.Initialize();
+        return backend.Initialize();
     }
 
     public bool Select(string DevicePath)
     {
         Log.Information("HardwareComm :: BindGovernor");
-        return dcn.Select(DevicePath);
+        return backend.Select(DevicePath);
     }
 
     public bool Apply(List<string> UsnStreamNames, List<string> UsnInterleaveStreams, string Subdevice)
@@ -61,7 +61,7 @@ internal sealed class DeviceService
         Log.Information("HardwareComm :: SetUSNStreamNames");
         // The backend takes Subdevice first, so the argument order differs from this method's
         // parameters.
-        return dcn.Apply(Subdevice, UsnStreamNames, UsnInterleaveStreams);
+        return backend.Apply(Subdevice, UsnStreamNames, UsnInterleaveStreams);
     }
 
     public bool SetPort(string Subdevice, bool IsSlect, string InterleaveMode, string SubframesPerFrame)
@@ -73,44 +73,44 @@ internal sealed class DeviceService
         else
             Log.Information("HardwareComm :: SetStreamWithProtocolUSN : " + Subdevice + " STOPPED" + InterleaveMode + " : " + SubframesPerFrame);
 
-        return dcn.SetPort(Subdevice, IsSlect, InterleaveMode, SubframesPerFrame);
+        return backend.SetPort(Subdevice, IsSlect, InterleaveMode, SubframesPerFrame);
     }
 
     public bool Enable(string port)
     {
         Log.Information("HardwareComm :: Port " + port + " : Enable");
-        return dcn.Enable(port);
+        return backend.Enable(port);
     }
 
     public bool Disable(string port)
     {
         Log.Information("HardwareComm :: Port " + port + " : Disable");
-        return dcn.Disable(port);
+        return backend.Disable(port);
     }
 
     public bool SendToDevices(string target, List<TextTriplet> list)
     {
         Log.Information("HardwareComm :: SetLayout");
         // Each TextTriplet is mapped to its data form before sending; a null list throws here.
-        return dcn.SendToDevices(target, list.ConvertAll(item => ConfigMappingExtensions.ToData(item)));
+        return backend.SendToDevices(target, list.ConvertAll(item => ConfigMappingExtensions.ToData(item)));
     }
 
     public bool SendToDevicesConverted(string target, List<TextTriplet> list)
     {
         Log.Information("HardwareComm :: SendToDevicesConverted");
         // Same mapping as SendToDevices, but it goes to the backend's converted send path.
-        return dcn.SendToDevicesConverted(target, list.ConvertAll(item => ConfigMappingExtensions.ToData(item)));
+        return backend.SendToDevicesConverted(target, list.ConvertAll(item => ConfigMappingExtensions.ToData(item)));
     }
 
     public bool Reset()
     {
         Log.Information("HardwareComm :: Reset");
-        return dcn.Reset();
+        return backend.Reset();
     }
 
     public bool Stop()
     {
         Log.Information("HardwareComm :: Stop");
-        return dcn.Stop();
+        return backend.Stop();
     }
 }
