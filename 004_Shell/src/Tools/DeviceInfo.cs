@@ -229,20 +229,20 @@ internal sealed class DeviceInfo : INotifyPropertyChanged
         }
     }
 
-    public void UpdateFrom(ModelRecord rls)
+    public void UpdateFrom(ModelRecord record)
     {
-        Name = rls.Name;
-        ID = rls.ID;
-        GUID = rls.GuidBytes;
-        ProtocolVersion = rls.ProtocolVersion;
-        ProtocolFlags = rls.Flags;
-        ClientVersion = rls.ClientVersion;
-        PublicIP = rls.PublicIP;
-        PrivateIP = rls.PrivateIP;
-        PrivateBridgeIP = rls.PrivateBridgeIP;
-        PrivateWANIP = rls.PrivateWANIP;
-        IsOnline = rls.IsPeerToPeerConnected;
-        LastLoginTime = rls.LastLoginTime;
+        Name = record.Name;
+        ID = record.ID;
+        GUID = record.GuidBytes;
+        ProtocolVersion = record.ProtocolVersion;
+        ProtocolFlags = record.Flags;
+        ClientVersion = record.ClientVersion;
+        PublicIP = record.PublicIP;
+        PrivateIP = record.PrivateIP;
+        PrivateBridgeIP = record.PrivateBridgeIP;
+        PrivateWANIP = record.PrivateWANIP;
+        IsOnline = record.IsPeerToPeerConnected;
+        LastLoginTime = record.LastLoginTime;
     }
 
     public void UpdateFrom(Chunk22 req)
@@ -1505,9 +1505,9 @@ internal sealed class DeviceInfo : INotifyPropertyChanged
             _sessionName = sessionName;
         }
 
-        public SessionInfo(ItemRecord rsur) : this()
+        public SessionInfo(ItemRecord record) : this()
         {
-            LoadFrom(rsur);
+            LoadFrom(record);
         }
 
         #endregion
@@ -1555,11 +1555,11 @@ internal sealed class DeviceInfo : INotifyPropertyChanged
 
         #endregion
 
-        public void LoadFrom(ItemRecord rsur)
+        public void LoadFrom(ItemRecord record)
         {
-            SessionID = rsur.SessionID;
-            SessionName = rsur.SessionName;
-            Username = rsur.Username;
+            SessionID = record.SessionID;
+            SessionName = record.SessionName;
+            Username = record.Username;
         }
 
         public event PropertyChangedEventHandler? PropertyChanged;
