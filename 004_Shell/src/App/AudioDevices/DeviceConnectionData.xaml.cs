@@ -55,7 +55,7 @@ namespace App.AudioDevices
             catch (Exception ex)
             {
                 Log.Logger.Error(ex, $"{nameof(btnRemoteAudio_Click)} failed");
-                DialogService.dtt(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.UnableToToggleAudioCall, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
+                DialogService.ShowMessage(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.UnableToToggleAudioCall, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
             }
         }
 
@@ -81,7 +81,7 @@ namespace App.AudioDevices
             catch (Exception ex)
             {
                 Log.Logger.Error(ex, $"{nameof(MainMenu_SubmenuOpened)} failed");
-                DialogService.dtt(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.UnableToDetectInputDevices, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
+                DialogService.ShowMessage(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.UnableToDetectInputDevices, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
             }
         }
 
@@ -124,7 +124,7 @@ namespace App.AudioDevices
             catch (Exception ex)
             {
                 Log.Logger.Error(ex, $"{nameof(SelectAudioInputDevice_Checked)} failed");
-                DialogService.dtt(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.ErrorOccurredWhileSelectingInputDevice, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
+                DialogService.ShowMessage(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.ErrorOccurredWhileSelectingInputDevice, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
             }
         }
 
@@ -167,7 +167,7 @@ namespace App.AudioDevices
             catch (Exception ex)
             {
                 Log.Logger.Error(ex, $"{nameof(MainMenu_SubmenuOpened)} failed");
-                DialogService.dtt(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.UnableToDetectOutputDevices, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
+                DialogService.ShowMessage(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.UnableToDetectOutputDevices, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
             }
         }
 
@@ -208,7 +208,7 @@ namespace App.AudioDevices
             catch (Exception ex)
             {
                 Log.Logger.Error(ex, $"{nameof(SelectAudioOutputDevice_Checked)} failed");
-                DialogService.dtt(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.ErrorOccurredWhileSelectingOutputDevice, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
+                DialogService.ShowMessage(string.Format(LocalizationResources.LocalizationResources_DeviceConnection.ErrorOccurredWhileSelectingOutputDevice, ex.Message), LocalizationResources.LocalizationResources_Global.Error, DialogButtons.Error);
             }
         }
 
@@ -217,7 +217,7 @@ namespace App.AudioDevices
             // Yes restarts the call now, No delays the change to the next call, and any other
             // result drops the change. When the change is dropped, the menu item the user clicked
             // stays checked even though nothing was saved.
-            var result = DialogService.dtw(LocalizationResources.LocalizationResources_DeviceConnection.DeviceChangeWillBeAppliedToTheNextCall,
+            var result = DialogService.ShowQuestion(LocalizationResources.LocalizationResources_DeviceConnection.DeviceChangeWillBeAppliedToTheNextCall,
                                        LocalizationResources.LocalizationResources_DeviceConnection.DeviceSelection,
                                        DialogButtons.Information,
                                        false);
