@@ -13,36 +13,36 @@ internal sealed class PasswordStrength
         {
             return false;
         }
-        int num = 0;
-        bool flag = false;
-        bool flag2 = false;
-        bool flag3 = false;
-        bool flag4 = false;
+        int kinds = 0;
+        bool hasUpper = false;
+        bool hasLower = false;
+        bool hasDigit = false;
+        bool hasSpecial = false;
         string text = password;
         for (int i = 0; i < text.Length; i++)
         {
             char c = text[i];
-            if (!flag && char.IsUpper(c))
+            if (!hasUpper && char.IsUpper(c))
             {
-                flag = true;
-                num++;
+                hasUpper = true;
+                kinds++;
             }
-            else if (!flag2 && char.IsLower(c))
+            else if (!hasLower && char.IsLower(c))
             {
-                flag2 = true;
-                num++;
+                hasLower = true;
+                kinds++;
             }
-            else if (!flag3 && char.IsDigit(c))
+            else if (!hasDigit && char.IsDigit(c))
             {
-                flag3 = true;
-                num++;
+                hasDigit = true;
+                kinds++;
             }
-            else if (!flag4 && IsSpecialCharacter(c))
+            else if (!hasSpecial && IsSpecialCharacter(c))
             {
-                flag4 = true;
-                num++;
+                hasSpecial = true;
+                kinds++;
             }
-            if (num >= 3)
+            if (kinds >= 3)
             {
                 return true;
             }

@@ -95,19 +95,19 @@ internal sealed class WindowSnapper
             // gives 0.5. A pointer at x 1000 on a screen with left 0 gives 1000 * 0.5 + 0 = 500
             // pixels. At a DPI scale of 1.25 that becomes 400 units, and the pointer stays 62.5%
             // across the window.
-            double num = restoreBounds.Width / window.Width;
-            double num2 = restoreBounds.Height / window.Height;
-            double num3 = point.X * (1.0 - num);
+            double widthRatio = restoreBounds.Width / window.Width;
+            double heightRatio = restoreBounds.Height / window.Height;
+            double offsetX = point.X * (1.0 - widthRatio);
             System.Drawing.Rectangle bounds = screen.Bounds;
             // The point and the screen bounds are in device pixels. Dividing by the DPI scale
             // converts them to WPF units for Left and Top.
-            double num4 = (num3 + (double)bounds.Left * num) / dpi.DpiScaleX;
-            double num5 = point.Y * (1.0 - num2);
+            double left = (offsetX + (double)bounds.Left * widthRatio) / dpi.DpiScaleX;
+            double offsetY = point.Y * (1.0 - heightRatio);
             bounds = screen.Bounds;
-            double num6 = (num5 + (double)bounds.Top * num2) / dpi.DpiScaleY;
+            double top = (offsetY + (double)bounds.Top * heightRatio) / dpi.DpiScaleY;
             window.ResizeMode = ResizeMode.CanResize;
-            window.Left = num4;
-            window.Top = num6;
+            window.Left = left;
+            window.Top = top;
             window.Width = restoreBounds.Width;
             window.Height = restoreBounds.Height;
             window.WindowState = WindowState.Normal;
