@@ -18,10 +18,9 @@ internal sealed class PasswordStrength
         bool hasLower = false;
         bool hasDigit = false;
         bool hasSpecial = false;
-        string text = password;
-        for (int i = 0; i < text.Length; i++)
+        for (int i = 0; i < password.Length; i++)
         {
-            char c = text[i];
+            char c = password[i];
             if (!hasUpper && char.IsUpper(c))
             {
                 hasUpper = true;

@@ -101,10 +101,10 @@ internal sealed class WindowSnapper
             System.Drawing.Rectangle bounds = screen.Bounds;
             // The point and the screen bounds are in device pixels. Dividing by the DPI scale
             // converts them to WPF units for Left and Top.
-            double left = (offsetX + (double)bounds.Left * widthRatio) / dpi.DpiScaleX;
+            double left = (offsetX + bounds.Left * widthRatio) / dpi.DpiScaleX;
             double offsetY = point.Y * (1.0 - heightRatio);
             bounds = screen.Bounds;
-            double top = (offsetY + (double)bounds.Top * heightRatio) / dpi.DpiScaleY;
+            double top = (offsetY + bounds.Top * heightRatio) / dpi.DpiScaleY;
             window.ResizeMode = ResizeMode.CanResize;
             window.Left = left;
             window.Top = top;
