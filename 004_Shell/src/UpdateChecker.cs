@@ -127,7 +127,7 @@ internal sealed partial class UpdateChecker
         }
         if (downloadWindow.GetDownloadResult() == DownloadResult.Failed)
         {
-            MessageBoxResult messageBoxResult = MessageBoxHelper.ShowYesNo(LocalizationResources.LocalizationResources_Global.ProblemPreventedUpdateDownload, string.Format(LocalizationResources.LocalizationResources_Global.ToolsUpdate, (object)(BrandingResources.AppResources.ProductDisplayName + StringDecoder.GetString(1375944868))), MessageKind.Question, false, string.Empty, string.Empty);
+            MessageBoxResult messageBoxResult = MessageBoxHelper.ShowYesNo(LocalizationResources.LocalizationResources_Global.ProblemPreventedUpdateDownload, string.Format(LocalizationResources.LocalizationResources_Global.ToolsUpdate, BrandingResources.AppResources.ProductDisplayName + StringDecoder.GetString(1375944868)), MessageKind.Question, false, string.Empty, string.Empty);
             if (messageBoxResult != MessageBoxResult.Yes)
             {
                 return UpdateOutcome.Cancelled;
@@ -147,7 +147,7 @@ internal sealed partial class UpdateChecker
         catch (Exception ex)
         {
             Serilog.Log.Logger.Error(ex, StringDecoder.GetString(1375963266) + downloadWindow.GetDownloadPath() + StringDecoder.GetString(1375947743));
-            MessageBoxHelper.ShowMessageWithButtons(string.Format(LocalizationResources.LocalizationResources_Global.ProblemPreventedExecutionOfUpdate, (object)downloadWindow.GetDownloadPath()), string.Format(LocalizationResources.LocalizationResources_Global.ToolsUpdate, (object)(BrandingResources.AppResources.ProductDisplayName + StringDecoder.GetString(1375944868))), MessageKind.Error, false, string.Empty);
+            MessageBoxHelper.ShowMessageWithButtons(string.Format(LocalizationResources.LocalizationResources_Global.ProblemPreventedExecutionOfUpdate, downloadWindow.GetDownloadPath()), string.Format(LocalizationResources.LocalizationResources_Global.ToolsUpdate, BrandingResources.AppResources.ProductDisplayName + StringDecoder.GetString(1375944868)), MessageKind.Error, false, string.Empty);
         }
         if (process.ExitCode != 0)
         {

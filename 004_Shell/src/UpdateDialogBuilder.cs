@@ -42,17 +42,17 @@ internal sealed class UpdateDialogBuilder : ViewModelBase, IDeviceCatalog
     public MessageBoxHelper.UpdateChoice CreateUpdateDialog()
     {
         // The same decoded suffix follows the product name in the message and in the title.
-        return MessageBoxHelper.ShowUpdateChoice(string.Format(LocalizationResources_Global.UpdateAvailable, (object)(BrandingResources.AppResources.ProductName + StringDecoder.GetString(1375944868))), string.Format(LocalizationResources_Global.ToolsUpdate, (object)(BrandingResources.AppResources.ProductDisplayName + StringDecoder.GetString(1375944868))), MessageKind.Information, false);
+        return MessageBoxHelper.ShowUpdateChoice(string.Format(LocalizationResources_Global.UpdateAvailable, BrandingResources.AppResources.ProductName + StringDecoder.GetString(1375944868)), string.Format(LocalizationResources_Global.ToolsUpdate, BrandingResources.AppResources.ProductDisplayName + StringDecoder.GetString(1375944868)), MessageKind.Information, false);
     }
 
     public MessageBoxHelper.UpdateChoice CreateAlternateDialog()
     {
-        string str = string.Format(LocalizationResources_Global.OptionalUpdateAvailable, (object)(BrandingResources.AppResources.ProductName + StringDecoder.GetString(1375944868)));
+        string str = string.Format(LocalizationResources_Global.OptionalUpdateAvailable, BrandingResources.AppResources.ProductName + StringDecoder.GetString(1375944868));
         string environmentNewLine = Environment.NewLine;
         string goToChangelog = LocalizationResources_Global.GoToChangelog;
         object right = BrandingResources.AppResources.ProductChangelog;
         // The optional prompt adds a changelog line on its own line, formatted with the remote
         // running version.
-        return MessageBoxHelper.ShowUpdateChoice(str + environmentNewLine + string.Format(goToChangelog, right, this.updateInfo.GetVersion()), string.Format(LocalizationResources_Global.ToolsUpdate, (object)(BrandingResources.AppResources.ProductDisplayName + StringDecoder.GetString(1375944868))), MessageKind.Information, false);
+        return MessageBoxHelper.ShowUpdateChoice(str + environmentNewLine + string.Format(goToChangelog, right, this.updateInfo.GetVersion()), string.Format(LocalizationResources_Global.ToolsUpdate, BrandingResources.AppResources.ProductDisplayName + StringDecoder.GetString(1375944868)), MessageKind.Information, false);
     }
 }
