@@ -1,8 +1,7 @@
 using System;
 
 // Types that Contracts.cs, Delegates.cs and the channel/stream/document interfaces name but that
-// are not in the repo. Partial, so the issue that joins their callers adds the members it uses in a
-// file beside this one.
+// are not in the repo. Partial, so members a caller uses go in a file beside this one.
 
 /// <summary>An ICE candidate for the audio call: its text and its media line index.</summary>
 public sealed partial class TextToken
