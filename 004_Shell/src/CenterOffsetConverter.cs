@@ -17,8 +17,7 @@ public sealed class CenterOffsetConverter : System.Windows.Data.IMultiValueConve
         // Both values must be boxed doubles; any other type makes the unboxing cast throw.
         double totalEdge = (double)values[0];
         double imageEdge = (double)values[1];
-        double offset = totalEdge / 2.0 - imageEdge / 2.0;
-        return offset;
+        return totalEdge / 2.0 - imageEdge / 2.0;
     }
 
     public object[] ConvertBack(object value, System.Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
