@@ -282,7 +282,7 @@ internal static class VpnErrorMessages2
     public static string GetErrorMessage(this ErrorCodeKind @this)
     {
         // Codes not listed here map to an empty string, so no error text is shown.
-        var result =
+        return
             @this == ErrorCodeKind.InvalidBridgedNetwork ? LocalizationResources_Global.SameBridgedNetwork
           : @this == ErrorCodeKind.IPAddressNotFound ? LocalizationResources_Global.NotFoundAnyIPAssignableToVPN
           : @this == ErrorCodeKind.MultipleIPsFor10NetworkNotSupported ? LocalizationResources_Global.NoValidIPAddress
@@ -291,7 +291,5 @@ internal static class VpnErrorMessages2
           : @this == ErrorCodeKind.ERROR_USERMODE_HAPPENED ? LocalizationResources_Global.DeviceNeedsToRestartVPNError
           : @this == ErrorCodeKind.ERROR_CONNECTION_FAILED ? LocalizationResources_Global.RetryToConnectVPNError
                   : string.Empty;
-
-        return result;
     }
 }
