@@ -11,14 +11,14 @@ using ToolsResources;
 
 static class EncapsulationHelper
 {
-    public static IList<EditionInfo> GetEncapsulations(Int64 aseDeviceVersion)
+    public static IList<EditionInfo> GetEncapsulations(Int64 deviceVersion)
     {
         var encapsulations = new List<EditionInfo>
         {
             new EditionInfo(LocalizationResources_DeviceConnection.EncapsulationDescription_Data, Encapsulation.DataOnly)
         };
 
-        if (aseDeviceVersion >= EncapsulationHelper.s_ZENSATIAVersionNumber3_9_0_4)
+        if (deviceVersion >= EncapsulationHelper.s_ZENSATIAVersionNumber3_9_0_4)
         {
             encapsulations.Add(new EditionInfo(LocalizationResources_DeviceConnection.EncapsulationDescription_DataPortConfig, Encapsulation.DataPortConfig));
         }
@@ -31,24 +31,24 @@ static class EncapsulationHelper
     /// Older firmware keeps a Telnet flag instead of a mode: true maps to
     /// DataPortConfigCtrlSignals, false to DataOnly.
     /// </summary>
-    public static Encapsulation GetEncapsulation(Int64 aseDeviceVersion, SerialPortConnection v2Sub)
+    public static Encapsulation GetEncapsulation(Int64 deviceVersion, SerialPortConnection connection)
     {
-        return aseDeviceVersion < EncapsulationHelper.s_ZENSATIAVersionNumber3_9_0_4
-            ? v2Sub.Telnet ? Encapsulation.DataPortConfigCtrlSignals : Encapsulation.DataOnly
-            : v2Sub.Encapsulation;
+        return deviceVersion < EncapsulationHelper.s_ZENSATIAVersionNumber3_9_0_4
+            ? connection.Telnet ? Encapsulation.DataPortConfigCtrlSignals : Encapsulation.DataOnly
+            : connection.Encapsulation;
     }
 
-    public static void SetEncapsulation(Int64 aseDeviceVersion, SerialPortConnection v2Sub, Encapsulation encapsulation)
+    public static void SetEncapsulation(Int64 deviceVersion, SerialPortConnection connection, Encapsulation encapsulation)
     {
-        if (aseDeviceVersion >= EncapsulationHelper.s_ZENSATIAVersionNumber3_9_0_4)
+        if (deviceVersion >= EncapsulationHelper.s_ZENSATIAVersionNumber3_9_0_4)
         {
-            v2Sub.Encapsulation = encapsulation;
+            connection.Encapsulation = encapsulation;
         }
         else
         {
             // Any non-zero mode sets Telnet, so a DataPortConfig choice would read back as
             // DataPortConfigCtrlSignals on older devices.
-            v2Sub.Telnet = (Int32)encapsulation is not 0;
+            connection.Telnet = (Int32)encapsulation is not 0;
         }
     }
 

@@ -24,7 +24,7 @@ internal sealed class FrameReceiver : QueuedSender
 
     public event Callback? FrameReceived;
 
-    public bool Send(byte[] linkId, byte[] ptId, ChannelEvent messageType, object data, SendOptions options = SendOptions.None)
+    public bool Send(byte[] linkId, byte[] machineId, ChannelEvent messageType, object data, SendOptions options = SendOptions.None)
     {
         var body = DeviceMessage.Serialize(data);
         var count = Math.Max(1, (body.Length + DataMaxSizeBytes - 1) / DataMaxSizeBytes);
@@ -35,7 +35,7 @@ internal sealed class FrameReceiver : QueuedSender
             var header = new DeviceMessage.FrameHeader
             {
                 LinkId = linkId ?? new byte[16],
-                MachineId = ptId ?? new byte[16],
+                MachineId = machineId ?? new byte[16],
                 Event = messageType,
                 CurrentPacketNum = i + 1,
                 TotalPacketCount = count,
