@@ -642,7 +642,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
 		Send(ChannelEvent.ExecuteFile, args);
 	}
 
-	public bool TryRenameFile(string Path, string currentDirectory)
+	public bool TryOpenFile(string Path, string currentDirectory)
 	{
         if (CanExecuteFile(Path))
 		{
