@@ -408,7 +408,7 @@ internal sealed partial class RemoteDeviceSession
         sentPackets = 0;
         acknowledgedPackets = 0;
         lastTransferResult = InsertPosition.Ok;
-        uint chunkSize = (uint)ExpiryDefaults.ChunkSize;
+        uint chunkSize = (uint)TransferDefaults.ChunkSize;
         while (filesToTransfer.Count > 0)
         {
             LicenseInfo file = filesToTransfer[0];
