@@ -1,6 +1,6 @@
 using System.Collections;
 
-/// <summary>Files asked of the device (ChannelEvent.RequestFiles): LicenseInfo entries.</summary>
+/// <summary>Files asked of the device (ChannelEvent.RequestFiles): FileTransferEntry entries.</summary>
 [MessageRecord]
 internal sealed class FileRequestList
 {

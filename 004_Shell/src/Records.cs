@@ -363,10 +363,10 @@ internal struct ServiceHolder2
 }
 
 /// <summary>
-/// LicenseInfo is a class, so copies share one instance, unlike the struct records around it.
+/// FileTransferEntry is a class, so copies share one instance, unlike the struct records around it.
 /// </summary>
 [WireFormat]
-internal sealed class LicenseInfo
+internal sealed class FileTransferEntry
 {
     [Length(0)]
     public string SourceDirectory;

@@ -411,7 +411,7 @@ internal sealed partial class RemoteDeviceSession
         uint chunkSize = (uint)TransferDefaults.ChunkSize;
         while (filesToTransfer.Count > 0)
         {
-            LicenseInfo file = filesToTransfer[0];
+            FileTransferEntry file = filesToTransfer[0];
             if (!WaitForAcknowledgements(0))
             {
                 break;
@@ -432,7 +432,7 @@ internal sealed partial class RemoteDeviceSession
         NotifyTransferState(DocumentRefVariant.Completed, InsertPosition.DeleteFailed, string.Empty, string.Empty);
     }
 
-    private bool UploadFolderEntry(LicenseInfo file)
+    private bool UploadFolderEntry(FileTransferEntry file)
     {
         RemoteFileInfo folder = new()
         {
@@ -490,7 +490,7 @@ internal sealed partial class RemoteDeviceSession
             FileInfo[] files = directory.GetFiles();
             for (int i = files.Length - 1; i >= 0; i--)
             {
-                filesToTransfer.Insert(0, new LicenseInfo
+                filesToTransfer.Insert(0, new FileTransferEntry
                 {
                     IsFolder = false,
                     SourceDirectory = string.Concat(file.SourceDirectory, StringDecoder.GetString(1375941733), file.FileName),
@@ -509,7 +509,7 @@ internal sealed partial class RemoteDeviceSession
             DirectoryInfo[] directories = directory.GetDirectories();
             for (int i = directories.Length - 1; i >= 0; i--)
             {
-                filesToTransfer.Insert(0, new LicenseInfo
+                filesToTransfer.Insert(0, new FileTransferEntry
                 {
                     IsFolder = true,
                     SourceDirectory = string.Concat(file.SourceDirectory, StringDecoder.GetString(1375941733), file.FileName),
@@ -545,7 +545,7 @@ internal sealed partial class RemoteDeviceSession
         return true;
     }
 
-    private async Task<bool> UploadFileEntryAsync(LicenseInfo file, uint chunkSize)
+    private async Task<bool> UploadFileEntryAsync(FileTransferEntry file, uint chunkSize)
     {
         try
         {
@@ -746,7 +746,7 @@ internal sealed partial class RemoteDeviceSession
             filesToTransfer.Clear();
             foreach (FileItem file in clipboardProvider.GetSelectedFiles())
             {
-                filesToTransfer.Add(new LicenseInfo
+                filesToTransfer.Add(new FileTransferEntry
                 {
                     SourceDirectory = clipboardProvider.GetLocalDirectory(),
                     IsFolder = file.IsFolder,
@@ -775,7 +775,7 @@ internal sealed partial class RemoteDeviceSession
             filesToTransfer.Clear();
             foreach (FileItem selectedFile in transferableFiles)
             {
-                filesToTransfer.Add(new LicenseInfo
+                filesToTransfer.Add(new FileTransferEntry
                 {
                     SourceDirectory = sourceDirectory,
                     IsFolder = selectedFile.IsFolder,
@@ -846,7 +846,7 @@ internal sealed partial class RemoteDeviceSession
         filesToTransfer.Clear();
         foreach (FileItem selectedFile in transferableFiles)
         {
-            filesToTransfer.Add(new LicenseInfo()
+            filesToTransfer.Add(new FileTransferEntry()
             {
                 SourceDirectory = sourceDirectory,
                 IsFolder = selectedFile.IsFolder,
@@ -871,7 +871,7 @@ internal sealed partial class RemoteDeviceSession
             };
             foreach (TitledFlag selectedFile in transferableFiles)
             {
-                request.Files.Add(new LicenseInfo
+                request.Files.Add(new FileTransferEntry
                 {
                     SourceDirectory = sourceDirectory,
                     IsFolder = selectedFile.IsDefault,
@@ -1120,7 +1120,7 @@ internal sealed partial class RemoteDeviceSession
             };
             foreach (FileItem selectedFile in transferableFiles)
             {
-                request.Files.Add(new LicenseInfo
+                request.Files.Add(new FileTransferEntry
                 {
                     SourceDirectory = sourceDirectory,
                     IsFolder = selectedFile.IsFolder,
@@ -1145,7 +1145,7 @@ internal sealed partial class RemoteDeviceSession
             };
             foreach (FileItem selectedFile in clipboardProvider.GetSelectedFiles())
             {
-                request.Files.Add(new LicenseInfo
+                request.Files.Add(new FileTransferEntry
                 {
                     SourceDirectory = clipboardProvider.GetRemoteDirectory(),
                     IsFolder = selectedFile.IsFolder,

@@ -107,7 +107,7 @@ internal sealed partial class RemoteDeviceSession : IRemoteSession, IDisposable,
     private long resumeOffset;
     private TransferAnswer transferAnswer;
     private BinaryWriter receiveWriter;
-    private List<LicenseInfo> filesToTransfer;
+    private List<FileTransferEntry> filesToTransfer;
     private bool isTransferingFiles;
     private bool isTransferingDeviceLogs;
     private bool isExportingDeviceLogs;

@@ -34,7 +34,7 @@ internal sealed partial class RemoteDevice
         On(ChannelEvent.FileTransferAnswer, (link, message) => Answers(link).Add(message.Read<SessionInfo2>()));
         On(ChannelEvent.RequestFiles, (link, message) =>
         {
-            var files = message.Read<FileRequestList>().Files.Cast<JsonElement>().Select(e => e.Deserialize<LicenseInfo>(new JsonSerializerOptions { IncludeFields = true })).ToList();
+            var files = message.Read<FileRequestList>().Files.Cast<JsonElement>().Select(e => e.Deserialize<FileTransferEntry>(new JsonSerializerOptions { IncludeFields = true })).ToList();
             _ = Task.Run(() => SendFilesAsync(link, files.Select(f => (ToLocal(f.TargetDirectory, f.FileName), f.SourceDirectory, f.FileName)).ToList()));
         });
         On(ChannelEvent.TransferDeviceLogs, (link, message) =>
