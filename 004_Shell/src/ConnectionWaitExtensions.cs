@@ -8,64 +8,64 @@ using System.Threading.Tasks;
 /// </summary>
 internal static class ConnectionWaitExtensions
 {
-    public static Task<DeviceMessage> WaitForStatusAsync(this FrameReceiver e, byte[] t, byte[] x, ChannelEvent @as, object by, Func<DeviceMessage, bool> @do, CancellationToken @if)
+    public static Task<DeviceMessage> WaitForStatusAsync(this FrameReceiver receiver, byte[] linkId, byte[] machineId, ChannelEvent messageType, object data, Func<DeviceMessage, bool> condition, CancellationToken cancellationToken)
     {
-        return WaitForStatusAsync(e, t, x, @as, by, SendOptions.None, @do, @if);
+        return WaitForStatusAsync(receiver, linkId, machineId, messageType, data, SendOptions.None, condition, cancellationToken);
     }
 
     /// <summary>
     /// The wait is registered before the frame is sent, so a reply that arrives immediately after
     /// Send is not missed.
     /// </summary>
-    public static Task<DeviceMessage> WaitForStatusAsync(this FrameReceiver e, byte[] t, byte[] x, ChannelEvent @as, object by, SendOptions @do, Func<DeviceMessage, bool> @if, CancellationToken @in)
+    public static Task<DeviceMessage> WaitForStatusAsync(this FrameReceiver receiver, byte[] linkId, byte[] machineId, ChannelEvent messageType, object data, SendOptions options, Func<DeviceMessage, bool> condition, CancellationToken cancellationToken)
     {
-        var @is = e.WaitForConditionAsync(@if, @in);
-        e.Send(t, x, @as, by, @do);
-        return @is;
+        var wait = receiver.WaitForConditionAsync(condition, cancellationToken);
+        receiver.Send(linkId, machineId, messageType, data, options);
+        return wait;
     }
 
-    public static Task<DeviceMessage> WaitForConditionAsync(this FrameReceiver e, Func<DeviceMessage, bool> t, CancellationToken x)
+    public static Task<DeviceMessage> WaitForConditionAsync(this FrameReceiver receiver, Func<DeviceMessage, bool> condition, CancellationToken cancellationToken)
     {
-        if (e == null)
+        if (receiver == null)
             throw new ArgumentNullException(StringDecoder.GetString(1375942787));
 
-        var @as = new TaskCompletionSource<DeviceMessage>();
+        var completion = new TaskCompletionSource<DeviceMessage>();
 
         // Cancellation detaches both handlers before cancelling the task, so a cancelled wait
         // keeps no subscription on the receiver.
-        x.Register(() => {
-            e.FrameReceived -= OnStatusChanged;
-            e.RemoveDisconnectedHandler(OnStatusError);
-            @as.TrySetCanceled();
+        cancellationToken.Register(() => {
+            receiver.FrameReceived -= OnStatusChanged;
+            receiver.RemoveDisconnectedHandler(OnStatusError);
+            completion.TrySetCanceled();
         });
 
-        e.FrameReceived += OnStatusChanged;
-        e.AddDisconnectedHandler(OnStatusError);
+        receiver.FrameReceived += OnStatusChanged;
+        receiver.AddDisconnectedHandler(OnStatusError);
 
         // Checked after subscribing, so a disconnect between the check and the subscription cannot
         // leave the task pending forever.
-        if (!e.IsConnected()) {
-            e.FrameReceived -= OnStatusChanged;
-            e.RemoveDisconnectedHandler(OnStatusError);
-            @as.TrySetException(new ConnectionException());
-            return @as.Task;
+        if (!receiver.IsConnected()) {
+            receiver.FrameReceived -= OnStatusChanged;
+            receiver.RemoveDisconnectedHandler(OnStatusError);
+            completion.TrySetException(new ConnectionException());
+            return completion.Task;
         }
 
-        return @as.Task;
+        return completion.Task;
 
 
-        void OnStatusChanged(object? by, DataEventArgs @do) {
-            if (t(@do.Message)) {
-                e.FrameReceived -= OnStatusChanged;
-                e.RemoveDisconnectedHandler(OnStatusError);
-                @as.TrySetResult(@do.Message);
+        void OnStatusChanged(object? sender, DataEventArgs args) {
+            if (condition(args.Message)) {
+                receiver.FrameReceived -= OnStatusChanged;
+                receiver.RemoveDisconnectedHandler(OnStatusError);
+                completion.TrySetResult(args.Message);
             }
         }
 
         // Only the frame handler is detached here; the task fails with ConnectionException.
-        void OnStatusError(object? by, EventArgs @do) {
-            e.FrameReceived -= OnStatusChanged;
-            @as.TrySetException(new ConnectionException());
+        void OnStatusError(object? sender, EventArgs args) {
+            receiver.FrameReceived -= OnStatusChanged;
+            completion.TrySetException(new ConnectionException());
         }
     }
 }
