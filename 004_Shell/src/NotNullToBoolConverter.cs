@@ -17,12 +17,9 @@ internal sealed class NotNullToBoolConverter : System.Windows.Data.IValueConvert
     /// A converted value.If the method returns null, the valid null value is used.
     /// </returns>
     public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-        object by = value;
         // Boxes the result of the null test, so the binding gets a bool true or false and never
         // null.
-        object @do = by != null;
-		
-        return @do;
+        return value != null;
     }
 
     /// <summary>
