@@ -8,8 +8,7 @@ internal static partial class ConnectionHeaderSerializer
     /// </summary>
     public static SessionHeader Parse(byte[] buffer)
 	{
-		byte[] copy = buffer;
-		return Parse(copy, 0);
+		return Parse(buffer, 0);
 	}
 	
     /// <summary>
@@ -146,12 +145,7 @@ internal static partial class ConnectionHeaderSerializer
             byte[] versionBytes = System.BitConverter.GetBytes(version);
             byte[] modeBytes = System.BitConverter.GetBytes((int)mode);
 
-            int sourceIndex = 0;
-            byte[] target = buffer;
-            int targetIndex = position;
-            int count = 4;
-
-            System.Buffer.BlockCopy(versionBytes, sourceIndex, target, targetIndex, count);
+            System.Buffer.BlockCopy(versionBytes, 0, buffer, position, 4);
 
             position += 4;
 
