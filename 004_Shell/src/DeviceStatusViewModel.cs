@@ -54,10 +54,10 @@ internal sealed class DeviceStatusViewModel : IDisposable, INotifyPropertyChange
     /// <summary>
     /// Initializes a new instance of the <see cref="DeviceStatusViewModel"/> class.
     /// </summary>
-    /// <param name="e">The content dialog title.</param>
-    /// <param name="t">The content dialog information message.</param>
-    /// <param name="x">Device driver backend.</param>
-    public DeviceStatusViewModel(string e, string t, RemoteDeviceSession x)
+    /// <param name="titleText">The content dialog title.</param>
+    /// <param name="message">The content dialog information message.</param>
+    /// <param name="session">Device driver backend.</param>
+    public DeviceStatusViewModel(string titleText, string message, RemoteDeviceSession session)
     {
         // Fields are set to empty first so the property setters compare against a non-null value
         // before raising change notifications.
@@ -65,50 +65,50 @@ internal sealed class DeviceStatusViewModel : IDisposable, INotifyPropertyChange
         informationMessage = string.Empty;
         errorMessage = string.Empty;
 
-        device = x;
-        Title = e;
-        InformationMessage = t;
+        device = session;
+        Title = titleText;
+        InformationMessage = message;
         IsLoadingStatus = true;
         // Runs before the device subscription, so a failure already present at construction is
         // reported here; no handler is attached yet, so only ErrorMessage is set.
         UpdateConnectionStatus();
 
-        var @as = device;
-        if (@as == null)
+        var current = device;
+        if (current == null)
             return;
-        @as.PropertyChanged += new PropertyChangedEventHandler(OnDevicePropertyChanged);
+        current.PropertyChanged += new PropertyChangedEventHandler(OnDevicePropertyChanged);
     }
 
     /// <summary>
     /// Subscribes to the connection failure event.
     /// </summary>
-    public void AddConnectionFailedHandler(EventHandler<ConnectionFailedEventArgs> e) {
+    public void AddConnectionFailedHandler(EventHandler<ConnectionFailedEventArgs> handler) {
 		
         // Lock-free add: retries the combine until no other thread has swapped the delegate in
         // between.
-        EventHandler<ConnectionFailedEventArgs>? t = connectionFailed;
-        EventHandler<ConnectionFailedEventArgs> x;
+        EventHandler<ConnectionFailedEventArgs>? current = connectionFailed;
+        EventHandler<ConnectionFailedEventArgs> original;
         do {
-            x = t;
-			EventHandler<ConnectionFailedEventArgs> @as = (EventHandler<ConnectionFailedEventArgs>)Delegate.Combine(x, e);
-            t = Interlocked.CompareExchange(ref connectionFailed, @as, x);
+            original = current;
+			EventHandler<ConnectionFailedEventArgs> combined = (EventHandler<ConnectionFailedEventArgs>)Delegate.Combine(original, handler);
+            current = Interlocked.CompareExchange(ref connectionFailed, combined, original);
         }
-        while (t != x);
+        while (current != original);
     }
 
     /// <summary>
     /// Unsubscribes from the connection failure event.
     /// </summary>
-    public void RemoveConnectionFailedHandler(EventHandler<ConnectionFailedEventArgs> e) {
+    public void RemoveConnectionFailedHandler(EventHandler<ConnectionFailedEventArgs> handler) {
         // Same compare-and-swap loop as the add, using Delegate.Remove.
-        EventHandler<ConnectionFailedEventArgs>? t = connectionFailed;
-        EventHandler<ConnectionFailedEventArgs> x;
+        EventHandler<ConnectionFailedEventArgs>? current = connectionFailed;
+        EventHandler<ConnectionFailedEventArgs> original;
         do {
-            x = t;
-            EventHandler<ConnectionFailedEventArgs> @as = (EventHandler<ConnectionFailedEventArgs>)Delegate.Remove(x, e);
-            t = Interlocked.CompareExchange(ref connectionFailed, @as, x);
+            original = current;
+            EventHandler<ConnectionFailedEventArgs> remaining = (EventHandler<ConnectionFailedEventArgs>)Delegate.Remove(original, handler);
+            current = Interlocked.CompareExchange(ref connectionFailed, remaining, original);
         }
-        while (t != x);
+        while (current != original);
     }
 
 	
@@ -201,26 +201,26 @@ internal sealed class DeviceStatusViewModel : IDisposable, INotifyPropertyChange
         if (device == null)
             return;
 		
-        var e = ConnectionStatusMessages.GetConnectionStatusMessage(device);
+        var message = ConnectionStatusMessages.GetConnectionStatusMessage(device);
         // A non-empty status message means the connection failed; it stops the loading state and
         // raises the failure event with that message as details.
-        if (!string.IsNullOrEmpty(e)) {
-            ErrorMessage = e;
+        if (!string.IsNullOrEmpty(message)) {
+            ErrorMessage = message;
             IsLoadingStatus = false;
 			
             // The handler is copied to a local so a concurrent unsubscribe cannot null it between
             // the check and the call.
-            EventHandler<ConnectionFailedEventArgs>? t = connectionFailed;
-            if (t == null)
+            EventHandler<ConnectionFailedEventArgs>? handler = connectionFailed;
+            if (handler == null)
                 return;
 			
-            DeviceStatusViewModel x = this;
-            ConnectionFailedEventArgs @as = new ConnectionFailedEventArgs {
+            DeviceStatusViewModel sender = this;
+            ConnectionFailedEventArgs args = new ConnectionFailedEventArgs {
                 Title = LocalizationResources_DeviceConnection.ConnectionToDeviceFailed
             };
-            @as.SetDetails(e);
+            args.SetDetails(message);
 
-            t(x, @as);
+            handler(sender, args);
         } else {
             // A null or empty message clears any earlier error but leaves IsLoadingStatus
             // unchanged.
@@ -228,11 +228,11 @@ internal sealed class DeviceStatusViewModel : IDisposable, INotifyPropertyChange
         }
     }
 
-    private void OnDevicePropertyChanged(object? e, PropertyChangedEventArgs t) {
-        string x = t.PropertyName;
+    private void OnDevicePropertyChanged(object? sender, PropertyChangedEventArgs args) {
+        string propertyName = args.PropertyName;
         // Re-evaluates the status only for the two watched device properties; other property
         // changes are ignored.
-        if (x == StringDecoder.GetString(1375940454) || x == StringDecoder.GetString(1375936662)) {
+        if (propertyName == StringDecoder.GetString(1375940454) || propertyName == StringDecoder.GetString(1375936662)) {
             UpdateConnectionStatus();
         }
     }
@@ -244,13 +244,13 @@ internal sealed class DeviceStatusViewModel : IDisposable, INotifyPropertyChange
         // Repeated calls do nothing after the first.
         if (disposed)
             return;
-        RemoteDeviceSession? e = device;
-        if (e == null) {
+        RemoteDeviceSession? session = device;
+        if (session == null) {
         } else {
 			// A new delegate over the same instance method compares equal, so it removes the
 			// handler added in the constructor.
-			PropertyChangedEventHandler t = new PropertyChangedEventHandler(OnDevicePropertyChanged);
-            e.PropertyChanged -= t;
+			PropertyChangedEventHandler handler = new PropertyChangedEventHandler(OnDevicePropertyChanged);
+            session.PropertyChanged -= handler;
         }
         disposed = true;
     }
@@ -263,41 +263,41 @@ internal sealed class DeviceStatusViewModel : IDisposable, INotifyPropertyChange
         // Lock-free add and remove, using the same compare-and-swap pattern as the failure event.
         add {
 			
-            PropertyChangedEventHandler? e = propertyChanged;
-            PropertyChangedEventHandler t;
+            PropertyChangedEventHandler? current = propertyChanged;
+            PropertyChangedEventHandler original;
             do {
-                t = e;
-				PropertyChangedEventHandler x = (PropertyChangedEventHandler)Delegate.Combine(t, value);
-                e = Interlocked.CompareExchange(ref propertyChanged, x, t);
+                original = current;
+				PropertyChangedEventHandler combined = (PropertyChangedEventHandler)Delegate.Combine(original, value);
+                current = Interlocked.CompareExchange(ref propertyChanged, combined, original);
             }
-            while (e != t);
+            while (current != original);
         }
         remove {
 			
-            PropertyChangedEventHandler? e = propertyChanged;
-            PropertyChangedEventHandler t;
+            PropertyChangedEventHandler? current = propertyChanged;
+            PropertyChangedEventHandler original;
             do {
-                t = e;
-				PropertyChangedEventHandler x = (PropertyChangedEventHandler)Delegate.Remove(t, value);
-                e = Interlocked.CompareExchange(ref propertyChanged, x, t);
+                original = current;
+				PropertyChangedEventHandler remaining = (PropertyChangedEventHandler)Delegate.Remove(original, value);
+                current = Interlocked.CompareExchange(ref propertyChanged, remaining, original);
             }
-            while (e != t);
+            while (current != original);
         }
     }
 	
     /// <summary>
     /// Called when a property value has changed.
     /// </summary>
-    /// <param name="e">The name of the changed property.</param>
-    protected void RaisePropertyChanged(string e) {
-        DeviceStatusViewModel t = this;
+    /// <param name="propertyName">The name of the changed property.</param>
+    protected void RaisePropertyChanged(string propertyName) {
+        DeviceStatusViewModel self = this;
         // Reads the delegate once so the null check and the call act on the same instance.
-        PropertyChangedEventHandler? @as = t.propertyChanged;
-        if (@as == null)
+        PropertyChangedEventHandler? handler = self.propertyChanged;
+        if (handler == null)
             return;
-        DeviceStatusViewModel by = this;
+        DeviceStatusViewModel sender = this;
 		
-        @as(by, new PropertyChangedEventArgs(e));
+        handler(sender, new PropertyChangedEventArgs(propertyName));
     }
 
 
@@ -345,9 +345,9 @@ internal sealed class DeviceStatusViewModel : IDisposable, INotifyPropertyChange
         /// <summary>
         /// Sets the content of the message.
         /// </summary>
-        /// <param name="e">The message content.</param>
-        public void SetDetails(string e) {
-            details = e;
+        /// <param name="text">The message content.</param>
+        public void SetDetails(string text) {
+            details = text;
         }
     }
     #endregion
