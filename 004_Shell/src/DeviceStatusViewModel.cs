@@ -214,13 +214,12 @@ internal sealed class DeviceStatusViewModel : IDisposable, INotifyPropertyChange
             if (handler == null)
                 return;
 			
-            DeviceStatusViewModel sender = this;
             ConnectionFailedEventArgs args = new ConnectionFailedEventArgs {
                 Title = LocalizationResources_DeviceConnection.ConnectionToDeviceFailed
             };
             args.SetDetails(message);
 
-            handler(sender, args);
+            handler(this, args);
         } else {
             // A null or empty message clears any earlier error but leaves IsLoadingStatus
             // unchanged.
@@ -290,14 +289,11 @@ internal sealed class DeviceStatusViewModel : IDisposable, INotifyPropertyChange
     /// </summary>
     /// <param name="propertyName">The name of the changed property.</param>
     protected void RaisePropertyChanged(string propertyName) {
-        DeviceStatusViewModel self = this;
         // Reads the delegate once so the null check and the call act on the same instance.
-        PropertyChangedEventHandler? handler = self.propertyChanged;
+        PropertyChangedEventHandler? handler = propertyChanged;
         if (handler == null)
             return;
-        DeviceStatusViewModel sender = this;
-		
-        handler(sender, new PropertyChangedEventArgs(propertyName));
+        handler(this, new PropertyChangedEventArgs(propertyName));
     }
 
 
