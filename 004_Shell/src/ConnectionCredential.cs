@@ -44,13 +44,13 @@ public sealed class ConnectionCredential : IEquatable<ConnectionCredential>
         return System.HashCode.Combine(this.Address, this.Name);
     }
 
-    public static bool operator ==(ConnectionCredential? e, ConnectionCredential? t)
+    public static bool operator ==(ConnectionCredential? left, ConnectionCredential? right)
     {
-        return e is null ? t is null : e.Equals(t);
+        return left is null ? right is null : left.Equals(right);
     }
 
-    public static bool operator !=(ConnectionCredential? e, ConnectionCredential? t)
+    public static bool operator !=(ConnectionCredential? left, ConnectionCredential? right)
     {
-        return !(e == t);
+        return !(left == right);
     }
 }

@@ -10,12 +10,12 @@ using Shell;
 
 internal static class NodeFactory
 {
-    public static IServiceNode ToDeviceModel(this DeviceInfo3 t)
+    public static IServiceNode ToDeviceModel(this DeviceInfo3 device)
     {
-        ServiceEntry e = new() { Identifier = t.ID, Name = t.Name, Address = t.Address };
-        e.SetIdentifier(t.DeviceID);
-        e.Services = t.Services?.Select<DeviceEntry, IDeviceRecord>(x => MappingExtensions.ToPortSettings(x));
-        return e;
+        ServiceEntry node = new() { Identifier = device.ID, Name = device.Name, Address = device.Address };
+        node.SetIdentifier(device.DeviceID);
+        node.Services = device.Services?.Select<DeviceEntry, IDeviceRecord>(x => MappingExtensions.ToPortSettings(x));
+        return node;
     }
 }
 
