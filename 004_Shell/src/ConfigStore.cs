@@ -783,10 +783,9 @@ internal sealed class ConfigStore
     private static string EncryptString(string str)
     {
         Encoding enc = Encoding.UTF8;
-        string s = str;
         // The Base64 text of the protected bytes can be read back only by the same user on the
         // same machine.
-        return Convert.ToBase64String(System.Security.Cryptography.ProtectedData.Protect(enc.GetBytes(s), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
+        return Convert.ToBase64String(System.Security.Cryptography.ProtectedData.Protect(enc.GetBytes(str), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
     }
 
     /// <summary>
@@ -795,8 +794,7 @@ internal sealed class ConfigStore
     private static string DecryptString(string str)
     {
         Encoding enc = Encoding.UTF8;
-        string s = str;
-        return enc.GetString(System.Security.Cryptography.ProtectedData.Unprotect(Convert.FromBase64String(s), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
+        return enc.GetString(System.Security.Cryptography.ProtectedData.Unprotect(Convert.FromBase64String(str), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
     }
 
 
