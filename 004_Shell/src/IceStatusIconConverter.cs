@@ -9,9 +9,7 @@ using Tools.DeviceConnection.WebRtc.Core;
 internal sealed class IceStatusIconConverter : System.Windows.Data.IMultiValueConverter {
     public object Convert(object[] values, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) {
         System.Func<string, System.Windows.Media.Imaging.BitmapImage> loadImage = static path => {
-            var imagePath = path;
-            var image = new BitmapImage(new Uri(imagePath, UriKind.Relative));
-            return image;
+            return new BitmapImage(new Uri(path, UriKind.Relative));
         };
 
         // When the first value is false the ICE status is not looked at at all.
