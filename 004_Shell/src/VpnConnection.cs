@@ -83,8 +83,7 @@ internal sealed partial class VpnConnection : Item3, IDisposable, INotifyPropert
         // Stored only; no code shown here raises PropertyChanged when this value changes.
         get
         {
-            int result = connectionProgress;
-            return result;
+            return connectionProgress;
         }
         set
         {
@@ -121,8 +120,7 @@ internal sealed partial class VpnConnection : Item3, IDisposable, INotifyPropert
     {
         get
         {
-            string result = currentTapIP;
-            return result;
+            return currentTapIP;
         }
         // The TAP address and mask fields are plain storage with no validation; any string,
         // including null, is accepted.
@@ -139,8 +137,7 @@ internal sealed partial class VpnConnection : Item3, IDisposable, INotifyPropert
     {
         get
         {
-            string result = currentTapMask;
-            return result;
+            return currentTapMask;
         }
         set
         {
@@ -155,8 +152,7 @@ internal sealed partial class VpnConnection : Item3, IDisposable, INotifyPropert
     {
         get
         {
-            string result = userTapIP;
-            return result;
+            return userTapIP;
         }
         set
         {
@@ -170,8 +166,7 @@ internal sealed partial class VpnConnection : Item3, IDisposable, INotifyPropert
     {
         get
         {
-            string result = userTapMask;
-            return result;
+            return userTapMask;
         }
         set
         {
@@ -186,8 +181,7 @@ internal sealed partial class VpnConnection : Item3, IDisposable, INotifyPropert
     {
         get
         {
-            IpAssignmentMode result = ipAssignmentMode;
-            return result;
+            return ipAssignmentMode;
         }
         // The assignment mode is stored as given and has no effect on the constant connection
         // state above.
@@ -252,8 +246,7 @@ internal sealed partial class VpnConnection : Item3, IDisposable, INotifyPropert
     {
         get
         {
-            bool result = isVpnReady;
-            return result;
+            return isVpnReady;
         }
         // Setting this does not change IsVPNConnected or vpnStatus, which stay constant.
         set
@@ -268,8 +261,7 @@ internal sealed partial class VpnConnection : Item3, IDisposable, INotifyPropert
     {
         get
         {
-            bool result = useVpnPromiscuousMode;
-            return result;
+            return useVpnPromiscuousMode;
         }
         set
         {

@@ -25,8 +25,7 @@ internal static class ZLibCompression
                 zlibStream.Write(input);
             }
 
-            byte[] result = output.ToArray();
-            return result;
+            return output.ToArray();
         }
     }
 
