@@ -408,7 +408,7 @@ internal sealed partial class RemoteDeviceSession
         sentPackets = 0;
         acknowledgedPackets = 0;
         lastTransferResult = InsertPosition.Ok;
-        uint chunkSize = (uint)TransferDefaults.ChunkSize;
+        uint chunkSize = TransferDefaults.ChunkSize;
         while (filesToTransfer.Count > 0)
         {
             FileTransferEntry file = filesToTransfer[0];
