@@ -930,7 +930,7 @@ internal sealed class AppSettings
         string level = GetString(ResourceLookup.ans(-657394829), ResourceLookup.ans(-657394844));
         // The log level is reapplied after every reload so an edit to the file changes Serilog
         // output without a restart.
-        LoggingFactory.ala().MinimumLevel = LoggingFactory.alb(level);
+        LoggingFactory.GetLevelSwitch().MinimumLevel = LoggingFactory.ParseLevel(level);
         
         // Handlers run on the watcher thread. The field is read twice, so a handler removed
         // between the check and the call can still be null here.

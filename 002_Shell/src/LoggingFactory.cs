@@ -11,14 +11,14 @@ internal static class LoggingFactory
 {
     private static readonly LoggingLevelSwitch LevelSwitch = new LoggingLevelSwitch();
 
-    public static LoggingLevelSwitch ala() => LevelSwitch;
+    public static LoggingLevelSwitch GetLevelSwitch() => LevelSwitch;
 
     /// <summary>
     /// A name that is no level (case ignored) gives Information.
     /// </summary>
-    public static LogEventLevel alb(string level) =>
+    public static LogEventLevel ParseLevel(string level) =>
         Enum.TryParse(level, true, out LogEventLevel parsed) ? parsed : LogEventLevel.Information;
 
-    public static LoggerConfiguration alc(string path) =>
+    public static LoggerConfiguration CreateConfiguration(string path) =>
         new LoggerConfiguration().MinimumLevel.ControlledBy(LevelSwitch).WriteTo.File(path);
 }

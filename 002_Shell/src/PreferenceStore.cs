@@ -47,7 +47,7 @@ internal sealed class SessionManager : PreferenceStore
 {
     public SessionManager(ILogger<SessionManager> logger, LoggingLevelSwitch levelSwitch)
     {
-        levelSwitch.MinimumLevel = LoggingFactory.alb(AppSettings.GetInstance().GetString(ResourceLookup.ans(-657394829), ResourceLookup.ans(-657394844)));
+        levelSwitch.MinimumLevel = LoggingFactory.ParseLevel(AppSettings.GetInstance().GetString(ResourceLookup.ans(-657394829), ResourceLookup.ans(-657394844)));
         logger.LogInformation("Log level {Level}", levelSwitch.MinimumLevel);
     }
 }

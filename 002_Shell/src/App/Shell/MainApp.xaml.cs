@@ -34,7 +34,7 @@ internal sealed partial class MainApp : Application, IAppHost
     public MainApp()
     {
         // 初始化日志
-        Log.Logger = LoggingFactory.alc(LogPath).CreateLogger();
+        Log.Logger = LoggingFactory.CreateConfiguration(LogPath).CreateLogger();
         //使用 LoggerFactory 创建日志工厂
         _loggerFactory = new LoggerFactory().AddSerilog(Log.Logger);
         
@@ -59,7 +59,7 @@ internal sealed partial class MainApp : Application, IAppHost
                     appProtocol);
             protocolUriString = (parseResult as ArgumentParser.ParseResult.ValueResult)?.GetValue();
         }
-        var sessionManager = new SessionManager(_loggerFactory.CreateLogger<SessionManager>(), LoggingFactory.ala());
+        var sessionManager = new SessionManager(_loggerFactory.CreateLogger<SessionManager>(), LoggingFactory.GetLevelSwitch());
         _languageService = new LanguageService(sessionManager, _loggerFactory.CreateLogger<LanguageService>());
         _languageService.SetCurrentLanguage(protocolUriString);
     }
