@@ -15,9 +15,9 @@ internal sealed class CertificateStore
 
     private X509Certificate2Collection certificates = new X509Certificate2Collection();
 
-    public static CertificateStore bpn() => Instance;
+    public static CertificateStore GetInstance() => Instance;
 
-    public string bpq()
+    public string GetCertificateFolder()
     {
         return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AppResources.RelativeApplicationDataPath);
     }
@@ -25,16 +25,16 @@ internal sealed class CertificateStore
     /// <summary>
     /// Reloads every .pem of the folder; a file that holds no certificate throws.
     /// </summary>
-    public void bpv()
+    public void LoadCertificates()
     {
         var loaded = new X509Certificate2Collection();
-        foreach (string file in Directory.EnumerateFiles(bpq(), "*.pem"))
+        foreach (string file in Directory.EnumerateFiles(GetCertificateFolder(), "*.pem"))
         {
             loaded.AddRange(Read(file));
         }
 
         certificates = loaded;
-        Log.Logger.Information("Loaded {Count} CA certificates from {Folder}", certificates.Count, bpq());
+        Log.Logger.Information("Loaded {Count} CA certificates from {Folder}", certificates.Count, GetCertificateFolder());
     }
 
     /// <summary>
@@ -59,14 +59,14 @@ internal sealed class CertificateImporter
 {
     private static readonly CertificateImporter Instance = new CertificateImporter();
 
-    public static CertificateImporter dpo() => Instance;
+    public static CertificateImporter GetInstance() => Instance;
 
     /// <summary>
     /// False when the folder may not be written (administrator rights are needed); a missing
     /// source throws FileNotFoundException, and a source that holds no certificate throws before
     /// the installed one is replaced.
     /// </summary>
-    public bool dpr(string source, string destination)
+    public bool Import(string source, string destination)
     {
         CertificateStore.Read(source);
         try

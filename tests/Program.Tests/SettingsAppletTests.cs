@@ -190,20 +190,20 @@ public sealed class SettingsAppletTests : IDisposable
     {
         string source = WriteCertificate("ca");
 
-        Assert.True(CertificateImporter.dpo().dpr(source, Installed));
+        Assert.True(CertificateImporter.GetInstance().Import(source, Installed));
         Assert.Equal(File.ReadAllText(source), File.ReadAllText(Installed));
-        Assert.Throws<FileNotFoundException>(() => CertificateImporter.dpo().dpr(Path.Combine(folder, "missing.pem"), Installed));
+        Assert.Throws<FileNotFoundException>(() => CertificateImporter.GetInstance().Import(Path.Combine(folder, "missing.pem"), Installed));
     }
 
     [Fact]
     public void CertificateImportRefusesAFileWithNoCertificateAndKeepsTheInstalledOne()
     {
-        CertificateImporter.dpo().dpr(WriteCertificate("ca"), Installed);
+        CertificateImporter.GetInstance().Import(WriteCertificate("ca"), Installed);
         string installed = File.ReadAllText(Installed);
         string empty = Path.Combine(folder, "empty.pem");
         File.WriteAllText(empty, "no certificate here\n");
 
-        Assert.Throws<CryptographicException>(() => CertificateImporter.dpo().dpr(empty, Installed));
+        Assert.Throws<CryptographicException>(() => CertificateImporter.GetInstance().Import(empty, Installed));
         Assert.Equal(installed, File.ReadAllText(Installed));
     }
 }

@@ -353,13 +353,13 @@ internal sealed partial class ProxySettingsViewModel : ObservableObject
 					MessageDialogs.eev(LocalizationResources_Settings.FileFormatIsInvalid, LocalizationResources_Settings.InvalidFileFormat, MessageSeverity.Error, false, string.Empty);
 					return;
 				}
-				pathForAVDeployment = Path.Combine(CertificateStore.bpn().bpq(), "InstalledSSLDecryptionCertificate.pem");
+				pathForAVDeployment = Path.Combine(CertificateStore.GetInstance().GetCertificateFolder(), "InstalledSSLDecryptionCertificate.pem");
 				// A false result means the copy to the deployment path did not happen, which the
 				// message reports as needing administrator rights; the store refresh and success
 				// message run only on true.
-				if (CertificateImporter.dpo().dpr(dialog.FileName, pathForAVDeployment))
+				if (CertificateImporter.GetInstance().Import(dialog.FileName, pathForAVDeployment))
 				{
-					CertificateStore.bpn().bpv();
+					CertificateStore.GetInstance().LoadCertificates();
 					MessageDialogs.eev(LocalizationResources_Settings.CertificateAuthorityCorrectlyImported, LocalizationResources_Settings.CAImported, MessageSeverity.Information, false, string.Empty);
 				}
 				else
