@@ -783,16 +783,16 @@ internal sealed class AppSettings
             credentialsElement.AppendChild(credentialElement);
 
             XmlAttribute serialAttribute = document.CreateAttribute(ResourceLookup.ans(-657394763));
-            serialAttribute.InnerText = credential.drf();
+            serialAttribute.InnerText = credential.GetSerial();
             credentialElement.SetAttributeNode(serialAttribute);
 
             XmlAttribute labelAttribute = document.CreateAttribute(ResourceLookup.ans(-657395605));
-            labelAttribute.InnerText = credential.drg();
+            labelAttribute.InnerText = credential.GetLabel();
             credentialElement.SetAttributeNode(labelAttribute);
 
             XmlAttribute secretAttribute = document.CreateAttribute(ResourceLookup.ans(-657394777));
             // A blank secret is stored as an empty string, not encrypted, and reads back empty.
-            secretAttribute.InnerText = string.IsNullOrWhiteSpace(credential.drh()) ? string.Empty : Encrypt(credential.drh());
+            secretAttribute.InnerText = string.IsNullOrWhiteSpace(credential.GetSecret()) ? string.Empty : Encrypt(credential.GetSecret());
             credentialElement.SetAttributeNode(secretAttribute);
         }
     }

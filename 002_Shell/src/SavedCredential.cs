@@ -15,9 +15,9 @@ internal sealed class SavedCredential
         this.secret = secret;
     }
 
-    public string drf() => serial;
+    public string GetSerial() => serial;
 
-    public string drg() => label;
+    public string GetLabel() => label;
 
-    public string drh() => secret;
+    public string GetSecret() => secret;
 }
