@@ -5,12 +5,12 @@ global using MessageSeverity = Shell.MessageKind;
 /// </summary>
 internal static class MessageDialogs
 {
-    public static void eev(string message, string caption, MessageSeverity severity, bool topmost, string buttonText)
+    public static void ShowMessage(string message, string caption, MessageSeverity severity, bool topmost, string buttonText)
     {
         MessageBoxHelper.ShowMessageWithButtons(message, caption, severity, topmost, buttonText);
     }
 
-    public static void eev(string message, string caption, bool topmost, string buttonText)
+    public static void ShowMessage(string message, string caption, bool topmost, string buttonText)
     {
         MessageBoxHelper.ShowMessageWithCustomOk(message, caption, topmost, buttonText);
     }

@@ -350,7 +350,7 @@ internal sealed partial class ProxySettingsViewModel : ObservableObject
 				// rejected even though the dialog filter lists it.
 				if (Path.GetExtension(dialog.FileName) != ".pem")
 				{
-					MessageDialogs.eev(LocalizationResources_Settings.FileFormatIsInvalid, LocalizationResources_Settings.InvalidFileFormat, MessageSeverity.Error, false, string.Empty);
+					MessageDialogs.ShowMessage(LocalizationResources_Settings.FileFormatIsInvalid, LocalizationResources_Settings.InvalidFileFormat, MessageSeverity.Error, false, string.Empty);
 					return;
 				}
 				pathForAVDeployment = Path.Combine(CertificateStore.GetInstance().GetCertificateFolder(), "InstalledSSLDecryptionCertificate.pem");
@@ -360,22 +360,22 @@ internal sealed partial class ProxySettingsViewModel : ObservableObject
 				if (CertificateImporter.GetInstance().Import(dialog.FileName, pathForAVDeployment))
 				{
 					CertificateStore.GetInstance().LoadCertificates();
-					MessageDialogs.eev(LocalizationResources_Settings.CertificateAuthorityCorrectlyImported, LocalizationResources_Settings.CAImported, MessageSeverity.Information, false, string.Empty);
+					MessageDialogs.ShowMessage(LocalizationResources_Settings.CertificateAuthorityCorrectlyImported, LocalizationResources_Settings.CAImported, MessageSeverity.Information, false, string.Empty);
 				}
 				else
 				{
-					MessageDialogs.eev(LocalizationResources_Settings.CertificateAuthorityImportFailedAdminRequired, LocalizationResources_Settings.CAImportFailed, MessageSeverity.Error, false, string.Empty);
+					MessageDialogs.ShowMessage(LocalizationResources_Settings.CertificateAuthorityImportFailedAdminRequired, LocalizationResources_Settings.CAImportFailed, MessageSeverity.Error, false, string.Empty);
 				}
 			}
 			catch (FileNotFoundException ex)
 			{
 				Log.Logger.Error("EngineConfigurationManagerWindowsV4::HandleImportCertificateAuthority error null. " + ex.Message);
-				MessageDialogs.eev(ex.Message, LocalizationResources_Global.Error, MessageSeverity.Error, false, string.Empty);
+				MessageDialogs.ShowMessage(ex.Message, LocalizationResources_Global.Error, MessageSeverity.Error, false, string.Empty);
 			}
 			catch (Exception ex2)
 			{
 				Log.Logger.Error("EngineConfigurationManagerWindowsV4::HandleImportCertificateAuthority error null. " + ex2.Message);
-				MessageDialogs.eev(LocalizationResources_Settings.CertificateAuthorityImportFailed, LocalizationResources_Settings.CAImportFailed, MessageSeverity.Error, false, string.Empty);
+				MessageDialogs.ShowMessage(LocalizationResources_Settings.CertificateAuthorityImportFailed, LocalizationResources_Settings.CAImportFailed, MessageSeverity.Error, false, string.Empty);
 			}
 		}
 	}
@@ -417,12 +417,12 @@ internal sealed partial class ProxySettingsViewModel : ObservableObject
 
 	private static void ShowSavedMessage()
 	{
-		MessageDialogs.eev(LocalizationResources_Settings.ConfigurationSuccessfullySaved, LocalizationResources_Settings.ConfigurationApplied, false, string.Empty);
+		MessageDialogs.ShowMessage(LocalizationResources_Settings.ConfigurationSuccessfullySaved, LocalizationResources_Settings.ConfigurationApplied, false, string.Empty);
 	}
 
 	private static void ShowSaveErrorMessage()
 	{
-		MessageDialogs.eev(LocalizationResources_Settings.ErrorSavingConfiguration, LocalizationResources_Settings.ConfigurationError, MessageSeverity.Error, false, string.Empty);
+		MessageDialogs.ShowMessage(LocalizationResources_Settings.ErrorSavingConfiguration, LocalizationResources_Settings.ConfigurationError, MessageSeverity.Error, false, string.Empty);
 	}
 
 	/// <summary>
