@@ -12,9 +12,9 @@ internal interface IAppHost : IWindowHost
 {
     void ExitApp();
 
-    Window __n3feff23fa4cfb654febbe9c0();
+    Window GetShellWindow();
 
-    Window IWindowHost.GetWindow() => __n3feff23fa4cfb654febbe9c0();
+    Window IWindowHost.GetWindow() => GetShellWindow();
 
     void IWindowHost.Close() => ExitApp();
 }
@@ -31,7 +31,7 @@ internal sealed class StartupChecker : IDisposable
         _guard = new SingleInstanceGuard(host);
     }
 
-    public bool __nb5cbdeb356cce6c8238b89f4(string name) => _guard.TryAcquire(name);
+    public bool TryAcquire(string name) => _guard.TryAcquire(name);
 
     public void Dispose() => _guard.Dispose();
 }

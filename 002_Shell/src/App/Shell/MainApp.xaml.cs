@@ -69,7 +69,7 @@ internal sealed partial class MainApp : Application, IAppHost
         ShellWindow.ActivateAsync();
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public Window __n3feff23fa4cfb654febbe9c0()
+    public Window GetShellWindow()
     {
         return ShellWindow;
     }
@@ -79,7 +79,7 @@ internal sealed partial class MainApp : Application, IAppHost
         //检查程序是否已经运行
         OnlyOnceCheck = new StartupChecker(this);
         // On refusal the process exits with code 1 before any window is created.
-        if (!OnlyOnceCheck.__nb5cbdeb356cce6c8238b89f4("dje_zX3T18BBJ0N1Z9P06T1AIA2DQV6TW_ejd"))
+        if (!OnlyOnceCheck.TryAcquire("dje_zX3T18BBJ0N1Z9P06T1AIA2DQV6TW_ejd"))
         {
             Shutdown(1);
             return;
