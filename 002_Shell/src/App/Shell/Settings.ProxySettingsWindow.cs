@@ -38,7 +38,7 @@ namespace App.Shell {
          WindowHelper.ClearDialogFrameStyle((Window)sender);
       }
 
-      private void dje_zKABV8QEBZTEMCTBCSXWT552V8GCQ_ejd(object sender, EventArgs e) {
+      private void HandleCloseRequested(object sender, EventArgs e) {
          Close();
       }
 
