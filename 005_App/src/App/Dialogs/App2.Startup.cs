@@ -18,7 +18,7 @@ public sealed partial class App2
     /// Builds the discovery service, view models and main window; a second copy of the program
     /// wakes the first one and exits with code 1.
     /// </summary>
-    private void akv(object sender, StartupEventArgs e)
+    private void OnAppStartup(object sender, StartupEventArgs e)
     {
         var messenger = new WeakReferenceMessenger();
         var discovery = new DeviceDiscoveryService(CreateRelayClient, loggerFactory.CreateLogger<DeviceDiscoveryService>());
