@@ -12,14 +12,14 @@ internal static class LoggingLevels
 }
 
 /// <summary>
-/// Logging setup: of builds the file logger configuration, od names the settings folder.
+/// Logging setup: the file logger configuration and the settings folder.
 /// </summary>
-internal static class bo
+internal static class LogConfiguration
 {
-    public static LoggerConfiguration of(string logFilePath) =>
+    public static LoggerConfiguration CreateConfiguration(string logFilePath) =>
         new LoggerConfiguration()
             .MinimumLevel.ControlledBy(LoggingLevels.GetLevelSwitch())
             .WriteTo.File(logFilePath);
 
-    public static string od() => AppDataLocator.GetAppDataPath();
+    public static string GetSettingsFolder() => AppDataLocator.GetAppDataPath();
 }

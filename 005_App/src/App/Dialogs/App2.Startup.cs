@@ -12,7 +12,7 @@ public sealed partial class App2
     /// Settings file of the program (also read by the language service); holds the discovery
     /// address and port where they are set.
     /// </summary>
-    private readonly XmlSettingsStore settings = new XmlSettingsStore(bo.od());
+    private readonly XmlSettingsStore settings = new XmlSettingsStore(LogConfiguration.GetSettingsFolder());
 
     /// <summary>
     /// Builds the discovery service, view models and main window; a second copy of the program

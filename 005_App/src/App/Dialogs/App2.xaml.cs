@@ -15,7 +15,7 @@ public sealed partial class App2 : Application {
     /// the log file.
     /// </summary>
     public App2() {
-        Log.Logger = bo.of(LogFilePath)
+        Log.Logger = LogConfiguration.CreateConfiguration(LogFilePath)
             .CreateLogger();
 
         loggerFactory = new LoggerFactory()
@@ -37,8 +37,8 @@ public sealed partial class App2 : Application {
         }
 
         // The language is applied during construction, before any window is created.
-        new LanguageService(new WatchedFileService(loggerFactory.CreateLogger<WatchedFileService>(), bo
-            .od()), loggerFactory.CreateLogger<LanguageService>()).SetLanguage(option);
+        new LanguageService(new WatchedFileService(loggerFactory.CreateLogger<WatchedFileService>(), LogConfiguration
+            .GetSettingsFolder()), loggerFactory.CreateLogger<LanguageService>()).SetLanguage(option);
     }
 
     /// <summary>
