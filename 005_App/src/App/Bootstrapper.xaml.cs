@@ -15,13 +15,13 @@ namespace App
 
         private bool contentLoaded;
 
-        public static readonly string LogFilePath = Path.Combine(PathProvider.adh(), StringTable.px(103084687));
+        public static readonly string LogFilePath = Path.Combine(PathProvider.GetAppDataPath(), StringTable.px(103084687));
 
         public Bootstrapper()
         {
             // The logger is configured before anything else, so argument parsing and command
             // running can already write to the log file.
-            Log.Logger = LogConfiguration.zq(LogFilePath).CreateLogger();
+            Log.Logger = LogConfiguration.CreateConfiguration(LogFilePath).CreateLogger();
             loggerFactory = new LoggerFactory().AddSerilog(Log.Logger);
             string[] commandLineArgs = Environment.GetCommandLineArgs();
             string? text = string.Empty;
@@ -32,9 +32,9 @@ namespace App
                 ArgumentParser argumentParser = new ArgumentParser(loggerFactory.CreateLogger<ArgumentParser>());
                 string[] array = commandLineArgs.Skip(1).ToArray();
                 // If the parse result is not a ParseResult, text becomes null instead of empty.
-                text = (argumentParser.jj(array) as ParseResult)?.jl();
+                text = (argumentParser.Parse(array) as ParseResult)?.GetValue();
             }
-            new CommandRunner(new ConsoleDispatcher(loggerFactory.CreateLogger<ConsoleDispatcher>(), LogConfiguration.zo()), loggerFactory.CreateLogger<CommandRunner>()).__n25b8524598a2246f7c3f91d7(text);
+            new CommandRunner(new ConsoleDispatcher(loggerFactory.CreateLogger<ConsoleDispatcher>(), LogConfiguration.GetSettingsFolder()), loggerFactory.CreateLogger<CommandRunner>()).SetLanguage(text);
         }
 
         public void ConfigureStartup()
@@ -53,7 +53,7 @@ namespace App
                     StartupGuard startupGuard = new StartupGuard(host);
                     // When the guard reports another running copy, exit with code 1 before the
                     // version is logged and before the host starts.
-                    if (!startupGuard.__n8619a1be075fb3ba42990f62(StringTable.px(103084727)))
+                    if (!startupGuard.TryAcquire(StringTable.px(103084727)))
                     {
                         Shutdown(1);
                         return;
@@ -61,7 +61,7 @@ namespace App
                     Version version = Assembly.GetExecutingAssembly().GetName().Version ?? new Version(0, 0, 0, 0);
                     string message = string.Format(StringTable.px(103084762), version.Major, version.Minor, version.Build, version.Revision);
                     loggerFactory.CreateLogger<Bootstrapper>().LogInformation(StringTable.px(103084788), message);
-                    host.su();
+                    host.ShowWindow();
                 };
                 Uri resourceLocator = new Uri(StringTable.px(103084837), UriKind.Relative);
                 LoadComponent(this, resourceLocator);
