@@ -11,7 +11,7 @@ internal sealed class WindowHelper
 	[DllImport("user32.dll", EntryPoint = "SetWindowLong")]
 	private static extern int SetWindowLong(IntPtr hWnd, [MarshalAs(UnmanagedType.I4)] int index, int newValue);
 
-	public static void ClearDialogFrameStyle(Window wnd)
+	public static void RemoveMaximizeBox(Window wnd)
 	{
 		// The handle is zero until the window's source has been created, so call this after that
 		// point.
@@ -22,7 +22,7 @@ internal sealed class WindowHelper
 		SetWindowLong(handle, -16, windowLong & -65537);
 	}
 
-	public static bool HasDialogFrameStyle(Window wnd)
+	public static bool HasMaximizeBox(Window wnd)
 	{
 		return (GetWindowLong(new WindowInteropHelper(wnd).Handle, -16) & 0x10000) != 0;
 	}

@@ -195,7 +195,7 @@ namespace App
             // which is not the case in the constructor.
             if (!canMaximize.HasValue)
             {
-                canMaximize = MaximizeCommand != null && WindowStateChecker.HasDialogFrameStyle(window);
+                canMaximize = MaximizeCommand != null && WindowStateChecker.HasMaximizeBox(window);
             }
             // Double-click toggles maximize/restore; the icon is swapped to match the new state.
             if (e.ClickCount == 2)

@@ -32,10 +32,10 @@ namespace App.Shell {
 
       /// <summary>
       /// SourceInitialized is the first point where the native window handle exists, which
-      /// WindowHelper.ClearDialogFrameStyle is given the window for.
+      /// WindowHelper.RemoveMaximizeBox is given the window for.
       /// </summary>
       private void HandleSourceInitialized(object sender, EventArgs e) {
-         WindowHelper.ClearDialogFrameStyle((Window)sender);
+         WindowHelper.RemoveMaximizeBox((Window)sender);
       }
 
       private void HandleCloseRequested(object sender, EventArgs e) {

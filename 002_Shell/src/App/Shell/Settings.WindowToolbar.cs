@@ -19,7 +19,7 @@ namespace App.Shell {
       private EventHandler maximizeHandlers;
       private EventHandler closeRequested;
       /// <summary>
-      /// Null means not yet decided; the first left press on the title bar asks WindowHelper.HasDialogFrameStyle
+      /// Null means not yet decided; the first left press on the title bar asks WindowHelper.HasMaximizeBox
       /// and caches the answer for the control's lifetime.
       /// </summary>
       private bool? isMaximizable;
@@ -106,7 +106,7 @@ namespace App.Shell {
          // Window.GetWindow can return null when the control is not hosted in a window, so win is
          // used here without a check.
          if (isMaximizable == null) {
-            isMaximizable = WindowHelper.HasDialogFrameStyle(win);
+            isMaximizable = WindowHelper.HasMaximizeBox(win);
          }
 
          // ClickCount 2 is the second press of a double-click; the first press of that pair has

@@ -179,7 +179,7 @@ namespace App.Dialogs
             // Decided lazily because the host window is only reachable once the control is in a
             // visual tree, which a click guarantees.
             if (m_outSetsWindowStateToMaximized.HasValue == false)
-                m_outSetsWindowStateToMaximized = MaximizeCommand != null && WindowHelper.HasDialogFrameStyle(thiswindow);
+                m_outSetsWindowStateToMaximized = MaximizeCommand != null && WindowHelper.HasMaximizeBox(thiswindow);
 
             if (e.ClickCount == 2)
             {
