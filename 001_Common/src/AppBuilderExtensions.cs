@@ -20,7 +20,7 @@ public static class AppBuilderExtensions
         string appSettingsFolder = Path.Combine(subFolder, "Service", "Services.Tools");
         // The settings folder is handled before the Unix socket is configured there, and the same
         // folder is passed to log storage.
-        StartupExtensions.bwp(appSettingsFolder);
+        StartupExtensions.CreateServiceFolder(appSettingsFolder);
         StartupExtensions.ConfigureUnixSocket(builder, appSettingsFolder);
         // service DI
         builder.Services.AddSingleton<IDataPathProvider>(new DataPathProvider(appTargetFolder));

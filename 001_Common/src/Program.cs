@@ -37,7 +37,7 @@ public sealed class Program
 
         var logDirectory = app.Services.GetRequiredService<ILogStorage>().GetLogDestFile();
         // Runs only after the host reports it has started, using the log path resolved just above.
-        app.Lifetime.ApplicationStarted.Register(() => StartupExtensions.bwq(logDirectory));
+        app.Lifetime.ApplicationStarted.Register(() => StartupExtensions.LogServiceStarted(logDirectory));
         app.MapGrpcService<CacheKey>();
         app.Run();
     }

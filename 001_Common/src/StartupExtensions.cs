@@ -14,7 +14,7 @@ internal static class StartupExtensions
     internal const string SocketFileName = "service.sock";
 
     /// <summary>Creates the service folder that holds the socket.</summary>
-    public static void bwp(string folder)
+    public static void CreateServiceFolder(string folder)
     {
         Directory.CreateDirectory(folder);
     }
@@ -49,7 +49,7 @@ internal static class StartupExtensions
     }
 
     /// <summary>Runs once the host has started: records where the service listens.</summary>
-    public static void bwq(string folder)
+    public static void LogServiceStarted(string folder)
     {
         Serilog.Log.Logger.Information("Service started, listening on {SocketPath}", Path.Combine(folder, SocketFileName));
     }
