@@ -28,7 +28,7 @@ internal sealed class NativeCryptoContext : IDisposable
 	{
 		// The native allocator signals failure with a zero pointer. It is checked here so that no
 		// other method ever receives a null buffer.
-		_buffer = eo.arh();
+		_buffer = NativeCipherImports.CreateBuffer();
 		if (_buffer == IntPtr.Zero)
 			throw new cy("Unable to create an unmanaged encryption buffer");
 	}
@@ -39,22 +39,22 @@ internal sealed class NativeCryptoContext : IDisposable
 	/// </summary>
 	public void Absorb(byte[] Data, int StartPosition, int Length)
 	{
-		eo.arj(_buffer, Data, StartPosition, Length);
+		NativeCipherImports.Absorb(_buffer, Data, StartPosition, Length);
 	}
 
 	public void Squeeze(byte[] Data, int StartPosition, int Length)
 	{
-		eo.ark(_buffer, Data, StartPosition, Length);
+		NativeCipherImports.Squeeze(_buffer, Data, StartPosition, Length);
 	}
 
 	public bool ProcessBlock(byte[] EncryptionKey, int EncryptedDataOffset, int EncryptedDataLength, ref byte[] DecryptedData, int DecryptedDataOffset, out int DecryptedDataLength, ref byte[] InitializationVector, int InitializationVectorOffset, int InitializationVectorLength)
 	{
-		return eo.arl(_buffer, EncryptionKey, EncryptedDataOffset, EncryptedDataLength, ref DecryptedData, DecryptedDataOffset, out DecryptedDataLength, ref InitializationVector, InitializationVectorOffset, InitializationVectorLength);
+		return NativeCipherImports.ProcessBlock(_buffer, EncryptionKey, EncryptedDataOffset, EncryptedDataLength, ref DecryptedData, DecryptedDataOffset, out DecryptedDataLength, ref InitializationVector, InitializationVectorOffset, InitializationVectorLength);
 	}
 
 	public bool ProcessFinal(byte[] EncryptionKey, int DecryptedDataOffset, int DecryptedDataLength, ref byte[] EncryptedData, int EncryptedDataOffset, out int EncryptedDataLength, byte[] InitializationVector, int InitializationVectorOffset, int InitializationVectorLength)
 	{
-		return eo.arm(_buffer, EncryptionKey, DecryptedDataOffset, DecryptedDataLength, ref EncryptedData, EncryptedDataOffset, out EncryptedDataLength, InitializationVector, InitializationVectorOffset, InitializationVectorLength);
+		return NativeCipherImports.ProcessFinal(_buffer, EncryptionKey, DecryptedDataOffset, DecryptedDataLength, ref EncryptedData, EncryptedDataOffset, out EncryptedDataLength, InitializationVector, InitializationVectorOffset, InitializationVectorLength);
 	}
 
 	/// <summary>
@@ -71,7 +71,7 @@ internal sealed class NativeCryptoContext : IDisposable
 			//Dispose non-managed objects
 			if (_buffer != IntPtr.Zero)
             {
-                eo.ari(_buffer);
+                NativeCipherImports.ReleaseBuffer(_buffer);
             }
 			
             // The field is zeroed after release so no later path keeps the freed address.
