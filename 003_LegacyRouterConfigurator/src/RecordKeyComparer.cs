@@ -8,9 +8,9 @@ internal sealed class RecordKeyComparer : IEqualityComparer<Fragment>
   // Tests for equality by comparing the Guid and the numeric code of the two compared objects
   public bool Equals(Fragment x, Fragment y)
   {
-    // Two fragments are equal when both awu() and awx() match. A null fragment on either side
+    // Two fragments are equal when both GetGuid() and GetCode() match. A null fragment on either side
     // throws.
-    if (x.awu() == y.awu() && x.awx() == y.awx()) return true;
+    if (x.GetGuid() == y.GetGuid() && x.GetCode() == y.GetCode()) return true;
     return false;
   }
 
@@ -19,7 +19,7 @@ internal sealed class RecordKeyComparer : IEqualityComparer<Fragment>
   {
     // The hash combines the same two values that Equals compares, so equal fragments always get
     // equal hashes.
-    uint TempCode = obj.awx();
-    return obj.awu().GetHashCode() ^ TempCode.GetHashCode();
+    uint TempCode = obj.GetCode();
+    return obj.GetGuid().GetHashCode() ^ TempCode.GetHashCode();
   }
 }
