@@ -3,7 +3,7 @@ using System.Windows;
 namespace App.Dialogs
 {
     /// <summary>
-    /// Interaction logic for ucBaseAccentWindow.xaml
+    /// Interaction logic for DialogWindow.xaml
     /// </summary>
     public sealed partial class DialogWindow : Window, IDialogHost
     {
