@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 namespace App.Dialogs
 {
     /// <summary>
-    /// Interaction logic for UCBaseAccentWindow.xaml
+    /// Interaction logic for TitleBar.xaml
     /// </summary>
     internal sealed partial class TitleBar : UserControl
     {
