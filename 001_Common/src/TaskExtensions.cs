@@ -3,12 +3,12 @@ using System.Threading.Tasks;
 
 static class TaskExtensions
 {
-    public static Task<Packet> WaitUntilAsync(this PacketReceiver device, byte[] payload, byte[] target, dje_zMWJ7QCLDFTWX4Y3H7LMES3UGB4M6CB9QNX_ejd mode, object state, Func<Packet, bool> filter, System.Threading.CancellationToken cancel)
+    public static Task<Packet> WaitUntilAsync(this PacketReceiver device, byte[] payload, byte[] target, MessageTypes mode, object state, Func<Packet, bool> filter, System.Threading.CancellationToken cancel)
     {
         return WaitUntilAsync(device, payload, target, mode, state, default(WaitOptions), filter, cancel);
     }
 
-    public static Task<Packet> WaitUntilAsync(this PacketReceiver device, byte[] payload, byte[] target, dje_zMWJ7QCLDFTWX4Y3H7LMES3UGB4M6CB9QNX_ejd mode, object state, WaitOptions context, Func<Packet, bool> filter, System.Threading.CancellationToken cancel)
+    public static Task<Packet> WaitUntilAsync(this PacketReceiver device, byte[] payload, byte[] target, MessageTypes mode, object state, WaitOptions context, Func<Packet, bool> filter, System.Threading.CancellationToken cancel)
     {
         // The wait is registered before Send, so a reply arriving during Send is not missed.
         var task = CreateWaitTask(device, filter, cancel);
