@@ -31,42 +31,42 @@ internal sealed class PacketReceiver : ReceiverBase, IPacketSender, IConnection,
             else
                 tdBinary = PacketConstants.SerializeToBinary(data);
         }
-        Packet qz = new Packet(link_idBinary, pt_idBinary, messageType, tdBinary);
-        return Send(qz);
+        Packet packet = new Packet(link_idBinary, pt_idBinary, messageType, tdBinary);
+        return Send(packet);
     }
 
-    public bool Send(Packet qz)
+    public bool Send(Packet packet)
     {
         if (!IsReadyForSending())
             return false;
 
-        if (qz.Header.Size > PacketConstants.DataMaxSizeBytes)
+        if (packet.Header.Size > PacketConstants.DataMaxSizeBytes)
         {
-            int piece_count = (int)System.Math.Ceiling((double)qz.Header.Size / (double)PacketConstants.DataMaxSizeBytes);
+            int piece_count = (int)System.Math.Ceiling((double)packet.Header.Size / (double)PacketConstants.DataMaxSizeBytes);
             int n = 0;
             for (int i = 0; i < piece_count; i++)
             {
-                Packet qz2 = new Packet();
-                qz2.Header.pt_id = qz.Header.pt_id;
-                qz2.Header.LinkId = qz.Header.LinkId;
-                qz2.Header.MessageType = qz.Header.MessageType;
-                qz2.Header.CurrentPacketNum = i + 1;
-                qz2.Header.TotalPacketCount = piece_count;
-                qz2.Header.Size = qz2.Header.CurrentPacketNum < piece_count ? PacketConstants.DataMaxSizeBytes : qz.Header.Size - n;
-                qz2.Data = new byte[qz2.Header.Size];
-                System.Buffer.BlockCopy(qz.Data, n, qz2.Data, 0, qz2.Header.Size);
-                n += qz2.Header.Size;
-                byte[] m = PacketConstants.GetBytes(qz2);
+                Packet piece = new Packet();
+                piece.Header.pt_id = packet.Header.pt_id;
+                piece.Header.LinkId = packet.Header.LinkId;
+                piece.Header.MessageType = packet.Header.MessageType;
+                piece.Header.CurrentPacketNum = i + 1;
+                piece.Header.TotalPacketCount = piece_count;
+                piece.Header.Size = piece.Header.CurrentPacketNum < piece_count ? PacketConstants.DataMaxSizeBytes : packet.Header.Size - n;
+                piece.Data = new byte[piece.Header.Size];
+                System.Buffer.BlockCopy(packet.Data, n, piece.Data, 0, piece.Header.Size);
+                n += piece.Header.Size;
+                byte[] m = PacketConstants.GetBytes(piece);
                 Send(m, 0, m.Length);
             }
         }
         else
         {
-            if (qz.Header.CurrentPacketNum == 0)
-                qz.Header.CurrentPacketNum = 1;
-            if (qz.Header.TotalPacketCount == 0)
-                qz.Header.TotalPacketCount = 1;
-            byte[] m = PacketConstants.GetBytes(qz);
+            if (packet.Header.CurrentPacketNum == 0)
+                packet.Header.CurrentPacketNum = 1;
+            if (packet.Header.TotalPacketCount == 0)
+                packet.Header.TotalPacketCount = 1;
+            byte[] m = PacketConstants.GetBytes(packet);
             Send(m, 0, m.Length);
         }
         return true;
