@@ -52,7 +52,7 @@ internal sealed partial class RouterClient
             record.Start = (uint)index;
             record.Multiplier = (uint)count;
             byte[] frame = new byte[headerSize + length];
-            serializer.WriteFields(record, ref frame, (ushort)0);
+            serializer.WriteFields(record, ref frame, 0);
             if (length > 0) Array.Copy(body, headerSize + index * room, frame, headerSize, length);
             frames.Add(frame);
         }

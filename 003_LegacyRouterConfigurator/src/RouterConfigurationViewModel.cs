@@ -2412,7 +2412,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
         return true;
     }
     private void SaveUsbConfiguration() {
-        ((DispatcherObject)Configurator.AppContext.MainWindow).Dispatcher.Invoke(new Action(WriteConfigurationFile));
+        Configurator.AppContext.MainWindow.Dispatcher.Invoke(new Action(WriteConfigurationFile));
     }
     private void SelectRegistrationInitialFolder() {
         if (!Configurator.AppContext.Session.SignedIn) {
@@ -2455,7 +2455,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
             }
         }
         EndFolderRequest();
-        ((DispatcherObject)Configurator.AppContext.MainWindow).Dispatcher.BeginInvoke(new Action(() => {
+        Configurator.AppContext.MainWindow.Dispatcher.BeginInvoke(new Action(() => {
             FolderPickerWindow picker = new FolderPickerWindow();
             picker.ShowDialog();
             // A cancelled dialog or one with no selection leaves the current folder unchanged.
@@ -2474,12 +2474,12 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
         } ));
     }
     private void BeginFolderRequest() {
-        ((DispatcherObject)Configurator.AppContext.MainWindow).Dispatcher.BeginInvoke(new Action(() => {
+        Configurator.AppContext.MainWindow.Dispatcher.BeginInvoke(new Action(() => {
             IsDirectoryFoldersRequesting = true;
         } ));
     }
     private void EndFolderRequest() {
-        ((DispatcherObject)Configurator.AppContext.MainWindow).Dispatcher.BeginInvoke(new Action(() => {
+        Configurator.AppContext.MainWindow.Dispatcher.BeginInvoke(new Action(() => {
             IsDirectoryFoldersRequesting = false;
         } ));
     }
