@@ -172,8 +172,8 @@ public sealed partial class StringListMessage : IMessage<StringListMessage>, IMe
             return;
         }
         // Merging appends repeated entries, so merging a message with itself doubles its lists.
-        _names.Add((IEnumerable<string>)other._names);
-        _labels.Add((IEnumerable<string>)other._labels);
+        _names.Add(other._names);
+        _labels.Add(other._labels);
         // A non-empty incoming Value replaces the current one; an empty one leaves it unchanged.
         if (other.Value.Length != 0)
         {

@@ -304,7 +304,7 @@ public sealed partial class ArgumentParser
 				if ((object)this == result)
 					return true;
 
-				return base.Equals((ParseResult?)result);
+				return base.Equals(result);
 			}
 
 			public override EmptyResult Clone()
@@ -363,7 +363,7 @@ public sealed partial class ArgumentParser
 				if ((object)this == result)
 					return true;
 
-				return base.Equals((ParseResult?)result);
+				return base.Equals(result);
 			}
 
 			public override FailureResult Clone()
