@@ -55,7 +55,7 @@ internal sealed class ChunkAssembler
     {
         // Keeps the stored chunks when the count equals the current slot count; any other count
         // clears every slot already received.
-        if ((long)value == _chunks.Count)return;
+        if (value == _chunks.Count)return;
         
         _chunkCount = value;
         // Each slot starts as an empty array, which counts as not yet received.

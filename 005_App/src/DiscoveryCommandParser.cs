@@ -419,7 +419,7 @@ Options:
                     return true;
                 }
 
-                if (base.Equals((ParseResult?)other))
+                if (base.Equals(other))
                 {
                     // Base equality returns true only for a non-null argument of the same subtype,
                     // so "other" is non-null here.

@@ -84,7 +84,7 @@ internal sealed class ReadOnlyListWrapper<T>(T[] items) : System.Collections.IEn
     private readonly T[] InnerCollection = items;
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() =>
-        ((System.Collections.IEnumerable)InnerCollection).GetEnumerator();
+        InnerCollection.GetEnumerator();
 
     int System.Collections.ICollection.Count => InnerCollection.Length;
     bool System.Collections.ICollection.IsSynchronized => false;
@@ -95,7 +95,7 @@ internal sealed class ReadOnlyListWrapper<T>(T[] items) : System.Collections.IEn
     object System.Collections.ICollection.SyncRoot => this;
 
     void System.Collections.ICollection.CopyTo(System.Array array, int index) =>
-        ((System.Collections.ICollection)InnerCollection).CopyTo(array, index);
+        InnerCollection.CopyTo(array, index);
 
     object System.Collections.IList.this[int index]
     {

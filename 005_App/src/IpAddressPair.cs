@@ -37,9 +37,9 @@ public sealed record IpAddressPair
     {
         RuntimeHelpers.EnsureSufficientExecutionStack();
         builder.Append(ResourceStrings.GetString(-1659881830));
-        builder.Append((object)GetAddress());
+        builder.Append(GetAddress());
         builder.Append(ResourceStrings.GetString(-1659881834));
-        builder.Append((object)Mask);
+        builder.Append(Mask);
         return true;
     }
 

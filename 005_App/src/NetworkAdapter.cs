@@ -133,7 +133,7 @@ public sealed class NetworkAdapter : IEquatable<NetworkAdapter>
         builder.Append(ResourceStrings.GetString(-1659881875));
         builder.Append(IsEnabled());
         builder.Append(ResourceStrings.GetString(-1659881868));
-        builder.Append((object?)GetIpAddress());
+        builder.Append(GetIpAddress());
         builder.Append(ResourceStrings.GetString(-1659881957));
         builder.Append((object?)GetGateway());
         builder.Append(ResourceStrings.GetString(-1659881941));

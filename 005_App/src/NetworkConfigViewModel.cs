@@ -115,7 +115,7 @@ public sealed class NetworkConfigViewModel : ObservableObject, IResultHolder<Add
         {
             for (int index = 7; index >= 0; --index)
             {
-                bool flag = ((int)num1 & 1 << index) != 0;
+                bool flag = (num1 & 1 << index) != 0;
                 if (flag & readZero)
                     return false;
                 if (!flag)

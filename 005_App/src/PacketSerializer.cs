@@ -31,7 +31,7 @@ internal sealed class PacketSerializer : IPacketCodec
         // For a single packet, Kind records the body length so the receiver can check it in
         // BuildFrame.
         record.Kind = (ushort)payloadLength;
-        WriteFields(record, ref bytes, (ushort)0);
+        WriteFields(record, ref bytes, 0);
         return new byte[][] { bytes };
     }
 
@@ -67,7 +67,7 @@ internal sealed class PacketSerializer : IPacketCodec
             // Each fragment is sized exactly as header plus body, so the header write fills the
             // front and Array.Copy fills the rest.
             var bytes = new byte[record.GetHeaderSize() + record.Kind];
-            WriteFields(record, ref bytes, (ushort)0);
+            WriteFields(record, ref bytes, 0);
 
             Array.Copy(buffer, fragmentOffset, bytes, record.GetHeaderSize(), record.Kind);
 
@@ -112,7 +112,7 @@ internal sealed class PacketSerializer : IPacketCodec
         if (buffer == null)
             buffer = Array.Empty<byte>();
 
-        var bytes = WriteFields(record, ref buffer, (int)value, buffer.Length);
+        var bytes = WriteFields(record, ref buffer, value, buffer.Length);
         return bytes;
     }
 
@@ -175,7 +175,7 @@ internal sealed class PacketSerializer : IPacketCodec
     public BinaryRecord Decode(byte[] packet)
     {
         var bytes = packet;
-        var read = DecodeInto(out var record, bytes, (ushort)0);
+        var read = DecodeInto(out var record, bytes, 0);
         if (read != record.GetHeaderSize())
             throw new ChunkException();
 
@@ -221,7 +221,7 @@ internal sealed class PacketSerializer : IPacketCodec
         if (bytes == null)
             return 0;
 
-        return DecodeInto(out record, buffer, (int)offset, buffer.Length);
+        return DecodeInto(out record, buffer, offset, buffer.Length);
     }
 
     private static int ReadStruct(out ushort value, byte[] buffer, ref int offset, ref int bound)
