@@ -88,7 +88,6 @@ internal sealed class OperationEventArgs : EventArgs
         var str23 = GetMessage();
         // str21 is added as plain text, so its placeholders and quotes show up unformatted before
         // the message.
-        var str24 = str03 + str13 + str21 + str23;
-        return str24;
+        return str03 + str13 + str21 + str23;
     }
 }
