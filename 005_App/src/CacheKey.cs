@@ -284,8 +284,7 @@ internal abstract partial class CacheKey : IEquatable<CacheKey>
         /// </summary>
         public override int GetHashCode()
         {
-            int hash = base.GetHashCode();
-            return hash;
+            return base.GetHashCode();
         }
         public override bool Equals(object obj)
             => Equals(obj as EmptyKey);
@@ -329,8 +328,7 @@ internal abstract partial class CacheKey : IEquatable<CacheKey>
 
         public override int GetHashCode()
         {
-            int hash = base.GetHashCode();
-            return hash;
+            return base.GetHashCode();
         }
         public override bool Equals(object obj)
             => Equals(obj as SimpleTaggedKey);
@@ -372,8 +370,7 @@ internal abstract partial class CacheKey : IEquatable<CacheKey>
 
         public override int GetHashCode()
         {
-            int hash = base.GetHashCode();
-            return hash;
+            return base.GetHashCode();
         }
         public override bool Equals(object obj)
             => Equals(obj as GuidOnlyKey);
@@ -507,8 +504,7 @@ internal abstract partial class CacheKey : IEquatable<CacheKey>
 
         public override int GetHashCode()
         {
-            int hash = base.GetHashCode();
-            return hash;
+            return base.GetHashCode();
         }
         public override bool Equals(object obj)
             => Equals(obj as TypedTaggedKey);
@@ -638,8 +634,7 @@ internal abstract partial class CacheKey : IEquatable<CacheKey>
 
         public override int GetHashCode()
         {
-            int hash = base.GetHashCode();
-            return hash;
+            return base.GetHashCode();
         }
         public override bool Equals(object obj)
             => Equals(obj as GuidMarkerKey);
@@ -904,8 +899,7 @@ internal abstract partial class CacheKey : IEquatable<CacheKey>
         /// </summary>
         public override int GetHashCode()
         {
-            int hash = base.GetHashCode();
-            return hash;
+            return base.GetHashCode();
         }
         public override bool Equals(object obj)
             => Equals(obj as MarkedKey);

@@ -18,8 +18,7 @@ internal sealed class IsNullConverter : System.Windows.Data.IValueConverter
 {
     public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
-        var isNull = value is null;
-        return isNull;
+        return value is null;
     }
     public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
         throw new System.NotSupportedException();

@@ -37,9 +37,7 @@ internal sealed class PacketSerializer : IPacketCodec
 
     protected internal EmptyStateChecker ToEnvelope(CacheKey.TaggedKey key)
     {
-        var envelope = new EmptyStateChecker(ModelMapper.ToNode(key));
-
-        return envelope;
+        return new EmptyStateChecker(ModelMapper.ToNode(key));
     }
 
     private IReadOnlyList<byte[]> SplitPacket(BinaryRecord record, byte[] buffer, int totalBytes)
@@ -112,8 +110,7 @@ internal sealed class PacketSerializer : IPacketCodec
         if (buffer == null)
             buffer = Array.Empty<byte>();
 
-        var bytes = WriteFields(record, ref buffer, value, buffer.Length);
-        return bytes;
+        return WriteFields(record, ref buffer, value, buffer.Length);
     }
 
     private static int Write(uint value, ref byte[] buffer, int offset)
@@ -204,13 +201,11 @@ internal sealed class PacketSerializer : IPacketCodec
             // the constructor's parameter order.
             record = new BinaryRecord(majorVersion, minorVersion, typeId, instanceId, payload, flags, length, kind, start, multiplier);
 
-            var totalSize = offset - cumulative;
-            return totalSize;
+            return offset - cumulative;
         }
         catch
         {
-            var totalSize = 0;
-            return totalSize;
+            return 0;
         }
     }
 
@@ -676,7 +671,7 @@ internal sealed class PacketSerializer : IPacketCodec
         /// </summary>
         public static MessageOptions ToDescriptor(TreeNode node)
         {
-            var options = new MessageOptions(
+            return new MessageOptions(
                 (bool)node.Arguments[0],
                 (bool)node.Arguments[1],
                 (ushort)node.Arguments[2],
@@ -685,19 +680,16 @@ internal sealed class PacketSerializer : IPacketCodec
                 (string)node.Arguments[5],
                 (string)node.Arguments[6],
                 ToItems(node));
-            return options;
         }
 
         public static ConfigHolder ToSlotInfo(TreeNode node)
         {
-            var holder = new ConfigHolder((ReplyCode)node.Arguments[0]);
-            return holder;
+            return new ConfigHolder((ReplyCode)node.Arguments[0]);
         }
 
         public static Metadata ToTagInfo(TreeNode node)
         {
-            var metadata = new Metadata((TagId)node.Arguments[0]);
-            return metadata;
+            return new Metadata((TagId)node.Arguments[0]);
         }
 
         private static IReadOnlyList<DetailedConfigRecord> ToItems(TreeNode node)
@@ -706,8 +698,7 @@ internal sealed class PacketSerializer : IPacketCodec
             var i = 0;
             while (i < node.Children.Count)
             {
-                var item = ToItem(node.Children[i]);
-                items[i] = item;
+                items[i] = ToItem(node.Children[i]);
                 i++;
             }
             return items;
@@ -715,7 +706,7 @@ internal sealed class PacketSerializer : IPacketCodec
 
         public static DetailedConfigRecord ToItem(TreeNode node)
         {
-            var item = new DetailedConfigRecord(
+            return new DetailedConfigRecord(
                 (string)node.Arguments[0],
                 (byte[])node.Arguments[1],
                 (bool)node.Arguments[2],
@@ -724,7 +715,6 @@ internal sealed class PacketSerializer : IPacketCodec
                 (byte[])node.Arguments[5],
                 (bool)node.Arguments[6],
                 ToItemParts(node));
-            return item;
         }
 
         private static IReadOnlyList<BytePair> ToItemParts(TreeNode node)
@@ -733,8 +723,7 @@ internal sealed class PacketSerializer : IPacketCodec
             var i = 0;
             while (i < node.Children.Count)
             {
-                var part = ToItemPart(node.Children[i]);
-                parts[i] = part;
+                parts[i] = ToItemPart(node.Children[i]);
                 i++;
             }
             return parts;
@@ -742,8 +731,7 @@ internal sealed class PacketSerializer : IPacketCodec
 
         public static BytePair ToItemPart(TreeNode node)
         {
-            var part = new BytePair((byte[])node.Arguments[0], (byte[])node.Arguments[1]);
-            return part;
+            return new BytePair((byte[])node.Arguments[0], (byte[])node.Arguments[1]);
         }
     }
 }
