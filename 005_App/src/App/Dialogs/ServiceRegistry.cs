@@ -14,8 +14,8 @@ namespace App.Dialogs
         private static readonly VisibilityConverter m_instVisibilityConverter = new VisibilityConverter();
         private static readonly BoolToVisibilityConverter m_instBoolToVisibilityConverter = new BoolToVisibilityConverter();
         private static readonly EnumVisibilityConverter m_instEnumVisibilityConverter = new EnumVisibilityConverter();
-        private static readonly OctonaryProvider m_instOctonaryProvider = new OctonaryProvider();
-        private static readonly NonaryProvider m_instNonaryProvider = new NonaryProvider();
+        private static readonly AllTrueToVisibilityConverter m_instAllTrueToVisibilityConverter = new AllTrueToVisibilityConverter();
+        private static readonly InverseAllTrueToVisibilityConverter m_instInverseAllTrueToVisibilityConverter = new InverseAllTrueToVisibilityConverter();
         private static readonly MultiBoolToVisibilityConverter m_instMultiBoolToVisibilityConverter = new MultiBoolToVisibilityConverter();
         private static readonly AnyTrueToVisibilityConverter m_instAnyTrueToVisibilityConverter = new AnyTrueToVisibilityConverter();
         private static readonly OverflowVisibilityConverter m_instOverflowVisibilityConverter = new OverflowVisibilityConverter();
@@ -59,14 +59,14 @@ namespace App.Dialogs
             return m_instEnumVisibilityConverter;
         }
 
-        public static OctonaryProvider GetOctonaryService()
+        public static AllTrueToVisibilityConverter GetOctonaryService()
         {
-            return m_instOctonaryProvider;
+            return m_instAllTrueToVisibilityConverter;
         }
 
-        public static NonaryProvider GetNonaryService()
+        public static InverseAllTrueToVisibilityConverter GetNonaryService()
         {
-            return m_instNonaryProvider;
+            return m_instInverseAllTrueToVisibilityConverter;
         }
 
         public static MultiBoolToVisibilityConverter GetDenaryService()

@@ -4,11 +4,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 
-public sealed class OctonaryProvider : IMultiValueConverter
+public sealed class AllTrueToVisibilityConverter : IMultiValueConverter
 {
 	public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
 	{
-		// This is the inverse of NonaryProvider: the element is visible only when every bool is
+		// The inverse of InverseAllTrueToVisibilityConverter: the element is visible only when every bool is
 		// true, and an empty set counts as all true.
 		return values.OfType<bool>().All(isTrue => isTrue) ? Visibility.Visible : ((parameter != null && (string)parameter == ResourceStrings.GetString(-1659882565)) ? Visibility.Hidden : Visibility.Collapsed);
 	}
