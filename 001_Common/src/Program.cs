@@ -22,8 +22,8 @@ public sealed class Program
             // This runs when the host builds, so the data path provider must be registered by
             // then.
             var loggingServices = services.GetRequiredService<IDataPathProvider>();
-            string outputTemplate = loggingServices.GetLogDestFile();
-            LogEventRenderer.SetServiceLoggerInitialization(outputTemplate, loggerConfiguration);
+            string logFile = loggingServices.GetLogDestFile();
+            LogEventRenderer.SetServiceLoggerInitialization(logFile, loggerConfiguration);
         });
         StartupExtensions.AddGrpcServices(builder);
         StartupExtensions.AddApplicationServices(builder);
@@ -35,9 +35,9 @@ public sealed class Program
         // Build the app with the configuration.
         var app = builder.Build();
 
-        var logDirectory = app.Services.GetRequiredService<ILogStorage>().GetLogDestFile();
-        // Runs only after the host reports it has started, using the log path resolved just above.
-        app.Lifetime.ApplicationStarted.Register(() => StartupExtensions.LogServiceStarted(logDirectory));
+        var serviceFolder = app.Services.GetRequiredService<ILogStorage>().GetServiceFolder();
+        // Runs only after the host reports it has started, using the service folder resolved just above.
+        app.Lifetime.ApplicationStarted.Register(() => StartupExtensions.LogServiceStarted(serviceFolder));
         app.MapGrpcService<CacheKey>();
         app.Run();
     }

@@ -89,7 +89,7 @@ internal sealed class DataPathProvider : IDataPathProvider
 /// <summary>The service folder (Service\Services.Tools) that holds the socket file.</summary>
 public interface ILogStorage
 {
-    string GetLogDestFile();
+    string GetServiceFolder();
 }
 
 internal sealed class LogStorage : ILogStorage
@@ -101,5 +101,5 @@ internal sealed class LogStorage : ILogStorage
         this.folder = folder;
     }
 
-    public string GetLogDestFile() => folder;
+    public string GetServiceFolder() => folder;
 }
