@@ -201,13 +201,13 @@ public static class PlatformHelper
         // 2; larger sizes show MiB with two decimals.
         if (fileSize < 1024 * 1024)
         {
-            double dk1 = Math.Ceiling((double)fileSize / 1024);
-            return dk1.ToString("N0") + "Kb";
+            double kilobytes = Math.Ceiling((double)fileSize / 1024);
+            return kilobytes.ToString("N0") + "Kb";
         }
         else
         {
-            double dk1 = (double)fileSize / 1024 / 1024;
-            return dk1.ToString("N2") + "<m";
+            double megabytes = (double)fileSize / 1024 / 1024;
+            return megabytes.ToString("N2") + "<m";
         }
     }
 
