@@ -47,7 +47,7 @@ namespace App.Dialogs
         /// Three states: null means not yet decided and is resolved from the host window on the
         /// first title-bar click; true or false then decides whether double-click toggles maximize.
         /// </summary>
-        private bool? m_outSetsWindowStateToMaximized;
+        private bool? m_isMaximizable;
         /// <summary>
         /// Set when a drag starts on a maximized window, so the next mouse move restores the window
         /// under the cursor before dragging.
@@ -178,14 +178,14 @@ namespace App.Dialogs
 
             // Decided lazily because the host window is only reachable once the control is in a
             // visual tree, which a click guarantees.
-            if (m_outSetsWindowStateToMaximized.HasValue == false)
-                m_outSetsWindowStateToMaximized = MaximizeCommand != null && WindowHelper.HasMaximizeBox(thiswindow);
+            if (m_isMaximizable.HasValue == false)
+                m_isMaximizable = MaximizeCommand != null && WindowHelper.HasMaximizeBox(thiswindow);
 
             if (e.ClickCount == 2)
             {
                 // A window that is not maximizable ignores double-clicks entirely, and the icon
                 // stays as it is.
-                if (m_outSetsWindowStateToMaximized.Value == false)
+                if (m_isMaximizable.Value == false)
                     return;
                 if (thiswindow.WindowState == WindowState.Maximized)
                 {
