@@ -25,7 +25,7 @@ namespace Program.Tests;
 [CollectionDefinition(nameof(ClientStartTests), DisableParallelization = true)]
 public class ClientStartCollection { }
 
-// 004_Shell [8 of 15]: the client's start, main window and saved devices.
+// 004_Shell: the client's start, main window and saved devices.
 [Collection(nameof(ClientStartTests))]
 public class ClientStartTests : IClassFixture<CommonServiceFixture>
 {

@@ -60,7 +60,7 @@ using ZENSATIAVersion = ZENSATIA.Common.ZENSATIAVersion;
 
 namespace Program.Tests;
 
-// 004_Shell [12 of 15]: VNC bridge, update check and download, cloud connection.
+// 004_Shell: VNC bridge, update check and download, cloud connection.
 public class CloudAndUpdateTests
 {
     [Fact]

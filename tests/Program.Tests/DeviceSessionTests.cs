@@ -42,7 +42,7 @@ using RemoteDevice = RemoteDeviceStandIn.RemoteDevice;
 
 namespace Program.Tests;
 
-// 004_Shell [9 of 15]: connect to a LAN device (the stand-in device on 127.0.0.1) and use the
+// 004_Shell: connect to a LAN device (the stand-in device on 127.0.0.1) and use the
 // session. The certificate is self-signed, so every first connect asks whether to trust it.
 public class DeviceSessionTests : IDisposable
 {

@@ -22,7 +22,7 @@ using XmlSettingsStore = DiscoveryApp::XmlSettingsStore;
 
 namespace Program.Tests;
 
-// 004_Shell [7 of 15]: the shared pieces the remote client rests on (protobuf messages and their
+// 004_Shell: the shared pieces the remote client rests on (protobuf messages and their
 // descriptor, settings store, UI language).
 public class RemoteClientBaseTests
 {

@@ -29,7 +29,7 @@ using RemoteDisplay = RemoteShell::RemoteDisplay;
 
 namespace Program.Tests;
 
-// 004_Shell [10 of 15]: remote screen, remote USB and the virtual serial port against the stand-in
+// 004_Shell: remote screen, remote USB and the virtual serial port against the stand-in
 // device on 127.0.0.1 (its serial bridge listens on 127.0.0.1:7777, the port the client names).
 public class RemoteScreenUsbSerialTests : IDisposable
 {

@@ -36,7 +36,7 @@ using UnixSocketGrpcClient = RemoteShell::UnixSocketGrpcClient;
 
 namespace Program.Tests;
 
-// 004_Shell [11 of 15]: the VPN (VpnClient on VpnConnectionBase, its packet path and its network
+// 004_Shell: the VPN (VpnClient on VpnConnectionBase, its packet path and its network
 // setup through DeviceService).
 public class VpnTests : IClassFixture<CommonServiceFixture>
 {
