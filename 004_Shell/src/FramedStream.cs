@@ -15,7 +15,7 @@ internal sealed partial class FramedStream : QueuedSender, IConnection
 
     private StateChangedHandler _receiveCallback;
 
-    private readonly byte[] _receiveMessage = new byte[65535 + 2];
+    private readonly byte[] _receiveMessage = new byte[2 + ushort.MaxValue];
 
     public FramedStream(
         System.IO.Stream connection,
