@@ -82,7 +82,6 @@ internal sealed class LineSocket
     {
         int ticks = Environment.TickCount;
         string data;
-        IAsyncResult r;
         bool received;
         do
         {
@@ -97,7 +96,7 @@ internal sealed class LineSocket
             if (!receiving)
             {
                 receiving = true;
-                r = s.BeginReceive(receivingBuffer, 0, receivingBuffer.Length, SocketFlags.None, receiveCallback, null);//When you dispose/close a socket which is involved in a BeginReceive/BeginAccept operation, the respective callback fires. Feature? Bug? [https://stackoverflow.com/questions/9801200/c-sharp-socket-close]
+                s.BeginReceive(receivingBuffer, 0, receivingBuffer.Length, SocketFlags.None, receiveCallback, null);//When you dispose/close a socket which is involved in a BeginReceive/BeginAccept operation, the respective callback fires. Feature? Bug? [https://stackoverflow.com/questions/9801200/c-sharp-socket-close]
             }
             received = receivingCompleted.WaitOne(2500, false);
             if (receivingFailed)
