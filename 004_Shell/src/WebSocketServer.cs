@@ -80,6 +80,15 @@ public sealed class WebSocketServer
                     context.Response.Close();
                     continue;
                 }
+                // A browser names the page that opens the socket: only the viewer's page
+                // (WebViewWindow, served as vnc.example on this port) may use the bridge.
+                string origin = context.Request.Headers["Origin"];
+                if (origin != null && origin != $"http://vnc.example:{Port}")
+                {
+                    context.Response.StatusCode = 403;
+                    context.Response.Close();
+                    continue;
+                }
                 HttpListenerWebSocketContext webSocketContext;
                 try
                 {

@@ -329,8 +329,8 @@ public class CloudAndUpdateTests
         }
     }
 
-    // The VNC bridge as StartBridge runs it: a bad upgrade request leaves it accepting, and the
-    // service closing its end closes the viewer's websocket.
+    // The VNC bridge as StartBridge runs it: a bad upgrade request leaves it accepting, a page of
+    // another site is refused, and the service closing its end closes the viewer's websocket.
     [Fact]
     public async Task TheVncBridgeOutlivesABadUpgradeAndClosesWhenTheServiceCloses()
     {
@@ -347,7 +347,12 @@ public class CloudAndUpdateTests
             await Task.Delay(500);
 
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            // A page of another site is refused; the viewer's own page is let through.
+            using var foreign = new ClientWebSocket();
+            foreign.Options.SetRequestHeader("Origin", "http://other.example");
+            await Assert.ThrowsAsync<WebSocketException>(() => foreign.ConnectAsync(new Uri($"ws://localhost:{bridge.Port}/"), timeout.Token));
             using var socket = new ClientWebSocket();
+            socket.Options.SetRequestHeader("Origin", $"http://vnc.example:{bridge.Port}");
             await socket.ConnectAsync(new Uri($"ws://localhost:{bridge.Port}/"), timeout.Token);
             var result = await socket.ReceiveAsync(new byte[16], timeout.Token);
             Assert.Equal(WebSocketMessageType.Close, result.MessageType);
