@@ -108,14 +108,13 @@ namespace Shell
                         return webView.CoreWebView2.Environment.CreateWebResourceResponse(null, 404, "Not Found", string.Empty);
                     }
 
-                    using (StreamReader streamReader = new StreamReader(stream))
-                    {
-                        string value = streamReader.ReadToEnd();
-                        MemoryStream content = new MemoryStream(Encoding.UTF8.GetBytes(value));
-                        // The header string can throw for an unlisted extension; the surrounding
-                        // catch turns that into a 404 rather than failing the request.
-                        return webView.CoreWebView2.Environment.CreateWebResourceResponse(content, 200, "OK", GetHeaderString(path));
-                    }
+                    // The resource's bytes are served as they are, so images stay intact.
+                    MemoryStream content = new MemoryStream();
+                    stream.CopyTo(content);
+                    content.Position = 0;
+                    // The header string can throw for an unlisted extension; the surrounding
+                    // catch turns that into a 404 rather than failing the request.
+                    return webView.CoreWebView2.Environment.CreateWebResourceResponse(content, 200, "OK", GetHeaderString(path));
                 }
             }
             catch
@@ -138,7 +137,8 @@ namespace Shell
             return extension.ToLowerInvariant() switch
             {
                 ".html" => "text/html",
-                ".js" or ".css" => "application/javascript",
+                ".js" => "application/javascript",
+                ".css" => "text/css",
                 ".png" => "image/png",
                 _ => throw new ArgumentOutOfRangeException(extension),
             };
