@@ -3,8 +3,8 @@ using System.Windows.Input;
 
 /// <summary>
 /// A pane of the two-pane transfer view (Shell.DeviceFilesView): a folder browser with the rename,
-/// delete and new-folder commands (rename and new folder take the name as their one argument) and
-/// callbacks for navigation and for a refreshed listing.
+/// delete and new-folder commands (rename and new folder take the name as their one argument) and a
+/// callback for a refreshed listing, which the view hands back when it shows another pane.
 /// </summary>
 internal interface IFileBrowserViewModel : IFileBrowserNode
 {
@@ -14,7 +14,7 @@ internal interface IFileBrowserViewModel : IFileBrowserNode
 
     ICommand NewFolderCommand { get; }
 
-    void ObserveNavigation(Action handler);
+    void StopObservingFolderChanged(Action handler);
 
     void ObserveFolderChanged(Action handler);
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Input;
 
 /// <summary>The device's pane of the two-pane transfer view.</summary>
@@ -7,6 +8,7 @@ internal sealed partial class RemoteDeviceSession : IFileBrowserViewModel
     private ICommand? renameCommand;
     private ICommand? deleteCommand;
     private ICommand? newFolderCommand;
+    private readonly Dictionary<Action, Action<Sender, object>> folderObservers = new();
 
     public ICommand RenameCommand => renameCommand ??= new RelayCommand2(name => RequestFileRename((string)name), _ => IsRenameEnabled);
 
@@ -15,11 +17,14 @@ internal sealed partial class RemoteDeviceSession : IFileBrowserViewModel
 
     public ICommand NewFolderCommand => newFolderCommand ??= new RelayCommand2(name => CreateRemoteFolder((string)name));
 
-    /// <summary>Runs the handler whenever FullPath changes.</summary>
-    public void ObserveNavigation(Action handler) =>
-        PropertyChanged += (_, e) => { if (e.PropertyName == StringDecoder.GetString(1375939505)) handler(); };
+    /// <summary>Stops running a handler given to ObserveFolderChanged.</summary>
+    public void StopObservingFolderChanged(Action handler)
+    {
+        if (folderObservers.Remove(handler, out Action<Sender, object>? observer))
+            uiFeatures.FileManagerEventHandler -= observer;
+    }
 
     /// <summary>Runs the handler whenever a folder listing has been refreshed.</summary>
     public void ObserveFolderChanged(Action handler) =>
-        uiFeatures.FileManagerEventHandler += (sender, _) => { if (sender == Sender.FolderRefreshed) handler(); };
+        uiFeatures.FileManagerEventHandler += folderObservers[handler] = (sender, _) => { if (sender == Sender.FolderRefreshed) handler(); };
 }

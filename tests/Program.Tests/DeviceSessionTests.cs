@@ -227,8 +227,12 @@ public class DeviceSessionTests : IDisposable
         var (session, _) = await OpenSessionAsync();
         using var _s = session;
         IFileBrowserViewModel pane = session;
-        int refreshed = 0;
+        int refreshed = 0, refreshedAfterStop = 0;
         pane.ObserveFolderChanged(() => Interlocked.Increment(ref refreshed));
+        // The files view hands back its refresh when it shows another pane.
+        Action left = () => Interlocked.Increment(ref refreshedAfterStop);
+        pane.ObserveFolderChanged(left);
+        pane.StopObservingFolderChanged(left);
         pane.NavigateTo("inbox");
         Until(() => pane.FolderItems.Any(f => f.Name == "old.txt") && refreshed > 0);
 
@@ -239,6 +243,7 @@ public class DeviceSessionTests : IDisposable
 
         Until(() => pane.FolderItems.Any(f => f.Name == "new.txt"));
         Until(() => Directory.Exists(Path.Combine(_folder, "inbox", "made")));
+        Assert.Equal(0, refreshedAfterStop);
     }
 
     [Fact]

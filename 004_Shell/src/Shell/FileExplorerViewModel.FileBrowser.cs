@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Windows.Input;
 
 namespace Shell;
@@ -9,6 +11,7 @@ internal sealed partial class FileExplorerViewModel : IFileBrowserViewModel
     private ICommand? renameCommand;
     private ICommand? deleteCommand;
     private ICommand? newFolderCommand;
+    private readonly Dictionary<Action, NotifyCollectionChangedEventHandler> folderObservers = new();
 
     public ICommand RenameCommand => renameCommand ??= new RelayCommand2(name => RenameSelectedFile((string)name), _ => IsRenameEnabled);
 
@@ -16,9 +19,12 @@ internal sealed partial class FileExplorerViewModel : IFileBrowserViewModel
 
     public ICommand NewFolderCommand => newFolderCommand ??= new RelayCommand2(name => CreateFolder((string)name));
 
-    public void ObserveNavigation(Action handler) =>
-        PropertyChanged += (_, e) => { if (e.PropertyName == "FullPath") handler(); };
+    public void StopObservingFolderChanged(Action handler)
+    {
+        if (folderObservers.Remove(handler, out NotifyCollectionChangedEventHandler? observer))
+            FolderItems.CollectionChanged -= observer;
+    }
 
     public void ObserveFolderChanged(Action handler) =>
-        FolderItems.CollectionChanged += (_, _) => handler();
+        FolderItems.CollectionChanged += folderObservers[handler] = (_, _) => handler();
 }

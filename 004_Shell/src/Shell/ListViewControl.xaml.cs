@@ -28,11 +28,11 @@ namespace Shell
 
             SetupInputBindings();
 
-            // Connects RefreshList to the view model that is being set, so the list is re-sorted
-            // when its folder changes.
+            // Moves RefreshList from the view model that is left to the one that is being set, so
+            // the list is re-sorted when its own folder changes.
             DataContextChanged += (s, e) =>
             {
-                (e.OldValue as IFileBrowserViewModel)?.ObserveNavigation(RefreshList);
+                (e.OldValue as IFileBrowserViewModel)?.StopObservingFolderChanged(RefreshList);
                 (e.NewValue as IFileBrowserViewModel)?.ObserveFolderChanged(RefreshList);
             };
         }
