@@ -99,11 +99,13 @@ namespace Shell
                 FileList.ScrollIntoView(file);
 
                 (FileList.ItemContainerGenerator.ContainerFromItem(file) as ListViewItem)?.Focus();
+
+                // Marked handled so the ListView's own key handling does not also act on the same
+                // key; a key that picked nothing, such as Tab or Escape, goes on up the tree.
+                e.Handled = true;
             }
 
             _LastKeyPressTicks = Environment.TickCount;
-            // Marked handled so the ListView's own key handling does not also act on the same key.
-            e.Handled = true;
         }
 
         void ComboBox_KeyDown(object sender, KeyEventArgs e)

@@ -144,14 +144,14 @@ namespace App.AudioDevices
                     this.FileList.ScrollIntoView(pressedItem);
 
                     ((ListBoxItem)this.FileList.ItemContainerGenerator.ContainerFromItem(pressedItem))?.Focus();
+
+                    // Only a key that picked an item is marked handled, so Tab, Escape and other
+                    // keys still reach focus navigation and the window.
+                    e.Handled = true;
                 }
             }
 
             this.timestamp = Environment.TickCount;
-
-            // Marks every key as handled, so keys the input bindings do not catch stop here and go
-            // no further up the tree.
-            e.Handled = true;
         }
 
         private bool StartsWith(FileItem obj)
