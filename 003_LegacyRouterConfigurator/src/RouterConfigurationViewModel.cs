@@ -1400,7 +1400,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
             try {
                 Router router = new Router();
                 router.RouterFirmwareVersion = packet.Version;
-                if (packet.Header.Values == null || packet.Header.Values.Count < 3 || packet.Header.Children.Count < 1) {
+                if (packet.Header.Values == null || packet.Header.Values.Count < 5 || packet.Header.Children.Count < 1) {
                     return;
                 }
                 if ((ushort)packet.Header.Values[0] != 0) {
