@@ -1,6 +1,6 @@
 /// <summary>
-/// Immutable pair of a display text and an activation status; ToString returns the text so lists
-/// can show it directly.
+/// Immutable pair of a display text and a serial port encapsulation; ToString returns the text so
+/// lists can show it directly.
 /// </summary>
 internal sealed class EditionInfo
 {
