@@ -37,6 +37,7 @@ public class RemoteScreenUsbSerialTests : IDisposable
 
     private readonly string _folder = Directory.CreateTempSubdirectory("screen-usb-serial").FullName;
     private readonly RemoteDevice _device;
+    private static readonly List<RemoteDevice> ViewedDevices = new();
 
     public RemoteScreenUsbSerialTests()
     {
@@ -51,11 +52,15 @@ public class RemoteScreenUsbSerialTests : IDisposable
     // The remote desktop tab, when entered, starts viewing on the session's display: the request
     // goes to the device, which answers with its display description and its whole screen in
     // tiles. Decoding them into the frame runs on the main window's dispatcher into a WPF
-    // WriteableBitmap (traced); the test's handler comes before the display's.
+    // WriteableBitmap (traced); the test's handler comes before the display's. The session stays
+    // connected to a device of its own until the run ends: its disconnect stops the viewing on the
+    // main window's dispatcher, which can't load here.
     [Fact]
     public async Task ViewingTheScreenBringsTheDevicesDisplayAndItsTiles()
     {
-        var session = await OpenSessionAsync();
+        var device = new RemoteDevice(Password, _folder, 0).Start();
+        ViewedDevices.Add(device);
+        var session = await StandInSessionKit.OpenSessionAsync(device.Port, Password, DispatchProxy.Create<IDocumentHost, NoHost>(), StandInSessionKit.Options);
         var mode = new TaskCompletionSource<DisplayChangeInfo>();
         var batch = new TaskCompletionSource<RectBatch>();
         session.AddStatusChangedHandler(new Callback((_, e) =>
@@ -70,8 +75,8 @@ public class RemoteScreenUsbSerialTests : IDisposable
 
         var info = await mode.Task.WaitAsync(TimeSpan.FromSeconds(15));
         var tiles = (await batch.Task.WaitAsync(TimeSpan.FromSeconds(15))).Rects;
-        Assert.Single(_device.ScreenViewers);
-        Assert.Equal(_device.Screen.Length, info.Width * info.Height * 3);
+        Assert.Single(device.ScreenViewers);
+        Assert.Equal(device.Screen.Length, info.Width * info.Height * 3);
         Assert.Equal(info.Width * info.Height, tiles.Sum(t => t.Width * t.Height));
     }
 
